@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using BrameVan.Common.UILib;
+
+namespace BrameVan.App.UI
+{
+    public partial class LiquidityProviderView : UserControl
+    {
+        /// <summary>
+        /// The reverse of CcyPairView: liquidity provider on the left, currency pair on the right.
+        /// </summary>
+        public LiquidityProviderView()
+        {
+            InitializeComponent();
+        }
+    }
+}

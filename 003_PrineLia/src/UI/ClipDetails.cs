@@ -1,0 +1,12 @@
+namespace PrineLia.UI
+{
+    /// <summary>
+    /// Which clip parameter an order uses, if any.
+    /// </summary>
+    internal enum ClipDetails
+    {
+        None,
+        Size,
+        Interval
+    }
+}

@@ -1,0 +1,12 @@
+namespace PrineLia.UI
+{
+    /// <summary>
+    /// Which toolbar parts a trading view shows.
+    /// </summary>
+    public enum FXTradingViewToolbarState
+    {
+        FullView,
+        OnlyPanelLink,
+        WithoutFXBoard
+    }
+}

@@ -1,0 +1,12 @@
+namespace PrineLia.UI
+{
+    /// <summary>
+    /// Algo kind the TWAP control is configured for.
+    /// </summary>
+    public enum TWAPControlMode
+    {
+        TWAP,
+        LitSwitchAlgo,
+        DarkSwitchAlgo
+    }
+}

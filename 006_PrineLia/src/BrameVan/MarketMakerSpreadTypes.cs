@@ -1,0 +1,12 @@
+namespace BrameVan
+{
+    /// <summary>
+    /// Side the market maker spread is measured from; numeric values follow declaration order.
+    /// </summary>
+    public enum MarketMakerSpreadTypes
+    {
+        Mid,
+        Bid,
+        Offer
+    }
+}

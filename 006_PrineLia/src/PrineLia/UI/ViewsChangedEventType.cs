@@ -1,0 +1,12 @@
+namespace PrineLia.UI
+{
+    /// <summary>
+    /// Kind of change reported when the view collection changes.
+    /// </summary>
+    public enum ViewsChangedEventType
+    {
+        Added,
+        Deleted,
+        Replaced
+    }
+}

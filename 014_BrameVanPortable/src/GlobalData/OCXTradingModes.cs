@@ -1,0 +1,12 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// None is zero, so default(OCXTradingModes) is neither Trading nor ViewOnly.
+    /// </summary>
+    public enum OCXTradingModes
+    {
+        None,
+        Trading,
+        ViewOnly
+    }
+}

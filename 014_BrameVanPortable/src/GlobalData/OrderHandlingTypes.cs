@@ -1,0 +1,11 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// Local is zero, so default(OrderHandlingTypes) is Local.
+    /// </summary>
+    public enum OrderHandlingTypes
+    {
+        Local,
+        Broadcast
+    }
+}

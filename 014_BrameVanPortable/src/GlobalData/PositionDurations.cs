@@ -1,0 +1,12 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// SessionToday is zero, so it is the default duration.
+    /// </summary>
+    public enum PositionDurations
+    {
+        SessionToday,
+        Session,
+        TodayPlusZero
+    }
+}

@@ -1,0 +1,15 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// Subscribing is zero, so a default status reads as still subscribing.
+    /// </summary>
+    public enum PositionSubscriptionStatus
+    {
+        Subscribing,
+        Subscribed,
+        SubscriptionFailed,
+        Cancelling,
+        Cancelled,
+        CancellationFailed
+    }
+}

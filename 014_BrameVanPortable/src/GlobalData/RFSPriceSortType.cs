@@ -1,0 +1,11 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// PricePriority is zero and therefore the default sort type.
+    /// </summary>
+    public enum RFSPriceSortType
+    {
+        PricePriority,
+        ProviderPriority
+    }
+}

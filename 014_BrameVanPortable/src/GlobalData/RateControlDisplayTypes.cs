@@ -1,0 +1,11 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// Quote is zero and therefore the default display type.
+    /// </summary>
+    public enum RateControlDisplayTypes
+    {
+        Quote,
+        Order
+    }
+}

@@ -1,0 +1,11 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// Ascending is zero, so default(SortDirection) sorts ascending.
+    /// </summary>
+    public enum SortDirection
+    {
+        Ascending,
+        Descending
+    }
+}

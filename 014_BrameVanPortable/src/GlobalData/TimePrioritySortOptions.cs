@@ -1,0 +1,13 @@
+namespace BrameVan.Portable.GlobalData
+{
+    /// <summary>
+    /// Default value is FIFO_OnSamePrice, the zero member; reordering changes stored values.
+    /// </summary>
+    public enum TimePrioritySortOptions
+    {
+        FIFO_OnSamePrice,
+        LIFO_OnSamePrice,
+        FIFO_OnPriceChange,
+        LIFO_OnPriceChange
+    }
+}

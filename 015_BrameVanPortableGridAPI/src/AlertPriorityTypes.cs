@@ -1,0 +1,17 @@
+namespace BrameVan.Portable.GridAPI
+{
+    /// <summary>
+    /// Represents the Alert Priority
+    /// </summary>
+    public enum AlertPriorityTypes
+    {
+        /// <summary>
+        /// Normal alert priority.
+        /// </summary>
+        Low,
+        /// <summary>
+        /// Elevated alert priority.
+        /// </summary>
+        High
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrameVan.Portable.GridAPI
+{
+  /// <summary>
+  /// Delegate for broadcast alert notifications.
+  /// </summary>
+  public delegate void BroadcastAlertMessageEventHandler(object sender, BroadcastAlertMessageEventArgs e);
+}

@@ -1,0 +1,143 @@
+namespace BrameVan.Portable.GridAPI
+{
+    public enum RequestType
+    {
+        /// <summary>
+        /// Values follow declaration order, so new members should go at the end if these values are
+        /// stored or sent as integers.
+        /// </summary>
+        SSOLogin,
+        Login,
+        SecondaryServerInitialization,
+        SecondaryServerLogin,
+        SSORenewToken,
+        ForgotPassword,
+        ChangePassword,
+        CcyPairsQuery,
+        CcysQuery,
+        REXRefDataQuery,
+        Polling,
+        Heartbeat,
+        MarketBookSubscription,
+        CancelMarketBookSubscription,
+        TradeTickSubscription,
+        CancelTradeTickSubscription,
+        FXBenchmarkPriceSubscription,
+        AggregatedOrderFillSubscription,
+        PositionSubscription,
+        CancelPositionSubscription,
+        OrderBookUpdateSubscription,
+        CancelOrderBookUpdateSubscription,
+        ChiefDealerNotificationSubscription,
+        OrderSubmission,
+        OrderBatchSubmission,
+        OrderCancellation,
+        OrderBatchCancellation,
+        SuspendOrder,
+        ResumeOrder,
+        OrderAmendment,
+        OrderBatchAmendment,
+        TradeAcknowledgement,
+        PendingOrderSubmissionQuery,
+        OrderDetailsQuery,
+        TradeDetailsQuery,
+        ActiveOrderQuery,
+        TradeHistoryQuery,
+        ExtendedTradeHistoryQuery,
+        HistoricalDataQuery,
+        DealingServiceTermination,
+        RFSPriceRequest,
+        RFSTradeRequest,
+        RFSPriceCancellationRequest,
+        SwapPointsSubscription,
+        AccountDetailsSubscription,
+        CancelAccountDetailsSubscription,
+        RWSettingsQuery,
+        RWCcyPairRiskRulesQuery,
+        RWSummaryQuery,
+        RWUpdateRiskMode,
+        Logout,
+        FileUpload,
+        FileDownload,
+        MarketMakerSubscription,
+        MarketMakerPriceUpdateToggle,
+        MarketMakerCcyPairsQuery,
+        MarketMakerCcyPairsUpdate,
+        MarketMakerProvidersQuery,
+        MarketMakerProvidersUpdate,
+        MarketMakerTieredPriceConfigQuery,
+        MarketMakerTieredPriceConfigUpdate,
+        MarketMakerCorePriceSettingsQuery,
+        MarketMakerCorePriceSettingsUpdate,
+        MarketMakerCustomerSpreadsQuery,
+        MarketMakerCustomerSpreadsUpdate,
+        MarketMakerChannelSettingsQuery,
+        MarketMakerChannelSettingsUpdate,
+        MifidUsers,
+        RetrieveLicenseAgreement,
+        AcceptLicenseAgreement,
+        MarketSnapshotQuery,
+        DisableWebSocketStreaming,
+        RFSNothingDoneRequest,
+        /// <summary>
+        /// The member name is spelled "Initalize" and must be used exactly as it stands.
+        /// </summary>
+        WebSocketInitalize,
+        ManualRFQSubscription,
+        ManualRFQWithdrawPrice,
+        ManualRFQSendQuote,
+        ManualRFQRejectRequest,
+        ManualRFQBeginQuoteEdit,
+        ManualRFQEndQuoteEdit,
+        /// <summary>
+        /// The member name is spelled "Manua" and must be used exactly as it stands.
+        /// </summary>
+        ManuaRFQActiveRequestsQuery,
+        ManualRFQGetRequestByIdQuery
+    }
+
+    public enum TradeAlertEvents
+    {
+        TradeIsVerified,
+        OrderHasExpired,
+        OrderIsCancelled,
+        OrderSubmissionPending,
+        OrderPending,
+        RFSTradeConfirmationDelayed
+    }
+
+    public enum MarketSnapshotQueryTradeTypes
+    {
+        ESP,
+        RFSSpot,
+        RFSOutright,
+        RFSSwap
+    }
+
+    /// <summary>
+    /// This enum repeats some TradeAlertEvents names with different positions, so the same name
+    /// maps to a different integer in each.
+    /// </summary>
+    public enum TradeAlertEventsOld
+    {
+        TradeIsVerified,
+        TradeIsRejected,
+        TradeIsDelayed,
+        OrderHasExpired,
+        OrderIsCancelled,
+        /// <summary>
+        /// The member name is spelled "Ordres" and must be used exactly as it stands.
+        /// </summary>
+        SuspendResumeAllOrdres
+    }
+
+    /// <summary>
+    /// Subscribe is zero and so is the default value, not None.
+    /// </summary>
+    public enum SubscriptionActions
+    {
+        Subscribe,
+        Cancel,
+        None
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+
+namespace BrameVan.Portable.GridAPI
+{
+    /// <summary>
+    /// Denotes the tion Type of the file
+    /// </summary>
+    public enum FileTypes
+    {
+        /// <summary>
+        /// Denotes a config tion Type of the file
+        /// </summary>
+        Configuration,
+
+        /// <summary>
+        /// Denotes a Log file tion Type of the file
+        /// </summary>
+        Log
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace BrameVan.Portable.GridAPI
+{
+	/// <summary>
+	/// Enum for the available historical data period
+	/// </summary>
+	public enum HistoricalDataPeriod
+	{
+		/// <summary>
+		/// Individual ticks, with no aggregation.
+		/// </summary>
+		TICK,
+		MIN,
+		MIN5,
+		MIN15,
+		MIN30,
+		HOUR,
+		HOUR4,
+		DAY,
+		WEEK,
+		MONTH,
+		YEAR
+	}
+}

@@ -1,0 +1,10 @@
+namespace BrameVan.Portable.GridAPI
+{
+  /// <summary>
+  /// States a manual RFQ request can be in.
+  /// </summary>
+  public enum MRFQRequestStates
+  {
+    NEW, PENDING, VERIFIED_BUY, VERIFIED_SELL, CANCELLED, OFF, EXPIRED, QUOTED, REJECTED
+  }
+}
