@@ -591,8 +591,8 @@ namespace BrameVan.Portable.Finance
                 }
                 // A trailing decimal separator is trimmed so "2." parses as 2. This step is
                 // skipped when no formatter instance exists.
-                if (Utils.FormatterBase.Instance != null)
-                    Amount = Amount.TrimEnd(Utils.FormatterBase.Instance.NumberFormatInfoObj.NumberDecimalSeparator.ToCharArray());
+                if (FormatterBase.Instance != null)
+                    Amount = Amount.TrimEnd(FormatterBase.Instance.NumberFormatInfoObj.NumberDecimalSeparator.ToCharArray());
             }
         }
 

@@ -6,6 +6,13 @@ namespace BrameVan.Portable.GlobalData
     public enum OrderHandlingTypes
     {
         Local,
-        Broadcast
+        Broadcast,
+        None,
+        Normal,
+        Aggregate,
+        Aggregator,
+        Deal,
+        Fill_or_Kill,
+        IcebergOrder
     }
 }

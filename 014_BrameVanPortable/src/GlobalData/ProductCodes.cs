@@ -6,6 +6,22 @@ namespace BrameVan.Portable.GlobalData
     public enum ProductCodes
     {
         OCXTrader,
-        MarketMaker
+        MarketMaker,
+        FXTrading,
+        BrokerDesktop,
+        FMM,
+        FX,
+        FXIESPPro,
+        FXIP,
+        FXPRICING,
+        IR,
+        MD,
+        MM,
+        OCX,
+        PRODUCT_FXIPRO_EXCEL,
+        Ralvinor,
+        Retail,
+        SingleFXPro,
+        Zenvito_Dealer
     }
 }
