@@ -1,12 +1,14 @@
+// Interop declaration of mshtml; built in the IE interop stand-in (stubs/IEInterop), which declares
+// IHTMLDocument. [TypeIdentifier] is dropped: a referenced assembly's TypeIdentifier types are hidden from C#.
 using System;
 using System.Runtime.InteropServices;
 
 namespace mshtml
 {
     /// <summary>
-    /// Embedded COM interop type; the GUID must match the COM interface for the cast to succeed.
+    /// COM interop type; the GUID must match the COM interface for the cast to succeed.
     /// </summary>
-    [ComImport, Guid("332C4425-26CB-11D0-B483-00C04FD90119"), TypeIdentifier]
+    [ComImport, Guid("332C4425-26CB-11D0-B483-00C04FD90119")]
     public interface IHTMLDocument2 : IHTMLDocument
     {
         /// <summary>
