@@ -4,7 +4,6 @@ using System.IO;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
 using System.Threading;
-using System.Runtime.Remoting.Messaging;
 using System.Runtime.CompilerServices;
 
 namespace BrameVan.Common.GridAPI

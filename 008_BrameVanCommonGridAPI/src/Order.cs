@@ -16,6 +16,12 @@ namespace BrameVan.Common.GridAPI
     [Serializable]
     public class Order : OrderBase, ISerializable
     {
+        // Names of the properties the order book reports as changed.
+        public const string FNAME_ORDERSTATE = "OrderState";
+        public const string FNAME_ALLOWCANCEL = "AllowCancel";
+        public const string FNAME_ALLOWFILLATMARKET = "AllowFillAtMarket";
+        public const string FNAME_ALLOWAMEND = "AllowAmend";
+
         public Order()
 		{
 		}

@@ -73,7 +73,7 @@ namespace BrameVan.Common.RefData
 
                     // A field that fails to parse leaves its value at the default, but the entry
                     // is still added.
-                    if (Amount.IsValid(options[1], ref outAmount))
+                    if (Amount.IsValid(options[1], out outAmount))
                         executionRangeOption.DealtSize = new Amount(options[1]);
 
                     // Parsed as decimal under the app's default culture, then narrowed to double.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.Utils;
@@ -80,7 +79,7 @@ namespace BrameVan.Common.RefData
         private Dictionary<string, string> priceTiersSizesStringTable = new Dictionary<string, string>();
         private Dictionary<string, List<FXIExecutionRangeOptions>> executionRangeOptionsCache = new Dictionary<string, List<FXIExecutionRangeOptions>>();
         private List<string> newlyAddedCurrencyPairs = new List<string>();
-        private OrderExecutionModes orderExecutionMode = OrderExecutionModes.Standard;
+        private OrderExecutionModes orderExecutionMode = OrderExecutionModes.BestPriceOnly;
         private List<string> ndfCurrencyPairList = new List<string>();
         private MidOrderOptions midOrderOptions = new MidOrderOptions();
         #endregion
@@ -747,7 +746,7 @@ namespace BrameVan.Common.RefData
                 else
                 {
                     FXITenorOptions FXITenorOptionsObj = FXICcyPairOptionsObj.GetFXITenorOptions(TenorName);
-                    Size = (Side == TradeSide.Bid ? FXITenorOptionsObj.LastDealtBidSize : FXITenorOptionsObj.LastDealtOfferSize);
+                    Size = (Side == TradeSide.BID ? FXITenorOptionsObj.LastDealtBidSize : FXITenorOptionsObj.LastDealtOfferSize);
                 }
             }
             catch (Exception exc)
@@ -795,7 +794,7 @@ namespace BrameVan.Common.RefData
                             FXITenorOptionsObj.LastOfferOrderSize = FXICcyPairOptionsObj.OrderPanelOptionsObj.DefaultSize;
                         }
 
-                        Size = (Side == TradeSide.Bid ? FXITenorOptionsObj.LastBidOrderSize : FXITenorOptionsObj.LastOfferOrderSize);
+                        Size = (Side == TradeSide.BID ? FXITenorOptionsObj.LastBidOrderSize : FXITenorOptionsObj.LastOfferOrderSize);
                     }
                 }
             }
@@ -852,11 +851,11 @@ namespace BrameVan.Common.RefData
                     return;
 
                 FXITenorOptions FXITenorOptionsObj = FXICcyPairOptionsObj.GetFXITenorOptions(TenorName);
-                if (Side == TradeSide.Bid || Side == TradeSide.BothSides)
+                if (Side == TradeSide.BID || Side == TradeSide.BOTH)
                 {
                     FXITenorOptionsObj.LastDealtBidSize = DealtSize;
                 }
-                if (Side == TradeSide.Offer || Side == TradeSide.BothSides)
+                if (Side == TradeSide.OFFER || Side == TradeSide.BOTH)
                 {
                     FXITenorOptionsObj.LastDealtOfferSize = DealtSize;
                 }
@@ -887,11 +886,11 @@ namespace BrameVan.Common.RefData
                     FXITenorOptionsObj.LastOfferOrderSize = FXICcyPairOptionsObj.OrderPanelOptionsObj.DefaultSize;
                 }
 
-                if (Side == TradeSide.BothSides || Side == TradeSide.Bid)
+                if (Side == TradeSide.BOTH || Side == TradeSide.BID)
                 {
                     FXITenorOptionsObj.LastBidOrderSize = OrderSize;
                 }
-                if (Side == TradeSide.BothSides || Side == TradeSide.Offer)
+                if (Side == TradeSide.BOTH || Side == TradeSide.OFFER)
                 {
                     FXITenorOptionsObj.LastOfferOrderSize = OrderSize;
                 }
@@ -1248,11 +1247,11 @@ namespace BrameVan.Common.RefData
 
                         pricePanelOptions.LastDealtBidSize = metalDefaults.DealtAmount;
                         pricePanelOptions.LastDealtOfferSize = metalDefaults.DealtAmount;
-                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.Bid, metalDefaults.DealtAmount);
-                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.Offer, metalDefaults.DealtAmount);
+                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.BID, metalDefaults.DealtAmount);
+                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.OFFER, metalDefaults.DealtAmount);
 
-                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.Bid, metalDefaults.DealtAmount);
-                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.Offer, metalDefaults.DealtAmount);
+                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.BID, metalDefaults.DealtAmount);
+                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.OFFER, metalDefaults.DealtAmount);
 
                         fxiCcyPairOptions.OrderPanelOptionsObj.DefaultSize = metalDefaults.DealtAmount;
                     }
@@ -1689,14 +1688,14 @@ namespace BrameVan.Common.RefData
                     if (newOrgObj != null)
                     {
 
-                        if (!pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.AnyStreaming))
+                        if (!pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.ESP))
                         {
-                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.AnyStreaming);
+                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.ESP);
                         }
 
-                        if (newOrgObj.IsRFSEnabled && !pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.RequestForStream))
+                        if (newOrgObj.IsRFSEnabled && !pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.RFS))
                         {
-                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.RequestForStream);
+                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.RFS);
                         }                        
                     }
                 }
@@ -1707,7 +1706,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.AvailableProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.AnyStreaming))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.ESP))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1715,7 +1714,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.AnyStreaming);
+                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.ESP);
                 }
                 
                 providersForRemoval = new List<Organization>();
@@ -1724,7 +1723,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.RFSAvailableProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RequestForStream))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RFS))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1732,7 +1731,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.RequestForStream);
+                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.RFS);
                 }
 
                 providersForRemoval.Clear();
@@ -1741,7 +1740,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.SelectedProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.AnyStreaming))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.ESP))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1749,7 +1748,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.AnyStreaming);
+                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.ESP);
                 }
                 providersForRemoval.Clear();
                 for (int i = 0; i < pricePanelOptionsObj.RFSSelectedProviderList.Count; i++)
@@ -1757,7 +1756,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.RFSSelectedProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RequestForStream))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RFS))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1765,7 +1764,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.RequestForStream);
+                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.RFS);
                 }
             }
             catch (Exception exc)
@@ -1916,12 +1915,12 @@ namespace BrameVan.Common.RefData
                     Organization newOrgObj = availableProviderOrganizarionList[i];
                     if (newOrgObj != null && newOrgObj.ShortName == OrganizationObj.ShortName)
                     {
-                        if (SubscriptionRequestType == SubscriptionRequestTypes.AnyStreaming)
+                        if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
                         {
                             isProviderAvailable = true;
                         }
 
-                        if (SubscriptionRequestType == SubscriptionRequestTypes.RequestForStream)
+                        if (SubscriptionRequestType == SubscriptionRequestTypes.RFS)
                         {
                             isProviderAvailable = newOrgObj.IsRFSEnabled;
                         }
@@ -1957,8 +1956,8 @@ namespace BrameVan.Common.RefData
                 try
                 {
                     FXICcyPairOptions FXICcyPairOptionsObj = FXICcyPairOptionsList[i];
-                    FXICcyPairOptionsObj.PricePanelOptionsObj.RemoveSelectedProvider(ProviderOrgObj, SubscriptionRequestTypes.AnyStreaming);
-                    FXICcyPairOptionsObj.PricePanelOptionsObj.AddProvider(ProviderOrgObj, SubscriptionRequestTypes.AnyStreaming);
+                    FXICcyPairOptionsObj.PricePanelOptionsObj.RemoveSelectedProvider(ProviderOrgObj, SubscriptionRequestTypes.ESP);
+                    FXICcyPairOptionsObj.PricePanelOptionsObj.AddProvider(ProviderOrgObj, SubscriptionRequestTypes.ESP);
                 }
                 catch (Exception exc)
                 {

@@ -57,7 +57,7 @@ namespace BrameVan.Common.RefData
         bool bSafeLogout = false;
         bool queryTradeHistoryForPendingTrades = false;
 
-        BookViews pricesViewType = BookViews.TOPLEVEL;
+        BookViews pricesViewType = BookViews.None;
         bool autoAddProviderPrompt = true;
         List<Organization> autoAddPreventList = new List<Organization>();
         int rfsExpiryTime = 120;
@@ -110,8 +110,8 @@ namespace BrameVan.Common.RefData
         public ICCOptions()
         {
 
-            timePrioritySortOption = TimePrioritySortOptions.DISABLED;
-            sortPricesBy = PriceSortingPreferences.DEALED_VOLUME;            
+            timePrioritySortOption = TimePrioritySortOptions.FIFO_OnSamePrice;
+            sortPricesBy = PriceSortingPreferences.BySize;            
             priceTakingOptions = new PriceTakingOptions();            
             orderExecutionOptions = new OrderExecutionOptions();            
             orderEntryOptions = new OrderEntryOptions();
@@ -130,7 +130,7 @@ namespace BrameVan.Common.RefData
             autoAddProviderPrompt = true;
             autoAddPreventList = new List<Organization>();
             supportInfoOption = new SupportInfoOption();
-            pricesViewType = BookViews.TOPLEVEL;
+            pricesViewType = BookViews.None;
             rfsExpiryTime = 120;
             defaultLockingTime = 5;
             lockTradingPanels = false;
@@ -1447,7 +1447,7 @@ namespace BrameVan.Common.RefData
         #region constructor
         public OrderExecutionOptions()
         {
-            orderExecutionMode = OrderExecutionModes.FULL_OR_PARTIAL_FILL_IMMEDIATELY;
+            orderExecutionMode = OrderExecutionModes.BestPriceOnly;
             executeIfTriggerIsInEffect = true;
             matchWithProviderIfTradeIsPending = true;
         }

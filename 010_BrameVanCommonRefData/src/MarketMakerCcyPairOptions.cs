@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using BrameVan.Portable.GridAPI.Client;
-using BrameVan.Portable.Finance.PriceEngine;
+using BrameVan.Portable.GridAPI;
 
 
 namespace BrameVan.Common.RefData

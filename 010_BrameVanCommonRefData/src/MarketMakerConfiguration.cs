@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
+using static BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.GridAPI;
 
@@ -457,7 +457,7 @@ namespace BrameVan.Common.RefData
             MarketMakerCcyPairConfigDetails ccyPairConfigDetails = marketMakerConfigData.CcyPairsConfigDetails[CcyPair];
             // The manual price is stored only while the pricing mode is OverridenPrice. In any
             // other mode the call is ignored.
-            if ((ccyPairConfigDetails.CorePriceSettings.PricingMode == MarketMakerPricingModes.OverridenPrice) 
+            if ((ccyPairConfigDetails.CorePriceSettings.PricingMode == MarketMakerPricingModes.MANUAL) 
                 && (ccyPairConfigDetails.CorePriceSettings.ManualPrice != ManualPrice))
             {
                 ccyPairConfigDetails.CorePriceSettings.ManualPrice = ManualPrice;
@@ -1567,11 +1567,11 @@ namespace BrameVan.Common.RefData
         {
             #region Pricing Mode
             if (A.PricingMode != B.PricingMode) { return false; }
-            if (A.PricingMode == MarketMakerPricingModes.MarketPrice)
+            if (A.PricingMode == MarketMakerPricingModes.AUTO)
             {
                 #region Skewing Mode
                 if (A.SkewingMode != B.SkewingMode) { return false; }
-                if (A.SkewingMode == MarketMakerSkewingModes.ManualPrice)
+                if (A.SkewingMode == MarketMakerSkewingModes.MANUAL)
                 {
                     if (A.Skew != B.Skew) { return false; }
                 } 

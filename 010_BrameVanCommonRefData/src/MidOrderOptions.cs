@@ -13,12 +13,12 @@ namespace BrameVan.Common.RefData
 
         public MidOrderOptions()
         {
-            this.OrderType = OrderTypes.SPOT_MID;
-            this.OrderExpiryType = OrderExpiryTypes.DAY;
+            this.OrderType = OrderTypes.PEG;
+            this.OrderExpiryType = OrderExpiryTypes.DO;
             // GTTExpiryTime is set even under the day expiry so that switching to good-til-time
             // starts from 5.
             this.GTTExpiryTime = 5;
-            this.ActionAtOrderExpiry = ActionsAtOrderExpiry.NOTHING;
+            this.ActionAtOrderExpiry = ActionsAtOrderExpiry.CancelBalance;
         }
 
         public ActionsAtOrderExpiry ActionAtOrderExpiry { get; set; }
@@ -35,7 +35,7 @@ namespace BrameVan.Common.RefData
             {
                 // Only good-til-time, day and FOK are accepted. Any other value is silently
                 // ignored and the previous expiry type stays.
-                if ((value == OrderExpiryTypes.GOOD_TIL_TIME) || (value == OrderExpiryTypes.DAY) || (value == OrderExpiryTypes.FOK))
+                if ((value == OrderExpiryTypes.GTD) || (value == OrderExpiryTypes.DO) || (value == OrderExpiryTypes.FOK))
                 {
                     this.orderExpiryType = value;
                 }
@@ -50,9 +50,9 @@ namespace BrameVan.Common.RefData
             }
             set
             {
-                // Only new-order, spot-mid and spot-outright-mid are accepted. Other values are
+                // Only limit, peg and non-fixing RiskNet orders are accepted. Other values are
                 // dropped without notice.
-                if ((value == OrderTypes.NEW_ORDER) || (value == OrderTypes.SPOT_MID) || (value == OrderTypes.SPOT_OUTRIGHT_MID))
+                if ((value == OrderTypes.Limit) || (value == OrderTypes.PEG) || (value == OrderTypes.NonFixingRiskNet))
                 {
                     this.orderType = value;
                 }

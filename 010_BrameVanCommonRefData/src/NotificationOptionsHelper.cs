@@ -51,13 +51,13 @@ namespace BrameVan.Common.RefData
             TradeAlertEvents selectedEvent = TradeAlertEventsDisplayNameMap.GetValueFromDisplayName(AlertEvent);
             switch (selectedEvent)
             {
-                case TradeAlertEvents.TradeVerification:
+                case TradeAlertEvents.TradeIsVerified:
                     dealAlert = notificationOptions.TradeVerificationAlert;
                     break;
-                case TradeAlertEvents.OrderExpiry:
+                case TradeAlertEvents.OrderHasExpired:
                     dealAlert = notificationOptions.OrderExpiryAlert;
                     break;
-                case TradeAlertEvents.OrderCancellation:
+                case TradeAlertEvents.OrderIsCancelled:
                     dealAlert = notificationOptions.OrderCancellationAlert;
                     break;            
             }

@@ -711,15 +711,15 @@ namespace BrameVan.Common.RefData
             String PriceDisplayStrategy = string.Empty;
             // The checks are independent, not else-if. Any other view type returns an empty
             // string.
-            if (ICCOptionsObj.PricesViewType == BookViews.BidAskType_BidPriceType)
+            if (ICCOptionsObj.PricesViewType == BookViews.Full)
             {
                 PriceDisplayStrategy = "BP";
             }
-            if (ICCOptionsObj.PricesViewType == BookViews.BidAskType_PricesAtDepth)
+            if (ICCOptionsObj.PricesViewType == BookViews.PriceAtSize)
             {
                 PriceDisplayStrategy = "PriceAtDepth";
             }
-            if (ICCOptionsObj.PricesViewType == BookViews.BidAskType_VWAPPriceType)
+            if (ICCOptionsObj.PricesViewType == BookViews.VWAP)
             {
                 PriceDisplayStrategy = "VWAP";
             }

@@ -65,9 +65,9 @@ namespace BrameVan.Common.RefData
             this.orderExpiryAlert = new DealAlert();
             this.orderCancellationAlert = new DealAlert();
 
-            this.tradeVerificationAlert.DealEvent = TradeAlertEvents.TradeReceived.ToString();
-            this.orderExpiryAlert.DealEvent = TradeAlertEvents.OrderReceived.ToString();
-            this.orderCancellationAlert.DealEvent = TradeAlertEvents.OrderVerified.ToString();
+            this.tradeVerificationAlert.DealEvent = TradeAlertEvents.TradeIsVerified.ToString();
+            this.orderExpiryAlert.DealEvent = TradeAlertEvents.OrderHasExpired.ToString();
+            this.orderCancellationAlert.DealEvent = TradeAlertEvents.OrderIsCancelled.ToString();
 
             // Only these two alerts switch off RFS; the trade verification alert keeps the
             // DealAlert default of true.
@@ -419,7 +419,7 @@ namespace BrameVan.Common.RefData
         /// </summary>
         public QuickOrderEntryOptions()
         {
-            orderType = OrderTypes.Ioc;
+            orderType = OrderTypes.Market;
             limitOrderTimeInForce = "GTC";
             gttForLimitOrder = 5;
             doVWAPExecution = true;

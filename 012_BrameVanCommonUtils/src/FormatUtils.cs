@@ -3,7 +3,6 @@ using System.Globalization;
 using GF = BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.RefData;
-using BrameVan.Portable.Utils.Serializing;
 
 
 

@@ -7,7 +7,6 @@ using GF = BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable;
-using BrameVan.Portable.Exceptions;
 
 namespace BrameVan.Common.Utils
 {
@@ -101,7 +100,7 @@ namespace BrameVan.Common.Utils
             {
                 bool IsValid = false;
                 ErrorCode = string.Empty;
-                IsValid = Portable.Finance.Amount.IsValid(ref AmountText, AppendUOMSymbol, ref ErrorCode);
+                IsValid = Portable.Finance.Amount.IsValid(ref AmountText, AppendUOMSymbol, out ErrorCode);
 
                 return IsValid;
             }

@@ -67,8 +67,8 @@ namespace BrameVan.Portable.GridAPI
             List<MarketBookSubscriptionResponse> marketBookSubscriptionResponseList;
             List<ESPQuoteBook> marketDataUpdates;
             List<TradeTickMessage> tradeTickCollection;
-            IDictionary<string, FXBenchmarkPrice> FXMidRateUpdate;
-            IDictionary<string, FXBenchmarkPrice> GMRMidRateUpdate;
+            Dictionary<string, FXBenchmarkPrice> FXMidRateUpdate;
+            Dictionary<string, FXBenchmarkPrice> GMRMidRateUpdate;
             List<OrderBase> orderUpdates;
             List<RFSQuoteBook> RFSPriceUpdates;
             List<Trade> RFSTradeNotifications;

@@ -93,7 +93,19 @@ namespace BrameVan.Portable.GridAPI
         /// The member name is spelled "Manua" and must be used exactly as it stands.
         /// </summary>
         ManuaRFQActiveRequestsQuery,
-        ManualRFQGetRequestByIdQuery
+        ManualRFQGetRequestByIdQuery,
+        // Request kinds of an older API that the desktop transport (008) still tests for; nothing
+        // sends them.
+        CONSILDATION,
+        USERMESSAGES,
+        PINGPONG,
+        // Older names the desktop transport (008) uses for the members above. LOGIN is the first
+        // request of a new session (a fresh cookie jar); DOWNLOADFILE keeps the reply's bytes.
+        LOGIN = SSOLogin,
+        DOWNLOADFILE = FileDownload,
+        TICK_SUBSCRIBED = TradeTickSubscription,
+        FX_BECHMARK_TICK_SUBSCRIBED = FXBenchmarkPriceSubscription,
+        TICK_CANCEL_SUBSCRIPTION = CancelTradeTickSubscription
     }
 
     public enum TradeAlertEvents
@@ -111,7 +123,12 @@ namespace BrameVan.Portable.GridAPI
         ESP,
         RFSSpot,
         RFSOutright,
-        RFSSwap
+        RFSSwap,
+        // Short names the data stores use: an ESP order, RFS spot, outright and swap.
+        FXO = ESP,
+        SPT = RFSSpot,
+        FWD = RFSOutright,
+        SWP = RFSSwap
     }
 
     /// <summary>
@@ -138,6 +155,7 @@ namespace BrameVan.Portable.GridAPI
     {
         Subscribe,
         Cancel,
-        None
+        None,
+        UnSubscribe = Cancel
     }
 }

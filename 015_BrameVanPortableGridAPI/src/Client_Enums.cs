@@ -57,5 +57,13 @@ namespace BrameVan.Portable.GridAPI
         TradeRejected,
         PreRateVerified,
         OrderExpired,
+        // Other names the clients use for the events above.
+        VerifiedTrade = TradeVerified,
+        PreRateVerifiedTrade = PreRateVerified,
+        OrderCancelled = OrderCanceled,
+        TradeCanceled = TradeCancelled,
+        OrderSubmitFailed = OrderSubmissionFailed,
+        TradeConfirmationDelay = DealConfirmationDelayed,
+        RFSTradeConfirmationDelay = RFSTradeConfirmationDelayed,
     }
 }

@@ -12,6 +12,11 @@ namespace BrameVan.Portable.GridAPI
 		/// <summary>
 		/// Corresponds to GMRMidRateUpdates.
 		/// </summary>
-		GMR
+		GMR,
+		/// <summary>
+		/// Names the FX planner views use for the FXB benchmark.
+		/// </summary>
+		FXPlanner = FXB,
+		FXPlannerStrategyPage = FXB
 	}
 }

@@ -16,6 +16,10 @@ namespace BrameVan.Portable.GridAPI
         /// <summary>
         /// Denotes a Log file tion Type of the file
         /// </summary>
-        Log
+        Log,
+
+        // Names the applications use for the configuration file.
+        Config = Configuration,
+        UserConfigFiles = Configuration
     }
 }

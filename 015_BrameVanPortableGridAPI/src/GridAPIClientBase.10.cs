@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-using BrameVan.Portable.Globals;
 
 using Newtonsoft.Json.Linq;
 

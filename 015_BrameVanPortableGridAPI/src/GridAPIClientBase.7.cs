@@ -1,7 +1,6 @@
 namespace BrameVan.Portable.GridAPI
 {
     using BrameVan.Portable.Finance;
-    using BrameVan.Portable.Globals;
     using BrameVan.Portable.Utils;
     using System;
     using System.Collections.Generic;

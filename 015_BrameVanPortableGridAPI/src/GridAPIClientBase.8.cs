@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.Globals;
 
 namespace BrameVan.Portable.GridAPI
 {

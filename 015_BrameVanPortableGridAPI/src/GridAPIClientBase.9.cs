@@ -1,4 +1,3 @@
-using BrameVan.Portable.Globals;
 using System;
 using System.Threading;
 using Newtonsoft.Json;

@@ -3,17 +3,7 @@ using System.Text;
 using System.Net;
 using System.IO;
 using System.Threading;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.Sessions.Messaging;
-using BrameVan.Portable.Sessions.OrderBook;
-using BrameVan.Portable.Sessions.Positions;
-using BrameVan.Portable.Sessions.OrderExecution;
-using BrameVan.Portable.Sessions.Trade;
-using BrameVan.Portable.Sessions.RFS;
-using BrameVan.Portable.Sessions.RiskWarehouse;
-using BrameVan.Portable.Sessions.MarketMaker;
-using BrameVan.Portable.Sessions.ManualRFQ;
 
 namespace BrameVan.Portable.GridAPI
 {
@@ -24,20 +14,20 @@ namespace BrameVan.Portable.GridAPI
     {
         #region Events
 
-        private CcyPairSupportDataEventHandler CcyPairSupportDataReceived;
+        private CcyPairSupportDataEventHandler i;
 
-        private MarketBookSubscriptionResponseEventHandler MarketBookSubscriptionResponseReceived;
+        private MarketBookSubscriptionResponseEventHandler j;
         private MarketBookSubscriptionResponseEventHandler MarketBookSubscriptionResponseReceivedForNonSession;
-        private MarketBookUpdateEventHandler MarketBookUpdateReceived;
+        private MarketBookUpdateEventHandler l;
 
-        private TradeTickSubscriptionResponseEventHandler TradeTickSubscriptionResponseReceived;
+        private TradeTickSubscriptionResponseEventHandler m;
         private TradeTickSubscriptionResponseEventHandler TradeTickSubscriptionResponseReceivedForNonSession;
-        private TradeTickUpdateEventHandler TradeTickUpdateReceived;
+        private TradeTickUpdateEventHandler o;
 
-        private FXBenchmarkPriceSubscriptionResponseEventHandler FXBenchmarkPriceSubscriptionResponseReceived;
+        private FXBenchmarkPriceSubscriptionResponseEventHandler p;
         private FXBenchmarkPriceUpdateEventHandler FXBenchmarkPriceUpdated;
 
-        private PositionSubscriptionResponseEventHandler PositionSubscriptionResponseReceived;
+        private PositionSubscriptionResponseEventHandler r;
         private PositionSubscriptionResponseEventHandler PositionSubscriptionResponseReceivedForBulkSubs;
         private PositionsUpdateEventHandler PositionsUpdated;
 
@@ -45,17 +35,17 @@ namespace BrameVan.Portable.GridAPI
         private ChiefDealerNotificationEventHandler ChiefDealerNotificationReceived;
         private TradeUpdateEventHandler ChiefDealerTradeNotificationReceived;
         private TradeUpdateEventHandler TradeBlotterTradeNotificationReceived;
-        private AccountDetailsUpdateEventHandler AccountDetailsUpdateReceived;
+        private AccountDetailsUpdateEventHandler y;
 
-        private SwapPointsSubscriptionResponseEventHandler SwapPointsSubscriptionResponseReceived;
-        private SwapPointsUpdateEventHandler SwapPointsUpdateReceived;
+        private SwapPointsSubscriptionResponseEventHandler z;
+        private SwapPointsUpdateEventHandler aa;
         
         private OrderSubmissionAckEventHandler OrderSubmissionAckReceived;
         private OrderBatchSubmissionAckEventHandler OrderBatchSubmissionAckReceive;
         private OrderUpdateEventHandler OrderUpdated;
         private TradeUpdateEventHandler TradeUpdated;
         private ActiveOrderQueryEventHandler ActiveOrderQueryResponseReceived;
-        private TradeHistoryDownloadEventHandler TradeHistoryDownloaded;
+        private TradeHistoryDownloadEventHandler ag;
         private OrderCancellationAckEventHandler OrderCancellationAckReceived;
         private OrderBatchCancellationAckEventHandler OrderBatchCancellationAckReceived;
         private SuspendResumeOrderAckEventHandler OrderSuspensionAckReceived;
@@ -68,17 +58,17 @@ namespace BrameVan.Portable.GridAPI
 		private RFSResponseEventHandler RFSRequestResponseReceivedForRFSSubscribers;
 		private RFSResponseEventHandler RFSRequestResponseReceivedForApiIntegrator;
         private RFSPriceUpdateEventHandler RFSPriceUpdated;
-        private RFSTradeNotificationEventHandler RFSTradeNotificationReceived;
+        private RFSTradeNotificationEventHandler ar;
         private RFSRequestStateEventHandler RFSRequestStateChanged;
 
         private TradeDateUpdateEventHandler TradeDateUpdated;
         private ValueDateUpdateEventHandler ValueDateUpdated;
 
-        private OrderExecutionChangedEventHandler OrderExecutionChanged;
-        private BroadcastAlertMessageEventHandler BroadcastAlertMessageReceived;
+        private OrderExecutionChangedEventHandler aw;
+        private BroadcastAlertMessageEventHandler ax;
 
-        private RiskWarehouseSettingsEventHandler RiskWarehouseSettingsReceived;
-        private RiskPolicyRulesEventHandler RiskPolicyRulesReceived;
+        private RiskWarehouseSettingsEventHandler ay;
+        private RiskPolicyRulesEventHandler az;
         private RiskWarehouseDataUpdatesEventHandler RiskWarehouseDataUpdated;
         private EventHandler<RiskWarehouseRiskModeUpdateEventArgs> RiskModeUpdated;
         private EventHandler RiskModeConfirmationReceived;
@@ -101,6 +91,57 @@ namespace BrameVan.Portable.GridAPI
         private ResponseEventHandler ManualRFQListSubscriptionReceived;
         private MRFQResponseEventHandler MRFQReceived;
         private MRFQActiveRequestsResponseEventHandler MRFQActiveRequestsResponseReceived;
+
+        // Backing fields of the public events (accessors in .8/.9/.10); the processors and the
+        // publisher raise them.
+        private MarketBookSubscriptionResponseEventHandler k;
+        private TradeTickSubscriptionResponseEventHandler n;
+        private FXBenchmarkPriceUpdateEventHandler q;
+        private PositionSubscriptionResponseEventHandler s;
+        private PositionsUpdateEventHandler t;
+        private OrderBookUpdateEventHandler u;
+        private ChiefDealerNotificationEventHandler v;
+        private TradeUpdateEventHandler w;
+        private TradeUpdateEventHandler x;
+        private OrderSubmissionAckEventHandler ab;
+        private OrderBatchSubmissionAckEventHandler ac;
+        private OrderUpdateEventHandler ad;
+        private TradeUpdateEventHandler ae;
+        private ActiveOrderQueryEventHandler af;
+        private OrderCancellationAckEventHandler ah;
+        private OrderBatchCancellationAckEventHandler ai;
+        private SuspendResumeOrderAckEventHandler aj;
+        private SuspendResumeOrderAckEventHandler ak;
+        private OrderAmendmentAckEventHandler al;
+        private TradeAckEventHandler am;
+        private RFSResponseEventHandler an;
+        private RFSResponseEventHandler ao;
+        private RFSResponseEventHandler ap;
+        private RFSPriceUpdateEventHandler aq;
+        private RFSRequestStateEventHandler at;
+        private TradeDateUpdateEventHandler au;
+        private ValueDateUpdateEventHandler av;
+        private RiskWarehouseDataUpdatesEventHandler ba;
+        private EventHandler<RiskWarehouseRiskModeUpdateEventArgs> bb;
+        private EventHandler bc;
+        private EventHandler bd;
+        private EventHandler be;
+        private SessionDisconnectionEventHandler bf;
+        private ResponseEventHandler bg;
+        private MarketMakerCorePriceUpdateEventHandler bh;
+        private MarketMakerTierPricesEventHandler bi;
+        private MarketMakerCcyPairUpdateEventHandler bj;
+        private MarketMakerProviderDataUpdateEventHandler bk;
+        private MarketMakerCorePriceSettingsUpdateEventHandler bl;
+        private MarketMakerTieredPricesUpdateEventHandler bm;
+        private MarketMakerCustomerSpreadsUpdateEventHandler bn;
+        private MarketMakerChannelUpdateEventHandler bo;
+        private ManualRFQUpdateEventHandler bp;
+        private ResponseEventHandler bq;
+        private MRFQResponseEventHandler br;
+        private MRFQActiveRequestsResponseEventHandler bs;
+        private EventHandler bt;
+        private EventHandler bu;
 
         #endregion
 
@@ -436,7 +477,7 @@ namespace BrameVan.Portable.GridAPI
             return reqUploadFile.IsSuccessful;           
         }
 
-        public FileDownloadData DownloadFile(BrameVan.Portable.Utils.FileTypes FileType, string TimeStamp)
+        public FileDownloadData DownloadFile(FileTypes FileType, string TimeStamp)
         {
             FileDownloadData objFileDownloadData = null;
             byte[] fileData = null;

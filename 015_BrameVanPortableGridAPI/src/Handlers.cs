@@ -1,6 +1,5 @@
 using System;
 
-using BrameVan.Portable.GridAPI.Shared;
 namespace BrameVan.Portable.GridAPI
 {
     /// <summary>

@@ -109,17 +109,17 @@ namespace BrameVan.Portable.GridAPI
             { }
 
             // Stored as text ("True"/"False") because the table holds only strings.
-            parameters[LEGAL_AGREEMENT_STATUS_PARAM.ConvertToUpper()] = legalAgreementStatus.ToString();
+            parameters[Converter.ConvertToUpper(LEGAL_AGREEMENT_STATUS_PARAM)] = legalAgreementStatus.ToString();
 
-            parameters[TENOR_SUFFIX_PARAM.ConvertToUpper()] = tenorSuffix;
+            parameters[Converter.ConvertToUpper(TENOR_SUFFIX_PARAM)] = tenorSuffix;
 
-            parameters[TENORS_LIST_PARAM.ConvertToUpper()] = tenorsList;
+            parameters[Converter.ConvertToUpper(TENORS_LIST_PARAM)] = tenorsList;
 
             // Unlike the fields above, the brand name is added only when present, so callers must
             // check for the key.
             if (!string.IsNullOrEmpty(brandName))
             {
-                parameters[BRAND_NAME_PARAM.ConvertToUpper()] = brandName;
+                parameters[Converter.ConvertToUpper(BRAND_NAME_PARAM)] = brandName;
             }
 
             string statusText = (string)JSONResponse["status"];
@@ -170,7 +170,7 @@ namespace BrameVan.Portable.GridAPI
 
             if (JSONResponse.TryGetValue(DEFAULT_TWAP_SIZE, out defaultTwapSizeToken))
             {
-                parameters[DEFAULT_TWAP_SIZE.ConvertToUpper()] = ((string)defaultTwapSizeToken);
+                parameters[Converter.ConvertToUpper(DEFAULT_TWAP_SIZE)] = ((string)defaultTwapSizeToken);
             }
         }
 
@@ -215,9 +215,9 @@ namespace BrameVan.Portable.GridAPI
                     {
                         // Duplicate names that differ only in case end up as one key, and the last
                         // one wins.
-                        this.parameters[((Object)(jsonResponseProperty.Name)).ToString().ConvertToUpper()] = ((Object)(jsonResponseProperty.Value)).ToString();
+                        this.parameters[Converter.ConvertToUpper(((Object)(jsonResponseProperty.Name)).ToString())] = ((Object)(jsonResponseProperty.Value)).ToString();
 
-                        MessageLogger.Instance.LogMessage(MessageLogTypes.GENERAL | MessageLogTypes.WARNING, LogLevels.BASIC, ((Object)(jsonResponseProperty.Name)).ToString().ConvertToUpper() + ": " + ((Object)(jsonResponseProperty.Value)).ToString());
+                        MessageLogger.Instance.LogMessage(MessageLogTypes.GENERAL | MessageLogTypes.WARNING, LogLevels.BASIC, Converter.ConvertToUpper(((Object)(jsonResponseProperty.Name)).ToString()) + ": " + ((Object)(jsonResponseProperty.Value)).ToString());
                     }
                     catch
                     {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.Common;
 using BrameVan.Portable.Finance;
 
 namespace BrameVan.Portable.GridAPI
@@ -98,7 +97,7 @@ namespace BrameVan.Portable.GridAPI
                 int forwardThepipStartPosition = ForwardRatePrecs - fxRateBasisObj.SpotPrecision;
 
                 DisplayFwdRate = Formatter.GetFormattedValue(FwdRate.Value, ForwardRatePrecs);
-                DisplayFwdRateCompnents = FXIPro.Portable.Finance.Utils.GetFormattedSpotRateComponents(FwdRate.Value, fxRateBasisObj, true, forwardThepipStartPosition);
+                DisplayFwdRateCompnents = BrameVan.Portable.Finance.Utils.GetFormattedSpotRateComponents(FwdRate.Value, fxRateBasisObj, true, forwardThepipStartPosition);
             }
 
             if (SpreadedFwdRate != null)
@@ -109,7 +108,7 @@ namespace BrameVan.Portable.GridAPI
                 DisplaySpreadedFwdRate = Formatter.GetFormattedValue(SpreadedFwdRate.Value, spreadedFwdRatePrecs);
                 // This writes the field directly, because this property has no setter. Component
                 // values never raise PropertyChanged.
-                displaySpreadedFwdRateCompnents = FXIPro.Portable.Finance.Utils.GetFormattedSpotRateComponents(SpreadedFwdRate.Value, fxRateBasisObj, true, spreadedThepipStartPosition);
+                displaySpreadedFwdRateCompnents = BrameVan.Portable.Finance.Utils.GetFormattedSpotRateComponents(SpreadedFwdRate.Value, fxRateBasisObj, true, spreadedThepipStartPosition);
             }
 
             if (spreadedFwdPoints != null)

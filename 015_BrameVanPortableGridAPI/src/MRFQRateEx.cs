@@ -1,4 +1,3 @@
-using BrameVan.Portable.Common;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.MathUtils;
 using BrameVan.Portable.Utils;
@@ -216,19 +215,19 @@ namespace BrameVan.Portable.GridAPI
             if (SpotRate != null)
             {
                 DisplaySpotRate = Formatter.GetFormattedPrice(spotRate.Value, fxRateBasisObj.CcyPairString, true);
-                displaySpotRateCompnents = FXIPro.Portable.Finance.Utils.GetFormattedSpotRateComponents(spotRate.Value, fxRateBasisObj, true, 0);
+                displaySpotRateCompnents = BrameVan.Portable.Finance.Utils.GetFormattedSpotRateComponents(spotRate.Value, fxRateBasisObj, true, 0);
             }
 
             if (MarketRate != null)
             {
                 DisplayMarketRate = Formatter.GetFormattedPrice(marketRate.Value, fxRateBasisObj.CcyPairString, true);
-                displayMarketRateCompnents = FXIPro.Portable.Finance.Utils.GetFormattedSpotRateComponents(marketRate.Value, fxRateBasisObj, true, 0);
+                displayMarketRateCompnents = BrameVan.Portable.Finance.Utils.GetFormattedSpotRateComponents(marketRate.Value, fxRateBasisObj, true, 0);
             }
 
             if (SpreadedSpotRate != null)
             {
                 DisplaySpreadedSpotRate = Formatter.GetFormattedPrice(SpreadedSpotRate.Value, fxRateBasisObj.CcyPairString, true);
-                displaySpreadedSpotRateCompnents = FXIPro.Portable.Finance.Utils.GetFormattedSpotRateComponents(SpreadedSpotRate.Value, fxRateBasisObj, true, 0);
+                displaySpreadedSpotRateCompnents = BrameVan.Portable.Finance.Utils.GetFormattedSpotRateComponents(SpreadedSpotRate.Value, fxRateBasisObj, true, 0);
             }
         }
 

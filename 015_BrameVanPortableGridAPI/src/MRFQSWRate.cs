@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.Utils;
 using Newtonsoft.Json.Linq;
 

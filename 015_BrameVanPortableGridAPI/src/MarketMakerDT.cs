@@ -1,5 +1,3 @@
-using BrameVan.Portable.GridAPI.Subscription;
-using BrameVan.Portable.GridAPI.Shared;
 
 namespace BrameVan.Portable.GridAPI
 {
@@ -31,11 +29,11 @@ namespace BrameVan.Portable.GridAPI
         /// Pricing and skewing modes are separate enums with the same members, so their values do
         /// not convert into each other by type.
         /// </summary>
-        AUTO, MANUAL
+        AUTO, MANUAL, Manual = MANUAL
     }
     public enum MarketMakerSkewingModes
     {
-        AUTO, MANUAL
+        AUTO, MANUAL, Manual = MANUAL
     }
 
     public enum MarketMakerChannelStates

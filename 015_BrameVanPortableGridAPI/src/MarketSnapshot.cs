@@ -1,6 +1,5 @@
 using System;
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

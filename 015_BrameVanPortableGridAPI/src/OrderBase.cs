@@ -1565,7 +1565,7 @@ namespace BrameVan.Portable.GridAPI
                         // orders never show a limit price.
                         if (this.Price != 0 && this.ExecutionStrategyType != OrderTypes.Stop && this.ExecutionStrategyType != OrderTypes.NonFixingRiskNet)
                         {
-                            this.DisplayPrice = formatter.GetFormattedPrice(this.Price, this.CcyPair);
+                            this.DisplayPrice = formatter.GetFormattedPrice(this.Price, this.CcyPair, true);
                         }
                         else
                             this.DisplayPrice = string.Empty;
@@ -1581,7 +1581,7 @@ namespace BrameVan.Portable.GridAPI
                     {
                         if (this.MarketRate != 0 && this.ExecutionStrategyType != OrderTypes.Stop && this.ExecutionStrategyType != OrderTypes.NonFixingRiskNet)
                         {
-                            this.DisplayMarketRate = formatter.GetFormattedPrice(this.MarketRate, this.CcyPair);
+                            this.DisplayMarketRate = formatter.GetFormattedPrice(this.MarketRate, this.CcyPair, true);
                         }
                         else
                             this.DisplayMarketRate = string.Empty;
@@ -1596,7 +1596,7 @@ namespace BrameVan.Portable.GridAPI
                     // The stop price is hidden when zero and for NonFixingRiskNet orders.
                     if (this.StopPrice != 0 && this.ExecutionStrategyType != OrderTypes.NonFixingRiskNet)
                     {
-                        this.DisplayStopPrice = formatter.GetFormattedPrice(this.StopPrice, this.CcyPair);
+                        this.DisplayStopPrice = formatter.GetFormattedPrice(this.StopPrice, this.CcyPair, true);
                     }
                     else
                         this.DisplayStopPrice = string.Empty;
@@ -1605,7 +1605,7 @@ namespace BrameVan.Portable.GridAPI
                 case "OriginalPrice":
                     if (this.OriginalPrice != 0)
                     {
-                        this.DisplayOriginalPrice = formatter.GetFormattedPrice(this.OriginalPrice, this.CcyPair);
+                        this.DisplayOriginalPrice = formatter.GetFormattedPrice(this.OriginalPrice, this.CcyPair, true);
                     }
                     else
                         this.DisplayOriginalPrice = string.Empty;
@@ -1614,7 +1614,7 @@ namespace BrameVan.Portable.GridAPI
                 case "IfDoneTPLimitPrice":
                     if (this.IfDoneTPLimitPrice != 0)
                     {
-                        this.DisplayIfDoneTPLimitPrice = formatter.GetFormattedPrice(this.IfDoneTPLimitPrice, this.CcyPair);
+                        this.DisplayIfDoneTPLimitPrice = formatter.GetFormattedPrice(this.IfDoneTPLimitPrice, this.CcyPair, true);
                     }
                     else
                         this.DisplayIfDoneTPLimitPrice = string.Empty;
@@ -1623,7 +1623,7 @@ namespace BrameVan.Portable.GridAPI
                 case "IfDoneSLTriggerPrice":
                     if (this.IfDoneSLTriggerPrice != 0)
                     {
-                        this.DisplayIfDoneSLTriggerPrice = formatter.GetFormattedPrice(this.IfDoneSLTriggerPrice, this.CcyPair);
+                        this.DisplayIfDoneSLTriggerPrice = formatter.GetFormattedPrice(this.IfDoneSLTriggerPrice, this.CcyPair, true);
                     }
                     else
                         this.DisplayIfDoneSLTriggerPrice = string.Empty;

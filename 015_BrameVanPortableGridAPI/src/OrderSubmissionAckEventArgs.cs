@@ -15,13 +15,13 @@ namespace BrameVan.Portable.GridAPI
             // client order id from the request, so a failed ack still needs RequestObj set.
             if (Successful)
             {
-                AutomationLogText = OrderObj.OrderId + "|SUCCESS|" + MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ESP_ORDER_SUBMIT_SUCCESS", OrderObj.OrderId);
+                AutomationLogText = OrderObj.OrderId + "|SUCCESS|" + MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ESP_ORDER_SUBMIT_SUCCESS", new object[] { OrderObj.OrderId });
             }
             else
             {
                 // This branch still reads OrderObj.OrderId, so OrderObj must also be non-null when
                 // the submission failed.
-                AutomationLogText = RequestObj.ClientOrderId + "|FAILED|" + MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ESP_ORDER_SUBMIT_FAILED", OrderObj.OrderId);
+                AutomationLogText = RequestObj.ClientOrderId + "|FAILED|" + MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ESP_ORDER_SUBMIT_FAILED", new object[] { OrderObj.OrderId });
             }
 
             return AutomationLogText;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrameVan.Portable.TradingAPI;
 using BrameVan.Portable.Utils;
 
 namespace BrameVan.Portable.GridAPI

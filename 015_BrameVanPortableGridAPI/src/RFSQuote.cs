@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.Connection;
 using BrameVan.Portable.Finance;
 
 

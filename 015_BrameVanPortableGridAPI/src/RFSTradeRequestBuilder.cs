@@ -1,6 +1,5 @@
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.Connection;
 using BrameVan.Portable.Utils;
 
 namespace BrameVan.Portable.GridAPI

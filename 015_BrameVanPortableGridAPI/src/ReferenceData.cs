@@ -1,5 +1,4 @@
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.PriceConnecton;
 using BrameVan.Portable.Utils;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BrameVan.Portable.Utils;
 using Newtonsoft.Json;
-using BrameVan.Portable.Finance.Pricing;
 using BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Portable.GridAPI
@@ -376,7 +375,7 @@ namespace BrameVan.Portable.GridAPI
                     case OrderTypes.PEG:
                         // The remote peg name depends on the order side, so the same PegType can
                         // map to different names for buy and for sell.
-                        executionStrategyParams += " POT~" + PegTypeDisplayNameMap.GetRemoteNameFromType(OrderRequestObj.ExecutionStrategyParams.PegType, (OrderRequestObj.BuySell == TradeSides.BUY) ? true : false);
+                        executionStrategyParams += " POT~" + PegTypeDisplayNameMap.GetRemoteNameFromType(OrderRequestObj.ExecutionStrategyParams.PegType, (OrderRequestObj.BuySell == OrderSides.BUY) ? true : false);
                         executionStrategyParams += " PO~" + OrderRequestObj.ExecutionStrategyParams.PegOffset;
                         break;
 
@@ -449,7 +448,7 @@ namespace BrameVan.Portable.GridAPI
                 OrderRequest["omsOrder"] = OrderRequestObj.IsManualOrder;
             }
 
-            if (OrderRequestObj.AlgoStrategyType != OrderTypes.Unknown)
+            if (OrderRequestObj.AlgoStrategyType != AlgoStrategyTypes.None)
             {
                 OrderRequest["strategyType"] = OrderRequestObj.AlgoStrategyType.ToString();
             }

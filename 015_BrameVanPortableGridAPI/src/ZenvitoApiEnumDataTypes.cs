@@ -1,6 +1,6 @@
 namespace BrameVan.Portable.GridAPI
 {
-    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd };
+    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap };
 
     public enum PegTypes { Bid, Offer, Mid };
 
@@ -32,7 +32,15 @@ namespace BrameVan.Portable.GridAPI
         /// OCO is pinned to 1001, and later members count on from it: NonFixingRiskNet is 1002 and
         /// Loop is 1009.
         /// </summary>
-        Market, Limit, Stop, StopLimit, OCO = 1001, NonFixingRiskNet, FixingRiskNet, TWAP, PEG, TPSL, LitSwitch, DarkSwitch, Loop
+        Market, Limit, Stop, StopLimit, OCO = 1001, NonFixingRiskNet, FixingRiskNet, TWAP, PEG, TPSL, LitSwitch, DarkSwitch, Loop,
+        // Execution types the desktop order (008) tests for.
+        Stream, LimitL1, VWAP,
+        // Other names the clients use for the types above.
+        MarketOrder = Market, LimitOrder = Limit, StopOrder = Stop, StopLimitOrder = StopLimit,
+        MARKET = Market, LIMIT = Limit, STOP = Stop, STOP_LIMIT = StopLimit,
+        TWAPOrder = TWAP, PegOrder = PEG, Peg = PEG, TPSLOrder = TPSL, LoopOrder = Loop, LOOP = Loop,
+        NonFixingRiskNetOrder = NonFixingRiskNet, FixingRiskNetOrder = FixingRiskNet,
+        LitSwitchAlgo = LitSwitch, DarkSwitchAlgo = DarkSwitch
     };
     /// <summary>
     /// ENDAt is pinned to 1001, while GTC through GTF take 0 through 5.
@@ -50,7 +58,7 @@ namespace BrameVan.Portable.GridAPI
     public enum OrderExecutionStates { ACTIVE, STOPPED, INACTIVE };
 
 
-    public enum RiskNetMatchTypes { Once, Continuous };
+    public enum RiskNetMatchTypes { Once, Continuous, TIMED, WATER_FALL, MAKE };
     public enum OrderExecutionStrategies
     {
         OK_TO_CROSS, PegToVWAP, BestPrice, CallFirst, StayOnBidSide, StayOnOfferSide, MidPrice, PrimaryPeg, TrailingStopPeg, TWAP, ProviderPriority, SizePriority, TimePriority, Sweep, TradingVenue, FixingMarket, FixingTWAP
@@ -58,7 +66,7 @@ namespace BrameVan.Portable.GridAPI
     /// <summary>
     /// BUY is zero and so is the default side.
     /// </summary>
-    public enum OrderSides { BUY, SELL };
+    public enum OrderSides { BUY, SELL, Buy = BUY, Sell = SELL };
 
     public enum OrderAtDays
     {
@@ -70,11 +78,14 @@ namespace BrameVan.Portable.GridAPI
     public enum MifidEntityTypes { None, User, LegalEntity };
 
     public enum RiskModes { AUTO, MANUAL, OFF };
-    public enum PollingTypes { HttpPoller, WebSocket };
+    public enum PollingTypes { HttpPoller, WebSocket, LongPolling = HttpPoller };
 
     //pendingOrdState checks
     public enum PendingOrderSubmissionStates
     {
-        Unknown, Failed, Submitted
+        Unknown, Failed, Submitted,
+        // Names the order reliability tracker (009) uses: a failed submission, and a timed-out
+        // submission the server knows (its order data comes back).
+        Failure = Failed, Timeout = Submitted
     };
 }

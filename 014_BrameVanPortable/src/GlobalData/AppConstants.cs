@@ -56,7 +56,32 @@ namespace BrameVan.Portable.GlobalData
         /// <summary>
         /// static Username/Password and Time Factor Authentication (Every 1 minute PIN based authentication)
         /// </summary>
-        TFA
+        TFA,
+        /// <summary>
+        /// One Time Password alone, no static password
+        /// </summary>
+        ONETIMEPASSWORD,
+        /// <summary>
+        /// Sign-in through an external identity provider
+        /// </summary>
+        Signet,
+        /// <summary>
+        /// Sign-in with a token issued elsewhere
+        /// </summary>
+        ExternalToken,
+        /// <summary>
+        /// Sign-in with a streaming-server token
+        /// </summary>
+        DIFFUSIONTOKEN,
+        // Other names the GridAPI (015) and the applications use for the modes above.
+        NONE = SPWD,
+        Static = SPWD,
+        SimpleAuthentication = SPWD,
+        Zenvito = SPWD,
+        PasswordOtp = OTP,
+        TWOFACTOR = TFA,
+        TwoFactor = TFA,
+        Otp = ONETIMEPASSWORD
     }
 
     /// <summary>

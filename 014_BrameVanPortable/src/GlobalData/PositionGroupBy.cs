@@ -8,6 +8,9 @@ namespace BrameVan.Portable.GlobalData
         Summary,
         Account,
         Trader,
-        Organization
+        Organization,
+        // Position levels of the GridAPI (015) position request: per user, per legal entity.
+        USER = Trader,
+        LE = Account
     }
 }

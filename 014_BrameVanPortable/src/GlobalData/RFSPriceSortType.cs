@@ -6,6 +6,8 @@ namespace BrameVan.Portable.GlobalData
     public enum RFSPriceSortType
     {
         PricePriority,
-        ProviderPriority
+        ProviderPriority,
+        // The GridAPI (015) name of the provider-ordered (custom) book.
+        CUSTOMBOOK = ProviderPriority
     }
 }

@@ -7,6 +7,10 @@ namespace BrameVan.Portable.GlobalData
     {
         Buy,
         Sell,
-        TwoWay
+        TwoWay,
+        // Names the GridAPI (015) uses for the same sides.
+        BUY = Buy,
+        SELL = Sell,
+        TWO_WAY = TwoWay
     }
 }
