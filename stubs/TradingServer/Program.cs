@@ -1,0 +1,61 @@
+// Stand-in trading server (not part of the product): a loopback HTTP server for running the
+// GridAPI client's jobs on this machine; memory only, no persistence.
+//   mono TradingServer.exe --port 8080 [--seed 1] [--user name/org/password/PERM1,PERM2 ...] [--quiet]
+// Without --user it knows one user: trader1 / ORG1 / secret1 with permissions RFS,OMS.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace TradingServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port = 0, seed = 1;
+            bool quiet = false;
+            var users = new List<User>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                string next = i + 1 < args.Length ? args[i + 1] : null;
+                switch (args[i])
+                {
+                    case "--port": int.TryParse(next, out port); i++; break;
+                    case "--seed": int.TryParse(next, out seed); i++; break;
+                    case "--quiet": quiet = true; break;
+                    case "--user":
+                        var u = ParseUser(next);
+                        if (u == null) { Console.Error.WriteLine("--user wants name/org/password[/PERMS]"); return 2; }
+                        users.Add(u);
+                        i++;
+                        break;
+                    default: Console.Error.WriteLine("unknown argument " + args[i]); return 2;
+                }
+            }
+            if (port <= 0 || port > 65535)
+            {
+                Console.Error.WriteLine("usage: TradingServer.exe --port N [--seed N] [--user name/org/password/PERMS ...] [--quiet]");
+                return 2;
+            }
+            if (users.Count == 0) users.Add(new User { Name = "trader1", Org = "ORG1", Password = "secret1", Permissions = "RFS,OMS" });
+
+            using (var server = new Server(port, seed, users))
+            {
+                if (!quiet) server.Log = Console.Out;
+                server.Start();
+                Console.WriteLine("TradingServer listening on http://127.0.0.1:" + port + "/ (seed " + seed + ", users: " + string.Join(", ", users.ConvertAll(x => x.Name + "/" + x.Org)) + ")");
+                var stop = new ManualResetEvent(false);
+                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+                stop.WaitOne();
+            }
+            return 0;
+        }
+
+        public static User ParseUser(string spec)
+        {
+            var parts = (spec ?? "").Split(new[] { '/' }, 4);
+            if (parts.Length < 3 || parts[0] == "" || parts[1] == "") return null;
+            return new User { Name = parts[0], Org = parts[1], Password = parts[2], Permissions = parts.Length > 3 ? parts[3] : "" };
+        }
+    }
+}
