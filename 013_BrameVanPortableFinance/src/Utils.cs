@@ -555,6 +555,16 @@ namespace BrameVan.Portable.Finance
         BID = 0,
         OFFER,
         MID,
-        BOTH
+        BOTH,
+        // Members the upper parts use, then other names they use for members above.
+        None,
+        Buy = BID,
+        BUY = BID,
+        buy = BID,
+        Sell = OFFER,
+        SELL = OFFER,
+        sell = OFFER,
+        BuyOrSell = BOTH,
+        NONE = None
     }
 }

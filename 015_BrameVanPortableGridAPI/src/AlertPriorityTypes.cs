@@ -12,6 +12,8 @@ namespace BrameVan.Portable.GridAPI
         /// <summary>
         /// Elevated alert priority.
         /// </summary>
-        High
+        High,
+        // Other names the upper parts use for the members above.
+        NORMAL = Low
     }
 }

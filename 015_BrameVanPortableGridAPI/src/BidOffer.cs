@@ -13,6 +13,9 @@ namespace BrameVan.Portable.GridAPI
         /// <summary>
         /// Denotes an Offer price
         /// </summary>
-        Offer
+        Offer,
+        // Other names the upper parts use for the members above.
+        BID = Bid,
+        OFFER = Offer
     }
 }

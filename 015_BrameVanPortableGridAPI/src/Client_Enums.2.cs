@@ -115,7 +115,19 @@ namespace BrameVan.Portable.GridAPI
         OrderIsCancelled,
         OrderSubmissionPending,
         OrderPending,
-        RFSTradeConfirmationDelayed
+        RFSTradeConfirmationDelayed,
+        // Members the upper parts use, then other names they use for members above.
+        TradeCanceled,
+        TradeConfirmation,
+        RFSRequestRejected,
+        TradeVerification = TradeIsVerified,
+        Verification = TradeIsVerified,
+        OrderExpired = OrderHasExpired,
+        OrderExpiry = OrderHasExpired,
+        OrderCancelled = OrderIsCancelled,
+        OrderCanceled = OrderIsCancelled,
+        OrderCancellation = OrderIsCancelled,
+        TradeConfirmationDelayed = RFSTradeConfirmationDelayed
     }
 
     public enum MarketSnapshotQueryTradeTypes

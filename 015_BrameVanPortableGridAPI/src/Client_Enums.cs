@@ -11,7 +11,9 @@ namespace BrameVan.Portable.GridAPI
         ValueDate,
         LogUpload,
         OrderExecutionChanged,
-        Alert
+        Alert,
+        // Other names the upper parts use for the members above.
+        SERVER = Alert
     }
 
     /// <summary>
@@ -65,5 +67,32 @@ namespace BrameVan.Portable.GridAPI
         OrderSubmitFailed = OrderSubmissionFailed,
         TradeConfirmationDelay = DealConfirmationDelayed,
         RFSTradeConfirmationDelay = RFSTradeConfirmationDelayed,
+        // Members the upper parts use, then other names they use for members above.
+        ALLOCATED = 34,
+        AllocationCancellation,
+        AllocationConflict,
+        BoOrderCancelled,
+        DealerMessage,
+        ESP,
+        FAIL,
+        FILL,
+        FINAL_TRADE_VERIFIED,
+        FXOrder,
+        NewInElite,
+        OrderPlacement,
+        PARTIAL_FILL,
+        ProviderNotification,
+        RFS,
+        RejectedByElite,
+        TradeBooked,
+        TradeConflict,
+        TradeExecutionStarted,
+        TradeIndication,
+        TradeInternalized,
+        TRADE_VERIFIED = TradeVerified,
+        TradeCancellation = TradeCancelled,
+        CANCEL = OrderCanceled,
+        REJECTED = TradeRejected,
+        Rejected = TradeRejected
     }
 }

@@ -17,6 +17,9 @@ namespace BrameVan.Portable.GridAPI
 		/// Names the FX planner views use for the FXB benchmark.
 		/// </summary>
 		FXPlanner = FXB,
-		FXPlannerStrategyPage = FXB
+		FXPlannerStrategyPage = FXB,
+		// Members the upper parts use.
+		MIDRATE = 2,
+		RefinitivWMR
 	}
 }

@@ -592,7 +592,7 @@ namespace BrameVan.Portable.GridAPI {
             // The pair, period and count are substituted as they are. Period uses its ToString
             // form in the query.
             url = url.Replace("$CCY_PAIR$", RequestData.CcyPair);
-            url = url.Replace("$PERIOD$", RequestData.Period.ToString());
+            url = url.Replace("$PERIOD$", Converter.ConvertToString(RequestData.Period));
             url = url.Replace("$COUNT$", RequestData.NumberOfDataPoints.ToString());
 
             RequestState reqState = new RequestState();

@@ -195,7 +195,7 @@ namespace BrameVan.Portable.GridAPI
             url = url.Replace("$TRADE_ID$", TradeId);
             // The enum name is sent as written, so renaming a MarketSnapshotQueryTradeTypes member
             // changes the wire value.
-            url = url.Replace("$TYPE$", TradeType.ToString());
+            url = url.Replace("$TYPE$", Converter.ConvertToString(TradeType));
             url = url.Replace("$TIME_STAMP$", DateTime.Now.Ticks.ToString());
 
             RequestState reqState = new RequestState { Type = RequestType.MarketSnapshotQuery, Method = MethodType.GET, Url = url };
@@ -327,7 +327,7 @@ namespace BrameVan.Portable.GridAPI
                 url = url.Replace("$CCY_PAIR$", CcyPair);
                 // The RiskModes enum name is sent as written, so renaming a member changes the
                 // request.
-                url = url.Replace("$MODE$", RiskMode.ToString());
+                url = url.Replace("$MODE$", Converter.ConvertToString(RiskMode));
                 url = url.Replace("$TIME_STAMP$", DateTime.Now.Ticks.ToString());
                 RequestState reqState = new RequestState { Type = RequestType.RWUpdateRiskMode, Method = MethodType.POST, Url = url };
                 // Updates share MARKET_MAKER_UPDATE_QUERY_TIMEOUT instead of the default timeout.

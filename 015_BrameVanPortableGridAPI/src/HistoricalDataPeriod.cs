@@ -20,6 +20,15 @@ namespace BrameVan.Portable.GridAPI
 		DAY,
 		WEEK,
 		MONTH,
-		YEAR
+		YEAR,
+		// Other names the upper parts use for the members above.
+		Tick = TICK,
+		OneMinute = MIN,
+		FiveMinutes = MIN5,
+		FifteenMinutes = MIN15,
+		OneHour = HOUR,
+		FourHours = HOUR4,
+		OneDay = DAY,
+		OneWeek = WEEK
 	}
 }

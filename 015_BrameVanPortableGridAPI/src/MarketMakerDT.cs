@@ -3,7 +3,7 @@ namespace BrameVan.Portable.GridAPI
 {
     public enum MarketMakerAggregationStrategies
     {
-        BestPriceMidRate, WeightedAverage
+        BestPriceMidRate, WeightedAverage, AdjustedWeightedAverage
     }
     public enum MarketMakerProviderStatus
     {
@@ -11,7 +11,10 @@ namespace BrameVan.Portable.GridAPI
         /// The lower-case members on and off differ in case from the ON and OFF members of
         /// MarketMakerChannelStates.
         /// </summary>
-        on, off
+        on, off,
+        // Other names the upper parts use for the members above.
+        Provided = on,
+        Unprovided = off
     }
     /// <summary>
     /// Spread types for CorePriceSettings
@@ -29,15 +32,18 @@ namespace BrameVan.Portable.GridAPI
         /// Pricing and skewing modes are separate enums with the same members, so their values do
         /// not convert into each other by type.
         /// </summary>
-        AUTO, MANUAL, Manual = MANUAL
+        AUTO, MANUAL, Manual = MANUAL,
+        // Other names the upper parts use for the members above.
+        Calculated = AUTO,
+        Normal = AUTO
     }
     public enum MarketMakerSkewingModes
     {
-        AUTO, MANUAL, Manual = MANUAL
+        AUTO, MANUAL, Manual = MANUAL, Auto = AUTO
     }
 
     public enum MarketMakerChannelStates
     {
-        ON, OFF
+        ON, OFF, OPEN = ON, CLOSED = OFF
     }
 }

@@ -370,7 +370,7 @@ namespace BrameVan.Portable.GridAPI
         {
             get
             {
-                return BuySell.ToString();
+                return Converter.ConvertToString(BuySell);
             }
         }
         private string displayCounterParty = string.Empty;
@@ -3292,7 +3292,7 @@ namespace BrameVan.Portable.GridAPI
         protected void UpdateDisplayOrderType()
         {
             // Types not listed below fall back to the raw OrderType name, not the strategy type.
-            string orderTypeDisplayValue = this.OrderType.ToString();
+            string orderTypeDisplayValue = Converter.ConvertToString(this.OrderType);
 
             if (this.ExecutionStrategyType == OrderTypes.Limit)
             {

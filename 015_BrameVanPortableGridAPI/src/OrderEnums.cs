@@ -12,7 +12,11 @@ namespace BrameVan.Portable.GridAPI
 		/// <summary>
 		/// Fills any unfilled remainder at market when the order expires.
 		/// </summary>
-		FillBalanceAtMarket
+		FillBalanceAtMarket,
+		// Other names the upper parts use for the members above.
+		Cancel = CancelBalance,
+		Fill = FillBalanceAtMarket,
+		Pull = CancelBalance
 	}
 
 	/// <summary>
@@ -33,6 +37,11 @@ namespace BrameVan.Portable.GridAPI
 		/// <summary>
 		/// Look For Dark Liquidity
 		/// </summary>
-		DARK_SWITCH
+		DARK_SWITCH,
+		// Members the upper parts use, then other names they use for members above.
+		TWAP,
+		DarkSwitch = DARK_SWITCH,
+		LitSwitch = LIT_SWITCH,
+		Unknown = None
 	}
 }

@@ -201,7 +201,7 @@ namespace BrameVan.Portable.GridAPI
                 OrderRequest["executionStartTime"] = OrderRequestObj.StartTime;
             }
 
-            OrderRequest["expiryType"] = OrderRequestObj.TimeInForce.ToString();
+            OrderRequest["expiryType"] = Converter.ConvertToString(OrderRequestObj.TimeInForce);
 
             // GTD orders prefer EndTime, sent as executionEndTime. ExpiryTime is sent only when
             // EndTime is null or empty, so the two keys never appear together. Orders that are not
@@ -450,7 +450,7 @@ namespace BrameVan.Portable.GridAPI
 
             if (OrderRequestObj.AlgoStrategyType != AlgoStrategyTypes.None)
             {
-                OrderRequest["strategyType"] = OrderRequestObj.AlgoStrategyType.ToString();
+                OrderRequest["strategyType"] = Converter.ConvertToString(OrderRequestObj.AlgoStrategyType);
             }
 
             return OrderRequest;
@@ -586,7 +586,7 @@ namespace BrameVan.Portable.GridAPI
 
             Dictionary<string, object> FXBenchMarkPriceSubscriptionRequestDict = new Dictionary<string, object>();
             FXBenchMarkPriceSubscriptionRequestDict["requestList"] = RequestIdList.ToArray();
-            FXBenchMarkPriceSubscriptionRequestDict["ps"] = SubscriptionRequests.PriceSource.ToString();
+            FXBenchMarkPriceSubscriptionRequestDict["ps"] = Converter.ConvertToString(SubscriptionRequests.PriceSource);
 
             FXBenchMarkPriceSubscriptionRequestContent = JsonConvert.SerializeObject(FXBenchMarkPriceSubscriptionRequestDict);
             return FXBenchMarkPriceSubscriptionRequestContent;
@@ -1015,7 +1015,7 @@ namespace BrameVan.Portable.GridAPI
 
                 for (int i = 0; i < ProviderDataList.Count; i++)
                 {
-                    ProviderStatusDict[ProviderDataList[i].Name] = ProviderDataList[i].Status.ToString();
+                    ProviderStatusDict[ProviderDataList[i].Name] = Converter.ConvertToString(ProviderDataList[i].Status);
                 }
                 RequestDict["ps"] = ProviderStatusDict;
 
@@ -1072,10 +1072,10 @@ namespace BrameVan.Portable.GridAPI
                 Dictionary<string, object> RequestDict = new Dictionary<string, object>();
                 RequestDict["org"] = OrgName;
                 RequestDict["cp"] = CcyPairName;
-                RequestDict["pm"] = CorePriceSettings.PricingMode.ToString();
+                RequestDict["pm"] = Converter.ConvertToString(CorePriceSettings.PricingMode);
                 RequestDict["mr"] = CorePriceSettings.ManualPrice;
                 RequestDict["sp"] = CorePriceSettings.Spread;
-                RequestDict["sm"] = CorePriceSettings.SkewingMode.ToString();
+                RequestDict["sm"] = Converter.ConvertToString(CorePriceSettings.SkewingMode);
                 RequestDict["sk"] = CorePriceSettings.Skew;
                 RequestDict["aggregationStrategy"] = CorePriceSettings.AggregationStrategy.ToString();
 
@@ -1146,8 +1146,8 @@ namespace BrameVan.Portable.GridAPI
             {
                 Dictionary<string, object> RequestDict = new Dictionary<string, object>();
                 RequestDict["CurrencyPair"] = CcyPairName;
-                RequestDict["ESP"] = ChannelSettings.ESPWorkflowState.ToString();
-                RequestDict["RFS"] = ChannelSettings.RFSWorkflowState.ToString();
+                RequestDict["ESP"] = Converter.ConvertToString(ChannelSettings.ESPWorkflowState);
+                RequestDict["RFS"] = Converter.ConvertToString(ChannelSettings.RFSWorkflowState);
                 // Channel names become top-level keys alongside CurrencyPair, ESP and RFS. A
                 // channel with one of those names overwrites that field.
                 if (null != ChannelSettings.ChannelStates)

@@ -97,11 +97,11 @@ namespace BrameVan.Portable.GridAPI
 
         public OrderSides BuySell { get; set; }
 
-        public String DisplayBuySell { get { return BuySell.ToString(); } }
+        public String DisplayBuySell { get { return Converter.ConvertToString(BuySell); } }
 
         public TradeTypes TradeType { get; set; }
 
-        public String DisplayTradeType { get { return TradeType.ToString(); } }
+        public String DisplayTradeType { get { return Converter.ConvertToString(TradeType); } }
         
         /// <summary>
         /// Falls back to DisplayValueDate when no tenor was received, and that is null until
@@ -850,10 +850,10 @@ namespace BrameVan.Portable.GridAPI
             tradeMessage["TradeId"] = TradeId;
             // Enums are stored by name and restored with a case-insensitive Enum.Parse. Renaming
             // an OrderSides, TradeTypes or TradingEvents member breaks saved trades.
-            tradeMessage["BuySell"] = this.BuySell.ToString();
+            tradeMessage["BuySell"] = Converter.ConvertToString(this.BuySell);
             // bool.ToString gives "True" or "False", which Boolean.Parse in Restore accepts.
             tradeMessage["Maker"] = Maker.ToString();
-            tradeMessage["TradeType"] = this.TradeType.ToString();
+            tradeMessage["TradeType"] = Converter.ConvertToString(this.TradeType);
             tradeMessage["Tenor"] = this.Tenor;
             // Dates are saved as "MM/dd/yyyy" and Restore parses them with the same pattern.
             // Changing one side alone breaks trades saved earlier.
@@ -869,7 +869,7 @@ namespace BrameVan.Portable.GridAPI
             if (FixingDate != DateTime.MinValue)
                 tradeMessage["FixingDate"] = Converter.ConvertToString(FixingDate, "MM/dd/yyyy");
             tradeMessage["Rejected"] = Rejected.ToString();
-            tradeMessage["TradingEvent"] = TradingEvent.ToString();
+            tradeMessage["TradingEvent"] = Converter.ConvertToString(TradingEvent);
             tradeMessage["RejectReason"] = RejectReason;
             tradeMessage["CcyPair"] = CcyPair;
             tradeMessage["DealtCcy"] = DealtCcy;

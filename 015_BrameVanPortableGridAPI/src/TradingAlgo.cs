@@ -85,7 +85,7 @@ namespace BrameVan.Portable.GridAPI
             }
             else
             {
-                return TradingStrategyType.ToString();
+                return Converter.ConvertToString(TradingStrategyType);
             }
         }
 

@@ -1,15 +1,15 @@
 namespace BrameVan.Portable.GridAPI
 {
-    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap };
+    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, SPOT = Spot, FXSPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright };
 
-    public enum PegTypes { Bid, Offer, Mid };
+    public enum PegTypes { Bid, Offer, Mid, PriceMove };
 
     /// <summary>
     /// Unknown is zero, so an unset state reads as Unknown rather than as any real state.
     /// </summary>
     public enum OrderStates
     {
-        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired
+        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled
     };
 
     public enum RFSRequestStates
@@ -18,12 +18,60 @@ namespace BrameVan.Portable.GridAPI
         /// Withdrawn is zero, so an unset RFSRequestStates value reads as Withdrawn and not as
         /// Pending.
         /// </summary>
-        Withdrawn, Declined, Rejected, Expired, Pending, Active, Failed, Cancelling, TradePending, TradeRequestFailed, TradeRequestSuccessfull, TradeRejected, TradeConfirmationDelayed, TradeVerified
+        Withdrawn, Declined, Rejected, Expired, Pending, Active, Failed, Cancelling, TradePending, TradeRequestFailed, TradeRequestSuccessfull, TradeRejected, TradeConfirmationDelayed, TradeVerified,
+        // Members the upper parts use, then other names they use for members above.
+        AllTradesCompleted,
+        AllTradesStale,
+        CANCELLED,
+        CLEAR,
+        COMPLETION_RECEIVED_FROM_SENDER_QUEUE,
+        CREATED,
+        Completed,
+        DEAL_PENDING,
+        DONE_NK_AWAY,
+        DealReceived,
+        Done,
+        ERROR,
+        ERROR_REPORT_FROM_SERVER,
+        FAILURE,
+        Finished,
+        JUST_TRADED_EVENT_RECEIVED,
+        NA,
+        NOTHING_DONE,
+        None,
+        OPERATION_ABORTED,
+        OrderProcessingFailed,
+        PRICESTREAM,
+        PRICE_REJECTED,
+        PRICE_REQUEST_FAILED,
+        PriceAccepted,
+        PriceRejected,
+        READY_TO_SEND,
+        REQUEST_RETRY_INITIATED,
+        REQUEST_RETRY_SENT,
+        REQUEST_SENDING_FAILED,
+        REQUEST_SENDING_SUCCEEDED,
+        RESPONSE_ERROR,
+        RFS_LAST_LOOK_REJECTED,
+        RFS_RECEIVED_PRICE,
+        RFS_TRADE_SUCCESS,
+        RequestRejected,
+        Requested,
+        Returned,
+        SENT_TO_SERVER,
+        SERVER_COMPLETION,
+        SERVER_RESPONSE,
+        TRADE_REQUEST_SUBMISSION_FAILED,
+        TRADE_REQUEST_SUBMISSION_SUCCESS,
+        Timeout,
+        EXPIRED = Expired,
+        Cancelled = CANCELLED,
+        Failure = FAILURE
     };
 
     public enum OrderStartTypes
     {
-        StartNow, StartIn, StartAt
+        StartNow, StartIn, StartAt, AtlastPossibleMarketTime, ON_CHART_MARKER, ON_TRADE_CLICK, OrderStartNow = StartNow, NOW = StartNow, OrderStartIn = StartIn, In = StartIn, OrderStartAt = StartAt, At = StartAt, StartTime = StartAt, WaitTimeSpan = StartIn
     }
 
     public enum OrderTypes
@@ -40,12 +88,45 @@ namespace BrameVan.Portable.GridAPI
         MARKET = Market, LIMIT = Limit, STOP = Stop, STOP_LIMIT = StopLimit,
         TWAPOrder = TWAP, PegOrder = PEG, Peg = PEG, TPSLOrder = TPSL, LoopOrder = Loop, LOOP = Loop,
         NonFixingRiskNetOrder = NonFixingRiskNet, FixingRiskNetOrder = FixingRiskNet,
-        LitSwitchAlgo = LitSwitch, DarkSwitchAlgo = DarkSwitch
+        LitSwitchAlgo = LitSwitch, DarkSwitchAlgo = DarkSwitch,
+        // Members the upper parts use, then other names they use for members above.
+        MKTRange = 1013,
+        Existing,
+        FxDealOrder,
+        FxOrder,
+        IfDoneOrder,
+        LINKED,
+        NetAmount,
+        None,
+        PegMarket,
+        PegToMidLimit,
+        RiskNet,
+        RiskNetDirected,
+        STOP_LOSS_SINGLE,
+        STP,
+        STPThresholdLmt,
+        TpSlDealOrder,
+        ALGO_TIME_WEIGHTED = TWAP,
+        ALGO_HIT_LIT_POOLS = LitSwitch,
+        ALGO_HIT_DARK_POOLS = DarkSwitch,
+        ALGO_NON_FIXING_RISKNET = NonFixingRiskNet,
+        ALGO_FIXING_RISKNET = FixingRiskNet,
+        PEGGED = PEG,
+        Pegged = PEG,
+        Pegging = PEG,
+        TrueProfitStopLoss = TPSL,
+        TPSLOrderCategory = TPSL,
+        OEO_TWAP = TWAP,
+        OEO_LIT_SWITCH = LitSwitch,
+        OEO_DARK_SWITCH = DarkSwitch,
+        LimitLoop = Loop,
+        Fixing = FixingRiskNet,
+        MARKET_RANGE = MKTRange
     };
     /// <summary>
     /// ENDAt is pinned to 1001, while GTC through GTF take 0 through 5.
     /// </summary>
-    public enum OrderExpiryTypes { GTC, IOC, FOK, GTD, DO, GTF, ENDAt = 1001 }
+    public enum OrderExpiryTypes { GTC, IOC, FOK, GTD, DO, GTF, ENDAt = 1001, DateTime, GoodTillFilled, Good_For_Config, Specified, TTLFromAcceptance, ValidUntilLastTrading, GoodTillCancel = GTC, GoodTillCancelled = GTC, GOOD_TILL_CANCEL = GTC, ImmediateOrCancel = IOC, Ioc = IOC, GoodForDay = DO, Day = DO, GoodTillDay = DO, EndOfDay = DO, GOOD_TILL_FIXING = GTF, EndAt = ENDAt, GTT = GTD, GTTime = GTD, GoodTillTime = GTD, GoodTillDate = ENDAt, ValidUntilTime = ENDAt }
 
     public enum OrderContingencyTypes
     {
@@ -55,13 +136,13 @@ namespace BrameVan.Portable.GridAPI
         None, OCO, OTO, OUO_ABSOLUTE, OUO_PROPORTIONAL
     };
 
-    public enum OrderExecutionStates { ACTIVE, STOPPED, INACTIVE };
+    public enum OrderExecutionStates { ACTIVE, STOPPED, INACTIVE, Completed };
 
 
     public enum RiskNetMatchTypes { Once, Continuous, TIMED, WATER_FALL, MAKE };
     public enum OrderExecutionStrategies
     {
-        OK_TO_CROSS, PegToVWAP, BestPrice, CallFirst, StayOnBidSide, StayOnOfferSide, MidPrice, PrimaryPeg, TrailingStopPeg, TWAP, ProviderPriority, SizePriority, TimePriority, Sweep, TradingVenue, FixingMarket, FixingTWAP
+        OK_TO_CROSS, PegToVWAP, BestPrice, CallFirst, StayOnBidSide, StayOnOfferSide, MidPrice, PrimaryPeg, TrailingStopPeg, TWAP, ProviderPriority, SizePriority, TimePriority, Sweep, TradingVenue, FixingMarket, FixingTWAP, AtRate, BESTIMMED, BESTPARTIAL, BidTrigger, FillOrKill, FillUsingTWAP, NONE, OfferTrigger, PRICE_MOVE, RISKNET_NONFIXING, Range, RiskNet, Standard, StopLossBid, StopLossOffer, StopTrigger, OkToCross = OK_TO_CROSS
     };
     /// <summary>
     /// BUY is zero and so is the default side.
@@ -77,7 +158,7 @@ namespace BrameVan.Portable.GridAPI
     };
     public enum MifidEntityTypes { None, User, LegalEntity };
 
-    public enum RiskModes { AUTO, MANUAL, OFF };
+    public enum RiskModes { AUTO, MANUAL, OFF, None, Greeks, MarginalCost, Discretionary, RiskModeOn = AUTO, BothSidesOn = AUTO, Off = OFF, RiskOff = OFF, RiskModeOff = OFF, BothSidesOff = OFF };
     public enum PollingTypes { HttpPoller, WebSocket, LongPolling = HttpPoller };
 
     //pendingOrdState checks

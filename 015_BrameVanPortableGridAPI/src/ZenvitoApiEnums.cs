@@ -33,7 +33,7 @@ namespace BrameVan.Portable.GridAPI
     /// </summary>
     public enum MarketDataViewTypes
     {
-        Aggregated, FullBook, VWAP, BestPrice, MULTI_TIER_MARKET, PriceAtSize
+        Aggregated, FullBook, VWAP, BestPrice, MULTI_TIER_MARKET, PriceAtSize, CALCON, FullDepth, MARKETDATA_FULL, MINIMAL_SIZE_ONLY, MarketTicks, Normal, OrderEntryView, PartialDepth, REGULAR_SIZE_ONLY, StreamingWithDepth, FULLBOOK = FullBook
     }
 
     public enum MethodType

@@ -169,6 +169,16 @@ namespace Tests.GridAPI
         }
 
         [Fact]
+        public void OrderRequestSendsTheServerNameOfAValueThatHasOtherNames()
+        {
+            // GoodTillCancel and LitSwitch are other names the screens use for GTC and LIT_SWITCH.
+            var request = new OrderRequest { ClientOrderId = "C1", OrderType = OrderTypes.Limit, Price = 1.1m, TimeInForce = OrderExpiryTypes.GoodTillCancel, AlgoStrategyType = AlgoStrategyTypes.LitSwitch };
+            JObject json = JObject.Parse(RequestMessageBuilder.CreateOrderSubmissionRequest(request));
+            Assert.Equal("GTC", (string)json["expiryType"]);
+            Assert.Equal("LIT_SWITCH", (string)json["strategyType"]);
+        }
+
+        [Fact]
         public void CompactChiefDealerMessageDecodesThroughTheFieldTemplate()
         {
             // Base bits 1 (orderId), 3 (instrument) and 23 (msgType): 7 bits per number.

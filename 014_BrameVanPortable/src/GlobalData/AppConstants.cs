@@ -37,7 +37,10 @@ namespace BrameVan.Portable.GlobalData
         /// </summary>
         System,
         UTC,
-        Custom
+        Custom,
+        // Other names the upper parts use for the members above.
+        Local = System,
+        MyTime = System
     }
 
     /// <summary>
@@ -114,7 +117,10 @@ namespace BrameVan.Portable.GlobalData
     public enum ClientTradingMode
     {
         FXI,
-        SEF
+        SEF,
+        // Other names the upper parts use for the members above.
+        ONBEHALF = FXI,
+        SalesDealer = FXI
     }
 
     /// <summary>

@@ -222,7 +222,11 @@ namespace BrameVan.Portable.GlobalData
         FirstLink,
         SecondLink,
         ThirdLink,
-        FourthLink
+        FourthLink,
+        // Members the upper parts use, then other names they use for members above.
+        GreenYellow,
+        NONE = None,
+        Unknown = None
     }
 
     /// <summary>

@@ -33,6 +33,26 @@ namespace BrameVan.Portable.GlobalData
         Logout,
         OffAll,
         CalearAll,
-        Cancel
+        Cancel,
+        // Members the upper parts use, then other names they use for members above.
+        Left,
+        Right,
+        BidButtonClickCommand = Bid,
+        OfferButtonClickCommand = Offer,
+        BidPlusOneButtonClickCommand = BidPlusOne,
+        OfferMinusOneButtonClickCommand = OfferMinusOne,
+        Size1ButtonClickCommand = Size1,
+        Size2ButtonClickCommand = Size2,
+        Size3ButtonClickCommand = Size3,
+        Size4ButtonClickCommand = Size4,
+        AtButtonClickCommand = AtSymbol,
+        CancelButtonClickCommand = Cancel,
+        OrdersButtonClickIfPRICESEnabledCommand = Orders,
+        CLEAR_ALL = CalearAll,
+        LOGOUT = Logout,
+        OFF_ALL = OffAll,
+        OPEN_TOOLS = Tools,
+        ShowDealBlotter = DealBlotter,
+        ShowMessageBlotter = Message
     }
 }

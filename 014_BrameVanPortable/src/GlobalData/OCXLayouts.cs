@@ -6,7 +6,12 @@ namespace BrameVan.Portable.GlobalData
     public enum OCXLayoutTypes
     {
         Extended,
-        Compact
+        Compact,
+        // Members the upper parts use, then other names they use for members above.
+        VERTICAL,
+        CompactView = Compact,
+        StandardView = Extended,
+        Full = Extended
     }
 
     /// <summary>

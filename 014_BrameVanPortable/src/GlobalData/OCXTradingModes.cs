@@ -7,6 +7,10 @@ namespace BrameVan.Portable.GlobalData
     {
         None,
         Trading,
-        ViewOnly
+        ViewOnly,
+        // Members the upper parts use.
+        Aggregated,
+        StandardNube,
+        UseOcxPricing
     }
 }

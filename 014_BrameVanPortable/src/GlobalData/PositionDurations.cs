@@ -7,6 +7,9 @@ namespace BrameVan.Portable.GlobalData
     {
         SessionToday,
         Session,
-        TodayPlusZero
+        TodayPlusZero,
+        // Other names the upper parts use for the members above.
+        FromTime = SessionToday,
+        TradeDate = TodayPlusZero
     }
 }

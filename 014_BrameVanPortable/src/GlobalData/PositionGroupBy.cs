@@ -11,6 +11,8 @@ namespace BrameVan.Portable.GlobalData
         Organization,
         // Position levels of the GridAPI (015) position request: per user, per legal entity.
         USER = Trader,
-        LE = Account
+        LE = Account,
+        // Members the upper parts use.
+        NetBySymbol = 4
     }
 }

@@ -10,6 +10,10 @@ namespace BrameVan.Portable.GlobalData
         SubscriptionFailed,
         Cancelling,
         Cancelled,
-        CancellationFailed
+        CancellationFailed,
+        // Members the upper parts use.
+        NoRequestMade,
+        PendingUnsubscribe,
+        Unsubscribing
     }
 }

@@ -7,6 +7,12 @@ namespace BrameVan.Portable.GlobalData
     {
         None,
         Up,
-        Down
+        Down,
+        // Members the upper parts use, then other names they use for members above.
+        Ask,
+        Bid,
+        Upwards = Up,
+        Downwards = Down,
+        NotAvailable = None
     }
 }

@@ -8,6 +8,11 @@ namespace BrameVan.Portable.GlobalData
         PricePriority,
         ProviderPriority,
         // The GridAPI (015) name of the provider-ordered (custom) book.
-        CUSTOMBOOK = ProviderPriority
+        CUSTOMBOOK = ProviderPriority,
+        // Members the upper parts use, then other names they use for members above.
+        BySpread,
+        Price = PricePriority,
+        Provider = ProviderPriority,
+        Default = PricePriority
     }
 }

@@ -6,6 +6,10 @@ namespace BrameVan.Portable.GlobalData
     public enum RateControlDisplayTypes
     {
         Quote,
-        Order
+        Order,
+        // Members the upper parts use.
+        FXIQuote,
+        OCXQuote,
+        RateNotTradable
     }
 }

@@ -9,6 +9,10 @@ namespace BrameVan.Portable.GlobalData
         Today,
         Yesterday,
         Last2Days,
-        LastWeek
+        LastWeek,
+        // Other names the upper parts use for the members above.
+        Day = Today,
+        ThreeDay = Last2Days,
+        OneWeek = LastWeek
     }
 }

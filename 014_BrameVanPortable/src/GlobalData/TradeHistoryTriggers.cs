@@ -11,6 +11,11 @@ namespace BrameVan.Portable.GlobalData
         ForceSynchronize,
         Reconnect,
         PositionDurationChange,
-        ReportDurationChange
+        ReportDurationChange,
+        // Other names the upper parts use for the members above.
+        LoginSuccess = Login,
+        PeriodChange = DurationChange,
+        DateChange = BusinessDateChange,
+        RefreshButtonClicked = ForceSynchronize
     }
 }

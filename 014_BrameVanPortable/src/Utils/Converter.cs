@@ -260,6 +260,23 @@ namespace BrameVan.Portable.Utils
             }
         }
 
+        /// <summary>
+        /// The first declared name of an enum value. Members declared later with the same value are
+        /// other names for it, and Enum.ToString may return any of them; this one is what is sent,
+        /// stored and shown.
+        /// </summary>
+        public static String ConvertToString(Enum InputValue)
+        {
+            foreach (System.Reflection.FieldInfo field in InputValue.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+            {
+                if (InputValue.Equals(field.GetValue(null)))
+                {
+                    return field.Name;
+                }
+            }
+            return InputValue.ToString();
+        }
+
         public static String ConvertToString(DateTime InputValue, String Format)
         {
             try

@@ -8,9 +8,10 @@ namespace BrameVan.Portable.Utils
         public abstract string GetDisplayText(string ResourceKey);
 
         /// <summary>
-        /// ResourceValueParams fill the placeholders in the looked-up text.
+        /// ResourceValueParams fill the placeholders in the looked-up text; callers may also pass
+        /// them one by one.
         /// </summary>
-        public abstract string GetDisplayText(string ResourceKey, object[] ResourceValueParams);
+        public abstract string GetDisplayText(string ResourceKey, params object[] ResourceValueParams);
 
         public static MessageDisplayUtils Instance
         {
