@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
+using StringUtils = BrameVan.Portable.Utils.StringUtils;
 
 namespace BrameVan.Common.Data
 {
@@ -256,7 +257,7 @@ namespace BrameVan.Common.Data
                 return Formatter.FormatDecimalIndicator(FormattedDealAmount);
             }
 
-            Amount AmountObj = new Amount(0);
+            Amount AmountObj = new Amount(0M);
             if (DisplayAmount != null && DisplayAmount != "" && DisplayAmount != "0")
             {
                 // The display text is read in millions, so "0.5" becomes 500,000 and is then shown

@@ -177,7 +177,7 @@ namespace BrameVan.Common.Data
                         // Case-insensitive prefix test. Dealt is base when the pair name begins
                         // with the dealt currency, for example a dealt currency of EUR in
                         // "EUR/USD".
-                        if (!ribbonQuoteBook.CcyPair.StartsWith(marketBookSubRequest.DealtCcy, true))
+                        if (!ribbonQuoteBook.CcyPair.StartsWith(marketBookSubRequest.DealtCcy, true, null))
                         {
                             ribbonQuoteBook.DealtCcyBase = false;
                         }

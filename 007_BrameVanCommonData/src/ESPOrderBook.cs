@@ -4,6 +4,7 @@ using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
+using GlobalData = BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Common.Data
 {

@@ -228,7 +228,7 @@ namespace BrameVan.Common.Data
             }
             else
             {
-                MarketBookCollection.ValueDate = GetESPCcyPairValueDateCollection().GetValueDate(new MarketDataBookIdentifier(MarketBookCollection.CcyPair, AppData.DefaultTenor));
+                MarketBookCollection.ValueDate = GetESPCcyPairValueDateCollection().GetValueDate(new MarketDataBookIdentifier(MarketBookCollection.CcyPair, AppData.DefaultTenor, string.Empty));
                 MarketBookCollection.DisplayValueDate = FormatterBase.Instance.GetFormattedDate(MarketBookCollection.ValueDate, "dd-MMM");
             }
         }

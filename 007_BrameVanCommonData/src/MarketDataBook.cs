@@ -1,9 +1,9 @@
 using System;
-using BrameVan.Portable.DataStore;
 using BrameVan.Portable.Finance;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GlobalData;
+using GlobalData = BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Common.Data
 {

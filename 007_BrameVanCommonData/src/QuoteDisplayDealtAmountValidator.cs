@@ -2,7 +2,6 @@ using System;
 
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.DataStore;
 
 namespace BrameVan.Common.Data
 {
@@ -17,12 +16,12 @@ namespace BrameVan.Common.Data
         const double MIN_DISPLAY_DEALT_AMOUNT = 0.0;
         const int PRECISION_TOBE_APPLIED = 6;
         const int MILLION_PRECISION_TOBE_APPLIED = 1;
-        const AmountUOMSymbols DISPLAY_SIZE_UOM = AmountUOMSymbols.MILLION;
+        const AmountUOMSymbols DISPLAY_SIZE_UOM = AmountUOMSymbols.M;
         const double MAX_AMOUNT_TO_USE_PRECISION = 1000000.0;
         const decimal MAX_DISPLAY_AMOUNT_TO_USE_PRECISION = 1.0m;
 
         const int THOUSAND_PRECISION_TOBE_APPLIED = 3;
-        const AmountUOMSymbols THOUSAND_DISPLAY_SIZE_UOM = AmountUOMSymbols.THOUSAND;
+        const AmountUOMSymbols THOUSAND_DISPLAY_SIZE_UOM = AmountUOMSymbols.K;
 
         const double THOUSAND_MAX_AMOUNT_TO_USE_PRECISION = 1000.0;
 
@@ -80,7 +79,7 @@ namespace BrameVan.Common.Data
             if (AmtObj.AbsoluteAmount < 0)
                 return DealtAmountToReturn;
 
-            DealtAmountToReturn = (decimal)AmtObj.GetAmount(AmountUOMSymbols.THOUSAND);
+            DealtAmountToReturn = (decimal)AmtObj.GetAmount(AmountUOMSymbols.K);
 
             if (AmtObj.AbsoluteAmount > 0 && AmtObj.AbsoluteAmount < THOUSAND_MAX_AMOUNT_TO_USE_PRECISION)
             {

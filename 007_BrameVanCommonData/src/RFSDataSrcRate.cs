@@ -103,6 +103,38 @@ namespace BrameVan.Common.Data
         {
         }
 
+        /// <summary>
+        /// Takes over the source row's displayed values, its quote and its sales-dealer figures.
+        /// </summary>
+        public override void CopyProperties(DataSrcRate DataSrcRateSourceObj)
+        {
+            this.EnableUserInput = DataSrcRateSourceObj.EnableUserInput;
+            this.DisplayType = DataSrcRateSourceObj.DisplayType;
+            this.OrderHandlingType = DataSrcRateSourceObj.OrderHandlingType;
+            this.OrderType = DataSrcRateSourceObj.OrderType;
+            this.ProviderName = DataSrcRateSourceObj.ProviderName;
+            this.ProviderShortName = DataSrcRateSourceObj.ProviderShortName;
+            this.BigFigure = DataSrcRateSourceObj.BigFigure;
+            this.Pips = DataSrcRateSourceObj.Pips;
+            this.PriceGroup = DataSrcRateSourceObj.PriceGroup;
+            this.PriceMovementIndicator = DataSrcRateSourceObj.PriceMovementIndicator;
+            this.ShowBigFigure = DataSrcRateSourceObj.ShowBigFigure;
+            this.Volume = DataSrcRateSourceObj.Volume;
+            this.TotalVolume = DataSrcRateSourceObj.TotalVolume;
+            this.rfsQuote = DataSrcRateSourceObj.FXQuoteObj as RFSQuote;
+            this.MarketRateWithSlippage = this.rfsQuote != null ? this.rfsQuote.Rate : 0;
+            this.salesDealerSpotRate = DataSrcRateSourceObj.SalesDealerSpotRate;
+            this.salesDealerRate = DataSrcRateSourceObj.SalesDealerRate;
+            this.salesDealerForwardPoints = DataSrcRateSourceObj.SalesDealerForwardPoints;
+            this.sdSwapPoints = DataSrcRateSourceObj.SalesDealerSwapPoints;
+            this.displaySDSpotRateBigfigure = DataSrcRateSourceObj.DisplaySDSpotRateBigfigure;
+            this.displaySDSpotRatePips = DataSrcRateSourceObj.DisplaySDSpotRatePips;
+            this.displaySDRateBigfigure = DataSrcRateSourceObj.DisplaySDRateBigfigure;
+            this.displaySDRatePips = DataSrcRateSourceObj.DisplaySDRatePips;
+            this.displaySDForwardPoints = DataSrcRateSourceObj.DisplaySDForwardPoints;
+            this.displaySDSwapPoints = DataSrcRateSourceObj.DisplaySDSwapPoints;
+        }
+
         public override void Clear()
         {
             Initialize();

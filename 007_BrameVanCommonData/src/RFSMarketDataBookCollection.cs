@@ -1,8 +1,6 @@
 using BrameVan.Common.Data;
-using BrameVan.Common.DataStore;
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.GridAPI.Client;
 using BrameVan.Portable.Utils;
 using System;
 using System.Collections.Generic;

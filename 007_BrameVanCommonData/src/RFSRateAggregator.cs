@@ -5,6 +5,7 @@ using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
+using Finance = BrameVan.Portable.Finance;
 
 namespace BrameVan.Common.Data
 {

@@ -1,5 +1,4 @@
 using BrameVan.Common.Data;
-using BrameVan.Common.DataStore;
 using BrameVan.Portable.GridAPI;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.RefData;
 using BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Common.Data

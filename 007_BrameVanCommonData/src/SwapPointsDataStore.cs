@@ -4,13 +4,13 @@ using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.GridAPI.Client;
 using BrameVan.Portable.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using GlobalData = BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Common.Data
 {

@@ -1,6 +1,5 @@
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Security;
 using System;
 using System.Linq;
 namespace BrameVan.Common.OrderManagement

@@ -154,7 +154,7 @@ namespace BrameVan.Common.OrderManagement
                 qObj.Size = (decimal)lpObj.GetDealtAmount(lpObj.OrderDealtCurrency);
                 qObj.BaseAmount = (decimal)lpObj.BaseCcyDealtAmount;
                 qObj.TermAmount = (decimal)lpObj.TermCcyDealtAmount;
-                qObj.Provider = Constants.FXI;
+                qObj.Provider = FXIConstants.FXI_ECN;
                 qObj.Rate = (decimal)lpObj.FXPriceElementObj.FXPriceObj.BidFXRate.Rate;                
                 // Fill_or_Kill is kept as it is. Every other handling type is reported as
                 // Aggregate.
@@ -178,7 +178,7 @@ namespace BrameVan.Common.OrderManagement
                 qObj.Size = (decimal)lpObj.GetDealtAmount(lpObj.OrderDealtCurrency);
                 qObj.BaseAmount = (decimal)lpObj.BaseCcyDealtAmount;
                 qObj.TermAmount = (decimal)lpObj.TermCcyDealtAmount;
-                qObj.Provider = Constants.FXI;
+                qObj.Provider = FXIConstants.FXI_ECN;
                 qObj.Rate = (decimal)lpObj.FXPriceElementObj.FXPriceObj.OfferFXRate.Rate;         
 
                 qObj.SourceOrderHandlingType = (int)GlobalData.OrderHandlingTypes.Aggregate;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrameVan.Common.GridAPI;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;

@@ -101,7 +101,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override OrderTypes GetOrderType()
             {
-                return OrderTypes.STREAMING_PRICE;
+                return OrderTypes.Stream;
             }
 
             protected override List<string> GetPreferredProviders()
@@ -150,7 +150,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override List<OrderExecutionStrategies> GetExecutionStrategies()
             {
-                return new List<OrderExecutionStrategies>() { OrderExecutionStrategies.AUTO, OrderExecutionStrategies.PRICE_MATCH };
+                return new List<OrderExecutionStrategies>() { OrderExecutionStrategies.OK_TO_CROSS, OrderExecutionStrategies.BestPrice };
             }
 
             /// <summary>
@@ -169,7 +169,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override OrderExpiryTypes GetTimeInForce()
             {
-                return OrderExpiryTypes.GOODTILLCANCELLED;
+                return OrderExpiryTypes.GTC;
             }
 
             protected override string GetViewId()
@@ -189,7 +189,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override AlgoStrategyTypes GetAlgoStrategyType()
             {
-                return AlgoStrategyTypes.UNKNOWN;
+                return AlgoStrategyTypes.None;
             }
 
             protected override string GetExecutionStrategyName()
@@ -329,9 +329,9 @@ namespace BrameVan.Common.OrderManagement
 
         private void OnOrderClosed(object sender, OrderUpdatedEventArgs e)
         {
-            // Only a loop order that reaches DONE_FOR_DAY starts the next step; the work runs on a
+            // Only a loop order that is filled starts the next step; the work runs on a
             // separate task so the order book event is not held up.
-            if ((int)e.OrderObj.ExecutionStrategyType == AutoExecutionStrategyType && e.OrderObj.OrderState == OrderStates.DONE_FOR_DAY)
+            if ((int)e.OrderObj.ExecutionStrategyType == AutoExecutionStrategyType && e.OrderObj.OrderState == OrderStates.Filled)
             {
                 System.Threading.Tasks.Task closedTask = new System.Threading.Tasks.Task(
                     delegate()
@@ -370,7 +370,7 @@ namespace BrameVan.Common.OrderManagement
 
                     // When both sides are done, the one with the later trade execution time drives
                     // the next order; if either time is missing the closed order is used.
-                    if (linkedOrder.OrderState == OrderStates.DONE_FOR_DAY && !string.IsNullOrEmpty(fwdOrderLoopOrder.ClientOrderId))
+                    if (linkedOrder.OrderState == OrderStates.Filled && !string.IsNullOrEmpty(fwdOrderLoopOrder.ClientOrderId))
                     {
                         DateTime? fwardTradeLastTime = linkedOrder.GetMaxTradeExecutionTime();
                         DateTime? revTradeLastTime = OrderObj.GetMaxTradeExecutionTime();
@@ -391,7 +391,7 @@ namespace BrameVan.Common.OrderManagement
                         WorkingOrderAmendmentRequest amendmentRequest = new WorkingOrderAmendmentRequest();
                         amendmentRequest.OrderId = linkedOrder.OrderId;
                         amendmentRequest.UpdatedAmount = revLoopOrderDetails.DealtAmount;
-                        amendmentRequest.FXIView = FXIViews.ESP;
+                        amendmentRequest.FXIView = FXIViews.ESPWindow;
                         amendmentRequest.OrderMetaData = newmetadata;
                         GridAPIClient.Instance.AmendOrder(amendmentRequest);
 

@@ -7,12 +7,11 @@ using System.Windows;
 using System.Windows.Threading;
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.MarketData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Common.Utils;
-using BrameVan.Common.DataStore;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.Data;
+using BrameVan.Common.RefData;
 
 namespace BrameVan.Common.OrderManagement
 {
@@ -167,7 +166,7 @@ namespace BrameVan.Common.OrderManagement
             // sent; the pause gives the begin-edit call time to take effect first.
             Action task = new Action(() =>
             {
-                if (RequestObj.State == MRFQRequestStates.PendingClient)
+                if (RequestObj.State == MRFQRequestStates.PENDING)
                 {
                     GridAPIClient.Instance.BeginManualRFQQuoteEdit(RequestObj);
                     Thread.Sleep(500);
@@ -199,7 +198,7 @@ namespace BrameVan.Common.OrderManagement
             }
             // State is checked on the calling thread, before the task is queued, and not checked
             // again when the task runs.
-            if (RequestObj.State == MRFQRequestStates.PriceAvailable)
+            if (RequestObj.State == MRFQRequestStates.QUOTED)
             {
                 Action task = new Action(() =>
                 {
@@ -231,7 +230,7 @@ namespace BrameVan.Common.OrderManagement
 
             Action task = new Action(() =>
             {
-                if (RequestObj.State == MRFQRequestStates.PendingClient)
+                if (RequestObj.State == MRFQRequestStates.PENDING)
                 {
                     GridAPIClient.Instance.BeginManualRFQQuoteEdit(RequestObj);
                 }
@@ -409,7 +408,7 @@ namespace BrameVan.Common.OrderManagement
                         if (!request.Successful || request.RequestTimedOut || request.RequestObj == null)                        
                         {
                             MessageLogger.Instance.LogMessage("ManualRFQ: Unable to retrive latest state of the request. Setting state to Expired for request: " + RequestObj.Id + "|" + RequestObj.State);
-                            List<string> updatedProperties = RequestObj.UpdateState(MRFQRequestStates.Expired);                           
+                            List<string> updatedProperties = RequestObj.UpdateState(MRFQRequestStates.EXPIRED);                           
                             UpdateOnUIThread(RequestObj, updatedProperties);
                             ManualRFQRepository.Instance.NotifyActiveRequestsCountChanged();
                         }

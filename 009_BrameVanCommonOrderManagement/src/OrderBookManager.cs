@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.GridAPI;
-using BrameVan.Common.DataStore;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.Data;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using System.Windows;
@@ -91,7 +91,7 @@ namespace BrameVan.Common.OrderManagement
 
             Order OrderObj = this.orderBook.GetOrderByOrderId(OrderCancelEventArgsObj.OrderId);
 
-            if (OrderObj.ExecutionStrategyType == ExecutionStrategyTypes.Loop)
+            if (OrderObj.ExecutionStrategyType == OrderTypes.Loop)
             {
                 // The link id is recorded before the state change and whatever the outcome, so a
                 // loop order stays marked as cancelled even if the request below is never sent.
@@ -99,18 +99,18 @@ namespace BrameVan.Common.OrderManagement
             }
 
             // The closed check and the state change are made together under the order's lock, so
-            // an order that closes concurrently is not moved back to PendingCancellation.
+            // an order that closes concurrently is not moved back to Cancelling.
             lock (OrderObj.SyncObject)
             {
                 if (!OrderObj.IsClosed)
                 {
-                    OrderObj.OrderState = OrderStates.PendingCancellation;
+                    OrderObj.OrderState = OrderStates.Cancelling;
                 }
             }
 
             // This reads the state again after the lock, so the request is only sent when the
             // change above actually happened.
-            if (OrderObj.OrderState == OrderStates.PendingCancellation)
+            if (OrderObj.OrderState == OrderStates.Cancelling)
             {
                 List<string> propertiesList = new List<string>();
                 propertiesList.Add(Order.FNAME_ORDERSTATE);
@@ -406,7 +406,7 @@ namespace BrameVan.Common.OrderManagement
                 // not walked while it is being changed.
                 foreach(var order in openOrders)
                 {
-                    if(order.ExecutionStrategyType == ExecutionStrategyTypes.Loop)
+                    if(order.ExecutionStrategyType == OrderTypes.Loop)
                     {
                         loopOrdersToKill.Add(new OrderCancelEventArgs { IsLoggedInUserOrder = true, OrderId = order.OrderId });
                     }
@@ -529,7 +529,7 @@ namespace BrameVan.Common.OrderManagement
             // The market order is sent only when the cancellation ended as cancelled or partially
             // filled cancelled.
             if (OrderObj.OrderState == OrderStates.Cancelled
-                || OrderObj.OrderState == OrderStates.PartiallyFilledCancelled)
+                || OrderObj.OrderState == OrderStates.PreRateCancelled)
             {
                 if (FillAtMktRequestObj != null)
                     this.SubmitFillAtMarketOrder(FillAtMktRequestObj, OrderObj);

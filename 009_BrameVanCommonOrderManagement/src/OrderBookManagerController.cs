@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Common.DataStore;
+using BrameVan.Common.Data;
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.Utils;
-using BrameVan.Common.ReferenceData;
-using BrameVan.Portable.Utils.DTO;
-using BrameVan.Portable.Utils.PubSubAPI;
-using BrameVan.Portable.GlobalData.ReferenceData;
+using BrameVan.Common.RefData;
 
 namespace BrameVan.Common.OrderManagement
 {

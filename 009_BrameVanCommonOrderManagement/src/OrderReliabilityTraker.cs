@@ -1,21 +1,15 @@
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.Finance;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.GlobalData.Utils;
 using BrameVan.Common.Utils;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.GridAPI.Client;
-using BrameVan.Common.GridAPI.Client;
-using BrameVan.Portable.ReferenceData;
-using BrameVan.Portable.Risk;
 using BrameVan.Portable.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using BrameVan.Portable.GlobalData.Messages;
 
 namespace BrameVan.Common.OrderManagement
 {
@@ -536,12 +530,12 @@ namespace BrameVan.Common.OrderManagement
 
                     switch (Response.SubmissionState)
                     {
-                        case PendingOrderSubmissionStates.Failure:
+                        case PendingOrderSubmissionStates.Failed:
                             //send Order Submission Pending & immidiately Order Submission Failure...
                             OrderBook.ESPOrderBookInstance.HandleOrderSubmissionFailure(OrderRequestObj);
                             break;
-                        case PendingOrderSubmissionStates.Timeout:
-                            // Timeout returns order data, which is handed to the order book as a
+                        case PendingOrderSubmissionStates.Submitted:
+                            // Submitted returns order data, which is handed to the order book as a
                             // normal update; other states are ignored.
                             OrderBook.ESPOrderBookInstance.HandlerOrderUpdate(Response.OrderData);
                             break;

@@ -40,22 +40,22 @@ namespace BrameVan.Common.OrderManagement
                 return;
             }
 
-            if (OrderObj.OrderExecutionState == OrderExecutionStates.AccountExecution)
+            if (OrderObj.OrderExecutionState == OrderExecutionStates.STOPPED)
             {
                 return;
             }
 
-            // An MA activation limit order with no price yet has nothing to show.
-            if ((OrderObj.ExecutionStrategyType == OrderTypes.MAActivationLimitOrder) && (OrderObj.Price == 0))
+            // A pegged order with no price yet has nothing to show.
+            if ((OrderObj.ExecutionStrategyType == OrderTypes.PEG) && (OrderObj.Price == 0))
             {
                 return;
             }
 
             //Puts the order in Ask on BuyOrder and vice versa.
-            Boolean IsBid = (OrderObj.BuySell == OrderSides.Buy) ? true : false;
+            Boolean IsBid = (OrderObj.BuySell == OrderSides.BUY) ? true : false;
 
             // Take-profit and stop-loss orders sit on the side opposite the order's direction.
-            if ((OrderObj.ExecutionStrategyType == OrderTypes.MATakeProfit) || (OrderObj.ExecutionStrategyType == OrderTypes.MAStopLoss) )
+            if (OrderObj.ExecutionStrategyType == OrderTypes.TPSL)
             {
                 IsBid = !IsBid;
             }
@@ -78,7 +78,7 @@ namespace BrameVan.Common.OrderManagement
                 // disappears from the book.
                 fxiQuotes.RemoveLegPrice(OrderObj.CcyPair, OrderObj.OrderId);
 
-                if ((!OrderObj.IsClosed) && (OrderObj.OrderState != OrderStates.PreviewDisplayed))
+                if ((!OrderObj.IsClosed) && (OrderObj.OrderState != OrderStates.Unknown))
                 {
                     fxiQuotes.AddLegPrice(OrderObj, IsBid);
                 }

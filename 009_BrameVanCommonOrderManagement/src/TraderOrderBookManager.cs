@@ -7,10 +7,7 @@ using BrameVan.Portable.Utils;
 using BrameVan.Common.Data;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.Utils;
-using BrameVan.Common.Interactivity;
-using BrameVan.Common.ReferenceData;
-using BrameVan.Common.DataStore;
-using BrameVan.Portable.Security;
+using BrameVan.Common.RefData;
 
 namespace BrameVan.Common.OrderManagement
 {
@@ -348,7 +345,7 @@ namespace BrameVan.Common.OrderManagement
             string responseMsg = "Order Submission successful for Client Order Id: " + e.RequestObj.ClientOrderId + ", Order Id:" + e.OrderObj.OrderId;
             // Loop orders also log their metadata, so the loop settings behind each repeat can be
             // traced.
-            if (e.OrderObj.ExecutionStrategyType == PreFIX.ExecutionStrategies.Types.LOOP_ORDER)
+            if (e.OrderObj.ExecutionStrategyType == OrderTypes.Loop)
             {
                 responseMsg += ", Loop Details: " + e.OrderObj.MetaData;
             }
@@ -548,9 +545,9 @@ namespace BrameVan.Common.OrderManagement
 
             // Only automatic-execution orders are treated as closed on cancel, and only when their
             // state is already completed or expired.
-            if (e.OrderObj.ExecutionStrategyType != PreFIX.ExecutionStrategies.Types.AUTOMATIC_EXECUTION) return;
+            if (e.OrderObj.ExecutionStrategyType != OrderTypes.Loop) return;
 
-            if (e.OrderObj.OrderState == OrderStates.ORDER_COMPLETED || e.OrderObj.OrderState == OrderStates.ORDER_EXPIRED)
+            if (e.OrderObj.OrderState == OrderStates.Filled || e.OrderObj.OrderState == OrderStates.Expired)
             {
                 OnESPOrderClosed(sender, e);
             }

@@ -78,7 +78,18 @@ namespace Telerik.Windows.Controls
 {
     using Telerik.Windows;
 
-    public class RadButton : Button { }
+    /// <summary>Button whose corners the template rounds by CornerRadius.</summary>
+    public class RadButton : Button
+    {
+        public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register(
+            "CornerRadius", typeof(CornerRadius), typeof(RadButton), new FrameworkPropertyMetadata(new CornerRadius()));
+
+        public CornerRadius CornerRadius
+        {
+            get { return (CornerRadius)GetValue(CornerRadiusProperty); }
+            set { SetValue(CornerRadiusProperty, value); }
+        }
+    }
 
     public class RadToggleButton : ToggleButton { }
 
@@ -157,6 +168,16 @@ namespace Telerik.Windows.Controls
         {
             get { return (bool)GetValue(IsOpenProperty); }
             set { SetValue(IsOpenProperty, value); }
+        }
+
+        /// <summary>Content the template shows in its drop-down while IsOpen.</summary>
+        public static readonly DependencyProperty DropDownContentProperty = DependencyProperty.Register(
+            "DropDownContent", typeof(object), typeof(RadDropDownButton), new FrameworkPropertyMetadata(null));
+
+        public object DropDownContent
+        {
+            get { return GetValue(DropDownContentProperty); }
+            set { SetValue(DropDownContentProperty, value); }
         }
 
         public event RoutedEventHandler DropDownOpening;

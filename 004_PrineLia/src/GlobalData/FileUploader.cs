@@ -91,10 +91,10 @@ namespace PrineLia.GlobalData
                 // The timestamp comes from the options' last-modified ticks, not from the current
                 // time.
                 Dictionary<string, string> configFiles = GetConfigFilesContent(out timestamp);
-                byte[] compressedContent = Common.Utils.CompressionHelper.CompressFiles(configFiles);
+                byte[] compressedContent = BrameVan.Common.Utils.CompressionHelper.CompressFiles(configFiles);
                 FileUploadRequest uploadRequest = new FileUploadRequest();
                 uploadRequest.UploadContent = compressedContent;
-                uploadRequest.FileType = FileTypes.Config;
+                uploadRequest.FileType = FileTypes.Configuration;
                 uploadRequest.FileName = CONFIG_FILE_NAME;
                 uploadRequest.TimeStamp = timestamp;
                 uploadRequest.ClientReferenceId = CommonUtils.CreateUniqueIdentifier();
@@ -135,7 +135,7 @@ namespace PrineLia.GlobalData
                 // Log uploads send an empty timestamp; only config uploads carry one.
                 uploadRequest.TimeStamp = string.Empty;
                 Dictionary<string, string> logFiles = GetLogFilesContent(LogUploadTrigger);
-                uploadRequest.UploadContent = Common.Utils.CompressionHelper.CompressFiles(logFiles);
+                uploadRequest.UploadContent = BrameVan.Common.Utils.CompressionHelper.CompressFiles(logFiles);
                 bool retVal = GridAPIClient.Instance.UploadFile(uploadRequest);
                 if (retVal)
                 {

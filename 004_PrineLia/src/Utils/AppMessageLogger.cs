@@ -272,7 +272,7 @@ namespace PrineLia.Utils
         /// <returns></returns>
         public override string BackupLogs()
         {
-            return BackupLogs(Portable.GlobalData.UserInfo.UserOrganizationName, Portable.GlobalData.UserInfo.UserName);
+            return BackupLogs(BrameVan.Portable.GlobalData.UserInfo.UserOrganizationName, BrameVan.Portable.GlobalData.UserInfo.UserName);
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace PrineLia.Utils
                 {
                     logFiles[strLogFileName] = null;
                 }
-                byte[] compressedContents = Common.Utils.CompressionHelper.CompressFiles(logFiles);
+                byte[] compressedContents = BrameVan.Common.Utils.CompressionHelper.CompressFiles(logFiles);
                 destZipIOStream.Write(compressedContents, 0, compressedContents.Count());
                 destZipIOStream.Close();
             }

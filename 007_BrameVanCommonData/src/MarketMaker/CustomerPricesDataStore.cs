@@ -1,7 +1,7 @@
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
+using static BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
 using BrameVan.Portable.MathUtils;
 using BrameVan.Common.RefData;
 using System;

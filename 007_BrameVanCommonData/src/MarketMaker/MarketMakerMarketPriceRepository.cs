@@ -7,6 +7,7 @@ using BrameVan.Portable.Utils;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Common.GridAPI;
+using GlobalData = BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Common.Data.MarketMaker
 {

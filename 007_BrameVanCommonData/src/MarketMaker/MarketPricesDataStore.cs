@@ -1,7 +1,7 @@
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
+using static BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
 using System;
 using System.Collections.Generic;
 

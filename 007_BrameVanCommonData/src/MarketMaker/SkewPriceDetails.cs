@@ -5,6 +5,7 @@ using BrameVan.Common.RefData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
+using GlobalData = BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Common.Data.MarketMaker
 {

@@ -5,9 +5,9 @@ using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.RefData;
 using BrameVan.Portable;
-using BrameVan.Portable.RefData;
 using BrameVan.Portable.Finance;
 using BrameVan.Common.GridAPI;
+using GlobalData = BrameVan.Portable.GlobalData;
 
 namespace BrameVan.Common.Data.MarketMaker
 {

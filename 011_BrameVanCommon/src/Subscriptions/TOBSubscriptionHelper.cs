@@ -129,7 +129,7 @@ namespace BrameVan.Common.Subscriptions
                 return string.Empty;
             }
             // A one-element array is needed because the manager's Update takes an array.
-            SubscriptionRequestData[] subReqList = new SubscriptionRequestData[] { null };
+            SubscriptionRequestData[] subReqList = new SubscriptionRequestData[] { default };
 
 
             // This reuses the cached request for the pair when there is one, so a repeat subscribe
@@ -185,7 +185,7 @@ namespace BrameVan.Common.Subscriptions
             {
                 return string.Empty;
             }
-            SubscriptionRequestData[] subReqList = new SubscriptionRequestData[] { null };
+            SubscriptionRequestData[] subReqList = new SubscriptionRequestData[] { default };
 
 
             // Cancelling a pair that was never subscribed first builds and caches a new request,

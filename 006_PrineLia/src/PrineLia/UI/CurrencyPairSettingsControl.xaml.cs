@@ -11,7 +11,7 @@ using Telerik.Windows.Controls;
 using BrameVan.Common.RefData;
 using BrameVan.Portable;
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.Globals;
+using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 
 namespace PrineLia.UI
@@ -212,7 +212,7 @@ namespace PrineLia.UI
         /// </summary>
         private void OnCancelClicked(object sender, RoutedEventArgs e)
         {
-            Options currentUserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options currentUserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             PopulateOptions(currentUserOptions);
             this.autoCbCcyPair.SearchText = String.Empty;
@@ -255,7 +255,7 @@ namespace PrineLia.UI
 
             try
             {
-                Options currentUserOptions = GlobalData.AppData.OptionsObj as Options;
+                Options currentUserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
                 // Value throws if the check box is in its indeterminate state; the catch below
                 // turns that into a false return.

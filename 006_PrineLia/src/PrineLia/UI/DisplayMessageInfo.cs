@@ -3,10 +3,10 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Charting;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
-using BrameVan.Common.DataStore;
-using PrineLia.Globals;
+using BrameVan.Common.Data;
+using PrineLia.GlobalData;
 
 namespace PrineLia.UI
 {

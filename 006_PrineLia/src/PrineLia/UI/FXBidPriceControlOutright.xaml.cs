@@ -82,7 +82,7 @@ namespace PrineLia.UI
                 // Any other indicator value leaves the arrows as they were.
                 switch (value)
                 {
-                    case PriceMovementIndicators.NoChange:
+                    case PriceMovementIndicators.None:
                         priceUpIndicator.Visibility = Visibility.Collapsed;
                         priceDownIndicator.Visibility = Visibility.Collapsed;
                         break;
@@ -227,7 +227,7 @@ namespace PrineLia.UI
         {
             // Spot trades have no forward points, so the two rows are removed; hideOutrightPoints
             // removes them for any trade type.
-            if (TradeType == TradeTypes.SPOT || hideOutrightPoints)
+            if (TradeType == TradeTypes.Spot || hideOutrightPoints)
             {
                 // Hiding "Spot Reference" and "Swap Points" rows.
                 rowSpotRate.Height = new GridLength(0);

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 
 namespace PrineLia.UI
 {

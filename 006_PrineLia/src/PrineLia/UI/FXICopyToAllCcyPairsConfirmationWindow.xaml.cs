@@ -1,6 +1,6 @@
 using System.Windows;
 using Telerik.Windows.Controls;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 using BrameVan.Portable.GlobalData;
 using System.Windows.Controls;
 

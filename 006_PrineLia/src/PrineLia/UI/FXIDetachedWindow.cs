@@ -7,7 +7,7 @@ using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using BrameVan.Portable.Utils;
 using System.Windows.Media.Imaging;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 using BrameVan.Common.RefData;
 
 namespace PrineLia.UI
@@ -182,7 +182,7 @@ namespace PrineLia.UI
         private void OnPreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Do not allow any keys for the detachable window if trading is disabled
-            Options options = FXIPro.Portable.GlobalData.AppData.OptionsObj as Options;
+            Options options = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             // While trading is off, every key is swallowed before it reaches the panel, so no
             // keyboard input can trade.
             if (!options.FXIOptionsObj.IsTradingEnabledByUser)

@@ -7,7 +7,6 @@ using System.Windows;
 using Telerik.Windows.Controls;
 
 using BrameVan.Common.RefData;
-using FXIPro.App.Globals;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.Utils;
@@ -99,7 +98,7 @@ namespace PrineLia.UI
         /// </summary>
         public void ApplySettings()
         {
-            Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             bool SetDefaultSize = UserOptions.RevertToDefaultSizeAfterPriceTaking();
             Load(SetDefaultSize);
 
@@ -147,7 +146,7 @@ namespace PrineLia.UI
             // With no pair set there is no default size to look up, so the text is left unchanged.
             if (!string.IsNullOrWhiteSpace(CcyPair))
             {
-                Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+                Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
                 muteTextChangedEvent = true;
                 // Sets both Text and the editor text so the combo and its text box agree.
@@ -169,7 +168,7 @@ namespace PrineLia.UI
                 CurrencyPair = CcyPair;
             }
 
-            Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             List<string> BSSizes = UserOptions.FXIOptionsObj.GetBuySellSizes(CurrencyPair);
 
             if (BSSizes != null)

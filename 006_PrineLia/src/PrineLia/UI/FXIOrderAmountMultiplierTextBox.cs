@@ -1,7 +1,7 @@
 namespace PrineLia.UI
 {
-    using Portable.Finance;
-    using Portable.Utils;
+    using BrameVan.Portable.Finance;
+    using BrameVan.Portable.Utils;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;

@@ -1,8 +1,7 @@
 namespace PrineLia.UI
 {
-    using Portable.Finance;
-    using Portable.Interfaces;
-    using Portable.Utils;
+    using BrameVan.Portable.Finance;
+    using BrameVan.Portable.Utils;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -4,7 +4,7 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Navigation;
 using System.Windows.Controls;
-using BrameVan.Portable.Globals;
+using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.Finance;
 using System.Windows.Media;

@@ -102,9 +102,9 @@ namespace PrineLia.UI
         /// Tooltip texts are looked up once per process, so a later change of display language does
         /// not affect them.
         /// </summary>
-        private static readonly string TOOLTIP_ATTACH = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ATTACH_WINDOW");
-        private static readonly string TOOLTIP_DETACH = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("DETACH_WINDOW");
-        private static readonly string ALWAYS_ON_TOP = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ALWAYS_ON_TOP");
+        private static readonly string TOOLTIP_ATTACH = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ATTACH_WINDOW");
+        private static readonly string TOOLTIP_DETACH = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("DETACH_WINDOW");
+        private static readonly string ALWAYS_ON_TOP = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ALWAYS_ON_TOP");
         private bool applyingTheme = false;
         private DisplayMessageInfo staticMessageInfo;
         private string headerText;

@@ -75,7 +75,7 @@ namespace PrineLia.UI
       }
       catch (Exception exception)
       {
-        Portable.Utils.MessageLogger.Instance.LogException(Portable.Utils.MessageLogTypes.Debug, "Exception at FXITradeVerifiedNotificationWindow.ApplyTheme. ",
+        BrameVan.Portable.Utils.MessageLogger.Instance.LogException(BrameVan.Portable.Utils.MessageLogTypes.Debug, "Exception at FXITradeVerifiedNotificationWindow.ApplyTheme. ",
           exception);
       }
     }
@@ -137,7 +137,7 @@ namespace PrineLia.UI
       OrderSides buySell = OrderSides.Buy;
       string counterCurrency = string.Empty;
 
-      Portable.Finance.CurrencyPair currencyPair = new Portable.Finance.CurrencyPair(tradeObj.CcyPair);
+      BrameVan.Portable.Finance.CurrencyPair currencyPair = new BrameVan.Portable.Finance.CurrencyPair(tradeObj.CcyPair);
 
       // Get buy sell addition for variable currency
       if (currencyPair.BaseCurrency == tradeObj.DealtCcy)
@@ -160,7 +160,7 @@ namespace PrineLia.UI
       object[] messageParams = null;
 
       //If Trade is Swap, then generate message depending on near dealt amount and far dealt amount
-      if (tradeObj.TradeType == TradeTypes.FXSwap || tradeObj.TradeType == TradeTypes.SWAP)
+      if (tradeObj.TradeType == TradeTypes.FwdFwd || tradeObj.TradeType == TradeTypes.Swap)
       {
         // Near and far amounts are compared exactly; any difference selects the mismatch template,
         // which takes one extra argument for the far amount.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 using BrameVan.Portable.GlobalData;
 
 using Options = BrameVan.Common.RefData.Options;

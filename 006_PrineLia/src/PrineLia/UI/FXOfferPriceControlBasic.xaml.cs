@@ -5,7 +5,6 @@ namespace PrineLia.UI
     using System.Windows.Controls;
     using System.Windows.Media;
 
-    using PrineLia.UI.Package;
 
     public partial class FXOfferPriceControlBasic : FXPriceControlBasicBase
     {

@@ -5,9 +5,8 @@ using System.Windows.Media;
 using BrameVan.Portable.GlobalData;
 
 using Telerik.Windows.Controls;
-using BrameVan.Common.Media;
 using BrameVan.Common.Utils;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 
 namespace PrineLia.UI
 {

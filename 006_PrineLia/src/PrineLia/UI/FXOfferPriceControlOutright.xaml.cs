@@ -78,24 +78,24 @@ namespace PrineLia.UI
             set { fractionalPipsTextBlock.Text = value; }
         }
 
-        public override Portable.GlobalData.PriceMovementIndicators PriceMovementIndicator
+        public override BrameVan.Portable.GlobalData.PriceMovementIndicators PriceMovementIndicator
         {
             // Write-only. A value other than None, Up or Down leaves both arrows as they were.
             set
             {
                 switch(value)
                 {
-                    case Portable.GlobalData.PriceMovementIndicators.None:
+                    case BrameVan.Portable.GlobalData.PriceMovementIndicators.None:
                         priceUpIndicator.Visibility = Visibility.Collapsed;
                         priceDownIndicator.Visibility = Visibility.Collapsed;
                         break;
 
-                    case Portable.GlobalData.PriceMovementIndicators.Up:
+                    case BrameVan.Portable.GlobalData.PriceMovementIndicators.Up:
                         priceUpIndicator.Visibility = Visibility.Visible;
                         priceDownIndicator.Visibility = Visibility.Collapsed;
                         break;
 
-                    case Portable.GlobalData.PriceMovementIndicators.Down:
+                    case BrameVan.Portable.GlobalData.PriceMovementIndicators.Down:
                         priceUpIndicator.Visibility = Visibility.Collapsed;
                         priceDownIndicator.Visibility = Visibility.Visible;
                         break;
@@ -206,9 +206,9 @@ namespace PrineLia.UI
         /// Hide/Show Additional Data
         /// </summary>
         /// <param name="TradeType"></param>
-        public override void UpdateLayout(Portable.GridAPI.TradeTypes TradeType)
+        public override void UpdateLayout(BrameVan.Portable.GridAPI.TradeTypes TradeType)
         {
-            if (TradeType == Portable.GridAPI.TradeTypes.SPT || hideOutrightPoints)
+            if (TradeType == BrameVan.Portable.GridAPI.TradeTypes.SPT || hideOutrightPoints)
             {
                 rowSpotRate.Height = new GridLength(0, GridUnitType.Pixel);
                 rowOutrightPoints.Height = new GridLength(0, GridUnitType.Pixel);

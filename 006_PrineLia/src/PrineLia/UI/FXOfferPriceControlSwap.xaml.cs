@@ -46,7 +46,7 @@ namespace PrineLia.UI
         /// <summary>
         /// This tile shows no movement arrows, so the value is ignored.
         /// </summary>
-        public override Portable.GlobalData.PriceMovementIndicators PriceMovementIndicator
+        public override BrameVan.Portable.GlobalData.PriceMovementIndicators PriceMovementIndicator
         {
             set
             {

@@ -39,11 +39,11 @@ namespace PrineLia.UI
         /// </summary>
         public virtual void Initialize()
         {
-            PriceDisplayMode = BrameVan.Portable.GlobalData.PriceDisplayModes.ESP;
+            PriceDisplayMode = PriceDisplayModes.ESP;
             InitializeGraphicsObjects();
             // Null if the global options object is not this Options type. The click handlers would
             // then fail when they read the dealing setting.
-            UserOptions = AppData.OptionsObj as Common.RefData.Options;
+            UserOptions = AppData.OptionsObj as BrameVan.Common.RefData.Options;
             ConnectToEvents();
         }
 

@@ -7,6 +7,10 @@ namespace PrineLia.UI
     {
         Default,
         LiquidityManager,
-        PriceSkewing
+        PriceSkewing,
+
+        // Names the market maker pages use: the skewing page and the liquidity manager.
+        ThemePriceSkewing = PriceSkewing,
+        Big4XLarge = LiquidityManager
     }
 }

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 using BrameVan.Portable.GlobalData;
 
 namespace PrineLia.UI

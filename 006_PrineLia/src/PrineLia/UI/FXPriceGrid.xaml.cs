@@ -1,4 +1,5 @@
 using System;
+using BrameVan;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -13,16 +14,11 @@ using Telerik.Windows.Controls.ChartView;
 
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.Data;
 using BrameVan.Common.RefData;
-using BrameVan.Common.ReferenceData;
 
-using PrineLia.Utils.SubSystems;
-using BrameVan.Portable.ESPServices;
-using BrameVan.Portable.SubSystems;
 
 using MarketDataBook = BrameVan.Common.Data.MarketDataBook;
 
@@ -154,7 +150,7 @@ namespace PrineLia.UI
         public FXPriceGrid()
         {
             InitializeComponent();
-            this.dealingViewType = FXIViews.Vwap;
+            this.dealingViewType = FXIViews.FXBoard;
             Initialize();
             this.BookDepth = 1;
         }
@@ -437,7 +433,7 @@ namespace PrineLia.UI
                 }
             }
 
-            if ((dealingViewType == FXIViews.Vwap) || (dealingViewType == FXIViews.PriceLadder))
+            if ((dealingViewType == FXIViews.FXBoard) || (dealingViewType == FXIViews.PriceLadder))
             {
                 try
                 {
@@ -449,7 +445,7 @@ namespace PrineLia.UI
                 }
             }
 
-            if (dealingViewType == FXIViews.Vwap)
+            if (dealingViewType == FXIViews.FXBoard)
             {
                 try
                 {
@@ -484,19 +480,19 @@ namespace PrineLia.UI
         {
             switch (RFSRequestState)
             {
-                case RFSRequestStates.Streaming:
+                case RFSRequestStates.Active:
                     RFSViewState = RFSViewStates.Active;
                     break;
 
-                case RFSRequestStates.AwaitingTradeResult:
+                case RFSRequestStates.TradePending:
                     RFSViewState = RFSViewStates.TradePending;
                     break;
 
-                case RFSRequestStates.Cancelled:
+                case RFSRequestStates.Withdrawn:
                 case RFSRequestStates.Expired:
-                case RFSRequestStates.Ignored:
-                case RFSRequestStates.RFSError:
-                case RFSRequestStates.Completed:
+                case RFSRequestStates.Declined:
+                case RFSRequestStates.Failed:
+                case RFSRequestStates.TradeVerified:
                     RFSViewState = RFSViewStates.None;
                     break;
             }
@@ -584,7 +580,7 @@ namespace PrineLia.UI
             }
 
             bool additionalPriceDisplayRequired = false;
-            if ((priceDisplayMode == PriceDisplayModes.ESP) && (dealingViewType == FXIViews.Vwap) &&
+            if ((priceDisplayMode == PriceDisplayModes.ESP) && (dealingViewType == FXIViews.FXBoard) &&
                 (userOptions != null) && (userOptions.FXIOptionsObj != null))
             {
                 // The extra top-of-book price display is only for ESP Vwap views, and only if the
@@ -617,7 +613,7 @@ namespace PrineLia.UI
         {
             if (string.IsNullOrEmpty(selectedOrderAmount))
             {
-                return new Amount(0);
+                return new Amount(0m);
             }
             Amount orderAmountObj = new Amount(selectedOrderAmount, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions,selectedCcyPair));
             return orderAmountObj;
@@ -655,7 +651,7 @@ namespace PrineLia.UI
                 else
                 {
                     string selectedCcyPairText = comboCcyPair.Text;
-                    string defaultOrderAmt = userOptions.FXIOptionsObj.GetDealSize(selectedCcyPairText, "SPOT", Portable.Finance.TradeSide.Deal,false);
+                    string defaultOrderAmt = userOptions.FXIOptionsObj.GetDealSize(selectedCcyPairText, "SPOT", BrameVan.Portable.Finance.TradeSide.BOTH,false);
                     comboOrderAmount.EditableTextBox.Text = defaultOrderAmt;
                     selectedOrderAmount = defaultOrderAmt;
                 }
@@ -860,12 +856,12 @@ namespace PrineLia.UI
         public void ReleaseResources()
         {
             ESPMarketDataBookCollection.MarketBookUpdateAvailable -= OnMarketBookUpdateAvailable;
-            if ((dealingViewType == FXIViews.Vwap) || (dealingViewType == FXIViews.PriceLadder))
+            if ((dealingViewType == FXIViews.FXBoard) || (dealingViewType == FXIViews.PriceLadder))
             {
                 BenchmarkDataStore.GetInstance().BenchmarkPriceUpdateAvailable -= this.OnBenchmarkPriceUpdateAvailable;
             }
 
-            if (dealingViewType == FXIViews.Vwap)
+            if (dealingViewType == FXIViews.FXBoard)
             {
                 RFSMarketDataBookCollection.RFSPriceUpdateAvailable -= OnRFSPriceUpdateAvailable;
             }
@@ -892,7 +888,7 @@ namespace PrineLia.UI
             }
             else
             {
-                if (dealingViewType == FXIViews.Vwap)
+                if (dealingViewType == FXIViews.FXBoard)
                 {
                     buttonZoomToggle.Visibility = System.Windows.Visibility.Visible;
                 }
@@ -912,7 +908,7 @@ namespace PrineLia.UI
             {
                 // For other views, any book index returns the main id, so every ladder row shares
                 // one subscription id.
-                if ((dealingViewType == FXIViews.Vwap) && (BookIndex != 0))
+                if ((dealingViewType == FXIViews.FXBoard) && (BookIndex != 0))
                 {
                     return viewIdCollection[BookIndex];
                 }
@@ -925,7 +921,7 @@ namespace PrineLia.UI
             viewId = CommonUtils.CreateUniqueViewIdentifier();
             viewIdCollection[0] = viewId;
 
-            if (dealingViewType == FXIViews.Vwap)
+            if (dealingViewType == FXIViews.FXBoard)
             {
                 viewIdCollection[1] = viewId + BEST_PRICE_VIEW_SUFFIX;
             }
@@ -1048,20 +1044,16 @@ namespace PrineLia.UI
 
         protected MarketDataViewTypes GetMarkettDataViewType()
         {
-            MarketDataViewTypes marketDataViewType = MarketDataViewTypes.Top;
+            MarketDataViewTypes marketDataViewType = MarketDataViewTypes.BestPrice;
 
             switch (dealingViewType)
             {
-                case FXIViews.Vwap:
-                case FXIViews.SustainableLiquidity:
-                case FXIViews.RequestForStream:
-                case FXIViews.MaximumQuoteStability:
-                case FXIViews.FixedVolumeDepth:
-                    marketDataViewType = MarketDataViewTypes.Top;
+                case FXIViews.FXBoard:
+                    marketDataViewType = MarketDataViewTypes.BestPrice;
                     break;
 
                 case FXIViews.PriceLadder:
-                    marketDataViewType = MarketDataViewTypes.Book;
+                    marketDataViewType = MarketDataViewTypes.FullBook;
                     break;
 
                 default:
@@ -1178,7 +1170,7 @@ namespace PrineLia.UI
             }
 
             displayDataViewId = GetUID(1);
-            if ((dealingViewType == FXIViews.Vwap) && UpdatedViewIds.ContainsKey(displayDataViewId))
+            if ((dealingViewType == FXIViews.FXBoard) && UpdatedViewIds.ContainsKey(displayDataViewId))
             {
                 MarketDataBook bestPriceMarketDataBook = DataSrcHolder.GetInstance().GetMarketDataBookByViewId(displayDataViewId);
 
@@ -1234,7 +1226,7 @@ namespace PrineLia.UI
         {
             // The mid panel shows the benchmark price for the pair, or clears when none is
             // available.
-            DisplayFXBenchmarkPrice fxigPrice = BenchmarkDataStore.GetInstance().GetFXBenchmarkPrice(FXBenchmarkPriceSources.PRMPFXIG, selectedCcyPair);
+            DisplayFXBenchmarkPrice fxigPrice = BenchmarkDataStore.GetInstance().GetFXBenchmarkPrice(FXBenchmarkPriceSources.FXB, selectedCcyPair);
             if (fxigPrice != null)
             {
                 midRateControl.UpdatePrice(fxigPrice);
@@ -1283,7 +1275,7 @@ namespace PrineLia.UI
             }
 
             string amountErrorString = string.Empty;
-            if (!string.IsNullOrEmpty(DealtAmount) && (Amount.IsValid(ref DealtAmount,false, ref amountErrorString)))
+            if (!string.IsNullOrEmpty(DealtAmount) && (Amount.IsValid(ref DealtAmount,false, out amountErrorString)))
             {
                 if (comboOrderAmount.EditableTextBox != null)
                 {
@@ -1332,7 +1324,7 @@ namespace PrineLia.UI
                 string orderAmount = comboOrderAmount.EditableTextBox.Text;
 
                 // An invalid default is shown but not pushed as the selected amount.
-                if (!Amount.IsValid(ref orderAmount, false, ref amountErrorString))
+                if (!Amount.IsValid(ref orderAmount, false, out amountErrorString))
                 {
                     return;
                 }
@@ -1436,7 +1428,7 @@ namespace PrineLia.UI
 
             comboOrderAmount.SelectionChanged += this.OnOrderAmountChanged;
             comboOrderAmount.TextChanged += OnOrderAmountComboTextChanged;
-            if (dealingViewType != FXIViews.FxiVolumeDepth)
+            if (dealingViewType != FXIViews.FullBook)
                 comboOrderAmount.ItemNotFoundInList += this.OnOrderAmountNotFoundInList;           
             comboOrderAmount.LostFocus += this.OnOrderAmountComboLostFocus;
 
@@ -1445,7 +1437,7 @@ namespace PrineLia.UI
             btnAmountOverride.Click += this.OnOrderAmountOverrideButtonClick;
             btnRFSTurbo.Click += this.OnTurboButtonClick;
 
-            if (dealingViewType == FXIViews.Vwap)
+            if (dealingViewType == FXIViews.FXBoard)
             {
                 buttonZoomToggle.Visibility = System.Windows.Visibility.Visible;  
                 UpdateZoomButtonState(PriceGridControlStates.Normal);
@@ -1478,13 +1470,13 @@ namespace PrineLia.UI
                         bool hideProviderName = !AppData.UserPermissionsObj.DisplayProviderNameInTradingUI;
                         // Vwap and volume-depth views always hide provider names, whatever the
                         // permission.
-                        if ((dealingViewType == FXIViews.Vwap) || (dealingViewType == FXIViews.FxiVolumeDepth))
+                        if ((dealingViewType == FXIViews.FXBoard) || (dealingViewType == FXIViews.FullBook))
                         {
                             hideProviderName = true;
                         }
                         priceControl.HideProviderName(hideProviderName);
 
-                        if ((dealingViewType == FXIViews.Vwap) && AppData.UserPermissionsObj.DisplayBidOfferLabelsInPriceControls)
+                        if ((dealingViewType == FXIViews.FXBoard) && AppData.UserPermissionsObj.DisplayBidOfferLabelsInPriceControls)
                         {
                             if (!priceControl.IsBidControl)
                             {
@@ -1510,7 +1502,7 @@ namespace PrineLia.UI
 
             switch (dealingViewType)
             {
-                case FXIViews.Vwap:
+                case FXIViews.FXBoard:
                     // Vwap has no depth area; top-of-book covers all three rows.
                     Grid.SetRowSpan(tobPriceControlContainer, 3);
                     rowBookDepthSection.Height = new GridLength(0);
@@ -1521,7 +1513,7 @@ namespace PrineLia.UI
                     rowBookDepthSection.Height = new GridLength(1, GridUnitType.Star);
                     break;
 
-                case FXIViews.FxiVolumeDepth:
+                case FXIViews.FullBook:
                     // Volume depth collapses to the header height and hides top-of-book.
                     rowHeaderTOBSection.Height = rowHeaderSection.Height;
                     rowTOBSection.Height = new GridLength(0);
@@ -1591,7 +1583,7 @@ namespace PrineLia.UI
             SubscribeToControlEvents(tobPriceControlContainer);
             SubscribeToControlEvents(bookDepthPriceControlContainer);
 
-            if ((dealingViewType == FXIViews.Vwap) || (dealingViewType == FXIViews.PriceLadder))
+            if ((dealingViewType == FXIViews.FXBoard) || (dealingViewType == FXIViews.PriceLadder))
             {
                 try
                 {
@@ -1766,7 +1758,7 @@ namespace PrineLia.UI
             List<DealingViewConfigUpdateInfo> dealingViewConfigUpdateInfoList = new List<DealingViewConfigUpdateInfo>();
             dealingViewConfigUpdateInfoList.Add(dealingViewConfigUpdateInfoObj);
 
-            if (dealingViewType == FXIViews.Vwap)
+            if (dealingViewType == FXIViews.FXBoard)
             {
                 DealingViewConfigUpdateInfo bestPriceConfigUpdateInfoObj =
                     GetBestPriceSubscriptionRequestData(dealingViewConfigUpdateInfoObj);
@@ -1780,7 +1772,7 @@ namespace PrineLia.UI
                 DealingViewConfigUpdated(this, eventArgsObj);
             }
 
-            if ((dealingViewType == FXIViews.Vwap) || (dealingViewType == FXIViews.PriceLadder))
+            if ((dealingViewType == FXIViews.FXBoard) || (dealingViewType == FXIViews.PriceLadder))
             {
                 // Only a change of pair, dealt currency or view load refreshes the mid-rate panel;
                 // amount changes do not affect it.
@@ -1794,7 +1786,7 @@ namespace PrineLia.UI
 
         private void UpdateMidRateControlTradingState()
         {
-            if ((dealingViewType == FXIViews.Vwap) || (dealingViewType == FXIViews.PriceLadder))
+            if ((dealingViewType == FXIViews.FXBoard) || (dealingViewType == FXIViews.PriceLadder))
             {
                 string disabledMessage = string.Empty;
                 bool disableMidRateTrading = false;
@@ -1811,7 +1803,7 @@ namespace PrineLia.UI
                     disableMidRateTrading = true;
                     disabledMessage = string.Empty;
                 }
-                else if ((midOrderType == OrderTypes.RiskNet) && (!fxiRefData.RiskNetRefData.RiskNetEnabled))
+                else if ((midOrderType == OrderTypes.NonFixingRiskNet) && (!fxiRefData.RiskNetRefData.RiskNetEnabled))
                 {
                     disableMidRateTrading = true;
                     disabledMessage = string.Empty;
@@ -1821,7 +1813,7 @@ namespace PrineLia.UI
                     disableMidRateTrading = true;
                     disabledMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_MID_ORDER_DEALT_CCY");
                 }
-                else if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == OrderTypes.RiskNet)
+                else if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == OrderTypes.NonFixingRiskNet)
                 {                    
                     if ((fxiRefData != null) && (!fxiRefData.RiskNetRefData.NonFixingRiskNetDataCollection.
                             GetRiskNetReferenceData().GetCcyPairs().Contains(selectedCcyPair)))
@@ -1971,7 +1963,7 @@ namespace PrineLia.UI
             string quoteId = string.Empty;
             // In Vwap, when the book cannot fill the requested size and the user has not chosen to
             // see partial-size prices, the price is blanked so that it cannot be traded.
-            if ((dealingViewType == FXIViews.Vwap) && (MarketDataBookObj.IsLessThanRequestedSize) && (!userOptions.FXIOptionsObj.ShowPricesForMaxSizeAvailable))
+            if ((dealingViewType == FXIViews.FXBoard) && (MarketDataBookObj.IsLessThanRequestedSize) && (!userOptions.FXIOptionsObj.ShowPricesForMaxSizeAvailable))
             {
                 marketData = null;
             }
@@ -2002,7 +1994,7 @@ namespace PrineLia.UI
                     priceMovementIndicator = PriceMovementIndicators.Up;
                 }
 
-                userOrder = ((marketData.DisplayType == RateControlDisplayTypes.User) ? true : false);
+                userOrder = ((marketData.DisplayType == RateControlDisplayTypes.Order) ? true : false);
                 if ((marketData.FXQuoteObj != null) && (!string.IsNullOrEmpty(marketData.FXQuoteObj.QuoteReferenceId)))
                 {
                     quoteId = marketData.FXQuoteObj.QuoteReferenceId;
@@ -2037,7 +2029,7 @@ namespace PrineLia.UI
 
         protected virtual void UpdateValueDataOnUI(MarketDataBook MarketDataBookObj, FXPriceControlBase PriceControl)
         {
-            if ((dealingViewType == FXIViews.Vwap) && (MarketDataBookObj.IsLessThanRequestedSize) && (!userOptions.FXIOptionsObj.ShowPricesForMaxSizeAvailable))
+            if ((dealingViewType == FXIViews.FXBoard) && (MarketDataBookObj.IsLessThanRequestedSize) && (!userOptions.FXIOptionsObj.ShowPricesForMaxSizeAvailable))
             {
                 PriceControl.ValueDate = string.Empty;
                 return;
@@ -2072,7 +2064,7 @@ namespace PrineLia.UI
                 return;
             }
 
-            if ((dealingViewType == FXIViews.Vwap) && (MarketDataBookObj.IsLessThanRequestedSize) && (!userOptions.FXIOptionsObj.ShowPricesForMaxSizeAvailable))
+            if ((dealingViewType == FXIViews.FXBoard) && (MarketDataBookObj.IsLessThanRequestedSize) && (!userOptions.FXIOptionsObj.ShowPricesForMaxSizeAvailable))
             {
                 spreadControl.SetSpread("--", false);
                 return;
@@ -2093,7 +2085,7 @@ namespace PrineLia.UI
             {                 
                 // The default size is fetched in invariant format and converted to the user's
                 // culture. If formatting fails, the raw string is still used.
-                string orderSize = options.FXIOptionsObj.GetDealSize(comboCcyPair.Text, "SPOT", Portable.Finance.TradeSide.Deal, true);
+                string orderSize = options.FXIOptionsObj.GetDealSize(comboCcyPair.Text, "SPOT", BrameVan.Portable.Finance.TradeSide.BOTH, true);
 
                 if (!string.IsNullOrWhiteSpace(orderSize))
                 {
@@ -2190,7 +2182,7 @@ namespace PrineLia.UI
 
         private void UpdateQuickOrderRowContent()
         {
-            if ((dealingViewType != FXIViews.Vwap) && (dealingViewType != FXIViews.PriceLadder))
+            if ((dealingViewType != FXIViews.FXBoard) && (dealingViewType != FXIViews.PriceLadder))
             {
                 return;
             }
@@ -2344,7 +2336,7 @@ namespace PrineLia.UI
                     btnRFSTurbo.IsChecked = false;
                     // Returning to None puts the display back into ESP. That mode change clears
                     // the prices and replays the latest ESP book and the benchmark price.
-                    PriceDisplayMode = Globals.PriceDisplayModes.ESP;
+                    PriceDisplayMode = PriceDisplayModes.ESP;
                     priceControlContainer.IsEnabled = true;
                     UpdateRFSInputControlsState(true);
                     break;
@@ -2360,7 +2352,7 @@ namespace PrineLia.UI
                 // Pending switches to RFS and locks the pair, dealt currency and amount, so the
                 // quote request cannot drift from what is on screen.
                 case RFSViewStates.Pending:
-                    PriceDisplayMode = Globals.PriceDisplayModes.RFS;
+                    PriceDisplayMode = PriceDisplayModes.RFS;
                     UpdateRFSInputControlsState(false);
                     break;
 
@@ -2387,7 +2379,7 @@ namespace PrineLia.UI
             string tooltip = string.Empty;
             switch (priceDisplayMode)
             {
-                case Globals.PriceDisplayModes.ESP:
+                case PriceDisplayModes.ESP:
                     Dictionary<string, int> marketbookDict = new Dictionary<string, int>();
                     marketbookDict.Add(this.GetUID(0), 0);
 
@@ -2398,7 +2390,7 @@ namespace PrineLia.UI
                     
                     break;
 
-                case Globals.PriceDisplayModes.RFS:
+                case PriceDisplayModes.RFS:
                     tooltip = MessageDisplayUtils.Instance.GetDisplayText("CANCEL_FULL_AMOUNT_TEXT");
                     ToolTipService.SetToolTip(btnRFSTurbo, tooltip);
                     break;
@@ -2419,8 +2411,8 @@ namespace PrineLia.UI
             request.Expiry = 120;
             request.FullBookRequired = false;
             request.Organization = UserInfo.OrganizationName;
-            request.PriceType = TradeTypes.Live;
-            request.TradeSide = RFSTradeSides.Buy_Sell;
+            request.PriceType = TradeTypes.Spot;
+            request.TradeSide = RFSTradeSides.TwoWay;
             request.Tenor = "SPOT";
             request.Channel = "OCX/DT/BD/FA";
             request.ViewId = GetUID(0);
@@ -2464,8 +2456,8 @@ namespace PrineLia.UI
         {
             string errorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_ESP_CCY_PAIR_NOT_VALID");
             string title = ApplicationInfo.ApplicatiionTitle;
-            FXIAlertWindow alert = new FXIAlertWindow(title, errorMessage, Globals.AlertImages.Error);
-            alert.ShowValidationError(null, Globals.ValidationErrorWindowButtons.OK, Globals.ValidationErrorWindowButtons.OK);
+            FXIAlertWindow alert = new FXIAlertWindow(title, errorMessage, AlertImages.Error);
+            alert.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
         }
 
         private bool ValidateInputControls()
@@ -2602,7 +2594,7 @@ namespace PrineLia.UI
             SetActiveCcyPairInOptions();
             if (CcyPairLinkUpdated != null)
             {
-                CcyPairLinkEventArgs eventArgs = new CcyPairLinkEventArgs(selectedCcyPair, dealingViewType, PanelLinks.NonBest);
+                CcyPairLinkEventArgs eventArgs = new CcyPairLinkEventArgs(selectedCcyPair, dealingViewType, PanelLinks.None);
                 CcyPairLinkUpdated(this, eventArgs);
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using BrameVan;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -10,7 +11,7 @@ using BrameVan.Common.Utils;
 using BrameVan.Common.Data;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Common.GridAPI.Client;
+using BrameVan.Common.GridAPI;
 
 
 namespace PrineLia.UI

@@ -1,16 +1,15 @@
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 using BrameVan.Common.Data;
-using BrameVan.Common.DataStore;
-using BrameVan.Common.GridAPI.Client;
-using BrameVan.Common.OrderManagement;
+using BrameVan.Common.GridAPI;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Utils;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.GridAPI.Client;
+using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
 
 using System;
+using BrameVan;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -340,7 +339,7 @@ namespace PrineLia.UI
                 // zero instead of throwing.
                 if (string.IsNullOrEmpty(orderAmountTextBox.Text))
                 {
-                    return new Amount(0);
+                    return new Amount(0m);
                 }
 
                 Amount amt = new Amount(orderAmountTextBox.Text, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions, selectedCcyPair));
@@ -349,7 +348,7 @@ namespace PrineLia.UI
             }
             catch { }
 
-            return new Amount(0);
+            return new Amount(0m);
         }
 
         public override void ApplySettings()
@@ -490,7 +489,7 @@ namespace PrineLia.UI
                     {
                         try
                         {
-                            if (orderAmount.IsAbbreviatedAmout())
+                            if (Validator.IsAbbreviatedAmout(orderAmount))
                             {
                                 orderAmount = FormatterBase.Instance.ReplaceDecimalIndicator(orderAmount);
                             }
@@ -505,7 +504,7 @@ namespace PrineLia.UI
                         }
                     }
 
-                    if (!string.IsNullOrEmpty(orderAmount) && Amount.IsValid(orderAmount, ref error))
+                    if (!string.IsNullOrEmpty(orderAmount) && Amount.IsValid(orderAmount, out error))
                     {
                         orderAmountTextBox.LastSelectedValidAmount = orderAmountTextBox.Text = orderAmount;
                     }

@@ -23,7 +23,7 @@ namespace PrineLia.UI {
         private event ThemeChangedEventHandler ThemeChangedEvent;
         private event EventHandler NumberFormatChangedEvent;
 
-        private RefData.Options userOptions;
+        private BrameVan.Common.RefData.Options userOptions;
         private bool suspendNotifications = false;
 
         private bool decimalIndicatorUpdated = false;
@@ -73,7 +73,7 @@ namespace PrineLia.UI {
         /// handlers.
         /// </summary>
         public void InitializePostLogin() {
-            RefData.Options optionsObj = GlobalData.AppData.OptionsObj as RefData.Options;
+            BrameVan.Common.RefData.Options optionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as BrameVan.Common.RefData.Options;
             if (optionsObj == null) {
                 MessageLogger.Instance.LogMessage("Options Object is null. GeneralSettingsControl.InitializePostLogin failed");
                 return;
@@ -93,7 +93,7 @@ namespace PrineLia.UI {
         /// only selected if the list contains it. A value not in the list clears the selection,
         /// which later fails validation.
         /// </summary>
-        public void PopulateOptions(RefData.Options OptionsObj) {
+        public void PopulateOptions(BrameVan.Common.RefData.Options OptionsObj) {
             //User Options
             IsUserCancelling = false;
             userOptions = OptionsObj;
@@ -121,7 +121,7 @@ namespace PrineLia.UI {
             if (userOptions.FXIOptionsObj.ApplicationTimeZone == ApplicationTimeZones.UTC) {
                 radioBtnUTC.IsChecked = true;
                 radioBtnLocal.IsChecked = false;
-            } else if (userOptions.FXIOptionsObj.ApplicationTimeZone == ApplicationTimeZones.Local) {
+            } else if (userOptions.FXIOptionsObj.ApplicationTimeZone == ApplicationTimeZones.System) {
                 radioBtnUTC.IsChecked = false;
                 radioBtnLocal.IsChecked = true;
             }
@@ -197,7 +197,7 @@ namespace PrineLia.UI {
                 if (radioBtnUTC.IsChecked.Value) {
                     userOptions.FXIOptionsObj.ApplicationTimeZone = ApplicationTimeZones.UTC;
                 } else if (radioBtnLocal.IsChecked.Value) {
-                    userOptions.FXIOptionsObj.ApplicationTimeZone = ApplicationTimeZones.Local;
+                    userOptions.FXIOptionsObj.ApplicationTimeZone = ApplicationTimeZones.System;
                 }
 
                 string thousandSepVal = comboBoxThousandSeparator.SelectedItem.ToString();
@@ -407,7 +407,7 @@ namespace PrineLia.UI {
             if (comboThemes.SelectedItem != null) {
                 string newTheme = comboThemes.SelectedItem.ToString();
                 // Without the theme permission the selection is not stored and no event is raised.
-                if (GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes) {
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes) {
                     this.userOptions.ICCOptionsObj.SelectedTheme = newTheme;
                     if (ThemeChangedEvent != null) {
                         this.ThemeChangedEvent(this, new ThemeChangeEventArgs(newTheme));
@@ -446,7 +446,7 @@ namespace PrineLia.UI {
             // Reloading from the global options drops every other unsaved edit. Inside this call
             // IsUserCancelling is set to false, so the lock-time handlers fired by the reload can
             // run validation again.
-            RefData.Options optionsObj = GlobalData.AppData.OptionsObj as RefData.Options;
+            BrameVan.Common.RefData.Options optionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as BrameVan.Common.RefData.Options;
             this.PopulateOptions(optionsObj);
             IsUserCancelling = false;
             btnCancel.IsEnabled = true;
@@ -545,14 +545,14 @@ namespace PrineLia.UI {
 
         private List<string> GetThemeNames() {
             List<string> themeNames = new List<string>();
-            if (GlobalData.ApplicationInfo.BrandingConfig == null || GlobalData.ApplicationInfo.BrandingConfig.Themes == null) {
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.BrandingConfig == null || BrameVan.Portable.GlobalData.ApplicationInfo.BrandingConfig.Themes == null) {
                 return themeNames;
             }
 
             // Themes without a display name or path, or whose file is missing under the
             // application folder, are left out, so the combo only offers themes that can be
             // loaded.
-            foreach (GlobalData.Theme theme in GlobalData.ApplicationInfo.BrandingConfig.Themes) {
+            foreach (BrameVan.Portable.GlobalData.Theme theme in BrameVan.Portable.GlobalData.ApplicationInfo.BrandingConfig.Themes) {
                 if (!String.IsNullOrEmpty(theme.DisplayName) && !String.IsNullOrEmpty(theme.Path)) {
                     string themePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, theme.Path);
                     if (File.Exists(themePath)) {
@@ -566,10 +566,10 @@ namespace PrineLia.UI {
 
         private void SetSelectedTheme() {
             try {
-                bool enableThemes = GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes;
+                bool enableThemes = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes;
                 // The theme is read from the global options, not from userOptions, so it matches
                 // what Cancel restores.
-                string selectedTheme = (GlobalData.AppData.OptionsObj as RefData.Options).ICCOptionsObj.SelectedTheme;
+                string selectedTheme = (BrameVan.Portable.GlobalData.AppData.OptionsObj as BrameVan.Common.RefData.Options).ICCOptionsObj.SelectedTheme;
                 // An empty stored theme falls back to "Default", which is only selected if the
                 // list holds an entry by that name; otherwise the selection stays as it was.
                 if (String.IsNullOrEmpty(selectedTheme)) {
@@ -586,8 +586,8 @@ namespace PrineLia.UI {
         private void FilterControls() {
             // Themes are offered only when the user has the permission and the product code
             // matches; in every other case the row height drops to 0 so the row takes no space.
-            bool showThemeOption = GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes
-                                   && GlobalData.ApplicationInfo.ProductCode == ProductCodes.Ralvinor;
+            bool showThemeOption = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes
+                                   && BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == ProductCodes.Ralvinor;
             //show or hide Themes dropdown and options
             if (showThemeOption) {
                 bool bShowThemes = false;
@@ -621,7 +621,7 @@ namespace PrineLia.UI {
                 comboThemes.Visibility = System.Windows.Visibility.Collapsed;
             }
 
-            bool canSelectTimeZone = GlobalData.AppData.UserPermissionsObj.AllowLocalSystemTime;
+            bool canSelectTimeZone = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowLocalSystemTime;
 
             // Both time-zone rows are shrunk as well as the controls hidden, because fixed-height
             // rows would otherwise leave an empty gap.

@@ -65,7 +65,7 @@ namespace PrineLia.UI
                 // DisplayPrecision keeps its previous value.
                 this.UpdateYAxisRange();
 
-                FXIRefData refData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+                FXIRefData refData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
                 FXRateBasis QuoteConvention = refData.GetQuoteConvention(DataCollection.CcyPair);
                 this.DisplayPrecision = QuoteConvention.SpotPrecision;
             }

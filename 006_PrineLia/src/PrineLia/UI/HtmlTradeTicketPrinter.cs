@@ -133,7 +133,7 @@ namespace PrineLia.UI
                 height = 460;
             }
 
-            if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.Drawn)
+            if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.NDSwap)
             {
                 height = 620;
             }
@@ -160,7 +160,7 @@ namespace PrineLia.UI
                 printTemplate = tradeTicketPrintTemplates[TradeTypes.Outright];
 
             }
-            else if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.Drawn)
+            else if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.NDSwap)
             {
                 printTemplate = tradeTicketPrintTemplates[TradeTypes.Swap];
             }
@@ -275,13 +275,13 @@ namespace PrineLia.UI
                             int tradeTicketWindowHeight = GetPrintWindowHeight(PrintJob.Trade.TradeType);
                             // The file is named after the trade id, so two tickets for the same
                             // trade id overwrite the same file.
-                            tradetTicketFile = Path.Combine(GlobalData.AppData.SystemDirectory, PrintJob.Trade.TradeId + ".html");
+                            tradetTicketFile = Path.Combine(BrameVan.Portable.GlobalData.AppData.SystemDirectory, PrintJob.Trade.TradeId + ".html");
                             File.WriteAllText(tradetTicketFile, htmltoPrint);
                         }
                     }
 
                     //Auto printing
-                    Options options = GlobalData.AppData.OptionsObj as Options;
+                    Options options = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
                     string printer = PrintJob.Printer;
                     // When the option is on, the printer chosen in the job is replaced by the
                     // system default printer, but only if a default with a non-empty name is
@@ -611,9 +611,17 @@ namespace PrineLia.UI
 
         private string GetPrintDocument(Trade Trade)
         {
+            return GetPrintDocument(Trade, GetTradeTicketPrintTemplate(Trade.TradeType));
+        }
+
+        /// <summary>
+        /// Fills the given trade ticket template with the trade's details (also used by the trade
+        /// ticket view, which passes the template of its trade type).
+        /// </summary>
+        public string GetPrintDocument(Trade Trade, string printTemplateStr)
+        {
             TradeTypes tradeType = Trade.TradeType;
-            string printTemplateStr = GetTradeTicketPrintTemplate(tradeType);
-            Options options = GlobalData.AppData.OptionsObj as Options;
+            Options options = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             String accountBuys = Trade.CustomerAccount + " " + MessageDisplayUtils.Instance.GetDisplayText("BUYS_TEXT_PROPER_CASE") + ":";
             String accountSells = Trade.CustomerAccount + " " + MessageDisplayUtils.Instance.GetDisplayText("SELLS_TEXT_PROPER_CASE") + ":";
@@ -716,7 +724,7 @@ namespace PrineLia.UI
             printTemplateStr = printTemplateStr.Replace("$RPT_GENERATED_TIME$", rptGenDateTime);
 
 
-            String copyright = GlobalData.ApplicationInfo.CopyrightText;
+            String copyright = BrameVan.Portable.GlobalData.ApplicationInfo.CopyrightText;
             copyright = copyright.Substring(1); //Removing '©' symbol from 'AppConstant.ApplicationCopyrightText', As header attribute of print window does not load return string.
             copyright = "&copy;" + copyright; 
 
@@ -728,7 +736,7 @@ namespace PrineLia.UI
                 printTemplateStr = printTemplateStr.Replace("$RATE$", Trade.DisplayRate);
                 printTemplateStr = printTemplateStr.Replace("$TENOR$", Trade.Tenor);
             }
-            else if (tradeType == TradeTypes.Drawn || tradeType == TradeTypes.Swap)
+            else if (tradeType == TradeTypes.NDSwap || tradeType == TradeTypes.Swap)
             {
 
                 printTemplateStr = printTemplateStr.Replace("$NEAR_BUYS$", buys + " " + buysAmount);
@@ -756,7 +764,7 @@ namespace PrineLia.UI
                 printTemplateStr = printTemplateStr.Replace("$FAR_UTI$", Trade.FarUTI);
             }
 
-            printTemplateStr = printTemplateStr.Replace("$APP_LOGO$", GlobalData.ApplicationInfo.ApplicatiionTitle);
+            printTemplateStr = printTemplateStr.Replace("$APP_LOGO$", BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
             return printTemplateStr;
         }
     }

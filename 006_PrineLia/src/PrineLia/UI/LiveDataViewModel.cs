@@ -491,7 +491,7 @@ namespace PrineLia.UI
                 {
                     this.ccyPair = value;
 
-                    FXIRefData refData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+                    FXIRefData refData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
                     FXRateBasis QuoteConvention = refData.GetQuoteConvention(this.ccyPair);
 
                     // The Y axis is padded by half a pip on each side. With a PipsFactor of 10000

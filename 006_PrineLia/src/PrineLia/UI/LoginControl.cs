@@ -10,9 +10,7 @@ using System.Windows.Input;
 
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using BrameVan.UIGlobals;
-using BrameVan.Globals;
-using BrameVan.Utils;
+using Telerik.Windows.Input;
 
 using BrameVan.Portable.Utils;
 

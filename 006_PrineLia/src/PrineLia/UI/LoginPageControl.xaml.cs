@@ -246,7 +246,7 @@ namespace PrineLia.UI
 		private void OnLoginControlLoaded(object sender, RoutedEventArgs e)
         {
             //Hide the help icon in case of Excel
-            if (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.PRODUCT_FXIPRO_EXCEL)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.PRODUCT_FXIPRO_EXCEL)
             {
                 loginControl.HelpTextBlock.Visibility = System.Windows.Visibility.Collapsed;
             }

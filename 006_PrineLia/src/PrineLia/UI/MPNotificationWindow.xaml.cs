@@ -1,4 +1,5 @@
 using System;
+using BrameVan;
 using System.Windows;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
@@ -6,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using BrameVan.Portable.GridAPI;
 using System.Windows.Shapes;
-using BrameVan.Common.Media;
 
 namespace PrineLia.UI
 {
@@ -163,7 +163,7 @@ namespace PrineLia.UI
                 return;
             }
             textBlockValueDate.Text = manualRFQRequest.DisplayValueDate;
-            if (manualRFQRequest.TradeType == TradeTypes.FindSwap || manualRFQRequest.TradeType == TradeTypes.Swap)
+            if (manualRFQRequest.TradeType == TradeTypes.FwdFwd || manualRFQRequest.TradeType == TradeTypes.Swap)
             {
                 textBlockNearValueDate.Text = manualRFQRequest.DisplayValueDate;
                 textBlockFarValueDate.Text = manualRFQRequest.DisplayFarValueDate;
@@ -189,19 +189,19 @@ namespace PrineLia.UI
             {
                 // Buy fills the bid column and Sell fills the offer column. Both fills each
                 // column.
-                if (manualRFQRequest.RequestedSide == RFSTradeSides.Both || manualRFQRequest.RequestedSide == RFSTradeSides.Buy)
+                if (manualRFQRequest.RequestedSide == RFSTradeSides.TwoWay || manualRFQRequest.RequestedSide == RFSTradeSides.Buy)
                 {
                     textBlockBidSPRateBigFigure.Text = manualRFQRequest.BuyRate.DisplaySpreadedSpotRateCompnents.BigFigure;
                     textBlockBidSPRatePips.Text = manualRFQRequest.BuyRate.DisplaySpreadedSpotRateCompnents.Pips;
                     textBlockBidSPRateFracPips.Text = manualRFQRequest.BuyRate.DisplaySpreadedSpotRateCompnents.FractionalPips;
-                    if (manualRFQRequest.TradeType == TradeTypes.OR)
+                    if (manualRFQRequest.TradeType == TradeTypes.Outright)
                     {
                         textBlockBidORRateBigFigure.Text = manualRFQRequest.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.BigFigure;
                         textBlockBidORRatePips.Text = manualRFQRequest.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.Pips;
                         textBlockBidORRateFracPips.Text = manualRFQRequest.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.FractionalPips;
                         textBlockBidORPoints.Text = manualRFQRequest.BuyRate.NearLegDetails.DisplaySpreadedFwdPoints;
                     }
-                    else if (manualRFQRequest.TradeType == TradeTypes.FindSwap || manualRFQRequest.TradeType == TradeTypes.Swap)
+                    else if (manualRFQRequest.TradeType == TradeTypes.FwdFwd || manualRFQRequest.TradeType == TradeTypes.Swap)
                     {
                         textBlockBidSwapNearPoints.Text = manualRFQRequest.BuyRate.NearLegDetails.DisplaySpreadedFwdPoints;
                         textBlockBidSwapFarPoints.Text = manualRFQRequest.BuyRate.FarLegDetails.DisplaySpreadedFwdPoints;
@@ -210,19 +210,19 @@ namespace PrineLia.UI
                         textBlockBidSWFarRateFracPips.Text = manualRFQRequest.BuyRate.FarLegDetails.DisplaySpreadedFwdRateCompnents.FractionalPips;
                     }
                 }
-                if (manualRFQRequest.RequestedSide == RFSTradeSides.Both || manualRFQRequest.RequestedSide == RFSTradeSides.Sell)
+                if (manualRFQRequest.RequestedSide == RFSTradeSides.TwoWay || manualRFQRequest.RequestedSide == RFSTradeSides.Sell)
                 {
                     textBlockOfferSPRateBigFigure.Text = manualRFQRequest.SellRate.DisplaySpreadedSpotRateCompnents.BigFigure;
                     textBlockOfferSPRatePips.Text = manualRFQRequest.SellRate.DisplaySpreadedSpotRateCompnents.Pips;
                     textBlockOfferSPRateFracPips.Text = manualRFQRequest.SellRate.DisplaySpreadedSpotRateCompnents.FractionalPips;
-                    if (manualRFQRequest.TradeType == TradeTypes.OR)
+                    if (manualRFQRequest.TradeType == TradeTypes.Outright)
                     {
                         textBlockOfferORRateBigFigure.Text = manualRFQRequest.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.BigFigure;
                         textBlockOfferORRatePips.Text = manualRFQRequest.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.Pips;
                         textBlockOfferORRateFracPips.Text = manualRFQRequest.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.FractionalPips;
                         textBlockOfferORPoints.Text = manualRFQRequest.SellRate.NearLegDetails.DisplaySpreadedFwdPoints;
                     }
-                     else if (manualRFQRequest.TradeType == TradeTypes.FindSwap || manualRFQRequest.TradeType == TradeTypes.Swap)
+                     else if (manualRFQRequest.TradeType == TradeTypes.FwdFwd || manualRFQRequest.TradeType == TradeTypes.Swap)
                      {
                         textBlockOfferSwapNearPoints.Text = manualRFQRequest.SellRate.NearLegDetails.DisplaySpreadedFwdPoints;
                         textBlockOfferSwapFarPoints.Text = manualRFQRequest.SellRate.FarLegDetails.DisplaySpreadedFwdPoints;
@@ -239,7 +239,7 @@ namespace PrineLia.UI
                 textBlockBidSPRateFracPips.Text = "--";
                 textBlockOfferSPRatePips.Text = "--";
                 textBlockOfferSPRateFracPips.Text = "--";
-                if (manualRFQRequest.TradeType == TradeTypes.OR)
+                if (manualRFQRequest.TradeType == TradeTypes.Outright)
                 {
                     textBlockBidORRatePips.Text = "--";
                     textBlockBidORRateFracPips.Text = "--";
@@ -249,7 +249,7 @@ namespace PrineLia.UI
                     textBlockOfferORPoints.Text = "--";
                 }
             }
-            if (manualRFQRequest.RequestedSide == RFSTradeSides.Both)
+            if (manualRFQRequest.RequestedSide == RFSTradeSides.TwoWay)
             {
                 // When both sides are shown, the offer big figure is blanked so the offer after
                 // the " / " separator shows only pips and fractional pips. It runs after the
@@ -301,7 +301,7 @@ namespace PrineLia.UI
             // Any state other than Open raises CloseButtonClick, which is wider than IsClosed
             // above. This can fire more than once if State changes again, unless a button click
             // has already set ignoreCloseEvent.
-            if (manualRFQRequest.State != MRFQRequestStates.Open && !ignoreCloseEvent && CloseButtonClick != null)
+            if (manualRFQRequest.State != MRFQRequestStates.NEW && !ignoreCloseEvent && CloseButtonClick != null)
             {
                 CloseButtonClick(this, new MRFQButtonClickEventArgs(manualRFQRequest.Id));
             }
@@ -317,13 +317,13 @@ namespace PrineLia.UI
                 Dispatcher.BeginInvoke((Action)UpdateButtonStates);
                 return;
             }
-            bool isOpen = manualRFQRequest.State == MRFQRequestStates.Open;
+            bool isOpen = manualRFQRequest.State == MRFQRequestStates.NEW;
             btnEdit.IsEnabled = isOpen && manualRFQRequest.IsRatesAvailable;
             // Reject depends only on IsClosed, so it can stay enabled in states that are neither
             // Open nor closed, while Send and Edit cannot.
             btnReject.IsEnabled = !manualRFQRequest.IsClosed;
             btnSend.IsEnabled = isOpen && manualRFQRequest.IsRatesAvailable;
-            if (manualRFQRequest.TradeType == TradeTypes.FindSwap || manualRFQRequest.TradeType == TradeTypes.Swap)
+            if (manualRFQRequest.TradeType == TradeTypes.FwdFwd || manualRFQRequest.TradeType == TradeTypes.Swap)
             {
                 // For swap trades Edit is enabled whatever the state or rate availability,
                 // overriding the line above.
@@ -365,7 +365,7 @@ namespace PrineLia.UI
                 spBidORPoints.Visibility = Visibility.Collapsed;
                 spBidORRate.Visibility = Visibility.Collapsed;
             }
-            else if (manualRFQRequest.TradeType == TradeTypes.Swap || manualRFQRequest.TradeType == TradeTypes.FindSwap)
+            else if (manualRFQRequest.TradeType == TradeTypes.Swap || manualRFQRequest.TradeType == TradeTypes.FwdFwd)
             {
                 double swapNotificationHeight = 280;
                 int colspanValue = 0;
@@ -447,7 +447,7 @@ namespace PrineLia.UI
             }
             // With one side only, the " / " separators would be left dangling before an empty
             // column, so they are hidden.
-            if (RFSTradeSide != RFSTradeSides.Both)
+            if (RFSTradeSide != RFSTradeSides.TwoWay)
             {
                 textBlockORRateSeparator.Visibility = Visibility.Collapsed;
                 textBlockORPointsSeparator.Visibility = Visibility.Collapsed;

@@ -68,13 +68,13 @@ namespace PrineLia.UI
 
                     // Before login, user and organisation come from the saved server configuration
                     // rather than the session.
-                    XElement element = serverconfigurationXML.GetElementByXPath("ConnectionProperties/OrgName");
+                    XElement element = XmlUtility.GetElementByXPath(serverconfigurationXML, "ConnectionProperties/OrgName");
                     if (element != null)
                     {
                         orgName = element.Value;
                     }
 
-                    element = serverconfigurationXML.GetElementByXPath("ConnectionProperties/UserName");
+                    element = XmlUtility.GetElementByXPath(serverconfigurationXML, "ConnectionProperties/UserName");
                     if (element != null)
                     {
                         userName = element.Value;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using BrameVan.Portable.Globals;
+using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.Data;
 using BrameVan.Portable.Utils;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Interop;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 
 namespace PrineLia.UI
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using BrameVan.Portable.GridAPI;
 using System.Windows.Data;
 using System.Globalization;
-using BrameVan.Common.DataStore;
+using BrameVan.Common.Data;
 
 #endregion
 

@@ -1,7 +1,8 @@
 #region Using Directives
 
 using System;
-using BrameVan.Common.DataStore;
+using BrameVan;
+using BrameVan.Common.Data;
 using System.Globalization;
 using System.Windows.Input;
 using BrameVan.Portable.Utils;

@@ -1,4 +1,5 @@
 using System;
+using BrameVan;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -14,10 +15,8 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RefData;
 
 namespace PrineLia.UI
@@ -105,7 +104,7 @@ namespace PrineLia.UI
                         var prvdr = new MktMakerViewProvider
                         {
                             Name = mktMkrProviderData.Name,
-                            Status = mktMkrProviderData.Status == MarketMakerProviderStatus.Enabled ? true : false
+                            Status = mktMkrProviderData.Status == MarketMakerProviderStatus.on ? true : false
                         };
 
                         ccyDetails.SelectedProviders.Add(prvdr);
@@ -262,7 +261,7 @@ namespace PrineLia.UI
                     ).ToList();
                 var mktmkrCcyPairConfigDetails = new MarketMakerCcyPairConfigDetails(ccy.CcyPair)
                 {
-                    Providers = ccy.SelectedProviders.Select(i => new MarketMakerProviderData(i.Name, i.Status ? MarketMakerProviderStatus.Enabled : MarketMakerProviderStatus.Disabled)).ToList()
+                    Providers = ccy.SelectedProviders.Select(i => new MarketMakerProviderData(i.Name, i.Status ? MarketMakerProviderStatus.on : MarketMakerProviderStatus.off)).ToList()
                 };
                 mktmkrCcyPairConfigDetails.CoreTieredPricesSettings.TieredPricesConfigList.Clear();
                 mktmkrCcyPairConfigDetails.CoreTieredPricesSettings.TieredPricesConfigList.AddRange(tieredConfigs);
@@ -287,7 +286,7 @@ namespace PrineLia.UI
             // At least one currency pair must be selected before anything else is checked.
             if (listBoxCcySelected.Items.Count < 1)
             {
-                ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_CCYPAIR");
+                ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_CCYPAIR");
                 SetValidationError(ErrorMsg, listBoxCcySelected);
                 listBoxCcySelected.Focus();
                 listBoxCcySelectedIsInErrorMode = true;
@@ -306,7 +305,7 @@ namespace PrineLia.UI
                 {
                     listBoxCcySelected.SelectedItem = ccyPair;
 
-                    ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_PROVIDER");
+                    ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_PROVIDER");
                     SetValidationError(ErrorMsg, listBoxLPSelected);
                     listBoxLPSelected.Focus();
                     listBoxLPSelectedIsInErrorMode = true;
@@ -317,7 +316,7 @@ namespace PrineLia.UI
                 {
                     listBoxCcySelected.SelectedItem = ccyPair;
 
-                    ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_TIERCONFIG");
+                    ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_TIERCONFIG");
                     SetValidationError(ErrorMsg, gridViewTieredPrices);
                     gridViewTieredPrices.Focus();
                     gridViewTieredPricesIsInErrorMode = true;
@@ -525,15 +524,15 @@ namespace PrineLia.UI
             if (string.IsNullOrEmpty(AmountText) || AmountText.Contains(Formatter.GetNumberFormatInfoObj().NumberDecimalSeparator))
             {
                 IsTierdPricesGridInErrorState = false;
-                ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(IsMetal == true ? "ID_INVALID_INT_AMOUNT_ERR1" : "ID_INVALID_INT_AMOUNT_ERR");
+                ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(IsMetal == true ? "ID_INVALID_INT_AMOUNT_ERR1" : "ID_INVALID_INT_AMOUNT_ERR");
             }
 
             if (IsTierdPricesGridInErrorState)
             {
-                if (!Amount.IsValid(ref AmountText, ShouldAppendAutomaticUOMShortcut(CurrencyPair), ref ErrorMsg))
+                if (!Amount.IsValid(ref AmountText, ShouldAppendAutomaticUOMShortcut(CurrencyPair), out ErrorMsg))
                 {
                     IsTierdPricesGridInErrorState = false;
-                    ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(IsMetal == true ? "ID_INVALID_INT_AMOUNT_ERR1" : "ID_INVALID_INT_AMOUNT_ERR");
+                    ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(IsMetal == true ? "ID_INVALID_INT_AMOUNT_ERR1" : "ID_INVALID_INT_AMOUNT_ERR");
                 }
                 else
                 {
@@ -555,7 +554,7 @@ namespace PrineLia.UI
                                 if (am.AbsoluteDecimalAmount == item.Size)
                                 {
                                     IsTierdPricesGridInErrorState = false;
-                                    ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_LIMIT_DUPLICATE");
+                                    ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_LIMIT_DUPLICATE");
                                     break;
                                 }
                             }
@@ -578,7 +577,7 @@ namespace PrineLia.UI
             if (String.IsNullOrEmpty(SpreadText))
             {
                 IsTierdPricesGridInErrorState = false;
-                ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD_EMPTY");
+                ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD_EMPTY");
             }
             else
             {
@@ -590,7 +589,7 @@ namespace PrineLia.UI
                     if (NewSpread < 0M || NewSpread > 999M)
                     {
                         IsTierdPricesGridInErrorState = false;
-                        ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD_RANGE");
+                        ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD_RANGE");
                     }
                     else
                     {
@@ -646,14 +645,14 @@ namespace PrineLia.UI
                             }
 
                             if (!IsTierdPricesGridInErrorState)
-                                ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD_ORDER");
+                                ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD_ORDER");
                         }
                     }
 
                 }
                 else
                 {
-                    ErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD");
+                    ErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_SPREAD");
                 }
             }
 
@@ -1017,7 +1016,7 @@ namespace PrineLia.UI
                     try
                     {
                         // If parsing throws, the item keeps its previous size.
-                        if (!string.IsNullOrWhiteSpace(AmountText) && Amount.IsValid(ref AmountText, ShouldAppendAutomaticUOMShortcut(textBlockSelectedCcyPair.Text), ref ErrorMsg))
+                        if (!string.IsNullOrWhiteSpace(AmountText) && Amount.IsValid(ref AmountText, ShouldAppendAutomaticUOMShortcut(textBlockSelectedCcyPair.Text), out ErrorMsg))
                         {
                             var mktMakerTieredConfig = e.Cell.ParentRow.Item as MktMakerViewTieredConfigData;
                             mktMakerTieredConfig.SetDisplaySize(Converter.ConvertToUpper(AmountText));

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 
-using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
@@ -36,7 +35,7 @@ namespace PrineLia.UI
         /// </summary>
         public void InitializePostLogin()
         {
-            userOptions = GlobalData.AppData.OptionsObj as Options;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             notificationOptionsHelper = new NotificationOptionsHelper(userOptions);
 
             // Clear first so that a repeated call does not duplicate trigger names.
@@ -51,16 +50,16 @@ namespace PrineLia.UI
             }
 
             // Enable Alert For Organization option only for Chief dealers
-            tradesPanel.IsEnabled = GlobalData.AppData.IsChiefDealerUser;
+            tradesPanel.IsEnabled = BrameVan.Portable.GlobalData.AppData.IsChiefDealerUser;
 
             //Enable alertForOrganization option for Non-CD in broker Organizations 
-            if (GlobalData.AppData.UserPermissionsObj.HideBlotterOrganizationView && GlobalData.AppData.IsBrokerOrganization)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideBlotterOrganizationView && BrameVan.Portable.GlobalData.AppData.IsBrokerOrganization)
             {
                 tradesPanel.IsEnabled = false;
             }
 
             // Show Customer trades option for Broker Organization users only
-            if (GlobalData.AppData.IsBrokerOrganization)
+            if (BrameVan.Portable.GlobalData.AppData.IsBrokerOrganization)
             {
                 cbCustomerTrades.Visibility = Visibility.Visible;
             }
@@ -351,12 +350,12 @@ namespace PrineLia.UI
                 }
 
                 // Enable Alert For Organization option only for Chief dealers in Organizations
-                if (selectedNotificationAlert.DealEvent == TradeAlertEvents.TradeOrder.ToString())
+                if (selectedNotificationAlert.DealEvent == TradeAlertEvents.TradeIsVerified.ToString())
                 {
-                    tradesPanel.IsEnabled = GlobalData.AppData.IsChiefDealerUser;
+                    tradesPanel.IsEnabled = BrameVan.Portable.GlobalData.AppData.IsChiefDealerUser;
                     // Same precedence as in InitializePostLogin: the broker rule overrides the
                     // chief dealer rule.
-                    if (GlobalData.AppData.UserPermissionsObj.HideBlotterOrganizationView && GlobalData.AppData.IsBrokerOrganization)
+                    if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideBlotterOrganizationView && BrameVan.Portable.GlobalData.AppData.IsBrokerOrganization)
                     {
                         tradesPanel.IsEnabled = false;
                     }
@@ -424,7 +423,7 @@ namespace PrineLia.UI
             // already full paths.
             if (userOptions.ICCOptionsObj.NotificationOptionsObj.DefaultSoundFiles.Contains(sSelecedSound))
             {
-                sSelecedSound = GlobalData.AppData.SystemDirectory + sSelecedSound;
+                sSelecedSound = BrameVan.Portable.GlobalData.AppData.SystemDirectory + sSelecedSound;
             }
 
             // Checking first shows a user-facing error instead of letting Uri or the player fail
@@ -551,7 +550,7 @@ namespace PrineLia.UI
         {
             // Reloads the panel from the global options. The reload discards edits only because
             // PopulateOptions reinitializes the helper.
-            Options userOptions = GlobalData.AppData.OptionsObj as Options;
+            Options userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             PopulateOptions(userOptions);
         }
 

@@ -1,4 +1,4 @@
-using BrameVan.Portable.Globals;
+using BrameVan.Portable.GlobalData;
 
 namespace PrineLia.UI
 {

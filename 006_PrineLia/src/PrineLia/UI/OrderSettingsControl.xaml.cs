@@ -44,14 +44,14 @@ namespace PrineLia.UI
 
         public void InitializePostLogin(CcyPairOptionsHelper CcyPairOptionsHelperObj)
         {
-            this.userOptions = GlobalData.AppData.OptionsObj as Options;
+            this.userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             HandleUserPermissions();
             this.midOrderOrderExpiryTypes = OrderExpiryTypesDisplayNameMap.GetDisplayNames();
             this.ocxRiskNetOrderExpiryTypes = OrderExpiryTypesDisplayNameMap.GetDisplayNames();
             // The RiskNet list is a separate list from the mid-order list, so removing GFX here
             // leaves the plain mid-order choices untouched; LoadMidOrderTIFCombo switches between
             // the two when the RiskNet button is toggled.
-            this.ocxRiskNetOrderExpiryTypes.Remove(OrderExpiryTypesDisplayNameMap.GetDisplayValue(OrderExpiryTypes.GFX));
+            this.ocxRiskNetOrderExpiryTypes.Remove(OrderExpiryTypesDisplayNameMap.GetDisplayValue(OrderExpiryTypes.GTF));
 
             OptionsHelper.LoadDropDownList(comboMidOrderTIF, this.midOrderOrderExpiryTypes);
             List<string> qodisplayNames = OrderExpiryTypesDisplayNameMap.GetDisplayNames();
@@ -79,7 +79,7 @@ namespace PrineLia.UI
             // The mid-order and quick-order sections are read only for OCX users, because
             // HandleUserPermissions collapses those rows for everyone else. The trigger and
             // order-status fields below are read in every mode.
-            if (GlobalData.AppData.UserPermissionsObj.OCXTradingMode == GlobalData.OCXTradingModes.OCX)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
             {
                 // Clears any cancel flag left over, so the cell and focus validators act normally
                 // again once the panel has been refilled.
@@ -97,12 +97,12 @@ namespace PrineLia.UI
                 {
                     radioBtnPeg.IsChecked = true;
                 }
-                else if (orderType == OrderTypes.OCXRiskNet)
+                else if (orderType == OrderTypes.NonFixingRiskNet)
                 {
                     radioBtnOCXRiskNet.IsChecked = true;
                 }
 
-                if (midOrderOptionsObj.ActionAtOrderExpiry == ActionsAtOrderExpiry.CancelOrder)
+                if (midOrderOptionsObj.ActionAtOrderExpiry == ActionsAtOrderExpiry.CancelBalance)
                     radioBtnCancel.IsChecked = true;
                 else
                     radioBtnFill.IsChecked = true;
@@ -143,7 +143,7 @@ namespace PrineLia.UI
 
         public void HandleNumberFormatChange()
         {
-            if (!(GlobalData.AppData.UserPermissionsObj.OCXTradingMode == GlobalData.OCXTradingModes.OCX))
+            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading))
                 return;
 
             // Rows already in the grid hold PipTick text formatted with the old separator. They
@@ -177,7 +177,7 @@ namespace PrineLia.UI
             if (!ValidateAllControls())
                 return false;
 
-            if (GlobalData.AppData.UserPermissionsObj.OCXTradingMode == GlobalData.OCXTradingModes.OCX)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
             {
                 //Mid order
                 if (radioBtnLimit.IsChecked == true)
@@ -185,11 +185,11 @@ namespace PrineLia.UI
                 else if (radioBtnPeg.IsChecked == true)
                     userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType = OrderTypes.PegOrder;
                 else if (radioBtnOCXRiskNet.IsChecked == true)
-                    userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType = OrderTypes.OCXRiskNet;
+                    userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType = OrderTypes.NonFixingRiskNet;
 
                 // Fill is written only when its button is checked; any other state, including both
                 // buttons unchecked, saves CancelOrder.
-                userOptions.FXIOptionsObj.MidOrderOptionsObj.ActionAtOrderExpiry = radioBtnFill.IsChecked.Value ? ActionsAtOrderExpiry.FillAtMarketOrder : ActionsAtOrderExpiry.CancelOrder;
+                userOptions.FXIOptionsObj.MidOrderOptionsObj.ActionAtOrderExpiry = radioBtnFill.IsChecked.Value ? ActionsAtOrderExpiry.FillBalanceAtMarket : ActionsAtOrderExpiry.CancelBalance;
                 userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderExpiryType = OrderExpiryTypesDisplayNameMap.GetValueFromDisplayName(comboMidOrderTIF.Text);
 
                 // The duration is saved only for GTD. Any other expiry type keeps whatever
@@ -241,7 +241,7 @@ namespace PrineLia.UI
         {
             // The mid-order and quick-order checks run only in OCX mode, matching the sections
             // that are shown. The auto-clear check always runs.
-            if (GlobalData.AppData.UserPermissionsObj.OCXTradingMode == GlobalData.OCXTradingModes.OCX)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
             {
                 if (!this.ValidateMidTIF())
                 {
@@ -520,7 +520,7 @@ namespace PrineLia.UI
         {
             // Cancel reloads the saved options, which discards every edit not yet applied, and
             // then removes any error marks.
-            Options userOptions = GlobalData.AppData.OptionsObj as Options;
+            Options userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             PopulateOptions(userOptions);
             ClearErrors();
         }
@@ -607,7 +607,7 @@ namespace PrineLia.UI
             // Users outside OCX mode get the mid-order and quick-order rows collapsed to zero
             // height. The validation and save code check the same mode, so those hidden fields are
             // neither checked nor saved.
-            if (!(GlobalData.AppData.UserPermissionsObj.OCXTradingMode == GlobalData.OCXTradingModes.OCX))
+            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading))
             {
                 rowMidOrder.Height = new GridLength(0);
                 rowQuickOrder.Height = new GridLength(0);
@@ -618,7 +618,7 @@ namespace PrineLia.UI
 
             // This assumes the reference data is already loaded. It is read after login from
             // InitializePostLogin.
-            FXIRefData fxiRefDataObj = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            FXIRefData fxiRefDataObj = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
 
             /* Default mid order (group) should be disabled if both CLOB and riskNet is disabled for OCX. */
             if (!fxiRefDataObj.RiskNetRefData.ClobEnabled && !fxiRefDataObj.RiskNetRefData.RiskNetEnabled)
@@ -638,7 +638,7 @@ namespace PrineLia.UI
 
             // The stop-trigger row is hidden when order entry is hidden or stop orders are not
             // allowed. Its values are still saved by ApplyChanges.
-            if (GlobalData.AppData.UserPermissionsObj.HideOrderEntry || !GlobalData.AppData.UserPermissionsObj.AllowStopOrders)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideOrderEntry || !BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowStopOrders)
             {
                 rowStopTrigger.Height = new GridLength(0);
             }

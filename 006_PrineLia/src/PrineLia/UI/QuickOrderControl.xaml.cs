@@ -9,9 +9,8 @@ using System.Windows.Media;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.MathUtils;
@@ -26,16 +25,16 @@ namespace PrineLia.UI
         private const int PIPS_COUNT = 10;
         private QuickOrderRequestEventHandler m_QuickOrderRequested;
         private bool disableTrading;
-        private Portable.GridAPI.BidOffer side;
+        private BrameVan.Portable.GridAPI.BidOffer side;
         private List<QODropDownItem> dataSource;
         private int incrementStartIndex;
         private decimal marketRate;
         private bool rateAvailable = true;
         private String ccyPair = String.Empty;
         private int INCREMENT_MODE_PRECISION = 1;
-        private Common.RefData.Options userOptions = null;
+        private BrameVan.Common.RefData.Options userOptions = null;
         private FXRateBasis fxRateBasis = null;
-        private Common.RefData.FXIRefData fxiRefData = null;
+        private BrameVan.Common.RefData.FXIRefData fxiRefData = null;
       
         #endregion
         
@@ -60,8 +59,8 @@ namespace PrineLia.UI
         /// </summary>
         public void InitializePostLogin()
         {
-            userOptions = Portable.GlobalData.AppData.OptionsObj as Common.RefData.Options;
-            fxiRefData = Portable.GlobalData.AppData.FXIRefDataObj as  Common.RefData.FXIRefData;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as BrameVan.Common.RefData.Options;
+            fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as  BrameVan.Common.RefData.FXIRefData;
         }
 
         
@@ -95,7 +94,7 @@ namespace PrineLia.UI
                 return quickOrderPipTick;
             }
 
-            Common.RefData.FXICcyPairOptions ccyPairOptions = userOptions.FXIOptionsObj.GetFXICcyPairOptions(ccyPair);
+            BrameVan.Common.RefData.FXICcyPairOptions ccyPairOptions = userOptions.FXIOptionsObj.GetFXICcyPairOptions(ccyPair);
 
             quickOrderPipTick = (decimal)ccyPairOptions.PricePanelOptionsObj.QuickOrderPipTick;
 
@@ -104,7 +103,7 @@ namespace PrineLia.UI
             {
                 // In absolute mode the configured tick is turned into a price step for this pair,
                 // so it can be added directly to marketRate.
-                quickOrderPipTick = Utils.GetAbsolutePips(quickOrderPipTick, ccyPair);
+                quickOrderPipTick = BrameVan.Portable.Finance.Utils.GetAbsolutePips(quickOrderPipTick, ccyPair);
             }
 
             return quickOrderPipTick;
@@ -137,7 +136,7 @@ namespace PrineLia.UI
                     // so the row at index 5 equals the market rate and is highlighted.
                     decimal spread = iteration * quickOrderPipTick;
                     dataSource[i].Value = marketRate + spread;
-                    RateComponents rateComponents = Utils.GetFormattedSpotRateComponents(dataSource[i].Value, fxRateBasis, true);
+                    RateComponents rateComponents = BrameVan.Portable.Finance.Utils.GetFormattedSpotRateComponents(dataSource[i].Value, fxRateBasis, true);
 
                     dataSource[i].DisplayText = rateComponents.Pips;
                     dataSource[i].FractionalPips = rateComponents.FractionalPips;
@@ -152,7 +151,7 @@ namespace PrineLia.UI
 
                 // Bid rows count down and Offer rows count up. Either way the list runs from the
                 // highest price at the top to the lowest at the bottom.
-                if (side == Portable.GridAPI.BidOffer.Bid)
+                if (side == BrameVan.Portable.GridAPI.BidOffer.Bid)
                 {
                     iteration--;
                 }
@@ -166,22 +165,22 @@ namespace PrineLia.UI
         private void SetButtonText()
         {
             string displayLabel = string.Empty;
-            if (side == Portable.GridAPI.BidOffer.Bid)
+            if (side == BrameVan.Portable.GridAPI.BidOffer.Bid)
             {
                 // The Bid side is labelled SELL and the Offer side BUY when buy/sell labels are
                 // turned on.
-                displayLabel = Portable.GlobalData.AppData.UserPermissionsObj.DisplayBuySellLabelsInPriceControls == true ?
+                displayLabel = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.DisplayBuySellLabelsInPriceControls == true ?
 
                      "SELL_TEXT_UPPER_CASE" : "BID_TEXT_PROPER_CASE";
             }
             else
             {
-                displayLabel = Portable.GlobalData.AppData.UserPermissionsObj.DisplayBuySellLabelsInPriceControls == true ?
+                displayLabel = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.DisplayBuySellLabelsInPriceControls == true ?
 
                     "BUY_TEXT_UPPER_CASE" : "OFFER_TEXT_PROPER_CASE";
             }
 
-            this.buttonPipIncrement.Content = Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(displayLabel);
+            this.buttonPipIncrement.Content = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(displayLabel);
         }
 
 
@@ -252,7 +251,7 @@ namespace PrineLia.UI
                     {
                         // In incremental mode the row holds an offset, so it is converted to a
                         // spread and added to the current market rate at the moment of sending.
-                        value = marketRate + (decimal)(double)Utils.GetSpreadFromPoints(fxRateBasis, (double)(double)value);
+                        value = marketRate + (decimal)(double)BrameVan.Portable.Finance.Utils.GetSpreadFromPoints(fxRateBasis, (double)(double)value);
                     }
                     //trim extra precisions.
                     value = MathUtil.TrimPrecision(value, fxRateBasis.SpotPrecision);
@@ -306,7 +305,7 @@ namespace PrineLia.UI
             }
         }
 
-        public Portable.GridAPI.BidOffer Side
+        public BrameVan.Portable.GridAPI.BidOffer Side
         {
             get
             {
@@ -428,7 +427,7 @@ namespace PrineLia.UI
 
         private void OnDecrementButtonClick(object sender, RoutedEventArgs e)
         {
-            if (side == Portable.GridAPI.BidOffer.Bid)
+            if (side == BrameVan.Portable.GridAPI.BidOffer.Bid)
             {
                 // Each button press moves the window by one full page of PIPS_COUNT ticks. The
                 // sign flips by side because Bid rows count down while Offer rows count up.
@@ -448,7 +447,7 @@ namespace PrineLia.UI
 
         private void OnIncrementButtonClick(object sender, RoutedEventArgs e)
         {
-            if (side == Portable.GridAPI.BidOffer.Bid)
+            if (side == BrameVan.Portable.GridAPI.BidOffer.Bid)
             {
                 incrementStartIndex += PIPS_COUNT;
             }
@@ -464,7 +463,7 @@ namespace PrineLia.UI
 
         private void OnPipIncrementDropDownOpening(object sender, RoutedEventArgs e)
         {
-            if (side == Portable.GridAPI.BidOffer.Bid)
+            if (side == BrameVan.Portable.GridAPI.BidOffer.Bid)
             {
                 // A start of +5 for Bid and -5 for Offer places the market rate at index 5 of the
                 // ten rows on every open, with five rows above it and four below.
@@ -537,10 +536,10 @@ namespace PrineLia.UI
     #region QuickOrderRequestEventArgs class
     public class QuickOrderRequestEventArgs
     {
-        private Portable.GridAPI.BidOffer bidOffer;
+        private BrameVan.Portable.GridAPI.BidOffer bidOffer;
         private decimal userAcceptedPrice;
         
-        public QuickOrderRequestEventArgs(Decimal AcceptedPrice, Portable.GridAPI.BidOffer Side)
+        public QuickOrderRequestEventArgs(Decimal AcceptedPrice, BrameVan.Portable.GridAPI.BidOffer Side)
         {
             this.userAcceptedPrice = AcceptedPrice;
             this.bidOffer = Side;
@@ -556,7 +555,7 @@ namespace PrineLia.UI
 
         public decimal MarketRate { get; set; }
 
-        public Portable.GridAPI.BidOffer OrderSide
+        public BrameVan.Portable.GridAPI.BidOffer OrderSide
         {
             get
             {

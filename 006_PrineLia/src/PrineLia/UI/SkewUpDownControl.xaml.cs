@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using BrameVan.Portable.Globals;
+using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 
 namespace PrineLia.UI
@@ -289,8 +289,8 @@ namespace PrineLia.UI
                 // An empty box counts as 0, so a click on a cleared box steps from zero.
                 string skewString = string.IsNullOrEmpty(this.textBoxSkew.Text) ? "0" : this.textBoxSkew.Text;
                 decimal currentSkewValue = 0m;
-                bool converted = Portable.Utils.Converter.ConvertToDecimal(skewString,
-                                FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, ref currentSkewValue);
+                bool converted = BrameVan.Portable.Utils.Converter.ConvertToDecimal(skewString,
+                                FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, out currentSkewValue);
 
                 // Unparsable text makes the click do nothing instead of resetting the value.
                 if (!converted)
@@ -309,8 +309,8 @@ namespace PrineLia.UI
             {
                 string skewString = string.IsNullOrEmpty(this.textBoxSkew.Text) ? "0" : this.textBoxSkew.Text;
                 decimal currentSkew = 0m;
-                bool converted = Portable.Utils.Converter.ConvertToDecimal(skewString,
-                                FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, ref currentSkew);
+                bool converted = BrameVan.Portable.Utils.Converter.ConvertToDecimal(skewString,
+                                FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, out currentSkew);
 
                 if (!converted)
                     return;
@@ -337,8 +337,8 @@ namespace PrineLia.UI
                     return;
 
                 decimal currentSkew = 0m;
-                bool converted = Portable.Utils.Converter.ConvertToDecimal(textBoxSkew.Text,
-                    FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, ref currentSkew);
+                bool converted = BrameVan.Portable.Utils.Converter.ConvertToDecimal(textBoxSkew.Text,
+                    FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, out currentSkew);
 
                 if (!converted)
                     return;
@@ -371,8 +371,8 @@ namespace PrineLia.UI
             else
             {
                 decimal currentSkewValue = 0m;
-                success = Portable.Utils.Converter.ConvertToDecimal(skewString,
-                    FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, ref currentSkewValue);
+                success = BrameVan.Portable.Utils.Converter.ConvertToDecimal(skewString,
+                    FormatterBase.Instance.NumberStyle, FormatterBase.Instance.NumberFormatInfoObj, out currentSkewValue);
             }
 
             //set last valid

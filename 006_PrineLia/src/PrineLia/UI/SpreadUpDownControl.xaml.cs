@@ -1,4 +1,5 @@
 using System;
+using BrameVan;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

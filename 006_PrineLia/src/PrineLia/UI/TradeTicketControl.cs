@@ -136,12 +136,12 @@ namespace PrineLia.UI
 
             switch ( tradeType )
             {
-              case Portable.GridAPI.TradeTypes.NDF:
+              case BrameVan.Portable.GridAPI.TradeTypes.NDF:
                   ht += 26;
                 break;
 
-              case Portable.GridAPI.TradeTypes.Swap:
-              case Portable.GridAPI.TradeTypes.NDS:
+              case BrameVan.Portable.GridAPI.TradeTypes.Swap:
+              case BrameVan.Portable.GridAPI.TradeTypes.NDSwap:
                   ht += 182;
                 break;
             }
@@ -429,7 +429,7 @@ namespace PrineLia.UI
             string generatedDateStr = string.Empty;
             // The generated stamp follows the application time zone option. For example, it reads
             // "Mon, 3 Jun 2024 14:05:09 (UTC)" or the same time with "(Local)".
-            if (optionsObj.FXIOptionsObj.ApplicationTimeZone == Portable.GlobalData.ApplicationTimeZones.UTC)
+            if (optionsObj.FXIOptionsObj.ApplicationTimeZone == BrameVan.Portable.GlobalData.ApplicationTimeZones.UTC)
             {
                 var currentTimeInUtc = CommonUtils.GetCurrentDateTimeInUtc();
                 generatedDateStr = currentTimeInUtc.ToString(GENERATED_TIME_FORMAT) + " (UTC)";
@@ -527,7 +527,7 @@ namespace PrineLia.UI
                         break;
 
                     case TradeTypes.Swap:
-                    case TradeTypes.NDS:
+                    case TradeTypes.NDSwap:
                         rowContent.Height = new GridLength(468);
                         break;
                 }

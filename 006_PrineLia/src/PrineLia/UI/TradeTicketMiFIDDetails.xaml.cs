@@ -2,11 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using BrameVan.Portable.GridAPI;
-using TradeTicket = BrameVan.Common.GridAPI.Client.TradeTicket;
 using Telerik.Windows.Controls;
-using BrameVan.Portable.Globals;
+using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.GridAPI.Client;
 
 namespace PrineLia.UI
 {

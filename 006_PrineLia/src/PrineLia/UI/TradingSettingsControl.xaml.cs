@@ -1,6 +1,6 @@
 namespace PrineLia.UI
 {
-    using BrameVan.Common.Utils.ValidationUtils;
+    using static BrameVan.Common.Utils.ValidationUtils;
     using BrameVan.Portable.Finance;
     using BrameVan.Portable.GlobalData;
     using BrameVan.Portable.GridAPI;
@@ -90,11 +90,11 @@ namespace PrineLia.UI
         /// <param name="CcyPairOptionsHelperObj"></param>
         public void InitializePostLogin(CcyPairOptionsHelper CcyPairOptionsHelperObj)
         {
-            userOptions = GlobalData.AppData.OptionsObj as Login_Options;
-            fxiRefData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Login_Options;
+            fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
 
             this.comboBoxCcyPairs.Items.Clear();
-            if (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.FXIESPPro)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.FXIESPPro)
             {
                 this.textBlockLadderSizes.Text = MessageDisplayUtils.Instance.GetDisplayText("ID_SETTINGS_LADDER_SIZES_LABEL");
             }
@@ -140,7 +140,7 @@ namespace PrineLia.UI
 
             List<string> ccypairs = userOptions.FXIOptionsObj.GetCcyPairList();
             OptionsHelper.LoadDropDownList(this.comboBoxCcyPairs, ccypairs);
-            string selectedCcyPair = GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.FXIESPPro ? this.userOptions.ICCOptionsObj.MarketMakerOptionsObj.SelectedCcyPair : this.userOptions.FXIOptionsObj.SelectedCcyPair;
+            string selectedCcyPair = BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.FXIESPPro ? this.userOptions.ICCOptionsObj.MarketMakerOptionsObj.SelectedCcyPair : this.userOptions.FXIOptionsObj.SelectedCcyPair;
             // Falls back to the first pair when nothing was saved or the saved pair is no longer
             // listed; an empty pair list makes ccypairs[0] throw.
             if (string.IsNullOrEmpty(selectedCcyPair) || !this.comboBoxCcyPairs.Items.Contains(selectedCcyPair))
@@ -446,7 +446,7 @@ namespace PrineLia.UI
             this.PopulateCcyPairOptions(this.comboBoxCcyPairs.Text);
             this.prevSelectedCcyPair = this.comboBoxCcyPairs.Text;
             // Metal pairs hide copy-to-all and disable the term-currency market range option.
-            var isMetal = GlobalData.MetalsRepository.IsMetalPair(comboBoxCcyPairs.Text);
+            var isMetal = BrameVan.Portable.GlobalData.MetalsRepository.IsMetalPair(comboBoxCcyPairs.Text);
             this.buttonCopyToAllCcyPairs.Visibility = isMetal ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
             this.checkBoxAdjustMarketRange.IsEnabled = !isMetal;            
         }
@@ -458,7 +458,7 @@ namespace PrineLia.UI
         {
             e = new FXIComboBoxValidateEventArgs();
             string WarningMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_ESP_CCY_PAIR_NOT_VALID");
-            string Title = GlobalData.ApplicationInfo.ApplicatiionTitle;
+            string Title = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
             FXIAlertWindow alertWindow = new FXIAlertWindow(Title, WarningMessage, AlertImages.Error);
             alertWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
             e.Cancel = true;
@@ -677,10 +677,10 @@ namespace PrineLia.UI
             {
                 string sizeValue = e.NewData as string;
                 string errorMsg = string.Empty;
-                if (Amount.IsValid(ref sizeValue, this.ShouldAppendAutomaticUOMShortcut(this.comboBoxCcyPairs.Text), ref errorMsg))
+                if (Amount.IsValid(ref sizeValue, this.ShouldAppendAutomaticUOMShortcut(this.comboBoxCcyPairs.Text), out errorMsg))
                 {
                     FXIExecutionRange executionRangeObj = e.Cell.ParentRow.Item as FXIExecutionRange;
-                    executionRangeObj.DealtSize = Portable.Utils.Converter.ConvertToUpper(sizeValue);
+                    executionRangeObj.DealtSize = BrameVan.Portable.Utils.Converter.ConvertToUpper(sizeValue);
                     executionRangeObj.DealtAbsoluteSize = new Amount(sizeValue).AbsoluteDecimalAmount;
                 }
             }
@@ -717,7 +717,7 @@ namespace PrineLia.UI
             // The helper is reset first so PopulateOptions reloads stored values, not unsaved
             // edits.
             this.ccyPairOptionsHelperObj.Initialize();
-            Login_Options fxOptions = GlobalData.AppData.OptionsObj as Login_Options;
+            Login_Options fxOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Login_Options;
             this.PopulateOptions(fxOptions);
         }
         /// <summary>
@@ -727,7 +727,7 @@ namespace PrineLia.UI
         {
             // ESP Pro has no trade sizes, default order or show size; their rows are collapsed to
             // zero height.
-            if (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.FXIESPPro)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.FXIESPPro)
             {
                 this.rowDefaultDisplaySize.Height = new GridLength(0);
                 this.rowTradeSizes.Height = new GridLength(0);
@@ -743,7 +743,7 @@ namespace PrineLia.UI
             {
                 // Hiding order entry removes default order and show size, whose rows are shown
                 // here only when order entry is allowed.
-                if (GlobalData.AppData.UserPermissionsObj.HideOrderEntry)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideOrderEntry)
                 {
                     //hide price ladder settings
                     this.rowDefaultOrderSize.Height = new GridLength(0);
@@ -947,7 +947,7 @@ namespace PrineLia.UI
                     if (size != null && size != String.Empty)
                     {
                         individualEntry = size;
-                        if (!Amount.IsValid(ref individualEntry, this.ShouldAppendAutomaticUOMShortcut(CurrencyPair), ref ErrorMessage))
+                        if (!Amount.IsValid(ref individualEntry, this.ShouldAppendAutomaticUOMShortcut(CurrencyPair), out ErrorMessage))
                         {
                             return false;
                         }
@@ -970,7 +970,7 @@ namespace PrineLia.UI
                         }
                     }
                 }
-                if (!String.IsNullOrEmpty(newTradeSize) && newTradeSize.EndsWith(";", true))
+                if (!String.IsNullOrEmpty(newTradeSize) && newTradeSize.EndsWith(";", true, null))
                 {
                     newTradeSize = newTradeSize.Remove(newTradeSize.Length - 1, 1);
                 }
@@ -1067,7 +1067,7 @@ namespace PrineLia.UI
                 }
                 else
                 {
-                    if (!Amount.IsValid(ref maxNotionalAmount, this.ShouldAppendAutomaticUOMShortcut(CcyPair), ref ErrorMsg))
+                    if (!Amount.IsValid(ref maxNotionalAmount, this.ShouldAppendAutomaticUOMShortcut(CcyPair), out ErrorMsg))
                     {
                         this.bIsCcyPairSetUpError = true;
                         message = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_AMOUNT_ERR");
@@ -1106,7 +1106,7 @@ namespace PrineLia.UI
                 }
                 else
                 {
-                    if (!Amount.IsValid(ref amount, this.ShouldAppendAutomaticUOMShortcut(CcyPair), ref ErrorMsg))
+                    if (!Amount.IsValid(ref amount, this.ShouldAppendAutomaticUOMShortcut(CcyPair), out ErrorMsg))
                     {
                         this.bIsCcyPairSetUpError = true;
                         message = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_AMOUNT_ERR");
@@ -1145,7 +1145,7 @@ namespace PrineLia.UI
                     }
                     else
                     {
-                        if (!Amount.IsValid(ref maxShowSize, this.ShouldAppendAutomaticUOMShortcut(CcyPair), ref ErrorMsg))
+                        if (!Amount.IsValid(ref maxShowSize, this.ShouldAppendAutomaticUOMShortcut(CcyPair), out ErrorMsg))
                         {
                             this.bIsCcyPairSetUpError = true;
                             message = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_AMOUNT_ERR");
@@ -1191,11 +1191,11 @@ namespace PrineLia.UI
             if (String.IsNullOrEmpty(RangeText))
             {
                 valid = false;
-                if (ColumnName.StartsWith("columnFillAtMarketRange", true))
+                if (ColumnName.StartsWith("columnFillAtMarketRange", true, null))
                 {
                     ErrorMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_FILL_AT_MARKET_RANGE_FIELD");
                 }
-                else if (ColumnName.StartsWith("columnMarketRange", true))
+                else if (ColumnName.StartsWith("columnMarketRange", true, null))
                 {
                     ErrorMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_MARKET_RANGE_FIELD");
                 }
@@ -1206,7 +1206,7 @@ namespace PrineLia.UI
                 valid = double.TryParse(RangeText, System.Globalization.NumberStyles.Any, FormatterBase.Instance.NumberFormatInfoObj, out newRange);
                 if (valid)
                 {
-                    if (ColumnName.StartsWith("columnMarketRange", true))
+                    if (ColumnName.StartsWith("columnMarketRange", true, null))
                     {
                         if (newRange < 0 || newRange > 999)
                         {
@@ -1215,7 +1215,7 @@ namespace PrineLia.UI
                             return valid;
                         }
                     }
-                    if (ColumnName.StartsWith("columnFillAtMarketRange", true))
+                    if (ColumnName.StartsWith("columnFillAtMarketRange", true, null))
                     {
                         if (newRange <= 0 || newRange > 999)
                         {
@@ -1228,11 +1228,11 @@ namespace PrineLia.UI
                 }
                 else
                 {
-                    if (ColumnName.StartsWith("columnFillAtMarketRange", true))
+                    if (ColumnName.StartsWith("columnFillAtMarketRange", true, null))
                     {
                         ErrorMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_FILL_AT_MARKET_RANGE_FIELD");
                     }
-                    else if (ColumnName.StartsWith("columnMarketRange", true))
+                    else if (ColumnName.StartsWith("columnMarketRange", true, null))
                     {
                         ErrorMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_MARKET_RANGE_FIELD");
                     }
@@ -1244,7 +1244,7 @@ namespace PrineLia.UI
         {
             bool Valid = true;
             ErrorMsg = string.Empty;
-            bool bIsMetalCurrencyPair = GlobalData.AppData.IsMetalCurrencyPair(CcyPair);
+            bool bIsMetalCurrencyPair = BrameVan.Portable.GlobalData.AppData.IsMetalCurrencyPair(CcyPair);
             // Dealt sizes must be whole, so any decimal separator is refused before amount
             // validation.
             if (String.IsNullOrEmpty(AmountText) || AmountText.Contains(FormatterBase.Instance.NumberFormatInfoObj.NumberDecimalSeparator))
@@ -1252,7 +1252,7 @@ namespace PrineLia.UI
                 Valid = false;
                 ErrorMsg = MessageDisplayUtils.Instance.GetDisplayText(bIsMetalCurrencyPair ? "ID_INVALID_INT_AMOUNT_ERR1" : "ID_INVALID_INT_AMOUNT_ERR");                                
             }
-            if (Valid && !Amount.IsValid(ref AmountText, this.ShouldAppendAutomaticUOMShortcut(CcyPair), ref ErrorMsg))
+            if (Valid && !Amount.IsValid(ref AmountText, this.ShouldAppendAutomaticUOMShortcut(CcyPair), out ErrorMsg))
             {
                 Valid = false;
                 ErrorMsg = MessageDisplayUtils.Instance.GetDisplayText(bIsMetalCurrencyPair ? "ID_INVALID_INT_AMOUNT_ERR1" : "ID_INVALID_INT_AMOUNT_ERR");                                
@@ -1286,7 +1286,7 @@ namespace PrineLia.UI
         {
             bool Valid = true;
             ErrorMsg = String.Empty;
-            Valid = Amount.IsValid(ref AmountString, this.ShouldAppendAutomaticUOMShortcut(this.comboBoxCcyPairs.Text), ref ErrorMsg);
+            Valid = Amount.IsValid(ref AmountString, this.ShouldAppendAutomaticUOMShortcut(this.comboBoxCcyPairs.Text), out ErrorMsg);
             // ErrorMsg from Amount.IsValid is a message key translated here.
             ErrorMsg = MessageDisplayUtils.Instance.GetDisplayText(ErrorMsg); 
             if (Valid)
@@ -1338,7 +1338,7 @@ namespace PrineLia.UI
         /// <returns></returns>
         private bool ShouldAppendAutomaticUOMShortcut(string pCcyPair)
         {
-            bool IsMetal = GlobalData.AppData.IsMetalCurrencyPair(pCcyPair);
+            bool IsMetal = BrameVan.Portable.GlobalData.AppData.IsMetalCurrencyPair(pCcyPair);
             return !IsMetal;
         }
 

@@ -5,9 +5,9 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Charting;
 using Telerik.Windows.Controls.Input;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
-using BrameVan.Common.DataStore;
+using BrameVan.Common.Data;
 
 namespace PrineLia.UI
 {

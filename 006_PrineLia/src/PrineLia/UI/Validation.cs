@@ -30,12 +30,12 @@ namespace PrineLia.UI
         /// group separator while separators are turned off, fails with ID_PRICE_TAKING_VALIDATION
         /// before Amount.IsValid is reached.
         /// </summary>
-        public static bool ValidateAmount(ref string AmountText, bool ShowError, string CcyPair, out string ErrorCode, EventHandler<WindowClosedEventArgs> Callback)
+        public static bool ValidateAmount(ref string AmountText, bool ShowError, string CcyPair, out string ErrorCode, EventHandler<WindowClosedEventArgs> Callback = null)
         {
             bool IsValid = true;
             string ErrorMessage = string.Empty;
             ErrorCode = string.Empty;
-            Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             bool AppendShortcut = ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(UserOptions, CcyPair);
             bool UseThousandSeparator = FormatterBase.Instance.UseThousandSeparator;
             if (string.IsNullOrWhiteSpace(AmountText))
@@ -52,7 +52,7 @@ namespace PrineLia.UI
 
             if (IsValid)
             {
-                IsValid = Amount.IsValid(ref AmountText, AppendShortcut, ref ErrorCode);
+                IsValid = Amount.IsValid(ref AmountText, AppendShortcut, out ErrorCode);
             }
 
             if (!IsValid)
@@ -61,7 +61,7 @@ namespace PrineLia.UI
                 if (ShowError && !string.IsNullOrEmpty(ErrorCode))
                 {
                     string innerMessage = MessageDisplayUtils.Instance.GetDisplayText(ErrorCode);
-                    string appTitle = GlobalData.ApplicationInfo.ApplicatiionTitle;
+                    string appTitle = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
                     FXIAlertWindow fxAlertWindow = new FXIAlertWindow(appTitle, innerMessage, AlertImages.Error);
                     fxAlertWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
                 }
@@ -88,7 +88,7 @@ namespace PrineLia.UI
                 // validation.
                 Amount amt = new Amount(OrderAmount, false);
                 decimal OrdrAmt = amt.AbsoluteDecimalAmount;
-                Options options = (GlobalData.AppData.OptionsObj as Options);
+                Options options = (BrameVan.Portable.GlobalData.AppData.OptionsObj as Options);
                 if (options != null)
                 {
                     FXICcyPairOptions FXIPairoptions = options.FXIOptionsObj.GetFXICcyPairOptions(CcyPair);
@@ -131,7 +131,7 @@ namespace PrineLia.UI
             string ErrorMessage = string.Empty;
             string WarningMessage = string.Empty;
 
-            Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             if (Price <= 0)
             {
@@ -148,7 +148,7 @@ namespace PrineLia.UI
                     ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_STOP_PRICE");
                 }
             }
-            else if (TradeSide == TradeSide.BUY)
+            else if (TradeSide == TradeSide.BID)
             {
                 if (OrderType == OrderTypes.LIMIT)
                 {
@@ -175,7 +175,7 @@ namespace PrineLia.UI
                     }
                 }
             }
-            else if (TradeSide == TradeSide.SELL)
+            else if (TradeSide == TradeSide.OFFER)
             {
                 if (OrderType == OrderTypes.LIMIT)
                 {
@@ -210,7 +210,7 @@ namespace PrineLia.UI
             string ErrorMessage = string.Empty;
             string WarningMessage = string.Empty;
 
-            Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             if (Price <= 0)
             {
@@ -249,7 +249,7 @@ namespace PrineLia.UI
         {
             string ErrorMessage = string.Empty;
             string WarningMessage = string.Empty;
-            Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             // Only the loop price is checked for being positive. Price is the parent order's price
             // and is compared against it.
@@ -293,14 +293,14 @@ namespace PrineLia.UI
             {
                 ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_STOP_PRICE");
             }
-            else if (TradeSide == TradeSide.BUY)
+            else if (TradeSide == TradeSide.BID)
             {
                 if (SLTriggerPrice > ParentOrderPrice)
                 {
                     ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_IF_DONE_SL_TRIGGER_BID_RATE");
                 }
             }
-            else if (TradeSide == TradeSide.SELL)
+            else if (TradeSide == TradeSide.OFFER)
             {
                 if (SLTriggerPrice < ParentOrderPrice)
                 {
@@ -323,14 +323,14 @@ namespace PrineLia.UI
             {
                 ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_LIMIT_PRICE");
             }
-            else if (TradeSide == TradeSide.BUY)
+            else if (TradeSide == TradeSide.BID)
             {
                 if (IfDoneLimitPrice < ParentOrderPrice)
                 {
                     ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_IF_DONE_TP_LIMIT_BID_RATE");
                 }
             }
-            else if (TradeSide == TradeSide.SELL)
+            else if (TradeSide == TradeSide.OFFER)
             {
                 if (IfDoneLimitPrice > ParentOrderPrice)
                 {
@@ -390,8 +390,8 @@ namespace PrineLia.UI
                 return false;
             }
 
-            var data = GlobalData.AppData.FXIRefDataObj;
-            if (GlobalData.AppData.IsMetalCurrencyPair(CcyPair))
+            var data = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj;
+            if (BrameVan.Portable.GlobalData.AppData.IsMetalCurrencyPair(CcyPair))
             {
                 return false;
             }
@@ -401,7 +401,7 @@ namespace PrineLia.UI
 
         public static bool ShouldAppendAutomaticUOMShortcut(string CcyPair)
         {
-            Options UserOptions = GlobalData.AppData.OptionsObj as Options;
+            Options UserOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             if (UserOptions == null || UserOptions.ICCOptionsObj.DisableAutomaticUnitShortcuts)
             {
                 return false;

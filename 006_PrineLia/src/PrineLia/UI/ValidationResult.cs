@@ -111,7 +111,7 @@ namespace PrineLia.UI
 
         public static void ShowValidationError(string ErrorMessage)
         {
-            FXIAlertWindow fxAlertWindow = new FXIAlertWindow(GlobalData.ApplicationInfo.ApplicatiionTitle, ErrorMessage, AlertImages.Error);
+            FXIAlertWindow fxAlertWindow = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, ErrorMessage, AlertImages.Error);
             fxAlertWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
         }
 

@@ -12,7 +12,7 @@ using System.Globalization;
 
 using FXIRefData = BrameVan.Common.RefData.FXIRefData;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
 	/// <summary>
 	/// Interaction logic for FXPriceEntryControl.xaml
@@ -124,7 +124,7 @@ namespace BrameVan.App.UI
 
 				if (NumberFormat != null && !string.IsNullOrEmpty(Input) && Input != "--")
 				{
-					success = Input.ConvertToDecimal(NumberStyle, NumberFormat, out outValue);
+					success = Converter.ConvertToDecimal(Input, NumberStyle, NumberFormat, out outValue);
 				}
 
 				string newPrice = "--";

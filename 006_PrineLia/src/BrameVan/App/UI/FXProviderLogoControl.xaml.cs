@@ -1,10 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using BrameVan.App.Globals;
-using BrameVan.Common.DataStore;
+using BrameVan.Common.Data;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     /// <summary>
     /// Interaction logic for FXProviderLogoControl.xaml

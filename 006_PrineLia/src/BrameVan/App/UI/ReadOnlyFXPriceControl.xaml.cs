@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     /// <summary>
     /// Interaction logic for ReadOnlyFXPriceControl.xaml

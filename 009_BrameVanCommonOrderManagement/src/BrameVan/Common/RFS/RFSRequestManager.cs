@@ -2,7 +2,7 @@ using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Data;
-using BrameVan.Portable;
+using GlobalData = BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
 using System;
@@ -158,7 +158,7 @@ namespace BrameVan.Common.RFS
                 return;
             lock (rfsRequestObj.LockObj)
             {
-                rfsRequestObj.RequestState = RFSRequestStates.PriceCancellationRequestInProgress;
+                rfsRequestObj.RequestState = RFSRequestStates.Cancelling;
             }
             MessageLogger.Instance.LogMessage("RFS: Sending Nothing Done Request to GridAPI:" + rfsRequestObj.ReferenceId);
             GridAPIClient.Instance.CancelRFSPrice(NothingDoneRequest);
@@ -177,7 +177,7 @@ namespace BrameVan.Common.RFS
 
             lock (rfsRequestObj.LockObj)
             {
-                rfsRequestObj.RequestState = RFSRequestStates.PriceCancellationRequestInProgress;
+                rfsRequestObj.RequestState = RFSRequestStates.Cancelling;
             }
             MessageLogger.Instance.LogMessage("RFS: Sending Price Cancellation Request to GridAPI:" + rfsRequestObj.ReferenceId);
             GridAPIClient.Instance.CancelRFSPrice(rfsRequestObj.ReferenceId);
@@ -197,14 +197,14 @@ namespace BrameVan.Common.RFS
                 return;
             }
             // TradeRequest is set before the send, so a repeated call for the same request is
-            // treated as a duplicate. The state becomes DealInProgress only after the send
+            // treated as a duplicate. The state becomes TradePending only after the send
             // returns.
             rfsReqObj.TradeRequest = RFSTradeRequestObj;
             MessageLogger.Instance.LogMessage("RFS: Dispatching Trade Request to Grid API:" + rfsReqObj.ReferenceId + "|" + RFSTradeRequestObj.TradeSide + "|" + Converter.ConvertToString(RFSTradeRequestObj.AcceptedPrice) + "|" + RFSTradeRequestObj.RFSQuoteId);
             GridAPIClient.Instance.SendRFSTradeRequest(RFSTradeRequestObj);
             lock (rfsReqObj.LockObj)
             {
-                rfsReqObj.RequestState = RFSRequestStates.DealInProgress;
+                rfsReqObj.RequestState = RFSRequestStates.TradePending;
             }
             NotifyRFSRequestUpdate(rfsReqObj);
         }
@@ -256,9 +256,9 @@ namespace BrameVan.Common.RFS
                         else if (rfsResponse.State == RFSRequestStates.TradeConfirmationDelayed)
                         {
                             // A delayed-confirmation update is dropped once the trade outcome is
-                            // already final, so a late update cannot overwrite Done or
-                            // TradeExecutionFailed.
-                            if (rfsReqObj.RequestState == RFSRequestStates.TradeExecutionFailed || rfsReqObj.RequestState == RFSRequestStates.Done)
+                            // already final, so a late update cannot overwrite TradeVerified or
+                            // TradeRequestFailed.
+                            if (rfsReqObj.RequestState == RFSRequestStates.TradeRequestFailed || rfsReqObj.RequestState == RFSRequestStates.TradeVerified)
                             {
                                 MessageLogger.Instance.LogMessage("RFS: Trade Confirmation delayed is ignored. Trade message received: " + rfsReqObj.ReferenceId + "|" + rfsReqObj.RequestState);
                                 continue;
@@ -284,9 +284,9 @@ namespace BrameVan.Common.RFS
             {
                 if (tradeObj.Rejected)
                 {
-                    // A rejected trade is tagged for ack resend before it is logged and passed to
+                    // A rejected trade is tagged as rejected before it is logged and passed to
                     // listeners.
-                    tradeObj.TradingEvent = TradingEvents.AckTradeResend;
+                    tradeObj.TradingEvent = TradingEvents.RFSTradeRejected;
                 }
                 AddTradeToRFSRequest(tradeObj);
                 MessageLogger.Instance.LogMessage("RFS: Trade Message received:" + tradeObj.RFSRequestId + "|" + tradeObj.TradeId + "|" + tradeObj.TradingEvent);
@@ -313,7 +313,7 @@ namespace BrameVan.Common.RFS
                 return;
 
             // This must run before the trade is stored, because the synthesized ack only acts
-            // while the state is still DealInProgress.
+            // while the state is still TradePending.
             ValidateRFSTradeAcknowledgement(TradeObj);
 
             var rfsReqObj = GetRFSRequestByReferenceId(TradeObj.RFSRequestId);
@@ -331,7 +331,7 @@ namespace BrameVan.Common.RFS
                     // amount trade.
                     TradeObj.IsFullAmountTrade = rfsReqObj.TurboMode;
                     rfsReqObj.Trades.Add(TradeObj);
-                    rfsReqObj.RequestState = (TradeObj.Rejected ? RFSRequestStates.TradeExecutionFailed : RFSRequestStates.Done);
+                    rfsReqObj.RequestState = (TradeObj.Rejected ? RFSRequestStates.TradeRequestFailed : RFSRequestStates.TradeVerified);
                     isDuplicate = true;
                     TradeObj.ApplyFormatting(true);
                 }
@@ -343,8 +343,8 @@ namespace BrameVan.Common.RFS
         }
 
         /// <summary>
-        /// If a trade arrives while the request is still DealInProgress, a successful trade-request
-        /// ack is built here and run first. This moves the request to DealSubmissionInProgress and
+        /// If a trade arrives while the request is still TradePending, a successful trade-request
+        /// ack is built here and run first. This moves the request to TradeRequestSuccessfull and
         /// notifies listeners before the trade itself is recorded.
         /// </summary>
         private void ValidateRFSTradeAcknowledgement(Trade TradeObj)
@@ -352,7 +352,7 @@ namespace BrameVan.Common.RFS
             var rfsReqObj = GetRFSRequestByReferenceId(TradeObj.RFSRequestId);
             if (rfsReqObj == null)
                 return;
-            if (rfsReqObj.RequestState == RFSRequestStates.DealInProgress)
+            if (rfsReqObj.RequestState == RFSRequestStates.TradePending)
             {
                 RFSResponse response = new RFSResponse(true);
                 response.ClientReferenceId = rfsReqObj.ClientReferenceId;
@@ -367,15 +367,15 @@ namespace BrameVan.Common.RFS
             if (e == null || e.Response == null)
                 return;
             var rfsReqObj = GetRFSRequestByClientReferenceId(e.Response.ClientReferenceId);
-            // A trade ack is only applied while the request is DealInProgress. Late or repeated
+            // A trade ack is only applied while the request is TradePending. Late or repeated
             // acks leave the state unchanged.
-            if (rfsReqObj == null || rfsReqObj.RequestState != RFSRequestStates.DealInProgress)
+            if (rfsReqObj == null || rfsReqObj.RequestState != RFSRequestStates.TradePending)
                 return;
             rfsReqObj.TimeStamp = e.Response.EventTime;
             if (e.Response.IsSuccessful)
             {
                 MessageLogger.Instance.LogMessage("RFS: Trade request submission Successfull...:" + rfsReqObj.ReferenceId);
-                rfsReqObj.RequestState = RFSRequestStates.DealSubmissionInProgress;
+                rfsReqObj.RequestState = RFSRequestStates.TradeRequestSuccessfull;
             }
             else
             {
@@ -404,11 +404,11 @@ namespace BrameVan.Common.RFS
             lock (rfsReqObj.LockObj)
             {
                 // A successful ack is applied only if the request is still
-                // PricingRequestInProgress. If the state has already moved on, for example to a
+                // Pending. If the state has already moved on, for example to a
                 // cancellation, the identifiers are left as they are.
-                if (e.Response.IsSuccessful && rfsReqObj.RequestState == RFSRequestStates.PricingRequestInProgress)
+                if (e.Response.IsSuccessful && rfsReqObj.RequestState == RFSRequestStates.Pending)
                 {
-                    rfsReqObj.RequestState = RFSRequestStates.PriceRequestSuccessfull;
+                    rfsReqObj.RequestState = RFSRequestStates.Active;
                     // On success the ReferenceId changes from the client id to the gateway's
                     // RequestId. State updates, cancellation acks and trades are all matched by
                     // ReferenceId, so they can only find this request after this point.
@@ -430,7 +430,7 @@ namespace BrameVan.Common.RFS
                 }
                 else if (!e.Response.IsSuccessful)
                 {
-                    rfsReqObj.RequestState = RFSRequestStates.PriceRequestFailed;
+                    rfsReqObj.RequestState = RFSRequestStates.Failed;
                     // On failure the ReferenceId is set to the client id, so lookups by
                     // ReferenceId still resolve to this request.
                     rfsReqObj.ReferenceId = rfsReqObj.ClientReferenceId;
@@ -468,7 +468,7 @@ namespace BrameVan.Common.RFS
                 rfsReqObj.TimeStamp = e.Response.EventTime;
                 if (rfsReqObj.IsActive)
                 {
-                    rfsReqObj.RequestState = RFSRequestStates.PriceCancellationRequestSuccessfull;
+                    rfsReqObj.RequestState = RFSRequestStates.Withdrawn;
                     RFSRequestDetails.Remove(rfsReqObj.ViewId);
                 }
             }
@@ -502,33 +502,33 @@ namespace BrameVan.Common.RFS
 
         /// <summary>
         /// Maps a request state to the trading event reported to listeners. Any state not listed,
-        /// such as DealInProgress or Done, is reported as None.
+        /// such as TradePending or TradeVerified, is reported as None.
         /// </summary>
         private TradingEvents GetTradingEvent(RFSRequestStates RFSRequestState)
         {
             TradingEvents tradingEvent = TradingEvents.None;
             switch (RFSRequestState)
             {
-                case RFSRequestStates.PriceRequestSuccessfull:
-                    tradingEvent = TradingEvents.RfsPriceRespReceived;
+                case RFSRequestStates.Active:
+                    tradingEvent = TradingEvents.RFSSubmitted;
                     break;
-                case RFSRequestStates.PriceRequestFailed:
-                    tradingEvent = TradingEvents.RfsPriceRespFailed;
+                case RFSRequestStates.Failed:
+                    tradingEvent = TradingEvents.RFSSubmissionFailed;
                     break;
-                case RFSRequestStates.PriceCancellationRequestSuccessfull:
-                    tradingEvent = TradingEvents.TradePass;
+                case RFSRequestStates.Withdrawn:
+                    tradingEvent = TradingEvents.RFSCancelled;
                     break;
                 case RFSRequestStates.Expired:
-                    tradingEvent = TradingEvents.RfsRequestExpired;
+                    tradingEvent = TradingEvents.RFSExpired;
                     break;
-                case RFSRequestStates.DealSubmissionInProgress:
-                    tradingEvent = TradingEvents.RfsTradeRespReceived;
+                case RFSRequestStates.TradeRequestSuccessfull:
+                    tradingEvent = TradingEvents.RFSTradeRequestSubmitted;
                     break;
                 case RFSRequestStates.TradeRejected:
-                    tradingEvent = TradingEvents.RfsTradeRespFailed;
+                    tradingEvent = TradingEvents.RFSTradeRequestFailed;
                     break;
                 case RFSRequestStates.TradeConfirmationDelayed:
-                    tradingEvent = TradingEvents.TradeRespTimeout;
+                    tradingEvent = TradingEvents.RFSTradeConfirmationDelayed;
                     break;
             }
             return tradingEvent;
@@ -546,7 +546,7 @@ namespace BrameVan.Common.RFS
 
         private void LogRFSPriceRequest(RFSPriceRequest RFSPriceRequestObj)
         {
-            if (RFSPriceRequestObj.PriceType == TradeTypes.Deal)
+            if (RFSPriceRequestObj.PriceType == TradeTypes.Spot)
             {
                 MessageLogger.Instance.LogMessage("RFS: Dispatching Price Request to GridAPI:" + RFSPriceRequestObj.CcyPair + "|" + RFSPriceRequestObj.PriceType + "|" + Converter.ConvertToString(RFSPriceRequestObj.DealtAmount) + "|" + RFSPriceRequestObj.DealtCcy + "|" + RFSPriceRequestObj.ViewId + "|" + RFSPriceRequestObj.ClientReferenceId);
             }
