@@ -15,9 +15,6 @@ using BrameVan.Portable.Utils;
 using Telerik.Windows.Controls;
 
 using PrineLia.UI;
-using BrameVan.Common.DataStore;
-
-
 namespace PrineLia
 {
     /// <summary>

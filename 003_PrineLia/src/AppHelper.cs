@@ -266,7 +266,7 @@ namespace PrineLia
 
             // Stays Live when the legacy ID is missing or empty. Host and credentials are then
             // left as they were, but the login details below are still written.
-            var serverHostOption = HostOptions.Live;
+            var serverHostOption = HostOptions.LIVE;
             XElement serverIdElement = fxiServerCfgDoc.XPathSelectElement("/ConnectionProperties/ID");
             if (serverIdElement != null && !string.IsNullOrEmpty(serverIdElement.Value))
             {
@@ -285,7 +285,7 @@ namespace PrineLia
 
                 if (serverIdElement.Value == "LIVE - LDN")
                 {
-                    serverHostOption = HostOptions.LiveLDN;
+                    serverHostOption = HostOptions.LIVE_LDN;
                     serverHost = "ldn.tradinghost.example"; // ldn
                     serverConfigCachePath = "FXI_LIVE - LDN_SS.obj"; 
                 }

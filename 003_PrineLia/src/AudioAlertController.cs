@@ -31,7 +31,7 @@ namespace PrineLia
         public void IntializePostLogin(MediaElement MediaElementObj)
         {
             player = MediaElementObj;
-            userOptions = GlobalData.AppData.OptionsObj as Options;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             //subscribe to media ended event of media element
             if (player != null)
             {
@@ -225,9 +225,9 @@ namespace PrineLia
 
                         //Checking if Deal is a direct trade (Trade from my organisation) or from other organisation(Trade from other organization)
                         if (!dealAlert.AlertsForOrganization)
-                            retVal = ((NotificationDataObj.TradeObj.Trader == GlobalData.UserInfo.UserName && NotificationDataObj.TradeObj.CustomerOrg == GlobalData.UserInfo.OrganizationName) || (dealAlert.AlertForCustomerTrades && NotificationDataObj.TradeObj.Maker ));
+                            retVal = ((NotificationDataObj.TradeObj.Trader == BrameVan.Portable.GlobalData.UserInfo.UserName && NotificationDataObj.TradeObj.CustomerOrg == BrameVan.Portable.GlobalData.UserInfo.OrganizationName) || (dealAlert.AlertForCustomerTrades && NotificationDataObj.TradeObj.Maker ));
                         else
-                            retVal = (NotificationDataObj.TradeObj.CustomerOrg == GlobalData.UserInfo.OrganizationName) || (dealAlert.AlertForCustomerTrades && NotificationDataObj.TradeObj.Maker);
+                            retVal = (NotificationDataObj.TradeObj.CustomerOrg == BrameVan.Portable.GlobalData.UserInfo.OrganizationName) || (dealAlert.AlertForCustomerTrades && NotificationDataObj.TradeObj.Maker);
                     }
 
                     string alarmFile = dealAlert.AlertWaveFile;
@@ -235,7 +235,7 @@ namespace PrineLia
                     // Any other name is used as a full path.
                     if (userOptions.ICCOptionsObj.NotificationOptionsObj.DefaultSoundFiles.Contains(alarmFile))
                     {
-                        alarmFile = GlobalData.AppData.SystemDirectory + alarmFile;
+                        alarmFile = BrameVan.Portable.GlobalData.AppData.SystemDirectory + alarmFile;
                     }
 
                     // A missing file disables the alert so that nothing tries to play it.
@@ -269,7 +269,7 @@ namespace PrineLia
 
                     if (userOptions.ICCOptionsObj.NotificationOptionsObj.DefaultSoundFiles.Contains(alarmFile))
                     {
-                        waveFile = new Uri(GlobalData.AppData.SystemDirectory + alarmFile, UriKind.Absolute);
+                        waveFile = new Uri(BrameVan.Portable.GlobalData.AppData.SystemDirectory + alarmFile, UriKind.Absolute);
                     }
                     else
                         waveFile = new Uri(alarmFile, UriKind.Absolute);

@@ -22,7 +22,7 @@ namespace PrineLia
         /// <param name="OrderObj"></param>
         /// <param name="ReGenerate"> flag to incidcate whether this is being called to regenerate the AuditMessage for LogOn of a new user</param>
         /// <returns></returns>
-        public static AuditMessage GetAuditMessage(Order OrderObj, bool ReGenerate)
+        public static AuditMessage GetAuditMessage(Order OrderObj, bool ReGenerate = false)
         {
             if (OrderObj == null)
             {
@@ -226,7 +226,7 @@ namespace PrineLia
         /// <param name="TradeObj"></param>
         /// <param name="ReGenerate"></param>
         /// <returns></returns>
-        public static AuditMessage GetAuditMessage(Trade TradeObj, bool ReGenerate)
+        public static AuditMessage GetAuditMessage(Trade TradeObj, bool ReGenerate = false)
         {
             if (TradeObj == null)
             {
@@ -365,7 +365,7 @@ namespace PrineLia
         /// <param name="RFSRequestObj"></param>
         /// <param name="ReGenerate"></param>
         /// <returns></returns>
-        internal static AuditMessage GetAuditMessage(RFSRequest RFSRequestObj, bool ReGenerate)
+        internal static AuditMessage GetAuditMessage(RFSRequest RFSRequestObj, bool ReGenerate = false)
         {
             // RFSRequestObj is not null-checked and is dereferenced below, so a null argument
             // throws here rather than returning null as the other overloads do.

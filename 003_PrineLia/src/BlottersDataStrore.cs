@@ -122,10 +122,10 @@ namespace PrineLia
         /// </summary>
         private void Initialize()
         {
-            tradesRepository = new RadObservableCollection<Portable.GridAPI.Trade>();
-            ordersRepository = new RadObservableCollectionEx<Common.GridAPI.Order>();
+            tradesRepository = new RadObservableCollection<BrameVan.Portable.GridAPI.Trade>();
+            ordersRepository = new RadObservableCollectionEx<BrameVan.Common.GridAPI.Order>();
             auditMessagesRepository = new RadObservableCollection<AuditMessage>();
-            cancelledTradesRepository = new List<Portable.GridAPI.Trade>();
+            cancelledTradesRepository = new List<BrameVan.Portable.GridAPI.Trade>();
 
             pendingTradesRepository = new Queue<Trade>();
 
@@ -1136,7 +1136,7 @@ namespace PrineLia
         /// <summary>
         /// Public getter to access the orders repository
         /// </summary>
-        internal RadObservableCollectionEx<Common.GridAPI.Order> OrdersRepository { get { return ordersRepository; } }
+        internal RadObservableCollectionEx<BrameVan.Common.GridAPI.Order> OrdersRepository { get { return ordersRepository; } }
 
         /// <summary>
         /// Public getter to access the audit messages repository

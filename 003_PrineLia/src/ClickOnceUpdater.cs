@@ -573,8 +573,8 @@ namespace PrineLia
             {
                 // This matches shortcuts left with a suffix after the title, such as "Title -
                 // 2.appref-ms". The result is renamed to the plain "Title.appref-ms".
-                String ShortCutFileName = GlobalData.ApplicationInfo.ApplicatiionTitle + " -*.appref-ms"; 
-                String DefShortCutFileName = GlobalData.ApplicationInfo.ApplicatiionTitle + ".appref-ms";
+                String ShortCutFileName = ApplicationInfo.ApplicatiionTitle + " -*.appref-ms"; 
+                String DefShortCutFileName = ApplicationInfo.ApplicatiionTitle + ".appref-ms";
                 String StartPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 
                 DirectoryInfo di = new DirectoryInfo(StartPath + Path.DirectorySeparatorChar);

@@ -6,23 +6,22 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using PrineLia.UI;
+using BrameVan;
 using BrameVan.Common.OrderManagement;
 using PrineLia.UILib;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using BrameVan.Common.RefData;
-using BrameVan.Common.ReferenceData;
 using BrameVan.Common.RFS;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 using BrameVan.Common.Subscriptions;
 using System.Collections.Generic;
 using System.Threading;
-using BrameVan.Common.DataStore;
+using BrameVan.Common.Data;
 
 namespace PrineLia
 {

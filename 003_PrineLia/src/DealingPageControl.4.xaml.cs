@@ -1,18 +1,13 @@
 using BrameVan.Common.Data;
-using BrameVan.Common.DataStore;
 using BrameVan.Common.OrderManagement;
-using BrameVan.Common.ReferenceData;
 using BrameVan.Common.Subscriptions;
 using BrameVan.Common.TradeTickSubscriptions;
-using BrameVan.Common.CustomCurrencyPairs;
 using BrameVan.Common.Utils;
-using BrameVan.Portable.Finance.Data;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using PrineLia.UI;
 using BrameVan.Common.RefData;
-using Microsoft.Reporting.WebForms;
 using System;
 using System.Drawing.Drawing2D;
 using System.IO.Compression;
@@ -24,12 +19,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Docking;
-using BrameVan.Portable.GridAPI.ILayer;
 using Order = BrameVan.Common.GridAPI.Order;
 using System.Windows.Threading;
 using BrameVan.Common.GridAPI;
-using BrameVan.Portable.GridAPI.Models;
-using BrameVan.Portable.Resources;
 using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
 
 namespace PrineLia

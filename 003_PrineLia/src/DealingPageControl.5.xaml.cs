@@ -25,13 +25,11 @@ using BrameVan.Common.GridAPI;
 using BrameVan.Common.Utils;
 using BrameVan.Common.RFS;
 using BrameVan.Common.Subscriptions;
-using BrameVan.Common.GridAPI.Client;
 using BrameVan.Common.RefData;
-using BrameVan.Common.Exceptions;
 using BrameVan.Common.OrderManagement;
 
-using PrineLia.GridAPI.Client;
-using PrineLia.Globals;
+using PrineLia.GridAPI;
+using PrineLia.GlobalData;
 using PrineLia.UI;
 
 #endregion
@@ -213,7 +211,7 @@ namespace PrineLia
             try
             {
 
-                if (GlobalData.AppData.UserPermissionsObj.ShowLoopOrders)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowLoopOrders)
                 {
                     orderBookManager.TraderOrderBookManager.CancelLoopOrders();
                 }
@@ -325,12 +323,12 @@ namespace PrineLia
             string errorCode = "ID_CLOSE_APP_ERR1";
             // An empty or null list has already returned above, so from here the count is at least
             // one and only the persistent-orders flag picks the message.
-            if (lisOpenOrders.Count > 0 && !GlobalData.SessionControlParameters.PersistentOrdersEnabled)
+            if (lisOpenOrders.Count > 0 && !BrameVan.Portable.GlobalData.SessionControlParameters.PersistentOrdersEnabled)
             {
                 errorCode = "ID_CLOSE_APP_ERR";
             }
             string message = MessageDisplayUtils.Instance.GetDisplayText(errorCode);
-            FXIAlertWindow alert = new FXIAlertWindow(GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.NONE);
+            FXIAlertWindow alert = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.NONE);
             alert.Closed += Callback;
             alert.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
         }
@@ -432,13 +430,13 @@ namespace PrineLia
         {
             // The FMM product always gets the market maker layout and never gets workspace tabs,
             // even when CreateTabbedWorkSpace is set.
-            if (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.FMM)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.FMM)
             {
                 CreateMarketMakerLayout();
                 return;
             }
 
-            if (!GlobalData.AppData.CreateTabbedWorkSpace)
+            if (!BrameVan.Portable.GlobalData.AppData.CreateTabbedWorkSpace)
             {
                 return;
             }
@@ -463,7 +461,7 @@ namespace PrineLia
             Grid.SetRow(dealingWindowScrollViewer, 0);
             dealingWorkspaceTab.Content = dealingWindowScrollViewer;
 
-            if (GlobalData.AppData.UserPermissionsObj.EnableAdminModule)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableAdminModule)
             {
                 adminWorkspaceTab = new RadTabItem();
                 adminWorkspaceTab.Tag = ADMIN_WORKSPACE_TAB_ID;
@@ -496,7 +494,7 @@ namespace PrineLia
 
         private void InitializeDealingPageLayout()
         {
-            if (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.FMM)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.FMM)
             {
                 return;
             }
@@ -505,7 +503,7 @@ namespace PrineLia
             // example, it sits 1+3=4 pixels down without dealing tabs and 24+3=27 pixels down with
             // them.
             int topMargin = 0;
-            if (GlobalData.AppData.CreateTabbedWorkSpace)
+            if (BrameVan.Portable.GlobalData.AppData.CreateTabbedWorkSpace)
             {
                 topMargin = 3;
             }
@@ -517,7 +515,7 @@ namespace PrineLia
             linkController.LinkColor = Application.Current.Resources["FXIRFSPanelLinkColor1"] as System.Windows.Media.SolidColorBrush;
             tradingWindowContainer.SetRFSPanelLinkController(linkController);
 
-            if (!GlobalData.AppData.UserPermissionsObj.AllowTabbedTradingWindows)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowTabbedTradingWindows)
             {
                 ContentArea.Children.Add(tradingWindowContainer);
 
@@ -562,18 +560,18 @@ namespace PrineLia
         /// </summary>
         private bool UpdateLayoutType()
         {
-            OCXLayoutTypes oldLayoutType = GlobalData.AppData.CurrentLayout.OCXLayoutType;
+            OCXLayoutTypes oldLayoutType = BrameVan.Portable.GlobalData.AppData.CurrentLayout.OCXLayoutType;
 
             if (this.buttonToggleCompactView.IsChecked.Value && this.buttonToggleCompactView.Visibility == System.Windows.Visibility.Visible)
             {
-                GlobalData.AppData.CurrentLayout = OCXLayouts.GetLayout(OCXLayoutTypes.CompactView);
+                BrameVan.Portable.GlobalData.AppData.CurrentLayout = OCXLayouts.GetLayout(OCXLayoutTypes.CompactView);
             }
             else
             {
-                GlobalData.AppData.CurrentLayout = OCXLayouts.GetLayout(OCXLayoutTypes.StandardView);
+                BrameVan.Portable.GlobalData.AppData.CurrentLayout = OCXLayouts.GetLayout(OCXLayoutTypes.StandardView);
             }
 
-            if (oldLayoutType != GlobalData.AppData.CurrentLayout.OCXLayoutType)
+            if (oldLayoutType != BrameVan.Portable.GlobalData.AppData.CurrentLayout.OCXLayoutType)
             {
                 return true;
             }
@@ -599,12 +597,12 @@ namespace PrineLia
         {
             try
             {
-                if (GlobalData.AppData.OptionsObj != null)
+                if (BrameVan.Portable.GlobalData.AppData.OptionsObj != null)
                 {
-                    bool themeApplicationEnabled = GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes;
+                    bool themeApplicationEnabled = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableApplicationThemes;
                     bool updateRequired = false;
                     List<string> themeNames = ThemeHelper.GetThemeNames();
-                    Options options = GlobalData.AppData.OptionsObj as Options;
+                    Options options = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
                     string appliedThemeName = options.ICCOptionsObj.SelectedTheme;
                     // An empty or missing theme name is treated as "Default".
                     if (string.IsNullOrEmpty(appliedThemeName)) appliedThemeName = "Default";

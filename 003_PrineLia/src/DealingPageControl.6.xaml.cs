@@ -20,7 +20,7 @@ using Telerik.Windows.Controls.Spreadsheet.Export;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GridAPI;
 using PrineLia.UI;
-using PrineLia.GridAPI.Client;
+using PrineLia.GridAPI;
 using BrameVan.Common.Data;
 using BrameVan.Common.RefData;
 using BrameVan.Common.GridAPI;

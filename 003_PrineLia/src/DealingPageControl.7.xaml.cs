@@ -11,7 +11,7 @@ using System.Xml.Linq;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 
-using PrineLia.GridAPI.Client;
+using PrineLia.GridAPI;
 using BrameVan.Common.Data;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.RFS;
@@ -22,7 +22,6 @@ using BrameVan.Portable.Utils;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Portable.Finance;
 using PrineLia.UI;
-using BrameVan.Common.GridAPI.Client;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.Spreadsheet;
 

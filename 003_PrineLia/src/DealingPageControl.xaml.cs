@@ -13,24 +13,18 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Data;
 using PrineLia.UI;
-using PrineLia.UILib.Messages;
 using BrameVan.Common.GridAPI;
-using BrameVan.Common.HelperClasses;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Subscriptions;
 using BrameVan.Common.Utils;
-using BrameVan.Common.DataStore.MarketRates;
+using BrameVan.Common.Data;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.Messages.Private.Common;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 using PrineLia.UILib;
-using PrineLia.UILib.StaticResources;
-using PrineLia.UILib.Utils;
-using BrameVan.Common.ReferenceData.Notifications;
 
 namespace PrineLia
 {

@@ -9,11 +9,10 @@ using BrameVan.Common.RefData;
 using BrameVan.Common.Subscriptions;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.Finance;
-using PrineLia.GridAPI.Client;
 using GlobalData = BrameVan.Portable.GlobalData;
+using BrameVan;
 
 namespace PrineLia
 {
@@ -43,12 +42,12 @@ namespace PrineLia
 
         public void InitializePostLogin()
         {
-            espMarketBookSubscriber = new ESPMarketBookSubscriptionManager(GlobalData.AppData.OptionsObj as Options);
+            espMarketBookSubscriber = new ESPMarketBookSubscriptionManager(BrameVan.Portable.GlobalData.AppData.OptionsObj as Options);
             TOBSubscriptionHelper.Initialize(espMarketBookSubscriber);
 
             // The single-product build stops here, after creating the price subscriber, so no
             // views are registered and no order book handlers are attached.
-            if (GlobalData.ApplicationInfo.ProductCode == ProductCodes.SingleFXPro)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == ProductCodes.SingleFXPro)
             {
                 return;
             }
@@ -140,7 +139,7 @@ namespace PrineLia
         {
             // The selected pair is read before the views restore and written back at the end,
             // because a view's restore or the replayed links may change it.
-            String SelectedCcyPair = (GlobalData.AppData.OptionsObj as Options).FXIOptionsObj.SelectedCcyPair;
+            String SelectedCcyPair = (BrameVan.Portable.GlobalData.AppData.OptionsObj as Options).FXIOptionsObj.SelectedCcyPair;
 
             // Linking stays suspended while each view restores, so the views do not push
             // currency-pair changes to each other partway through. Saved links are applied only
@@ -171,7 +170,7 @@ namespace PrineLia
             // already loaded.
             RestorePanelLinks();
 
-            (GlobalData.AppData.OptionsObj as Options).FXIOptionsObj.SelectedCcyPair = SelectedCcyPair;
+            (BrameVan.Portable.GlobalData.AppData.OptionsObj as Options).FXIOptionsObj.SelectedCcyPair = SelectedCcyPair;
         }
 
         public void ApplyTheme()
@@ -282,7 +281,7 @@ namespace PrineLia
                             TradingWindowIdCollection.Add(TradingWindowContainer.Id);
                         }
 
-                        if (GlobalData.AppData.UserPermissionsObj.AllowTabbedTradingWindows)
+                        if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowTabbedTradingWindows)
                         {
                             // Tab names are saved only when tabbed windows are allowed and the
                             // container sits directly inside a tab item whose header is a string.
@@ -551,7 +550,7 @@ namespace PrineLia
 
         private void OnOrderSubmissionRequested(object sender, OrderSubmitRequestEventArgs e)
         {
-            Options OptionsObj = GlobalData.AppData.OptionsObj as Options;
+            Options OptionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             // A user who has switched trading off gets orders ignored before validation, with only
             // a log entry.
@@ -602,7 +601,7 @@ namespace PrineLia
 
         private void RestorePanelLinks()
         {
-            Options OptionsObj = GlobalData.AppData.OptionsObj as Options;
+            Options OptionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             if (OptionsObj == null)
             {
@@ -624,7 +623,7 @@ namespace PrineLia
                 }
             }
 
-            List<PanelLinkDetails> PanelLinkCollection = GlobalData.AppData.Layout.DealingViews.DealingPanelLinks;
+            List<PanelLinkDetails> PanelLinkCollection = BrameVan.Portable.GlobalData.AppData.Layout.DealingViews.DealingPanelLinks;
 
             // The helper is cleared before the links are replayed, so after a restore it holds
             // only the saved links and keeps none from before.

@@ -9,6 +9,7 @@ using PrineLia.UI;
 using BrameVan.Common.OrderManagement;
 using System.Windows.Threading;
 using BrameVan.Common.RefData;
+using BrameVan;
 
 namespace PrineLia
 {

@@ -12,16 +12,9 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 using System.Collections;
 
 using PrineLia.UI;
-using PrineLia.GridAPI.Client;
 using BrameVan.Common.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Globals;
-using BrameVan.Portable.ReferenceData;
-using BrameVan.Portable.ViewModels;
-using BrameVan.Portable.HelperClasses;
-using BrameVan.Portable.Message;
-using BrameVan.Portable.Resources;
 using BrameVan.Portable.Utils;
 
 namespace PrineLia

@@ -126,7 +126,7 @@ namespace PrineLia
                 {
                     // Number of default pairs needed to reach the target. For example, 8 - 3 = 5.
                     int newEntryCount = defaultNewEntryCount - oldEntryCount;
-                    ApplicationOptions options = AppData.OptionsObj;
+                    Options options = AppData.OptionsObj as Options;
 
                     // Default pairs that are already on the board are skipped, so no pair is added
                     // twice. The query runs lazily inside the loop below.

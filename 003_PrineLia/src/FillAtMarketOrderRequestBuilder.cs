@@ -13,7 +13,7 @@ namespace PrineLia
 {
     public class FillAtMarketOrderRequestBuilder : OrderRequestBuilder
     {
-        private Common.GridAPI.Order order;
+        private BrameVan.Common.GridAPI.Order order;
         private Options userOptions;
         private FillAtMarktEventArgs fillAtMarktEventArgs;
 
@@ -29,7 +29,7 @@ namespace PrineLia
             // These fields must be set before calling the base GetOrderRequest(), because the
             // overrides it calls read them. A second call overwrites the state of the first.
             this.fillAtMarktEventArgs = FillAtMarktEventArgsObj;
-            userOptions = GlobalData.AppData.OptionsObj as Options;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             order = FillAtMarktEventArgsObj.OrderObj;
             OrderRequest order1 = GetOrderRequest();
 
@@ -53,12 +53,12 @@ namespace PrineLia
 
         protected override string GetCustomerId()
         {
-            return GlobalData.UserInfo.UserName;
+            return BrameVan.Portable.GlobalData.UserInfo.UserName;
         }
 
         protected override string GetCustomerOrg()
         {
-            return GlobalData.UserInfo.UserOrganizationName;
+            return BrameVan.Portable.GlobalData.UserInfo.UserOrganizationName;
         }
 
         protected override string GetDealtCcy()
@@ -118,7 +118,7 @@ namespace PrineLia
             
             // In a fast market the configured range is scaled. For example, a range of 5 with a
             // multiplier of 2 becomes 10.
-            if (GlobalData.AppData.IsFastMarketEnabled)
+            if (BrameVan.Portable.GlobalData.AppData.IsFastMarketEnabled)
                 marketRange = marketRange * (decimal)userOptions.FXIOptionsObj.FastMarketMultiplier;
             return marketRange;
         }
@@ -127,7 +127,7 @@ namespace PrineLia
         {
             // For the FXPRICING product the show size is 0. Otherwise the whole order amount is
             // shown.
-            if (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.FXPRICING)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.FXPRICING)
                 return 0;
             else
                 return order.OrderAmount;
@@ -168,7 +168,7 @@ namespace PrineLia
         {
             // A preferred provider is sent only in test mode and only when one is configured.
             // Otherwise null leaves provider choice open.
-            if (GlobalData.AppData.UserPermissionsObj.EnableTestMode
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableTestMode
                 && !string.IsNullOrEmpty(userOptions.FXIOptionsObj.TestModePreferredProvider))
             {
                 return new List<string> { userOptions.FXIOptionsObj.TestModePreferredProvider };

@@ -84,7 +84,7 @@ namespace PrineLia
                     MessageLogger.Instance.LogMessage("ClickOnce: Full installer download successful.");
                     // With one argument Path.Combine just returns the string it is given, so this
                     // is LogDirectory immediately followed by "ClickOnce".
-                    String STemp = Path.Combine(GlobalData.AppData.LogDirectory + INSTALLER_TEMP_FOLDER);
+                    String STemp = Path.Combine(AppData.LogDirectory + INSTALLER_TEMP_FOLDER);
                     if (Directory.Exists(STemp))
                     {
                         // An earlier extraction is removed so its files cannot mix with this
@@ -289,7 +289,7 @@ namespace PrineLia
         {
             try
             {
-                String STemp = Path.Combine(GlobalData.AppData.LogDirectory + INSTALLER_TEMP_FOLDER);
+                String STemp = Path.Combine(AppData.LogDirectory + INSTALLER_TEMP_FOLDER);
                 if (Directory.Exists(STemp))
                 {
                     Directory.Delete(STemp, true);

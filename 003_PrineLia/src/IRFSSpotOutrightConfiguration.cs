@@ -3,8 +3,7 @@ using BrameVan.Portable.GlobalData;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using BrameVan.Portable.Globals;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 
 namespace PrineLia
 {

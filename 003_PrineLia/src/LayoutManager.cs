@@ -258,7 +258,7 @@ namespace PrineLia
             // "DEFAULT".
             if (string.IsNullOrEmpty(AppLayoutObj.DealingViews.FXTradingWindowContainerLayoutObj.Name))
             {
-                AppLayoutObj.DealingViews.FXTradingWindowContainerLayoutObj.Name = Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_DEFAULT_TAB_NAME");
+                AppLayoutObj.DealingViews.FXTradingWindowContainerLayoutObj.Name = MessageDisplayUtils.Instance.GetDisplayText("ID_DEFAULT_TAB_NAME");
                 AppLayoutObj.DealingViews.FXTradingWindowContainerLayoutObj.Id = "DEFAULT";
             }
         }

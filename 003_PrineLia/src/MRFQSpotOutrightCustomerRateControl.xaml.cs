@@ -499,11 +499,11 @@ namespace PrineLia
             // Target names resolve against the element passed to Begin, so both storyboards must
             // be started with notesControlContainer.
             Storyboard.SetTargetName(widthAnimation, notesControlContainer.Name);
-            Storyboard.SetTargetProperty(widthAnimation, new PropertyPath(MRFQAdditionalNotesControl.WidthProperty));
+            Storyboard.SetTargetProperty(widthAnimation, new PropertyPath(NotesControl.WidthProperty));
 
             storyBoardToShowAdditionalNotesCtrl.Children.Add(heightAnimation);
             Storyboard.SetTargetName(heightAnimation, notesControlContainer.Name);
-            Storyboard.SetTargetProperty(heightAnimation, new PropertyPath(MRFQAdditionalNotesControl.HeightProperty));
+            Storyboard.SetTargetProperty(heightAnimation, new PropertyPath(NotesControl.HeightProperty));
 
             storyBoardToShowAdditionalNotesCtrl.Completed += delegate(object obj, EventArgs args)
             {
@@ -532,11 +532,11 @@ namespace PrineLia
 
             storyBoardToHideAdditionalNotesCtrl.Children.Add(widthHiddingAnimation);
             Storyboard.SetTargetName(widthHiddingAnimation, notesControlContainer.Name);
-            Storyboard.SetTargetProperty(widthHiddingAnimation, new PropertyPath(MRFQAdditionalNotesControl.WidthProperty));
+            Storyboard.SetTargetProperty(widthHiddingAnimation, new PropertyPath(NotesControl.WidthProperty));
 
             storyBoardToHideAdditionalNotesCtrl.Children.Add(heightHiddingAnimation);
             Storyboard.SetTargetName(heightHiddingAnimation, notesControlContainer.Name);
-            Storyboard.SetTargetProperty(heightHiddingAnimation, new PropertyPath(MRFQAdditionalNotesControl.HeightProperty));
+            Storyboard.SetTargetProperty(heightHiddingAnimation, new PropertyPath(NotesControl.HeightProperty));
 
             storyBoardToHideAdditionalNotesCtrl.Completed += delegate(object obj, EventArgs args)
             {
@@ -582,7 +582,7 @@ namespace PrineLia
             }
             // The raw price difference is converted to pips using the current rate basis, so it
             // depends on UpdatePriceEntryControlQuoteConvention having set that basis.
-            mRFQRateObj.PriceProvisionSpotSpread = (decimal)Utils.GetSpreadInPips(fxRateBasisObj, (double)spotSpread);
+            mRFQRateObj.PriceProvisionSpotSpread = (decimal)BrameVan.Portable.Finance.Utils.GetSpreadInPips(fxRateBasisObj, (double)spotSpread);
             mRFQRateObj.SpreadedSpotRate = finalSpotRate;
 
             if (requestObj.TradeType == TradeTypes.OUTRIGHT)

@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Telerik.Windows.Controls;
+using BrameVan;
 
 namespace PrineLia
 {
@@ -97,7 +98,7 @@ namespace PrineLia
                     decimal finalpriceOffer = customerRateControl.peFinalOfferPrice.GetPrice();
                     decimal spotRateOffer = customerRateControl.peOfferSpotRate.GetPrice();
                     decimal points = finalpriceOffer - spotRateOffer;
-                    customerRateControl.upDownCustRateOfferPoints.Value = (double)Utils.GetForwardPointsInPips(points, fxRateBasis);
+                    customerRateControl.upDownCustRateOfferPoints.Value = (double)BrameVan.Portable.Finance.Utils.GetForwardPointsInPips(points, fxRateBasis);
                     UpdateCustomerPointsSpread(true);
                 }
                 else
@@ -135,7 +136,7 @@ namespace PrineLia
                     decimal finalpriceBid = customerRateControl.peFinalBidPrice.GetPrice();
                     decimal spotRateBid = customerRateControl.peBidSpotRate.GetPrice();
                     decimal points = finalpriceBid - spotRateBid;
-                    customerRateControl.upDownCustRateBidPoints.Value = (double)Utils.GetForwardPointsInPips(points, fxRateBasis);
+                    customerRateControl.upDownCustRateBidPoints.Value = (double)BrameVan.Portable.Finance.Utils.GetForwardPointsInPips(points, fxRateBasis);
                     UpdateCustomerPointsSpread(true);
                 }
                 else
@@ -169,7 +170,7 @@ namespace PrineLia
                     customerRateControl.peMidPrice.UpdatePrice("--");
                     return;
                 }
-                sMidPrice = Portable.Utils.FormatterBase.Instance.GetFormattedPrice(requestObj.MidRateNear ?? 0, fxRateBasis.CcyPairString, false, fxRateBasis.ForwardPointsPrecision);
+                sMidPrice = BrameVan.Portable.Utils.FormatterBase.Instance.GetFormattedPrice(requestObj.MidRateNear ?? 0, fxRateBasis.CcyPairString, false, fxRateBasis.ForwardPointsPrecision);
                 customerRateControl.peMidPrice.UpdatePrice(sMidPrice);
                 return;
             }
@@ -188,7 +189,7 @@ namespace PrineLia
             if (buySide != null && sellSide != null)
             {
                 decimal midRate = ((decimal)buySide + (decimal)sellSide) / 2;
-                sMidPrice = Portable.Utils.FormatterBase.Instance.GetFormattedPrice(midRate, fxRateBasis.CcyPairString, false, fxRateBasis.ForwardPointsPrecision);
+                sMidPrice = BrameVan.Portable.Utils.FormatterBase.Instance.GetFormattedPrice(midRate, fxRateBasis.CcyPairString, false, fxRateBasis.ForwardPointsPrecision);
             }
             customerRateControl.peMidPrice.UpdatePrice(sMidPrice);
         }
@@ -239,7 +240,7 @@ namespace PrineLia
                     ccy = selectedCcyPairObj.BaseCurrency;
                 }
 
-                this.textBlockSettleAmount.Text = Portable.Utils.FormatterBase.Instance.GetFormattedAmount(amount, ccy) + "  " + ccy;
+                this.textBlockSettleAmount.Text = BrameVan.Portable.Utils.FormatterBase.Instance.GetFormattedAmount(amount, ccy) + "  " + ccy;
             }
             else
             {
@@ -425,7 +426,7 @@ namespace PrineLia
         {
             Action taskAction = () =>
             {
-                Common.GridAPI.GridAPIClient.Instance.RejectManualRFQRequest(requestObj);
+                BrameVan.Common.GridAPI.GridAPIClient.Instance.RejectManualRFQRequest(requestObj);
             };
             Task rejectTask = new Task(taskAction);
             rejectTask.Start();
@@ -435,7 +436,7 @@ namespace PrineLia
         {
             Action taskAction = () =>
             {
-                Common.GridAPI.GridAPIClient.Instance.WithdrawManualRFQPrice(this.requestObj);
+                BrameVan.Common.GridAPI.GridAPIClient.Instance.WithdrawManualRFQPrice(this.requestObj);
             };
             Task withdrawTask = new Task(taskAction);
             withdrawTask.Start();
@@ -476,7 +477,7 @@ namespace PrineLia
 
             Action taskAction = () =>
             {
-                Common.GridAPI.GridAPIClient.Instance.SendManualRFQPrice(this.requestObj);
+                BrameVan.Common.GridAPI.GridAPIClient.Instance.SendManualRFQPrice(this.requestObj);
             };
             Task OfferPriceTask = new Task(taskAction);
             OfferPriceTask.Start();
@@ -596,11 +597,11 @@ namespace PrineLia
                     {
                         // The points field holds pips. GetAbsolutePips turns them into a rate
                         // difference for the pair before they are added to the spot rate.
-                        points = Utils.GetAbsolutePips((decimal)nudControlPoints.Value, requestObj.CcyPair);
+                        points = BrameVan.Portable.Finance.Utils.GetAbsolutePips((decimal)nudControlPoints.Value, requestObj.CcyPair);
                     }
                 }
                 decimal finalPrice = spotRate + points;
-                string sfinalPrice = Portable.Utils.FormatterBase.Instance.GetFormattedPrice(finalPrice, requestObj.CcyPair, false);
+                string sfinalPrice = BrameVan.Portable.Utils.FormatterBase.Instance.GetFormattedPrice(finalPrice, requestObj.CcyPair, false);
                 peFinalPriceControl.UpdatePrice(sfinalPrice);
             }
 
@@ -632,7 +633,7 @@ namespace PrineLia
             else
             {
                 decimal spread = offerPrice - bidPrice;
-                customerRateControl.spotRateSkewSpreadControl.Spread = (decimal)(Utils.GetSpreadInPips(fxRateBasis, (double)spread));
+                customerRateControl.spotRateSkewSpreadControl.Spread = (decimal)(BrameVan.Portable.Finance.Utils.GetSpreadInPips(fxRateBasis, (double)spread));
             }
 
             if (IsForceUpdate)
@@ -680,7 +681,7 @@ namespace PrineLia
             }
 
             decimal pnl = diff * DealtAmount;
-            txtBlockPnL.Text = Portable.Utils.FormatterBase.Instance.GetFormattedValue(pnl, 2);
+            txtBlockPnL.Text = BrameVan.Portable.Utils.FormatterBase.Instance.GetFormattedValue(pnl, 2);
         }
 
         private void UpdatePnL()
@@ -785,7 +786,7 @@ namespace PrineLia
                 if (expiryTimeRemaining >= customerRateControl.expiryStatusProgressBarMP.Minimum && expiryTimeRemaining <= customerRateControl.expiryStatusProgressBarMP.Maximum)
                 {
                     customerRateControl.expiryStatusProgressBarMP.Value = expiryTimeRemaining;
-                    customerRateControl.textBlockExpiryTimeRemainingMP.Text = Portable.Utils.Converter.ConvertToString(expiryTimeRemaining);
+                    customerRateControl.textBlockExpiryTimeRemainingMP.Text = BrameVan.Portable.Utils.Converter.ConvertToString(expiryTimeRemaining);
                 }
             }
         }
@@ -801,7 +802,7 @@ namespace PrineLia
                 // A remaining validity of 0 falls back to showing the configured quote validity.
                 if (requestObj.QuoteValidityRemaining != 0)
                 {
-                    customerRateControl.txtQuoteValidity.Text = Portable.Utils.Converter.ConvertToString(requestObj.QuoteValidityRemaining);
+                    customerRateControl.txtQuoteValidity.Text = BrameVan.Portable.Utils.Converter.ConvertToString(requestObj.QuoteValidityRemaining);
                 }
                 else
                 {
@@ -856,7 +857,7 @@ namespace PrineLia
         /// </summary>
         private void UpdateNumberFormat()
         {
-            string newSeparator = Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj.NumberDecimalSeparator;
+            string newSeparator = BrameVan.Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj.NumberDecimalSeparator;
             if (customerRateControl.upDownCustRateBidPoints.NumberDecimalSeparator != newSeparator)
             {
                 customerRateControl.upDownCustRateBidPoints.NumberDecimalSeparator = newSeparator;
@@ -866,11 +867,11 @@ namespace PrineLia
                 customerRateControl.upDownCustRateOfferPoints.NumberDecimalSeparator = newSeparator;
             }
 
-            customerRateControl.peBidSpotRate.InitializeDecimalSeparator(Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, Portable.Utils.FormatterBase.Instance.NumberStyle);
-            customerRateControl.peOfferSpotRate.InitializeDecimalSeparator(Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, Portable.Utils.FormatterBase.Instance.NumberStyle);
-            customerRateControl.peFinalBidPrice.InitializeDecimalSeparator(Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, Portable.Utils.FormatterBase.Instance.NumberStyle);
-            customerRateControl.peFinalOfferPrice.InitializeDecimalSeparator(Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, Portable.Utils.FormatterBase.Instance.NumberStyle);
-            customerRateControl.peMidPrice.InitializeDecimalSeparator(Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, Portable.Utils.FormatterBase.Instance.NumberStyle);
+            customerRateControl.peBidSpotRate.InitializeDecimalSeparator(BrameVan.Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, BrameVan.Portable.Utils.FormatterBase.Instance.NumberStyle);
+            customerRateControl.peOfferSpotRate.InitializeDecimalSeparator(BrameVan.Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, BrameVan.Portable.Utils.FormatterBase.Instance.NumberStyle);
+            customerRateControl.peFinalBidPrice.InitializeDecimalSeparator(BrameVan.Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, BrameVan.Portable.Utils.FormatterBase.Instance.NumberStyle);
+            customerRateControl.peFinalOfferPrice.InitializeDecimalSeparator(BrameVan.Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, BrameVan.Portable.Utils.FormatterBase.Instance.NumberStyle);
+            customerRateControl.peMidPrice.InitializeDecimalSeparator(BrameVan.Portable.Utils.FormatterBase.Instance.NumberFormatInfoObj, BrameVan.Portable.Utils.FormatterBase.Instance.NumberStyle);
             customerRateControl.spotRateSkewSpreadControl.HandleNumberFormatChange();
             customerRateControl.pointsSkewSpreadControl.HandleNumberFormatChange();
         }
@@ -881,7 +882,7 @@ namespace PrineLia
         /// </summary>
         private void IntializePostLogin()
         {
-            fxiRefData = Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
             this.fxRateBasis = fxiRefData.GetQuoteConvention(requestObj.CcyPair);
             UpdateNumberFormat();
             customerRateControl.FXRateBasisObj = fxRateBasis;
@@ -947,7 +948,7 @@ namespace PrineLia
         /// </summary>
         private void InitalizeMifidControls()
         {
-            List<string> Capcities = FXIPro.App.UI.RFSUtils.GetMifidTakerCapacityList();
+            List<string> Capcities = PrineLia.UI.RFSUtils.GetMifidTakerCapacityList();
             comboCapacity.Items.Clear();
             comboCapacity.Items.Add("None");
             foreach (string item in Capcities)
@@ -956,14 +957,14 @@ namespace PrineLia
             }
             comboCapacity.SelectedIndex = 0;
 
-            textBlockMTF.Visibility = Portable.GlobalData.AppData.UserPermissionsObj.AllowMTF ? Visibility.Visible : Visibility.Collapsed;
+            textBlockMTF.Visibility = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowMTF ? Visibility.Visible : Visibility.Collapsed;
 
-            Options optionsObj = Portable.GlobalData.AppData.OptionsObj as Options;
+            Options optionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
-            List<Portable.GridAPI.MifidEntity> managerList = optionsObj.GetInvestmentDecisionMakers(UserInfo.UserOrganizationName);
+            List<BrameVan.Portable.GridAPI.MifidEntity> managerList = optionsObj.GetInvestmentDecisionMakers(UserInfo.UserOrganizationName);
             invDecisionMakerItems = new List<RadComboBoxItemEx>();
             invDecisionMakerItems.Add(new RadComboBoxItemEx() { Id = "None", Content = "None", Tag = "None" });
-            foreach (Portable.GridAPI.MifidEntity entity in managerList)
+            foreach (BrameVan.Portable.GridAPI.MifidEntity entity in managerList)
             {
                 invDecisionMakerItems.Add(new RadComboBoxItemEx() { Id = entity.Id, Content = entity.Name, Tag = entity.Id });
             }
@@ -971,10 +972,10 @@ namespace PrineLia
             comboInvDecision.DisplayMemberPath = "Content";
             comboInvDecision.SelectedItem = invDecisionMakerItems[0];
 
-            List<Portable.GridAPI.MifidEntity> execUserList = optionsObj.GetExecutingUsers(UserInfo.UserOrganizationName);
+            List<BrameVan.Portable.GridAPI.MifidEntity> execUserList = optionsObj.GetExecutingUsers(UserInfo.UserOrganizationName);
             executiveUsersItems = new List<RadComboBoxItemEx>();
             executiveUsersItems.Add(new RadComboBoxItemEx() { Id = "None", Content = "None", Tag = "None" });
-            foreach (Portable.GridAPI.MifidEntity entity in execUserList)
+            foreach (BrameVan.Portable.GridAPI.MifidEntity entity in execUserList)
             {
                 executiveUsersItems.Add(new RadComboBoxItemEx() { Id = entity.Id, Content = entity.Name, Tag = entity.Id });
             }
@@ -998,7 +999,7 @@ namespace PrineLia
             get
             {
                 bool result = false;
-                if (Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid && requestObj.TradeType != TradeTypes.Spot)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid && requestObj.TradeType != TradeTypes.Spot)
                 {
                     result = true;
                 }
@@ -1100,9 +1101,9 @@ namespace PrineLia
 
         private void ShowErrorAlert(string ErrorMessage, FrameworkElement ErrorControl)
         {
-            FXIAlertWindow alertWindow = new FXIAlertWindow(Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_VALIDATION_ERROR_CAPTION"), ErrorMessage, AlertImages.Error);
+            FXIAlertWindow alertWindow = new FXIAlertWindow(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_VALIDATION_ERROR_CAPTION"), ErrorMessage, AlertImages.Error);
             alertWindow.Closed += new EventHandler<WindowClosedEventArgs>(OnErrorAlertWindowClosed);
-            alertWindow.ShowValidationError(ErrorControl, PrineLia.UI.ValidationErrorWindowButtons.OkOnly, PrineLia.UI.ValidationErrorWindowButtons.OkOnly);
+            alertWindow.ShowValidationError(ErrorControl, PrineLia.UI.ValidationErrorWindowButtons.OK, PrineLia.UI.ValidationErrorWindowButtons.OK);
         }
 
         private void OnErrorAlertWindowClosed(object sender, WindowClosedEventArgs e)
@@ -1123,7 +1124,7 @@ namespace PrineLia
             if (ValidationResultObj != null && ValidationResultObj.Errors.Count > 0)
             {
                 StringBuilder sb = new StringBuilder();
-                sb.Append(Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_ERROR_SUMMARY")).Append("\r\n").Append("\r\n");
+                sb.Append(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_ERROR_SUMMARY")).Append("\r\n").Append("\r\n");
                 foreach (System.Collections.Generic.KeyValuePair<Control, string> item in ValidationResultObj.Errors)
                 {
                     sb.Append(item.Value);
@@ -1141,15 +1142,15 @@ namespace PrineLia
         /// The only rule checked is that a visible quote validity, when it is a whole number, must
         /// not be 0.
         /// </summary>
-        private FXIPro.App.UI.ValidationResult ValidateControls()
+        private PrineLia.UI.ValidationResult ValidateControls()
         {
             PrineLia.UI.ValidationResult validationResult = new PrineLia.UI.ValidationResult();
             if ((customerRateControl.txtQuoteValidity.Visibility == Visibility.Visible) && PrineLia.UI.RFSUtils.IsValidInteger(customerRateControl.txtQuoteValidity.Text))
             {
-                var quoteValidity = Portable.Utils.Converter.ConvertToInt32(customerRateControl.txtQuoteValidity.Text.Trim());
+                var quoteValidity = BrameVan.Portable.Utils.Converter.ConvertToInt32(customerRateControl.txtQuoteValidity.Text.Trim());
                 if (quoteValidity == 0)
                 {
-                    validationResult.Errors[customerRateControl.txtQuoteValidity] = Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_QUOTE_VALIDITY");
+                    validationResult.Errors[customerRateControl.txtQuoteValidity] = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_QUOTE_VALIDITY");
                 }
             }
 

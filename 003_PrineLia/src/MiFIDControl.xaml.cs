@@ -10,6 +10,7 @@ using BrameVan.Common.RefData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
+using BrameVan;
 
 namespace PrineLia
 {
@@ -58,8 +59,8 @@ namespace PrineLia
             MifidViewLayout LayoutObj = new MifidViewLayout();
             LayoutObj.IsMifidEnabled = cbMiFID.IsChecked.Value;
             LayoutObj.MTF = cbMTF.IsChecked.Value;
-            LayoutObj.SFT = btnSecFinance.IsChecked;
-            LayoutObj.NPFT = btnNPFT.IsChecked;
+            LayoutObj.SFT = btnSecFinance.IsChecked == true;
+            LayoutObj.NPFT = btnNPFT.IsChecked == true;
             if (comboCapacity.SelectedItem != null)
                 LayoutObj.TradingCapacity = comboCapacity.SelectedItem.ToString();
             // Stays null when nothing is selected, so ResoreLayout then falls back to the current

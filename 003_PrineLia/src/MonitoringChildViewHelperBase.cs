@@ -17,6 +17,8 @@ namespace PrineLia
     using BrameVan.Portable.Utils;
     using Microsoft.Win32;
     using Telerik.Windows.Controls;
+    using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
+    using WindowClosedEventArgs = Telerik.Windows.Controls.WindowClosedEventArgs;
     using Telerik.Windows.Controls.GridView;
     using Telerik.Windows.Controls.GridView.Export;
     using Telerik.Windows.Data;
@@ -443,12 +445,12 @@ namespace PrineLia
                 // In the MyTrades view, rows are limited to the current user's name and the column
                 // filter is locked so the user cannot widen it. In other views the distinct filter
                 // is cleared and the column stays filterable.
-                if (filterParam.BlotterViewType == BlotterViewType.MyTrades)
+                if (filterParam.BlotterViewType == BlotterViewTypes.Trader)
                 {
                     filterColumn.ColumnFilterDescriptor.DistinctFilter.AddDistinctValue(UserInfo.UserName);
                 }
                 // reset the Is filterable property with user permissions
-                filterColumn.IsFilterable = filterParam.BlotterViewType == BlotterViewType.MyTrades ? false : true;
+                filterColumn.IsFilterable = filterParam.BlotterViewType == BlotterViewTypes.Trader ? false : true;
                 // commit the filters created.
                 ((ISuspendNotifications)filterColumn.ColumnFilterDescriptor).ResumeNotifications();
             }

@@ -1,9 +1,9 @@
 namespace PrineLia {
     public class NotificationData {
-        private Portable.GridAPI.TradeAlertEvents alertEvent;
-        private Portable.GridAPI.Trade tradeObj;
-        private Common.GridAPI.Order orderObj;
-        private Portable.GridAPI.RFSRequest rfsRequest;
+        private BrameVan.Portable.GridAPI.TradeAlertEvents alertEvent;
+        private BrameVan.Portable.GridAPI.Trade tradeObj;
+        private BrameVan.Common.GridAPI.Order orderObj;
+        private BrameVan.Portable.GridAPI.RFSRequest rfsRequest;
 
         public string GetKey() {
             // Key format is "<event>|" followed by the source IDs. An order gives "<event>|123"; a
@@ -21,22 +21,22 @@ namespace PrineLia {
             return strKey;
         }
 
-        public Portable.GridAPI.TradeAlertEvents AlertEvent {
+        public BrameVan.Portable.GridAPI.TradeAlertEvents AlertEvent {
             get { return this.alertEvent; }
             set { this.alertEvent = value; }
         }
 
-        public Portable.GridAPI.Trade TradeObj {
+        public BrameVan.Portable.GridAPI.Trade TradeObj {
             get { return this.tradeObj; }
             set { this.tradeObj = value; }
         }
 
-        public Common.GridAPI.Order OrderObj {
+        public BrameVan.Common.GridAPI.Order OrderObj {
             get { return this.orderObj; }
             set { this.orderObj = value; }
         }
 
-        public Portable.GridAPI.RFSRequest RFSRequestObj {
+        public BrameVan.Portable.GridAPI.RFSRequest RFSRequestObj {
             get { return this.rfsRequest; }
             set { this.rfsRequest = value; }
         }

@@ -141,34 +141,34 @@ namespace PrineLia
 
             // The OUO group column is hidden only when none of if-done, TP/SL or loop orders are
             // allowed; having any one of them keeps it visible.
-            if (!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders && !GlobalData.AppData.UserPermissionsObj.AllowTPSLOrders && !GlobalData.AppData.UserPermissionsObj.ShowLoopOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders && !BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowTPSLOrders && !BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowLoopOrders)
             {
                 FilteredColumns.Add("columnOUOGroupId");
             }
 
             // The contingency and OTO group columns depend only on if-done and TP/SL permissions,
             // so loop orders alone do not show them.
-            if (!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders && !GlobalData.AppData.UserPermissionsObj.AllowTPSLOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders && !BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowTPSLOrders)
             {
                 FilteredColumns.Add("columnContingency");
                 FilteredColumns.Add("columnOTOGroupId");
             }
 
             // Apply permissons for IfDoneOrders
-            if (!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
             {
                 FilteredColumns.Add("columnIfDoneTPLimitPrice");
                 FilteredColumns.Add("columnIfDoneSLTriggerPrice");
             }
 
             // Apply permissions of legal entity trading.
-            if (!GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
             {
                 FilteredColumns.Add("columnAccount");
             }
 
             // Apply permissions of amend order trading.
-            if (!GlobalData.AppData.UserPermissionsObj.AllowActiveOrderAmendment)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowActiveOrderAmendment)
             {
                 FilteredColumns.Add("columnAmend");
             }
@@ -322,7 +322,7 @@ namespace PrineLia
                 {
                     // The week window counts back seven days from the trade date, so for trade
                     // date 2024-03-08 only orders with trade date on or after 2024-03-01 pass.
-                    DateTime filterStartDate = GlobalData.AppData.TradeDate.Subtract(this.timeSpanOneWeek);
+                    DateTime filterStartDate = BrameVan.Portable.GlobalData.AppData.TradeDate.Subtract(this.timeSpanOneWeek);
 
                     this.periodFilterDescriptor.FilteringExpression = order => order.TradeDate >= filterStartDate;
 
@@ -332,7 +332,7 @@ namespace PrineLia
                 {
                     // "Two days" means today plus the previous trade date: subtracting one day
                     // from 2024-03-08 keeps orders from 2024-03-07 onward.
-                    DateTime filterStartDate = GlobalData.AppData.TradeDate.Subtract(this.timeSpanOneDay);
+                    DateTime filterStartDate = BrameVan.Portable.GlobalData.AppData.TradeDate.Subtract(this.timeSpanOneDay);
 
                     this.periodFilterDescriptor.FilteringExpression = order => order.TradeDate >= filterStartDate;
 
@@ -343,16 +343,16 @@ namespace PrineLia
                     // The lambda reads the current trade date each time it runs rather than
                     // capturing it, so a trade date roll changes this filter without reapplying
                     // it.
-                    this.periodFilterDescriptor.FilteringExpression = order => order.TradeDate >= GlobalData.AppData.TradeDate;
-                    MessageLogger.Instance.LogMessage("Computed Orders blotter filter: Trade Date >= " + GlobalData.AppData.TradeDate.ToString("yyyy-MM-dd"));
+                    this.periodFilterDescriptor.FilteringExpression = order => order.TradeDate >= BrameVan.Portable.GlobalData.AppData.TradeDate;
+                    MessageLogger.Instance.LogMessage("Computed Orders blotter filter: Trade Date >= " + BrameVan.Portable.GlobalData.AppData.TradeDate.ToString("yyyy-MM-dd"));
                 }
                 else if (this.filterParam.Period == "SESSION")
                 {
                     // Session filtering compares submission time, not trade date, against the
                     // login time, so orders submitted before this login are hidden even on the
                     // same trade date.
-                    this.periodFilterDescriptor.FilteringExpression = order => order.TimeSubmitted >= GlobalData.AppData.LoggedInTime;
-                    MessageLogger.Instance.LogMessage("Computed Orders blotter filter: Trade Execution Time >= " + GlobalData.AppData.LoggedInTime.ToString("yyyy-MM-dd HH:mm:ss:fff G\\MT"));
+                    this.periodFilterDescriptor.FilteringExpression = order => order.TimeSubmitted >= BrameVan.Portable.GlobalData.AppData.LoggedInTime;
+                    MessageLogger.Instance.LogMessage("Computed Orders blotter filter: Trade Execution Time >= " + BrameVan.Portable.GlobalData.AppData.LoggedInTime.ToString("yyyy-MM-dd HH:mm:ss:fff G\\MT"));
                 }
 
                 // Add if does not exist
@@ -426,7 +426,7 @@ namespace PrineLia
             
             // Add if does not exist
             if (!this.ordersView.ordersGridView.FilterDescriptors.Contains(this.customersFilterDescriptor) && 
-                GlobalData.AppData.IsChiefDealerUser && GlobalData.AppData.IsBrokerOrganization)
+                BrameVan.Portable.GlobalData.AppData.IsChiefDealerUser && BrameVan.Portable.GlobalData.AppData.IsBrokerOrganization)
             {
                 this.ordersView.ordersGridView.FilterDescriptors.Add(this.customersFilterDescriptor);
             }

@@ -8,7 +8,6 @@ using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Common.DataStore;
 using Telerik.Windows.Controls;
 using BrameVan.Portable.Utils;
 
@@ -321,9 +320,9 @@ namespace PrineLia
         /// <summary>
         /// See IRFSSpotOutrightConfiguration.ValidateInputParameters.
         /// </summary>
-        public ValidationResult ValidateInputParameters()
+        public UI.ValidationResult ValidateInputParameters()
         {
-            ValidationResult validationResult = new ValidationResult();
+            UI.ValidationResult validationResult = new UI.ValidationResult();
             // selectedCcyPair is emptied whenever the two currencies do not form a permitted pair
             // in either order, so that case fails here.
             if (string.IsNullOrEmpty(this.selectedCcyPair))

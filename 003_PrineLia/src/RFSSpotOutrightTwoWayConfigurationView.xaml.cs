@@ -8,11 +8,9 @@ using System.Windows.Media;
 using PrineLia.UI;
 using Telerik.Windows.Controls;
 using BrameVan.Common.RefData;
-using BrameVan.Portable.Trading;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.DataStore;
 
 
 namespace PrineLia
@@ -90,9 +88,9 @@ namespace PrineLia
         public void InitializePostLogin()
         {
             // Must run before LoadAccounts, which dereferences userOptions without a null check.
-            userOptions = GlobalData.AppData.OptionsObj as Options;  
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;  
           
-            if (!GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
             {
                 this.gridAccountDetails.Visibility = Visibility.Collapsed;
                 this.contentCtrlAccounts.Visibility = Visibility.Collapsed;
@@ -185,15 +183,15 @@ namespace PrineLia
 
         public void ApplyTheme()
         {
-            this.comboCcyPair.Style = App.Current.Resources["IntelliComboStyle"] as Style;
-            this.comboCcyPair.FontFamily = App.Current.Resources["FXIFontName"] as FontFamily;
+            this.comboCcyPair.Style = Application.Current.Resources["IntelliComboStyle"] as Style;
+            this.comboCcyPair.FontFamily = Application.Current.Resources["FXIFontName"] as FontFamily;
 
-            this.dealtCcyBaseBackColor = App.Current.Resources["FXIDealtCcyButtonBackColor"] as SolidColorBrush;
-            this.dealtCcyBaseForeColor = App.Current.Resources["FXIDealtCcyButtonForeColor"] as SolidColorBrush;
-            this.dealtCcyTermBackColor = App.Current.Resources["dcbTermCcyBackground"] as SolidColorBrush;
-            this.dealtCcyTermForeColor = App.Current.Resources["dcbTermCcyForeground"] as SolidColorBrush;
+            this.dealtCcyBaseBackColor = Application.Current.Resources["FXIDealtCcyButtonBackColor"] as SolidColorBrush;
+            this.dealtCcyBaseForeColor = Application.Current.Resources["FXIDealtCcyButtonForeColor"] as SolidColorBrush;
+            this.dealtCcyTermBackColor = Application.Current.Resources["dcbTermCcyBackground"] as SolidColorBrush;
+            this.dealtCcyTermForeColor = Application.Current.Resources["dcbTermCcyForeground"] as SolidColorBrush;
 
-            this.comboAccounts.Style = App.Current.Resources["IntelliComboStyle"] as Style;
+            this.comboAccounts.Style = Application.Current.Resources["IntelliComboStyle"] as Style;
 
             // Reapplies the dealt colours so a theme change recolours the button at once; if the
             // button shows anything other than the base currency it gets the term colours.
@@ -288,9 +286,9 @@ namespace PrineLia
             return RFSTradeSides.Both;
         }
 
-        public ValidationResult ValidateInputParameters()
+        public UI.ValidationResult ValidateInputParameters()
         {
-            ValidationResult result = new ValidationResult();
+            UI.ValidationResult result = new UI.ValidationResult();
 
             // Validates the typed text rather than SelectedItem, so free text that matches no list
             // entry is rejected.
@@ -330,7 +328,7 @@ namespace PrineLia
             string text = MessageDisplayUtils.Instance.GetDisplayText("ID_RFS_CCY_PAIR_NOT_VALID");
             string title = ApplicationInfo.ApplicatiionTitle;
             FXIAlertWindow window = new FXIAlertWindow(title, text, AlertImages.Information);
-            window.ShowValidationError(null);
+            window.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
 
             // Cancel keeps the invalid entry from being accepted.
             e.Cancel = true;
@@ -390,8 +388,8 @@ namespace PrineLia
 
             try
             {
-                this.dealtCcyTermBackColor = App.Current.Resources["dcbTermCcyBackground"] as SolidColorBrush;
-                this.dealtCcyTermForeColor = App.Current.Resources["dcbTermCcyForeground"] as SolidColorBrush;
+                this.dealtCcyTermBackColor = Application.Current.Resources["dcbTermCcyBackground"] as SolidColorBrush;
+                this.dealtCcyTermForeColor = Application.Current.Resources["dcbTermCcyForeground"] as SolidColorBrush;
             }
             finally
             {
@@ -488,7 +486,7 @@ namespace PrineLia
         private void LoadCcyPairs()
         {
             // When options are missing the existing list is left unchanged.
-            Options userOptionsObj = GlobalData.AppData.OptionsObj as Options;
+            Options userOptionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             try
             {

@@ -8,7 +8,6 @@ using Telerik.Windows.Controls;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.RefData;
 using PrineLia.UI;
@@ -123,11 +122,11 @@ namespace PrineLia
         #region Public Methods
         public void InitializePostLogin()
         {
-            userOptions = GlobalData.AppData.OptionsObj as Options;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             LoadCcyPairs();
 
             //If the user doesn't have legal entity trading permissions, the account controls are hidden
-            if (!GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
             {
                 // Without legal entity trading the account controls are hidden. The not-found
                 // handler is detached so a hidden combo never resets its value.
@@ -183,16 +182,16 @@ namespace PrineLia
 
         public void ApplyTheme()
         {
-            comboNearOrderSides.Style = App.Current.Resources["FXIComboBoxStyle"] as Style;
-            comboFarOrderSides.Style = App.Current.Resources["FXIComboBoxStyle"] as Style;
+            comboNearOrderSides.Style = Application.Current.Resources["FXIComboBoxStyle"] as Style;
+            comboFarOrderSides.Style = Application.Current.Resources["FXIComboBoxStyle"] as Style;
 
-            comboNearBaseCcy.Style = App.Current.Resources["IntelliComboStyle"] as Style;
-            comboNearTermCcy.Style = App.Current.Resources["IntelliComboStyle"] as Style;
+            comboNearBaseCcy.Style = Application.Current.Resources["IntelliComboStyle"] as Style;
+            comboNearTermCcy.Style = Application.Current.Resources["IntelliComboStyle"] as Style;
 
-            comboFarBaseCcy.Style = App.Current.Resources["IntelliComboStyle"] as Style;
-            comboFarTermCcy.Style = App.Current.Resources["IntelliComboStyle"] as Style;
+            comboFarBaseCcy.Style = Application.Current.Resources["IntelliComboStyle"] as Style;
+            comboFarTermCcy.Style = Application.Current.Resources["IntelliComboStyle"] as Style;
 
-            comboAccounts.Style = App.Current.Resources["IntelliComboStyle"] as Style;
+            comboAccounts.Style = Application.Current.Resources["IntelliComboStyle"] as Style;
         }
 
         public void ApplySettings()
@@ -368,7 +367,7 @@ namespace PrineLia
         {
             try
             {
-                var refData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+                var refData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
                 if (userOptions != null)
                 {
                     //Suspend notifications
@@ -412,7 +411,7 @@ namespace PrineLia
                     foreach (string currency in uniqueCcys)
                     {
                         baseCcyCollection.Add(currency);
-                        Portable.Finance.Currency ccy = refData.GetCurrency(currency);
+                        BrameVan.Portable.Finance.Currency ccy = refData.GetCurrency(currency);
                         if (!MetalsRepository.IsMetalCurrency(currency) && ccy != null && ccy.Classification != "ENERGY")
                             termCcyCollection.Add(currency);
                     }

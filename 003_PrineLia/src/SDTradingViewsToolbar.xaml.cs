@@ -63,7 +63,7 @@ namespace PrineLia
             {
                 // Theme errors are logged and swallowed so a bad resource does not stop the
                 // toolbar from loading.
-                Portable.Utils.MessageLogger.Instance.LogException(Portable.Utils.MessageLogTypes.ERROR, "Exception at SDTradingViewsToolbar.ApplyTheme", ex);
+                BrameVan.Portable.Utils.MessageLogger.Instance.LogException(BrameVan.Portable.Utils.MessageLogTypes.ERROR, "Exception at SDTradingViewsToolbar.ApplyTheme", ex);
             }
 
         }

@@ -9,7 +9,7 @@ using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
 using System.Windows.Media.Animation;
 using BrameVan.Portable.Utils;
-using PrineLia.Globals;
+using PrineLia.GlobalData;
 using PrineLia.UI;
 #if !OFFICE365
 using Telerik.Windows.Controls;

@@ -81,8 +81,8 @@ namespace PrineLia
 
         internal void InitializePostLogin()
         {
-            this.userOptions = GlobalData.AppData.OptionsObj as Options;
-            this.fxiRefData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            this.userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
+            this.fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
             this.UpdateNumberFormat();
             this.HandleRFSViewStateChange();
 

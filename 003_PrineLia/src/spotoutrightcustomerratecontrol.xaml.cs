@@ -5,7 +5,7 @@ using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.MathUtils;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.Globals;
+using BrameVan.Portable.GlobalData;
 using System;
 using System.Linq;
 using System.Windows;
@@ -264,13 +264,13 @@ namespace PrineLia
                     // half-spread offset of 0.00010, the bid is 1.10010 and the offer is 1.10030,
                     // before any skew.
                     decimal skew_by_2 = spotRateSkewSpreadControl.Spread / 2;
-                    decimal pipsFactor = Utils.GetAbsolutePips(skew_by_2, this.fxRateBasisObj.CcyPairString);
+                    decimal pipsFactor = BrameVan.Portable.Finance.Utils.GetAbsolutePips(skew_by_2, this.fxRateBasisObj.CcyPairString);
                     decimal skew_pips = 0;
                     // A zero skew adds nothing, so the conversion call is skipped and skew_pips
                     // stays 0.
                     if (this.spotRateSkewSpreadControl.Skew != 0)
                     {
-                        skew_pips = Utils.GetAbsolutePips(this.spotRateSkewSpreadControl.Skew, this.fxRateBasisObj.CcyPairString);
+                        skew_pips = BrameVan.Portable.Finance.Utils.GetAbsolutePips(this.spotRateSkewSpreadControl.Skew, this.fxRateBasisObj.CcyPairString);
                     }
 
                     // The bid is moved down and the offer up by the same half-spread, so the mid

@@ -22,10 +22,14 @@ namespace SHDocVw
         OLECMDEXECOPT_DONTPROMPTUSER = 2
     }
 
-    /// <summary>The native browser held by 003's browser windows; Application is handed back as a new window's target.</summary>
+    /// <summary>The native browser held by 003's browser windows; Application is handed back as a new
+    /// window's target, and the windows listen to its new-window and closing requests.</summary>
     public interface WebBrowser
     {
         object Application { get; }
+        event DWebBrowserEvents2_NewWindow2EventHandler NewWindow2;
+        event DWebBrowserEvents2_NewWindow3EventHandler NewWindow3;
+        event DWebBrowserEvents2_WindowClosingEventHandler WindowClosing;
     }
 
     /// <summary>New-window request without the URL (003 OnNewWindowPopup(ref object, ref bool)).</summary>

@@ -158,6 +158,7 @@ namespace TradingServer
             string p = r.Path;
             if (p == "/jmsproxy") return await Poll(r, true);
             if (p == "/ss/jmsproxy") return await Poll(r, false);
+            if (p.StartsWith("/fxi/admin/marketmaker/")) lock (sync) return MarketMakerAdmin(r, p.Substring("/fxi/admin/marketmaker".Length));
             if (!p.StartsWith("/fxi/fxiapi/")) return NotFound(p);
             p = p.Substring("/fxi/fxiapi".Length);
 

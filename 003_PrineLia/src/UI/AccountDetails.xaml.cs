@@ -6,14 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
-using BrameVan.Common.OrderManagement.PendingOrders;
-using BrameVan.Portable.DataStore;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.OrderManagement;
-using BrameVan.Portable.OrderManagement.PendingOrders;
-using BrameVan.Portable.OrderManagement.ValidationManager;
-using BrameVan.Portable.Subscriptions;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.RefData;
 

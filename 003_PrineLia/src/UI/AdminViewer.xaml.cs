@@ -40,6 +40,20 @@ namespace PrineLia.UI
         }
 
         /// <summary>
+        /// Takes the native browser behind the WPF control once it exists, so that its new-window
+        /// requests open in the program's popup window.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            nativeBrowser = webBrowserAdmin.GetType().InvokeMember("ActiveXInstance", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, webBrowserAdmin, new object[0]) as SHDocVw.WebBrowser;
+            if (nativeBrowser != null)
+            {
+                nativeBrowser.NewWindow3 += OnNewWindowPopup;
+                nativeBrowser.NewWindow2 += OnNewWindowPopup;
+            }
+        }
+
+        /// <summary>
         /// Launches this instance.
         /// </summary>
         public void Launch()
@@ -58,7 +72,7 @@ namespace PrineLia.UI
                 adminURL = adminURL.Replace("#SERVER_URL#", AppData.ServerURL);
 
                 // Replace URL Encoded JSESSION_ID
-                String jsessionId = FXIPro.Common.GridAPI.GridAPIClient.Instance.GetSessionId();
+                String jsessionId = BrameVan.Common.GridAPI.GridAPIClient.Instance.GetSessionId();
                 // The session id is substituted as returned, without further encoding.
                 adminURL = adminURL.Replace("#JSESSION_ID#", jsessionId);
 
@@ -67,7 +81,7 @@ namespace PrineLia.UI
 
                 MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "Admin portal URL: " + AppData.AdminPortalURL);
 
-                CookieContainer cookies = FXIPro.Portable.GridAPI.HttpManager.CookieCollection;
+                CookieContainer cookies = BrameVan.Portable.GridAPI.HttpManager.CookieCollection;
                 // Reads the private m_domainTable field of CookieContainer through reflection,
                 // because the container exposes no way to list cookies across all domains.
                 // Renaming that field would break this with an exception, which is logged.

@@ -8,19 +8,18 @@ using System.Windows.Media;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
 using BrameVan.Common.RefData;
-using BrameVan.Portable.DataSrc;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GridAPI;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using BrameVan.Common;
-using BrameVan.Common.DataSrc;
 using BrameVan.Portable;
 using BrameVan.Common.Data;
-using BrameVan.Common.Utils.ValidationUtils;
 using BrameVan.Common.Utils;
-using PrineLia.Globals;
+using static BrameVan.Common.Utils.ValidationUtils;
+using BrameVan.Common.Utils;
 using GlobalData = BrameVan.Portable.GlobalData;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -137,10 +136,10 @@ namespace PrineLia.UI
         public void InitializePostLogin()
         {
             this.userOptions =
-                GlobalData.AppData.OptionsObj as Options;
+                BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             this.fxiRefData =
-                GlobalData.AppData.FXIRefDataObj as FXIRefData;
+                BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
 
             this.UpdateNumberFormat();
 
@@ -148,10 +147,10 @@ namespace PrineLia.UI
             this.orderTIFControl.ApplySettings();
             this.DisableUnsupoortedOrderTypes();
 
-            if (GlobalData.AppData.UserPermissionsObj.DisplayBuySellLabelsInPriceControls)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.DisplayBuySellLabelsInPriceControls)
             {
-                this.textBlockBuy.Text = Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("BUY_TEXT_UPPER_CASE");
-                this.textBlockSell.Text = Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("SELL_TEXT_UPPER_CASE");
+                this.textBlockBuy.Text = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("BUY_TEXT_UPPER_CASE");
+                this.textBlockSell.Text = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("SELL_TEXT_UPPER_CASE");
             }
 
             this.ChangeShowAmountVisibility();
@@ -159,7 +158,7 @@ namespace PrineLia.UI
 
         private void DisableUnsupoortedOrderTypes()
         {
-            if (!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
             {
                 // Without if-done permission, the if-done row and its separator are taken out of
                 // the maximum height: 269 - 60 - 2 = 207.
@@ -201,7 +200,7 @@ namespace PrineLia.UI
             this.rowOrderInputControl.Height = new GridLength(this.CONTROL_MAX_HEIGHT);
 
             //Disable if done orders while TPSL is enabled
-            if(GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
             {
                 // Unchecking if-done and zeroing its rows keeps an if-done leg from being combined
                 // with a TPSL order.
@@ -233,7 +232,7 @@ namespace PrineLia.UI
             this.rowOrderInputControl.Height = new GridLength(this.CONTROL_MAX_HEIGHT);
 
             //Enable if done order height 
-            if (GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
             {
                 // The separator height is restored directly, but the if-done row height comes from
                 // the if-done control's own layout.
@@ -300,7 +299,7 @@ namespace PrineLia.UI
             this.priceControlBid.ClearPrice();
             this.priceControlOffer.ClearPrice();
 
-            if (GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
             {
                 this.ifDoneOrderControl.priceControlTPLimit.ClearPrice();
                 this.ifDoneOrderControl.priceControlSLTrigger.ClearPrice();
@@ -638,12 +637,12 @@ namespace PrineLia.UI
                 string limitPriceStr = FormatterBase.Instance.GetFormattedPrice(this.tpSlOrderConfigurationControl.GetLimitPrice(OrderSideInBaseCcy), CcyPairName, true);
                 string stopPriceStr = FormatterBase.Instance.GetFormattedPrice(this.tpSlOrderConfigurationControl.GetStopPrice(OrderSideInBaseCcy), CcyPairName, true);
 
-                OrderDetails.Append(Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_TPSL_ORDER1_SUMMARY"));
+                OrderDetails.Append(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_TPSL_ORDER1_SUMMARY"));
                 OrderDetails.AppendLine();
                 OrderDetails.Append("\t" + ConfirmationOrderSummary.GetLimitOrderSummary(OrderSide, OrderAmount, DealtCcy, limitPriceStr));
 
                 OrderDetails.AppendLine();
-                OrderDetails.Append(Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_TPSL_ORDER2_SUMMARY"));
+                OrderDetails.Append(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_TPSL_ORDER2_SUMMARY"));
                 OrderDetails.AppendLine();
                 OrderDetails.Append("\t" + ConfirmationOrderSummary.GetStopOrderSummary(TradeSide, OrderSide, OrderAmount, DealtCcy, stopPriceStr, TriggerStr));
             }
@@ -663,7 +662,7 @@ namespace PrineLia.UI
                     ifdoneLimitPrice = this.ifDoneOrderControl.priceControlTPLimit.GetFormattedPrice();
 
                     OrderDetails.AppendLine();
-                    OrderDetails.Append(Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_IF_DONE_TP_LIMIT_SUMMARY"));
+                    OrderDetails.Append(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_IF_DONE_TP_LIMIT_SUMMARY"));
                     OrderDetails.AppendLine();
                     OrderDetails.Append("\t" + ConfirmationOrderSummary.GetLimitOrderSummary(ifdoneOrderSide, OrderAmount, DealtCcy, ifdoneLimitPrice));
                 }
@@ -677,7 +676,7 @@ namespace PrineLia.UI
                     ifdoneTrigger = this.ifDoneOrderControl.comboTriggerTypes.SelectedItem.ToString();
 
                     OrderDetails.AppendLine();
-                    OrderDetails.Append(Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_IF_DONE_SL_STOP_SUMMARY"));
+                    OrderDetails.Append(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_IF_DONE_SL_STOP_SUMMARY"));
                     OrderDetails.AppendLine();
                     OrderDetails.Append("\t" + ConfirmationOrderSummary.GetStopOrderSummary(ifdoneTradeSide, ifdoneOrderSide, OrderAmount, DealtCcy, ifdoneLimitPrice, ifdoneTrigger));
                 }
@@ -844,7 +843,7 @@ namespace PrineLia.UI
             string error = string.Empty;
             // The normalised amount is discarded; only the valid flag is used, and the separators
             // are applied to the raw text.
-            bool valid = InputValidator.ValidateAmount(ref amountText, false, this.orderEntryView.SelectedCcyPair, ref error);
+            bool valid = InputValidator.ValidateAmount(ref amountText, false, this.orderEntryView.SelectedCcyPair, out error);
 
             if (valid && ESPDealingUtils.ShouldAddThousandSeparator(shownAmount))
             {
@@ -1116,7 +1115,7 @@ namespace PrineLia.UI
 
         private void OnIfDonePriceControlLoadedEx(object sender, EventArgs e)
         {
-            if (!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return;
 
             this.UpdateIfDonePriceControls();
@@ -1143,7 +1142,7 @@ namespace PrineLia.UI
         private void OnIfDoneTPLimitCheckBoxChecked(object sender, RoutedEventArgs e)
         {
             // IsChecked == false does not match null, so an indeterminate box continues.
-            if (!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders
                 || this.ifDoneOrderControl.checkBoxTPLimit.IsChecked == false)
                 return;
 
@@ -1161,7 +1160,7 @@ namespace PrineLia.UI
 
         private void OnIfDoneSLTriggerCheckBoxChecked(object sender, RoutedEventArgs e)
         {
-            if (!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders
                 || this.ifDoneOrderControl.checkBoxSLTrigger.IsChecked == false)
                 return;
 
@@ -1539,11 +1538,11 @@ namespace PrineLia.UI
             string Error = string.Empty;
             // The cached amount changes only when the new text is a valid amount; otherwise it
             // keeps its last value.
-            if(Amount.IsValid(this.comboBuyAmount.EditableTextBox.Text, ref Error))
+            if(Amount.IsValid(this.comboBuyAmount.EditableTextBox.Text, out Error))
                 this.buyAmount = new Amount(this.comboBuyAmount.EditableTextBox.Text, false);
 
             this.comboSellAmount.EditableTextBox.Text = this.GetOrderSize(this.orderEntryView.SelectedCcyPair, this.comboSellAmount.EditableTextBox.Text, OrderSides.Sell, LoadDefaultSize);
-            if (Amount.IsValid(this.comboSellAmount.EditableTextBox.Text, ref Error))
+            if (Amount.IsValid(this.comboSellAmount.EditableTextBox.Text, out Error))
                 this.sellAmount = new Amount(this.comboSellAmount.EditableTextBox.Text, false);
         }
 
@@ -1596,7 +1595,7 @@ namespace PrineLia.UI
             {
                 string error = string.Empty;
                 // Both sides share one Amount object for the default show size.
-                if (Amount.IsValid(ShowSize, ref error))
+                if (Amount.IsValid(ShowSize, out error))
                     this.buyShowAmount = this.sellShowAmount = new Amount(ShowSize, false);
             }
 
@@ -1626,7 +1625,7 @@ namespace PrineLia.UI
             if (RevertToDefault || string.IsNullOrEmpty(CurrentDealtAmount))
             {
                 OrderSize =
-                this.userOptions.FXIOptionsObj.GetOrderSize(CcyPairName, GlobalData.AppData.DefaultTenor.ToString(), TS, true);
+                this.userOptions.FXIOptionsObj.GetOrderSize(CcyPairName, BrameVan.Portable.GlobalData.AppData.DefaultTenor.ToString(), TS, true);
 
                 // The default is converted to the current decimal separator; text the user typed
                 // is returned unchanged.
@@ -1879,7 +1878,7 @@ namespace PrineLia.UI
 
                 // Without if-done permission the row was already taken out of CONTROL_MAX_HEIGHT,
                 // so it is not subtracted again.
-                if(GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders && this.rowIfDoneOrderInputEntryControl.ActualHeight < this.IFDONE_CONFIG_ROW_HEIGHT)
+                if(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders && this.rowIfDoneOrderInputEntryControl.ActualHeight < this.IFDONE_CONFIG_ROW_HEIGHT)
                 {
                     ControlHeight -= this.IFDONE_CONFIG_ROW_HEIGHT;
                     ControlHeight += this.rowIfDoneOrderInputEntryControl.ActualHeight;
@@ -2033,7 +2032,7 @@ namespace PrineLia.UI
             string txt = AmountText;
             string mapToken = string.Empty;
 
-            bool IsValid = InputValidator.ValidateAmount(ref txt, false, this.orderEntryView.SelectedCcyPair, ref mapToken);
+            bool IsValid = InputValidator.ValidateAmount(ref txt, false, this.orderEntryView.SelectedCcyPair, out mapToken);
 
             if (!IsValid && !string.IsNullOrEmpty(mapToken))
             {
@@ -2068,7 +2067,7 @@ namespace PrineLia.UI
 
         private bool ValidateIfDoneTPShowAmount()
         {
-            if(!GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders
+            if(!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders
                 || this.ifDoneOrderControl.checkBoxTPLimit.IsChecked == false)
                 return true;
 
@@ -2105,7 +2104,7 @@ namespace PrineLia.UI
             string txt = AmountText;
             string mapToken = string.Empty;
 
-            bool ValidAmount = InputValidator.ValidateAmount(ref txt, false, this.orderEntryView.SelectedCcyPair, ref mapToken);
+            bool ValidAmount = InputValidator.ValidateAmount(ref txt, false, this.orderEntryView.SelectedCcyPair, out mapToken);
 
             if (!ValidAmount && !string.IsNullOrEmpty(mapToken))
             {
@@ -2123,14 +2122,14 @@ namespace PrineLia.UI
             string mapToken = string.Empty;
             bool ValidAmount = true;
 
-            ValidAmount = InputValidator.ValidateAmount(ref txt, false, this.orderEntryView.SelectedCcyPair, ref mapToken);
+            ValidAmount = InputValidator.ValidateAmount(ref txt, false, this.orderEntryView.SelectedCcyPair, out mapToken);
 
             if (ValidAmount)
             {
                 Amount Amt = new Amount(txt, false);
                 Decimal MaxOrderSize = 0;
 
-                Options Opts = GlobalData.AppData.OptionsObj as Options;
+                Options Opts = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
                 string DealtCcy = this.buttonDealtCcy.Content as string;
                 Decimal AbsDecOrderAmt = Amt.AbsoluteDecimalAmount;
                 FXICcyPairOptions FXIOptions = Opts.FXIOptionsObj.GetFXICcyPairOptions(this.orderEntryView.SelectedCcyPair);
@@ -2368,7 +2367,7 @@ namespace PrineLia.UI
         private bool ValidateIfDoneSLTriggerPrice()
         {
             if (this.ifDoneOrderControl.checkBoxSLTrigger.IsChecked == false
-                || !GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+                || !BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return true;
 
             bool IsValid = true;
@@ -2422,7 +2421,7 @@ namespace PrineLia.UI
         private bool ValidateIfDoneTPLimitPrice()
         {
             if (this.ifDoneOrderControl.checkBoxTPLimit.IsChecked == false
-                || !GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+                || !BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return true;
 
             bool IsValid = true;
@@ -2573,7 +2572,7 @@ namespace PrineLia.UI
                 this.priceControlOffer.InitializeQuoteConvention(FXBasis.SpotPrecision, FXBasis.SpotPointsPrecision,
                     FXBasis.PipsFactor);
 
-                if (GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 {
                     this.ifDoneOrderControl.priceControlTPLimit.InitializeQuoteConvention(FXBasis.SpotPrecision, FXBasis.SpotPointsPrecision,
                         FXBasis.PipsFactor);
@@ -2613,7 +2612,7 @@ namespace PrineLia.UI
             if (AmountText == string.Empty)
                 return false;
 
-            bool IsValid = InputValidator.ValidateAmount(ref AmountText, false, this.orderEntryView.SelectedCcyPair, ref ErrorMsg);
+            bool IsValid = InputValidator.ValidateAmount(ref AmountText, false, this.orderEntryView.SelectedCcyPair, out ErrorMsg);
             
             return IsValid;
         }
@@ -3026,7 +3025,7 @@ namespace PrineLia.UI
             {
                 // ValidateAmount may rewrite Listvalue into normalised form; that normalised text
                 // is what is returned.
-                bool isValidAmount = InputValidator.ValidateAmount(ref Listvalue, false, this.orderEntryView.SelectedCcyPair, ref ErrorMsg);
+                bool isValidAmount = InputValidator.ValidateAmount(ref Listvalue, false, this.orderEntryView.SelectedCcyPair, out ErrorMsg);
 
                 if (!isValidAmount)
                 {
@@ -3056,7 +3055,7 @@ namespace PrineLia.UI
             {
                 // The normalised value is not used; the raw text is shown when it is valid and
                 // nothing is shown when it is not.
-                bool isValidAmount = AmountValidator.ValidateAmount(ref Listvalue, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.userOptions, this.orderEntryView.SelectedCcyPair), ref ErrorMsg);
+                bool isValidAmount = AmountValidator.ValidateAmount(ref Listvalue, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.userOptions, this.orderEntryView.SelectedCcyPair), out ErrorMsg);
 
                 if (!isValidAmount)
                 {
@@ -3082,7 +3081,7 @@ namespace PrineLia.UI
             }
             else
             {
-                bool isValidAmount = AmountValidator.ValidateAmount(ref Listvalue, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.userOptions, this.orderEntryView.SelectedCcyPair), ref ErrorMsg);
+                bool isValidAmount = AmountValidator.ValidateAmount(ref Listvalue, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.userOptions, this.orderEntryView.SelectedCcyPair), out ErrorMsg);
 
                 if (!isValidAmount)
                 {
@@ -3546,49 +3545,5 @@ namespace PrineLia.UI
         }
         #endregion
         #endregion
-    }
-
-    /// <summary>
-    /// Store validation errors 
-    /// </summary>
-    public class ValidationResult
-    {
-        /// <summary>
-        /// Valid by default; set to false once a validation error is detected
-        /// </summary>
-        private bool isValid = true;
-        /// <summary>
-        /// Starts true; a result with no errors stays valid.
-        /// </summary>
-        public bool IsValid
-        {
-            get { return isValid; }
-            set { isValid = value; }
-        }
-
-        /// <summary>
-        /// Tracks a collection of control-error text messages that have failed validation 
-        /// </summary>
-        private Dictionary<Control, string> errors = new Dictionary<Control, string>();
-        /// <summary>
-        /// Keyed by control, so each control holds at most one message and the first key is used as
-        /// the focus target.
-        /// </summary>
-        public Dictionary<Control, string> Errors
-        {
-            get { return this.errors; }
-        }
-
-        /// <summary>
-        /// Tracks a collection of warning messages
-        /// </summary>
-        private List<string> warnings = new List<string>();
-        /// <summary>
-        /// Warnings are collected but do not change IsValid.
-        /// </summary>
-        public List<string> Warnings
-        {
-            get { return this.warnings; }
-        }
     }
 }

@@ -74,7 +74,7 @@ namespace PrineLia.UI
 
             // The value created here is replaced on the next line by the stored mode, converted
             // from its saved string form.
-            GlobalData.AuthenticationModes authMode = new GlobalData.AuthenticationModes();
+            BrameVan.Portable.GlobalData.AuthenticationModes authMode = new BrameVan.Portable.GlobalData.AuthenticationModes();
             authMode = ConnectionProperties.GetAuthenticationMode(ConnectionProperties.Instance.AuthenticationMode);
             this.connectionSettings.SetAuthenticationMode(authMode);
 		}
@@ -105,7 +105,7 @@ namespace PrineLia.UI
 			//Save Authentication Mode
             ConnectionProperties.Instance.AuthenticationMode = this.connectionSettings.GetAuthenticationMode().ToString();
             // save settings to file
-            Serialization.SerializationUtils.Instance.SaveConnectionProperties();
+            BrameVan.Portable.Serialization.SerializationUtils.Instance.SaveConnectionProperties();
 
             // save proxy credentials
             ProxyCredentialsStore.Instance.Save(
@@ -129,24 +129,24 @@ namespace PrineLia.UI
             
 			switch (this.connectionSettings.HostOption)
 			{
-				case HostOptions.Live:
+				case HostOptions.LIVE:
                     ConnectionProperties.Instance.Host = "login.provider.example";
 					break;
-				case HostOptions.Staging:
+				case HostOptions.LIVE_LDN:
 					ConnectionProperties.Instance.Host = "ldn.provider.example";
 					break;
-				case HostOptions.Demo:
+				case HostOptions.LIVE_TYO:
                     ConnectionProperties.Instance.Host = "tyo.provider.example";
 					break;
-                case HostOptions.Pilot:
+                case HostOptions.UAT:
                     ConnectionProperties.Instance.Host = "uat.provider.example";
                     break;
-                case HostOptions.BusinessDemo:
+                case HostOptions.DEMO:
                     // The host chosen for BusinessDemo depends on the product code, so the same
                     // option points at a different server in the Retail build.
-                    ConnectionProperties.Instance.Host = (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.Retail) ? "demo.ym.provider.example" : "retaildemo.provider.example";
+                    ConnectionProperties.Instance.Host = (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.Retail) ? "demo.ym.provider.example" : "retaildemo.provider.example";
                     break;
-				case HostOptions.Other:
+				case HostOptions.CUSTOM:
 					ConnectionProperties.Instance.Host = this.connectionSettings.CustomHostTextBox.Text;
 					break;
 			}
@@ -159,13 +159,13 @@ namespace PrineLia.UI
 		/// </summary>
 		private Boolean ValidateData()
 		{
-            // Only the "Other" option takes the host from the text box, so an empty box is
+            // Only the custom option takes the host from the text box, so an empty box is
             // rejected just in that case; every other option maps to a fixed host in
             // UpdateConnectionSettings.
-            if (this.connectionSettings.HostOption == HostOptions.Other && String.IsNullOrEmpty(this.connectionSettings.CustomHostTextBox.Text))
+            if (this.connectionSettings.HostOption == HostOptions.CUSTOM && String.IsNullOrEmpty(this.connectionSettings.CustomHostTextBox.Text))
 			{
-                FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_LOGIN_HOST_ERR"),
-                       GlobalData.ApplicationInfo.ApplicatiionTitle);
+                FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_LOGIN_HOST_ERR"),
+                       BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                 this.connectionSettings.CustomHostTextBox.Focus();
 				return false;
 			}
@@ -173,8 +173,8 @@ namespace PrineLia.UI
             if (this.connectionSettings.UseAutoConfigScriptForProxy
                  && String.IsNullOrEmpty(this.connectionSettings.ProxyAutoConfigScriptAddress))
             {
-                FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PAC_SCRIPT_ADDRESS"),
-                          GlobalData.ApplicationInfo.ApplicatiionTitle);
+                FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PAC_SCRIPT_ADDRESS"),
+                          BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                 this.connectionSettings.PACScriptAddressTextBox.Focus();
                 this.connectionSettings.PACScriptAddressTextBox.SelectAll();
                 return false;
@@ -184,16 +184,16 @@ namespace PrineLia.UI
             {
                 if (String.IsNullOrEmpty(this.connectionSettings.ProxyHost))
                 {
-                    FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_ADDRESS"),
-                              GlobalData.ApplicationInfo.ApplicatiionTitle);
+                    FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_ADDRESS"),
+                              BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                     this.connectionSettings.ProxyHostTextBox.Focus();
                     this.connectionSettings.ProxyHostTextBox.SelectAll();
                     return false;
                 }
                 if (String.IsNullOrEmpty(this.connectionSettings.ProxyPort))
                 {
-                    FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_PORT"),
-                              GlobalData.ApplicationInfo.ApplicatiionTitle);
+                    FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_PORT"),
+                              BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                     this.connectionSettings.ProxyPortTextBox.Focus();
                     this.connectionSettings.ProxyPortTextBox.SelectAll();
                     return false;
@@ -210,8 +210,8 @@ namespace PrineLia.UI
                 }
                 catch
                 {
-                    FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_PROXY_PORT"),
-                              GlobalData.ApplicationInfo.ApplicatiionTitle);
+                    FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_PROXY_PORT"),
+                              BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                     this.connectionSettings.ProxyPortTextBox.Focus();
                     this.connectionSettings.ProxyPortTextBox.SelectAll();
                     return false;
@@ -222,16 +222,16 @@ namespace PrineLia.UI
             // gets its own message and focus target.
             if (!string.IsNullOrEmpty(this.connectionSettings.ProxyUserId) && string.IsNullOrEmpty(this.connectionSettings.ProxyPassword))
             {
-                FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_PASSWORD"),
-                              GlobalData.ApplicationInfo.ApplicatiionTitle);
+                FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_PASSWORD"),
+                              BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                 this.connectionSettings.ProxyPasswordBox.Focus();
                 return false;
             }
 
             if (!string.IsNullOrEmpty(this.connectionSettings.ProxyPassword) && string.IsNullOrEmpty(this.connectionSettings.ProxyUserId))
             {
-                FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_USER_ID"),
-                              GlobalData.ApplicationInfo.ApplicatiionTitle);
+                FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_USER_ID"),
+                              BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                 this.connectionSettings.ProxyUserIdTextBox.Focus();
                 return false;
             }
@@ -242,16 +242,16 @@ namespace PrineLia.UI
             {
                 if (string.IsNullOrEmpty(this.connectionSettings.ProxyUserId))
                 {
-                    FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_USER_ID"),
-                                  GlobalData.ApplicationInfo.ApplicatiionTitle);
+                    FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_USER_ID"),
+                                  BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                     this.connectionSettings.ProxyUserIdTextBox.Focus();
                     return false;
                 }
 
                 if (string.IsNullOrEmpty(this.connectionSettings.ProxyPassword))
                 {
-                    FXIMessageBox.Show(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_PASSWORD"),
-                                  GlobalData.ApplicationInfo.ApplicatiionTitle);
+                    FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_PROXY_PASSWORD"),
+                                  BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);
                     this.connectionSettings.ProxyPasswordBox.Focus();
                     return false;
                 }

@@ -8,6 +8,7 @@ namespace PrineLia.UI
     using BrameVan.Portable.GridAPI;
     using BrameVan.Portable.Utils;
     using BrameVan.Common.RefData;
+    using BrameVan;
 
     /// <summary>
     /// Implements methods to perform Dealing  View function and interaction.

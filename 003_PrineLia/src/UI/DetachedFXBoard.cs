@@ -50,7 +50,7 @@ namespace PrineLia.UI
     {
         public List<FXPriceGrid> FXPriceGrids { get; set; }
         public List<FXPriceGrid> HiddenFXPriceGrids { get; set; }
-        public GlobalData.ViewSize Size { get; set; }
+        public BrameVan.Portable.GlobalData.ViewSize Size { get; set; }
 
         public int Rows { get; set; }
 

@@ -11,13 +11,11 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.GridView;
 using System.Windows.Input;
-using PrineLia.Globals;
-using BrameVan.Portable.Globals;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.GridAPI.Client;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.Finance;
 using PrineLia.UI;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -185,9 +183,9 @@ namespace PrineLia.UI
         //Apply Theme
         internal void ApplyTheme()
         {
-            this.gridDoneTradesBlotter.Background = App.Current.Resources["FXIBlotterGridBackColor"] as SolidColorBrush;
-            this.doneTradesGridView.HorizontalGridLinesBrush = App.Current.Resources["FXIGridLinesColor"] as SolidColorBrush;
-            this.doneTradesGridView.FontFamily = App.Current.Resources["FXIFontName"] as FontFamily;
+            this.gridDoneTradesBlotter.Background = Application.Current.Resources["FXIBlotterGridBackColor"] as SolidColorBrush;
+            this.doneTradesGridView.HorizontalGridLinesBrush = Application.Current.Resources["FXIGridLinesColor"] as SolidColorBrush;
+            this.doneTradesGridView.FontFamily = Application.Current.Resources["FXIFontName"] as FontFamily;
 
             foreach (FXIReportWindow window in tradeTicketWindows)
             {
@@ -655,7 +653,7 @@ namespace PrineLia.UI
                 averagePrice = (totalBuyAmount - totalSellAmount) / (netQty);
             }
 
-            formattedPrice = FormatterBase.Instance.GetFormattedPrice(averagePrice, ccyPair, formatCurrencyStyle: 2);
+            formattedPrice = FormatterBase.Instance.GetFormattedPrice(averagePrice, ccyPair, true, 2);
             formattedAmount = FormatterBase.Instance.GetFormattedAmount(netQty, dealtCcy);
 
             string display = string.Empty;

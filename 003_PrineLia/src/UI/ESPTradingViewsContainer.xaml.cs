@@ -12,11 +12,10 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
+using BrameVan;
 
 namespace PrineLia.UI
 {
-    public delegate void ClearUIEventHandler();
-
     public partial class ESPTradingViewsContainer : UserControl, IDealingViewBase
     {
         private const double MIN_HEIGHT = 290;

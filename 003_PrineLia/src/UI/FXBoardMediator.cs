@@ -1,5 +1,3 @@
-using PrineLia.Globals;
-using PrineLia.Globals.UILib;
 using BrameVan.Portable.Utils;
 using System;
 using System.Text;

@@ -11,6 +11,7 @@ using BrameVan.Common.RFS;
 using BrameVan.Common.Data;
 using BrameVan.Portable.Finance;
 using Telerik.Windows.Controls;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -95,9 +96,9 @@ namespace PrineLia.UI
 
                 // The channel tag follows the configured mid order type. Limit is the default,
                 // with separate tags for Peg and RiskNet-directed.
-                if (this.userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == Portable.GridAPI.OrderTypes.Peg)
+                if (this.userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == BrameVan.Portable.GridAPI.OrderTypes.Peg)
                     Result = "OCX/DT/BD/PEG/MID";
-                else if (this.userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == Portable.GridAPI.OrderTypes.RiskNetDirected)
+                else if (this.userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == BrameVan.Portable.GridAPI.OrderTypes.RiskNetDirected)
                     Result = "OCX/DT/BD/RISKNET/MID";
 
                 return Result;
@@ -107,13 +108,13 @@ namespace PrineLia.UI
             {
                 // RiskNet-directed mid orders are sent with price 0. Peg and limit use the rounded
                 // mid.
-                if (this.userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == Portable.GridAPI.OrderTypes.RiskNetDirected)
+                if (this.userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == BrameVan.Portable.GridAPI.OrderTypes.RiskNetDirected)
                     return 0;
 
                 return this.midRateEventArgs.MidPrice.RoundedMid;
             }
 
-            protected override Portable.GridAPI.OrderSides GetOrderSide()
+            protected override BrameVan.Portable.GridAPI.OrderSides GetOrderSide()
             {
                 CurrencyPair CurrencyPairObj = new CurrencyPair(this.GetCcyPair());
                 string DealtCcy = this.GetDealtCcy();
@@ -377,7 +378,7 @@ namespace PrineLia.UI
                 if (AppData.UserPermissionsObj.DisplayBuySellLabelsInPriceControls)
                     BidOffer = (this.quickOrderEventArgs.OrderSide == BidOffer.BID) ? BidOffer.OFFER : BidOffer.BID;
 
-                OrderSides OrderSide = (BidOffer == Portable.GridAPI.BidOffer.BID) ? OrderSides.BUY : OrderSides.SELL;
+                OrderSides OrderSide = (BidOffer == BrameVan.Portable.GridAPI.BidOffer.BID) ? OrderSides.BUY : OrderSides.SELL;
 
                 return OrderSide;
             }
@@ -679,7 +680,7 @@ namespace PrineLia.UI
                         // defaults than slots, slot i falls back to default 0, which assumes at
                         // least one default exists.
                         string DefaultCcyPair = ApplicationLayout.DefaultCcyPairs.Count > fxpctr ? ApplicationLayout.DefaultCcyPairs[fxpctr] : ApplicationLayout.DefaultCcyPairs[0];
-                        Portable.Finance.CurrencyPair CurrencyPairObj = new Portable.Finance.CurrencyPair(DefaultCcyPair);
+                        BrameVan.Portable.Finance.CurrencyPair CurrencyPairObj = new BrameVan.Portable.Finance.CurrencyPair(DefaultCcyPair);
 
                         FXPriceGridObj.LoadData(DefaultCcyPair, CurrencyPairObj.BaseCurrency, string.Empty);
                     }

@@ -16,6 +16,7 @@ using System.Windows.Input;
 using Options = BrameVan.Common.RefData.Options;
 using BrameVan.Common.GridAPI;
 using Telerik.Windows.Controls;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -592,7 +593,7 @@ namespace PrineLia.UI
                 if (comboCcyPair.SelectedItem != null)
                 {
                     string currentCcyPairText = comboCcyPair.SelectedItem.ToString();
-                    Common.RefData.FXIOptions fxiOptions = (AppData.OptionsObj as Options).FXIOptionsObj;
+                    BrameVan.Common.RefData.FXIOptions fxiOptions = (AppData.OptionsObj as Options).FXIOptionsObj;
                     if (fxiOptions.SelectedCcyPair != currentCcyPairText)
                     {
                         fxiOptions.SelectedCcyPair = currentCcyPairText;

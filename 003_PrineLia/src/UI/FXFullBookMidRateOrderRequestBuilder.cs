@@ -1,4 +1,5 @@
 using BrameVan.Common.OrderManagement;
+using BrameVan.Portable.GridAPI;
 
 namespace PrineLia.UI
 {
@@ -21,11 +22,11 @@ namespace PrineLia.UI
         {
             string tcs = "OCX/DT/FB/LMT/MID"; // default to limit mid
 
-            if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == FxiOrderTypes.PegToMidLimit)
+            if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == OrderTypes.PegToMidLimit)
             {
                 tcs = "OCX/DT/FB/PEG/MID";
             }
-            else if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == FxiOrderTypes.RiskNet)
+            else if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == OrderTypes.RiskNet)
             {
                 tcs = "OCX/DT/FB/RISKNET/MID";
             }

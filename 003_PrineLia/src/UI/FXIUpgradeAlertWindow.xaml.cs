@@ -33,8 +33,8 @@ namespace PrineLia.UI
             this.InitializeComponent();
             // The as casts yield null when the resource is missing or of another type, leaving the
             // font or style unset.
-            this.FontFamily = App.Current.Resources["FXIFontName"] as FontFamily;
-            this.Style = App.Current.Resources["AlertWindowStyle"] as Style;
+            this.FontFamily = Application.Current.Resources["FXIFontName"] as FontFamily;
+            this.Style = Application.Current.Resources["AlertWindowStyle"] as Style;
             // The application title fills the first placeholder in both the title and the body
             // text.
             Object[] paramArray = new Object[1];

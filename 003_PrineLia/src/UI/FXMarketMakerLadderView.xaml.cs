@@ -12,6 +12,7 @@ namespace PrineLia.UI
     using BrameVan.Common.RefData;
 
     using Telerik.Windows.Controls;
+    using BrameVan;
 
     /// <summary>
     /// Interaction logic for FXMarketMakerLadderView.UserControl.

@@ -6,9 +6,6 @@ using System.Windows.Controls;
 
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.RefData;
-using BrameVan.Common.References;
-using BrameVan.Common.ReferenceData;
-using BrameVan.Portable.ReferenceData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Finance;
@@ -46,7 +43,7 @@ namespace PrineLia.UI
                 this.fxPriceGrid = FXPriceGridObj;
                 this.priceControl = PriceControlObj;
 
-                userOptions = GlobalData.AppData.OptionsObj as Options;
+                userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
                 if (PriceControlObj == null || FXPriceGridObj == null || userOptions == null)
                 {
@@ -99,12 +96,12 @@ namespace PrineLia.UI
 
         protected override string GetCustomerId()
         {
-            return GlobalData.UserInfo.UserName;
+            return BrameVan.Portable.GlobalData.UserInfo.UserName;
         }
 
         protected override string GetCustomerOrg()
         {
-            return GlobalData.UserInfo.UserOrganizationName;
+            return BrameVan.Portable.GlobalData.UserInfo.UserOrganizationName;
         }
 
         protected override List<OrderExecutionStrategies> GetExecutionStrategies()
@@ -120,7 +117,7 @@ namespace PrineLia.UI
             FXIExecutionRangeOptions ranges = this.GetExecutionRangeOptions();
             Decimal retMarketRange = (decimal)ranges.MarketRange;
 
-            if (GlobalData.AppData.IsFastMarketEnabled)
+            if (BrameVan.Portable.GlobalData.AppData.IsFastMarketEnabled)
             {
                 retMarketRange *= (decimal)userOptions.FXIOptionsObj.FastMarketMultiplier;
             }
@@ -191,7 +188,7 @@ namespace PrineLia.UI
 
         protected override List<string> GetPreferredProviders()
         {
-            if (GlobalData.AppData.UserPermissionsObj.EnableTestMode && !string.IsNullOrEmpty(userOptions.FXIOptionsObj.TestModePreferredProvider))
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableTestMode && !string.IsNullOrEmpty(userOptions.FXIOptionsObj.TestModePreferredProvider))
             {
                 return new List<string> { userOptions.FXIOptionsObj.TestModePreferredProvider };
             }
@@ -255,7 +252,7 @@ namespace PrineLia.UI
 
         protected override string GetTenor()
         {
-            return GlobalData.AppData.DefaultTenor;
+            return BrameVan.Portable.GlobalData.AppData.DefaultTenor;
         }
 
         protected override string GetValueDate()

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using PrineLia.UILib;
 using System.Windows;
-using BrameVan.Common.DataStore;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -190,7 +190,7 @@ namespace PrineLia.UI
             }  
         }
 
-        public void DisplayOrderSubmissionStatus(Common.OrderManagement.OrderUpdatedEventArgs OrderUpdatedEventArgsObj)
+        public void DisplayOrderSubmissionStatus(BrameVan.Common.OrderManagement.OrderUpdatedEventArgs OrderUpdatedEventArgsObj)
         {
             // Only the ESP child receives order submission status.
             espTradingWindow.DisplayOrderSubmissionStatus(OrderUpdatedEventArgsObj);

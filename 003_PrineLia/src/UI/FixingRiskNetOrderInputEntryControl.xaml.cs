@@ -1,9 +1,7 @@
 using BrameVan.Common.Data;
-using BrameVan.Common.MsgMan;
 using BrameVan.Common.RefData;
-using BrameVan.Common.StatusMan;
-using BrameVan.Common.Utils.F5Logger.Portable;
-using BrameVan.Common.Utils.ValidationUtils;
+using BrameVan.Common.Utils;
+using static BrameVan.Common.Utils.ValidationUtils;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
@@ -12,6 +10,7 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -246,7 +245,7 @@ namespace PrineLia.UI
             return confirmation;
         }
 
-        public void HandleKeyPadCommand(Portable.GlobalData.KeypadCommands KeypadCommand)
+        public void HandleKeyPadCommand(KeypadCommands KeypadCommand)
         {
 
         }
@@ -277,7 +276,7 @@ namespace PrineLia.UI
             // Only a valid amount is written back in its normalised form; invalid text stays as
             // typed so the error shown by validation still refers to it.
             bool isOrderAmountValid = InputValidator.ValidateAmount(ref amountText, false,
-                orderEntryView.SelectedCcyPair, ref errorMessageId);
+                orderEntryView.SelectedCcyPair, out errorMessageId);
 
             if (isOrderAmountValid)
             {
@@ -293,7 +292,7 @@ namespace PrineLia.UI
             string strAmount = amountText;
             string errorMessageId = string.Empty;
             bool isOrderAmountValid = InputValidator.ValidateAmount(ref strAmount, false,
-                 orderEntryView.SelectedCcyPair, ref errorMessageId);
+                 orderEntryView.SelectedCcyPair, out errorMessageId);
 
             // Formatting is applied only when the raw text passes validation; invalid text is left
             // untouched so the user's input is not rewritten, but validation and the summary still
@@ -379,7 +378,7 @@ namespace PrineLia.UI
                 // This branch only picks a message and never sets result to false, so the
                 // minimum-interval check below decides the outcome, and its message replaces this
                 // one when it fails.
-                if (!Common.Utils.ValidationUtils.TimeValidator.IsValidTimeSpan(expiryParams.ExpiryTimeSpan))
+                if (!BrameVan.Common.Utils.ValidationUtils.TimeValidator.IsValidTimeSpan(expiryParams.ExpiryTimeSpan))
                 {
                     errorMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_EXPIRY_TIME_IS_ZERO");
                 }
@@ -639,7 +638,7 @@ namespace PrineLia.UI
 
             bool isOrderSizeValid = AmountValidator.ValidateAmount(ref amountText,
                 ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions, orderEntryView.SelectedCcyPair),
-                ref errorMessageId);
+                out errorMessageId);
 
             if (!isOrderSizeValid)
             {
@@ -656,7 +655,7 @@ namespace PrineLia.UI
         {
             if (string.IsNullOrEmpty(AmountText))
             {
-                return new Amount(0);
+                return new Amount(0M);
             }
             else
             {
@@ -734,7 +733,7 @@ namespace PrineLia.UI
             string errorMessageId = string.Empty;
 
             bool isOrderSizeValid = InputValidator.ValidateAmount(ref amountText, false,
-                 orderEntryView.SelectedCcyPair, ref errorMessageId);
+                 orderEntryView.SelectedCcyPair, out errorMessageId);
 
             // A failure with no message ID is treated as valid, so the maximum-size check below
             // still runs on that text.

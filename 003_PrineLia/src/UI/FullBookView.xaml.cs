@@ -11,6 +11,7 @@ using BrameVan.Portable.Utils;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Data;
 using BrameVan.Common.OrderManagement;
+using BrameVan;
 
 namespace PrineLia.UI
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Common.OrderManagement;
 using System.Windows.Controls;
+using BrameVan;
 
 namespace PrineLia.UI
 {

@@ -55,7 +55,7 @@ namespace PrineLia.UI
         /// </summary>
         public GridLength GetControlHeight()
         {
-            if(false == GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(false == BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return new GridLength(0.0);
 
             return rowIfDoneConfig.Height;
@@ -63,7 +63,7 @@ namespace PrineLia.UI
 
         public void ApplyTheme()
         {
-            if(false == GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(false == BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return;
 
             checkBoxTPLimit.FontFamily = Application.Current.Resources["FXIFontName"] as System.Windows.Media.FontFamily;
@@ -92,7 +92,7 @@ namespace PrineLia.UI
 
         public void UpdatePrice(string FormattedPrice)
         {
-            if(false == GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(false == BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return;
 
             decimal tpLimitPriceVal = priceControlSLTrigger.GetPrice();
@@ -127,7 +127,7 @@ namespace PrineLia.UI
 
         public void ResetAfterOrderSubmission()
         {
-            if(false == GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(false == BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return;
 
             // The override flags are cleared first so the next market price refreshes both price
@@ -141,7 +141,7 @@ namespace PrineLia.UI
 
         public void UpdateShowAmount(string ShowSize)
         {
-            if(false == GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(false == BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return;
 
             if(textBoxBuyShowAmount.Text != ShowSize)
@@ -156,7 +156,7 @@ namespace PrineLia.UI
                 string text = ShowSize;
                 // showAmount changes only when the text parses as a valid amount. An invalid size
                 // is shown in the box but keeps the previous Amount.
-                if(Amount.IsValid(ref text, false, ref errroMesssage))
+                if(Amount.IsValid(ref text, false, out errroMesssage))
                 {
                     this.showAmount = new Amount(ShowSize, false);
                 }
@@ -167,7 +167,7 @@ namespace PrineLia.UI
 
         public void UpdateTrigger(OrderSides OrderSide)
         {
-            if(false == GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(false == BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return;
 
             int selectedIndex = 0;
@@ -202,7 +202,7 @@ namespace PrineLia.UI
 
         public void UpdateNumberFormat()
         {
-            if(false == GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
+            if(false == BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowIfDoneOrders)
                 return;
 
             priceControlTPLimit.InitializeDecimalSeparator((NumberFormatInfo)FormatterBase.Instance.NumberFormatInfoObj,
@@ -236,7 +236,7 @@ namespace PrineLia.UI
                 }
                 else
                 {
-                    Options fxiOptions = GlobalData.AppData.OptionsObj as Options;
+                    Options fxiOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
                     textBoxBuyShowAmount.Text = fxiOptions.FXIOptionsObj.GetDefaultShowSize(selectedCcyPair);
                 }
             }
@@ -362,7 +362,7 @@ namespace PrineLia.UI
             string errorMessage = string.Empty;
             // The validator may normalise the text, for example by reformatting it. The normalised
             // form is written back and becomes the stored Amount only when it is valid.
-            bool bIsValid = InputValidator.ValidateAmount(ref text, false, selectedCcyPair, ref errorMessage);
+            bool bIsValid = InputValidator.ValidateAmount(ref text, false, selectedCcyPair, out errorMessage);
             if(bIsValid == true)
             {
                 if(textBoxBuyShowAmount.Text != text)
@@ -381,7 +381,7 @@ namespace PrineLia.UI
 
             // Invalid partial input is left as typed and listeners are not notified until it
             // parses.
-            bool bIsValid = InputValidator.ValidateAmount(ref text, false, selectedCcyPair, ref errorMessage);
+            bool bIsValid = InputValidator.ValidateAmount(ref text, false, selectedCcyPair, out errorMessage);
             if(bIsValid == true)
             {
                 string displayValue = textBox.Text;

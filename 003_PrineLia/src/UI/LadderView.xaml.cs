@@ -7,11 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using FXIPro = BrameVan;
-
-    using PrineLia.GridAPI.Client;
-    using BrameVan.Portable.GridAPI.Client;
-    using BrameVan.Common.GridAPI.Client;
     using BrameVan.Portable.GlobalData;
+    using BrameVan;
 
     /// <summary>
     /// Interaction logic for LadderView.xaml
@@ -291,7 +288,7 @@ using FXIPro = BrameVan;
             catch (Exception e)
             {
                 BrameVan.Portable.Utils.MessageLogger.Instance.LogException(
-                    Portable.Utils.MessageLogTypes.ERROR,
+                    BrameVan.Portable.Utils.MessageLogTypes.ERROR,
                     "Exception at FullBookView.Clear() ",
                     e);
             }
@@ -630,7 +627,7 @@ using FXIPro = BrameVan;
             catch (Exception e)
             {
                 BrameVan.Portable.Utils.MessageLogger.Instance.LogException(
-                    Portable.Utils.MessageLogTypes.ERROR,
+                    BrameVan.Portable.Utils.MessageLogTypes.ERROR,
                     "Exception at FullBookView.GetProviderListForSubscription.",
                     e);
             }

@@ -40,7 +40,7 @@ namespace PrineLia.UI
             }
             catch (Exception ex)
             {
-                Portable.Utils.MessageLogger.Instance.LogException(Portable.Utils.MessageLogTypes.ERROR, "Exception occured while printing license aggrement...", ex);
+                BrameVan.Portable.Utils.MessageLogger.Instance.LogException(BrameVan.Portable.Utils.MessageLogTypes.ERROR, "Exception occured while printing license aggrement...", ex);
             }
         }
     }

@@ -42,12 +42,12 @@ namespace PrineLia.UI
             LoadLoginUI();
             SetFoucs();
             // Auto-login needs org and user already filled from the loaded settings.
-            if (!string.IsNullOrEmpty(GlobalData.AppData.CommandLinePassword) && !string.IsNullOrEmpty(loginPage.OrgNameTextBox.Text) && !string.IsNullOrEmpty(loginPage.UserNameTextBox.Text))
+            if (!string.IsNullOrEmpty(BrameVan.Portable.GlobalData.AppData.CommandLinePassword) && !string.IsNullOrEmpty(loginPage.OrgNameTextBox.Text) && !string.IsNullOrEmpty(loginPage.UserNameTextBox.Text))
             {
-                loginPage.PasswordBox.Password = GlobalData.AppData.CommandLinePassword;
+                loginPage.PasswordBox.Password = BrameVan.Portable.GlobalData.AppData.CommandLinePassword;
                 // Cleared so a later Loaded event does not sign in again with the command-line
                 // password.
-                GlobalData.AppData.CommandLinePassword = null;
+                BrameVan.Portable.GlobalData.AppData.CommandLinePassword = null;
                 // Auto login with password supplied in command line without prompting user.
                 Login(IsAutoReconnect: false);
             }
@@ -127,10 +127,10 @@ namespace PrineLia.UI
             if (LoginErrorCode == "LOGIN: UNSUPPORTED_CLIENT_VERSION")
             {
                 // This message takes the application title as its format parameter.
-                object[] msgParams = new object[] { GlobalData.ApplicationInfo.ApplicatiionTitle };
+                object[] msgParams = new object[] { BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle };
                 ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText(LoginErrorCode, msgParams);
             }
-            else if (StringUtils.StartsWith(LoginErrorCode, "LOGIN: ERR_OTP_INTERNAL_SERVER_ERROR_", true))
+            else if (BrameVan.Portable.Utils.StringUtils.StartsWith(LoginErrorCode, "LOGIN: ERR_OTP_INTERNAL_SERVER_ERROR_", true))
             {
                 string ErrorCodeKey = "LOGIN: ERR_OTP_INTERNAL_SERVER_ERROR_";
                 ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText(ErrorCodeKey);
@@ -257,13 +257,18 @@ namespace PrineLia.UI
                 return;
             }
             // Login Success
-            GlobalData.UserInfo.UserOrganizationName = loginPage.OrgNameTextBox.Text;
-            GlobalData.UserInfo.UserName = loginPage.UserNameTextBox.Text;
-            GlobalData.UserInfo.Password = loginRequestObj.Password;
-            GlobalData.UserInfo.OneTimePassword = loginRequestObj.OneTimePassword;
-            GlobalData.ServerInfo.ServerName = ConnectionProperties.Instance.Host;
+            BrameVan.Portable.GlobalData.UserInfo.UserOrganizationName = loginPage.OrgNameTextBox.Text;
+            BrameVan.Portable.GlobalData.UserInfo.UserName = loginPage.UserNameTextBox.Text;
+            BrameVan.Portable.GlobalData.UserInfo.Password = loginRequestObj.Password;
+            BrameVan.Portable.GlobalData.UserInfo.OneTimePassword = loginRequestObj.OneTimePassword;
+            BrameVan.Portable.GlobalData.ServerInfo.ServerName = ConnectionProperties.Instance.Host;
             // Kept for NotifyLoginComplete, which may run later, after the agreement is accepted.
             loginResponseObj = loginResponse;
+            // The session values and the user's permissions come from the login response.
+            AppData.Update(ConnectionProperties.Instance.GetHTTPServerURL(), loginResponse.ParameterCollection);
+            string userPermissions;
+            loginResponse.ParameterCollection.TryGetValue(FXIConstants.FXI_USER_PERMISSION, out userPermissions);
+            UserPermissionsController.ProcessPermissions(userPermissions);
             SaveConnectionSettings();
 
             try
@@ -453,7 +458,7 @@ namespace PrineLia.UI
         {
             // Named host options show their display name from the settings window; CUSTOMURL shows
             // the raw host.
-            displayConnectionName = ConnectionProperties.Instance.HostOptionEx != HostOptions.CUSTOMURL ? connectionSettingsWindow.connectionSettings.GetDisplayConnectionName(ConnectionProperties.Instance.HostOptionEx) : ConnectionProperties.Instance.Host;
+            displayConnectionName = ConnectionProperties.Instance.HostOptionEx != HostOptions.CUSTOM ? connectionSettingsWindow.connectionSettings.GetDisplayConnectionName(ConnectionProperties.Instance.HostOptionEx) : ConnectionProperties.Instance.Host;
             loginPage.SetConnectionName(displayConnectionName);
         }
 
@@ -462,16 +467,16 @@ namespace PrineLia.UI
         /// </summary>
         private void LoadLoginUI()
         {
-            GlobalData.AuthenticationModes mode = ConnectionProperties.GetAuthenticationMode(ConnectionProperties.Instance.AuthenticationMode);
+            BrameVan.Portable.GlobalData.AuthenticationModes mode = ConnectionProperties.GetAuthenticationMode(ConnectionProperties.Instance.AuthenticationMode);
             switch (mode)
             {
-                case GlobalData.AuthenticationModes.NONE:
+                case BrameVan.Portable.GlobalData.AuthenticationModes.NONE:
                     loginPage.ShowStaticPasswordLoginUI();
                     break;
-                case GlobalData.AuthenticationModes.ONETIMEPASSWORD:
+                case BrameVan.Portable.GlobalData.AuthenticationModes.ONETIMEPASSWORD:
                     loginPage.ShowOneTimePasswordLoginUI();
                     break;
-                case GlobalData.AuthenticationModes.TWOFACTOR:
+                case BrameVan.Portable.GlobalData.AuthenticationModes.TWOFACTOR:
                     loginPage.Show2FAuthenicationLoginUI();
                     break;
             }
@@ -605,7 +610,7 @@ namespace PrineLia.UI
             // looked up with the brand application name as its parameter.
             if (ChangePasswordRes == null || !ChangePasswordRes.IsSuccessful)
             {
-                object[] msgParams = new object[] { GlobalData.ApplicationInfo.BrandingConfig.ApplicationName };
+                object[] msgParams = new object[] { BrameVan.Portable.GlobalData.ApplicationInfo.BrandingConfig.ApplicationName };
 
                 string ErrorText = string.Empty;
                 if (ChangePasswordRes != null)
@@ -669,16 +674,17 @@ namespace PrineLia.UI
         {
             LoginRequest request = new LoginRequest(loginPage.UserNameTextBox.Text, loginPage.PasswordBox.Password, loginPage.OrgNameTextBox.Text);
             request.AuthenticationMode = ConnectionProperties.Instance.AuthenticationMode;
+            request.IsReconnecting = isAutoReconnect;
             if (GetCurrentAuthenticationMode() != AuthenticationModes.NONE)
             {
                 request.OneTimePassword = loginPage.OneTimePasswordBox.Password;
             }
             Dictionary<string, string> AdditionalInfo = new Dictionary<string, string>();
-            string AppInfo = "[DT-" + GlobalData.ApplicationInfo.ApplicatiionVersion + "]";
+            string AppInfo = "[DT-" + BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionVersion + "]";
 
 
-            AdditionalInfo["APP_VERSION"] = GlobalData.ApplicationInfo.ApplicatiionVersion;
-            AdditionalInfo["BRAND"] = GlobalData.ApplicationInfo.BrandingConfig == null ? "OCX" : GlobalData.ApplicationInfo.BrandingConfig.BrandName;
+            AdditionalInfo["APP_VERSION"] = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionVersion;
+            AdditionalInfo["BRAND"] = BrameVan.Portable.GlobalData.ApplicationInfo.BrandingConfig == null ? "OCX" : BrameVan.Portable.GlobalData.ApplicationInfo.BrandingConfig.BrandName;
                         
             request.AdditionalInfo = AdditionalInfo;
             return request;
@@ -826,9 +832,9 @@ namespace PrineLia.UI
                 string progress = MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_LOGGING_IN");
                 loginPage.ShowProgress(progress);
 
-                MessageLogger.Instance.Initialize(loginPage.UserNameTextBox.Text, loginPage.OrgNameTextBox.Text, GlobalData.ApplicationInfo.ApplicatiionVersion, GlobalData.ApplicationInfo.ApplicationBuildTimeStamp);
+                MessageLogger.Instance.Initialize(loginPage.UserNameTextBox.Text, loginPage.OrgNameTextBox.Text, BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionVersion, BrameVan.Portable.GlobalData.ApplicationInfo.ApplicationBuildTimeStamp);
                 // Initialize automation logger
-                BrameVan.Portable.Utils.AutomationLogger.Instance.Initialize(loginPage.UserNameTextBox.Text, loginPage.OrgNameTextBox.Text, GlobalData.ApplicationInfo.ApplicatiionVersion, GlobalData.ApplicationInfo.ApplicationBuildTimeStamp);
+                BrameVan.Portable.Utils.AutomationLogger.Instance.Initialize(loginPage.UserNameTextBox.Text, loginPage.OrgNameTextBox.Text, BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionVersion, BrameVan.Portable.GlobalData.ApplicationInfo.ApplicationBuildTimeStamp);
 
                 LoginRequest request = GetLoginRequest();
                 // This snapshot is what the success handler reads the passwords from.
@@ -916,7 +922,7 @@ namespace PrineLia.UI
         public LoginViewController(LoginPageControl LoginView)
         {
             loginPage = LoginView;
-            loginPage.SetAppVersion(GlobalData.ApplicationInfo.ApplicatiionVersion);
+            loginPage.SetAppVersion(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionVersion);
             loginPage.PopulateSupportDetails();
             loginPage.Loaded += OnLoginControlLoaded;
             loginPage.ForgotPasswordTextBlock.MouseLeftButtonUp += OnForgotPasswordClick;

@@ -13,6 +13,7 @@ using BrameVan.Portable.Utils;
 using Telerik.Windows;
 
 using GlobalData = BrameVan.Portable.GlobalData;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -67,7 +68,7 @@ namespace PrineLia.UI
     {
       this.UpdateNumberFormat();
 
-      this.userOptions = GlobalData.AppData.OptionsObj as Options;
+      this.userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
       if (this.userOptions != null)
       {
@@ -84,7 +85,7 @@ namespace PrineLia.UI
       comboLoopAmount.HandleNumberFormatChange();
     }
 
-    public void HandleKeyPadCommand(GlobalData.KeypadCommands KeypadCommand)
+    public void HandleKeyPadCommand(BrameVan.Portable.GlobalData.KeypadCommands KeypadCommand)
     {
     }
 
@@ -303,7 +304,7 @@ namespace PrineLia.UI
     /// </summary>
     public void ResetAfterOrderSubmission()
     {
-      Options options = GlobalData.AppData.OptionsObj as Options;
+      Options options = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
       // The cast result is not null-checked, so a missing options object throws here. Reverting
       // resets both amounts and turns off the multiplier before prices are refreshed.

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
+using BrameVan;
 using BrameVan.Common;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Utils;

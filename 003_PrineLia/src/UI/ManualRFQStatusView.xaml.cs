@@ -8,6 +8,8 @@ using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
 using Telerik.Windows.Controls;
+using BrameVan.App;
+using BrameVan;
 
 namespace PrineLia.UI
 {

@@ -3,7 +3,6 @@ using BrameVan.Common.Data;
 using BrameVan.Common.Data.MarketMaker;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
-using BrameVan.Common.OrderManagement.OrderBook;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Subscriptions;
 using BrameVan.Common.Utils;
@@ -17,6 +16,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -51,8 +51,8 @@ namespace PrineLia.UI
         public void InitializePostLogin(IMarketBookSubscriptionManager SubscriptionManager)
         {
             DownloadProviderLogos();
-            userOptions = GlobalData.AppData.OptionsObj as Options;
-            mmConfiguration = GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
+            mmConfiguration = BrameVan.Portable.GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
             mmConfiguration.SubscribeForUpdates();
 
             espMarketBookSubscriber = SubscriptionManager;
@@ -275,12 +275,12 @@ namespace PrineLia.UI
         {
             e = new FXIComboBoxValidateEventArgs();
             string strMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_ESP_CCY_PAIR_NOT_VALID");
-            string strHeader = GlobalData.ApplicationInfo.ApplicatiionTitle;
+            string strHeader = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
 
             if (dealingPageControl.comboMMCcyPairs.Items != null && dealingPageControl.comboMMCcyPairs.Items.Count > 0)
             {
                 FXIAlertWindow windowValidationError = new FXIAlertWindow(strHeader, strMessage,
-                    AlertImages.INFORMATION);
+                    AlertImages.Information);
                 windowValidationError.ShowValidationError(null, ValidationErrorWindowButtons.None,
                     ValidationErrorWindowButtons.None);
             }
@@ -614,17 +614,17 @@ namespace PrineLia.UI
         private void DownloadProviderLogos()
         {
             // Provider logos are not available for FXIP.
-            if (GlobalData.ApplicationInfo.ProductCode == GlobalData.ProductCodes.FXIP)
+            if (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.FXIP)
             {
                 return;
             }
             // The download only happens when the login response names a resource file and the
             // value is not empty.
-            if (!GlobalData.AppData.LoginResponse.ContainsKey("MARKETMAKERRESOURCEURL"))
+            if (!BrameVan.Portable.GlobalData.AppData.LoginResponse.ContainsKey("MARKETMAKERRESOURCEURL"))
             {
                 return;
             }
-            string downloadFileName = GlobalData.AppData.LoginResponse["MARKETMAKERRESOURCEURL"];
+            string downloadFileName = BrameVan.Portable.GlobalData.AppData.LoginResponse["MARKETMAKERRESOURCEURL"];
             if (string.IsNullOrEmpty(downloadFileName))
             {
                 return;

@@ -7,7 +7,6 @@ namespace PrineLia.UI
     using BrameVan.Common.RefData;
     using BrameVan.Portable.Utils;
     using BrameVan.Portable.GlobalData;
-    using BrameVan.Common.DataStore;
     using BrameVan.Portable.GridAPI;
 
     /// <summary>

@@ -7,9 +7,6 @@ using System.Windows.Media.Animation;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.GridView;
-
-using BrameVan.Portable.Globals;
-using BrameVan.Portable.ViewModels;
 using BrameVan.Portable.GridAPI;
 
 namespace PrineLia.UI

@@ -13,13 +13,13 @@ using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using PrineLia.GridAPI;
-using BrameVan.Common.DataStore;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Common.Subscriptions;
 using Telerik.Windows.Data;
 using Telerik.Windows.Documents.Spreadsheet.Model.Printing;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 using Telerik.Windows.Controls.Spreadsheet.Controls;
 using Telerik.Windows.Controls.Spreadsheet;
 using Telerik.Windows.Controls.GridView;
@@ -28,17 +28,14 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Spreadsheet.PropertyBags;
 using System.IO;
 using System.Windows.Threading;
-using BrameVan.RFS;
 using BrameVan.Common.RFS;
 using System.Xml.Serialization;
 using PrineLia.UI;
 using BrameVan.Common.RefData;
-using BrameVan.Utils;
-using BrameVan.KeyboardNavigation;
-using BrameVan.Portable.KeyboardNavigation;
 using IOPath = System.IO.Path;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using BrameVan;
 
 namespace PrineLia.UI
 {

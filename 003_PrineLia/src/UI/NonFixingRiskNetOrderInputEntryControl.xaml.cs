@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using BrameVan.Portable.Finance;
-using PrineLia.GridAPI.Client;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Data;
@@ -463,7 +462,7 @@ namespace PrineLia.UI
                 if (!ValidationUtils.TimeValidator.IsValidTimeSpan(timeInForceParams.ExpiryTimeSpan,
                     TimeSpan.FromSeconds(MIN_TIF_IN_SECONDS), true))
                 {
-                    errorMessage = Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_EXPIRY_TIME_IS_INVALID");
+                    errorMessage = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_EXPIRY_TIME_IS_INVALID");
                 }
             }
 
@@ -505,7 +504,7 @@ namespace PrineLia.UI
             // incomplete entry does not raise an error here.
             if (isValid == false && string.IsNullOrEmpty(dummyError) == false)
             {
-                errorMessage = Utils.MessageDisplayUtils.Instance.GetDisplayText(dummyError);
+                errorMessage = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(dummyError);
 
                 UIHelpers.SetValidationError(errorMessage, orderAmountInputControl.textBoxAmount);
                 HideMaxAmountOverrideButton();
@@ -555,7 +554,7 @@ namespace PrineLia.UI
                     if (amountEnteredDecimal > maxOrderSizeDecimal)
                     {
                         bIsValid = false;
-                        sErrorMessage = Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_PRICE_GRID_DEALING_SIZE_OVER_LIMIT_MESSAGE", maxOrderSize.AbbreviatedAmount);
+                        sErrorMessage = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_PRICE_GRID_DEALING_SIZE_OVER_LIMIT_MESSAGE", maxOrderSize.AbbreviatedAmount);
                         // Exceeding the limit shows the override button with the limit message as
                         // its tooltip instead of a field error; clicking it hides the button and
                         // marks the amount valid.
@@ -587,7 +586,7 @@ namespace PrineLia.UI
             bool isSupportedCurrencyPair = IsSelectedCcyPairSupported();
             if (!isSupportedCurrencyPair)
             {
-                errorMessage = Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_REX_CCY_PAIR_NOT_SUPPORTED");
+                errorMessage = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_REX_CCY_PAIR_NOT_SUPPORTED");
             }
 
             if (errorMessage != string.Empty)
@@ -692,14 +691,14 @@ namespace PrineLia.UI
 
             string ccyPairText = orderEntryView.SelectedCcyPair;
             string actionText = OrderTypesDisplayNameMap.GetDisplayName(orderType);
-            summaryText.Append(Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_SUMMARY_ORDER", ccyPairText, actionText));
+            summaryText.Append(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_SUMMARY_ORDER", ccyPairText, actionText));
             summaryText.Append(lineBreak);
 
             // Build up Amout
             string orderAmountString = GetOrderAmount();
             OrderSides orderSide = OrderSidesDisplayNameMap.GetValueForDisplayName(orderAmountInputControl.comboBuySell.Text);
             string orderSideText = (orderSide == OrderSides.Buy) ? "BUY_TEXT_PROPER_CASE" : "SELL_TEXT_PROPER_CASE";
-            string buysellText = Utils.MessageDisplayUtils.Instance.GetDisplayText(orderSideText);
+            string buysellText = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText(orderSideText);
             string dealtCurrency = orderAmountInputControl.buttonDealtCcy.Content as string;
             // With no valid amount, no dealt currency or an unsupported pair, only the header line
             // is written; ValidateSelectedCcyPair also refreshes the pair error and button state.
@@ -874,7 +873,7 @@ namespace PrineLia.UI
                 defaultOrderSize = userOptions.FXIOptionsObj.GetOrderSize(this.orderEntryView.SelectedCcyPair, AppData.DefaultTenor.ToString(), tradeSide, RevertToDefault);
                 // The stored default is converted to the current decimal indicator before it is
                 // shown.
-                defaultOrderSize = Utils.Formatter.ReplaceDecimalIndicator(defaultOrderSize);
+                defaultOrderSize = BrameVan.Portable.Utils.Formatter.ReplaceDecimalIndicator(defaultOrderSize);
             }
             else
             {

@@ -9,7 +9,7 @@ namespace PrineLia.UI
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using BrameVan.Common.GridAPI.Client;
+    using BrameVan.Common.GridAPI;
     using BrameVan.Common.OrderManagement;
     using BrameVan.Portable.Finance;
     using BrameVan.Portable.GlobalData;
@@ -17,6 +17,7 @@ namespace PrineLia.UI
     using BrameVan.Portable.Utils;
     using Telerik.Windows.Controls;
     using BrameVan.Common.RefData;
+    using BrameVan;
 
     #endregion Namespaces
 
@@ -26,7 +27,7 @@ namespace PrineLia.UI
     public partial class OrderAmendView : UserControl
     {
         #region Private Field(s)
-        private Common.GridAPI.Order orderObj;
+        private BrameVan.Common.GridAPI.Order orderObj;
         private string ordersViewId = string.Empty;
 
         private bool isAmountChanged = false;
@@ -54,7 +55,7 @@ namespace PrineLia.UI
 
         #region Public Constructor(s)
 
-        public OrderAmendView(Common.GridAPI.Order OrderObj, string OrdersViewId)
+        public OrderAmendView(BrameVan.Common.GridAPI.Order OrderObj, string OrdersViewId)
         {
             this.orderObj = OrderObj;
             this.ordersViewId = OrdersViewId;
@@ -477,7 +478,7 @@ namespace PrineLia.UI
         /// </summary>
         private void Initialize()
         {
-            var refData = Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            var refData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
 
             if (refData != null)
             {
@@ -515,7 +516,7 @@ namespace PrineLia.UI
                 orderRate = this.orderObj.DisplayMarketRate;
             }
 
-            var order = new Portable.Finance.Amount(this.orderObj.OrderAmount);
+            var order = new BrameVan.Portable.Finance.Amount(this.orderObj.OrderAmount);
             this.tBoxAmount.Text = BrameVan.Portable.Utils.FormatterBase.Instance.ReplaceDecimalIndicator(order.AbbreviatedDisplayAmount());
             this.pec.UpdatePrice(orderRate);
 
@@ -596,7 +597,7 @@ namespace PrineLia.UI
                 if (loopOrderDetails != null)
                 {
                     this.loopOrderAmount = loopOrderDetails.DealtAmount;
-                    var amount = new Portable.Finance.Amount(this.loopOrderAmount);
+                    var amount = new BrameVan.Portable.Finance.Amount(this.loopOrderAmount);
                     this.comboLoopAmount.Text = BrameVan.Portable.Utils.FormatterBase.Instance.ReplaceDecimalIndicator(amount.AbbreviatedDisplayAmount());
                     this.loopOrderPrice = loopOrderDetails.Price;
                     var formattedLoopOrderPrice = FormatterBase.Instance.GetFormattedPrice(this.loopOrderPrice, this.orderObj.CcyPair, true);
@@ -707,7 +708,7 @@ namespace PrineLia.UI
         private WorkingOrderAmendmentRequest GetOrderAmendRequest(BrameVan.Common.GridAPI.Order OrderObj, decimal UpdatedAmount, decimal UpdatedRate = 0)
         {
             var amendmentRequest = new WorkingOrderAmendmentRequest();
-            amendmentRequest.FXIView = Portable.GlobalData.FXIViews.ORDERS_BLOTTER;
+            amendmentRequest.FXIView = BrameVan.Portable.GlobalData.FXIViews.ORDERS_BLOTTER;
             amendmentRequest.OrderId = OrderObj.OrderId;
             amendmentRequest.OrderMetaData = OrderObj.MetaData;
 
@@ -735,6 +736,68 @@ namespace PrineLia.UI
             return amendmentRequest;
         }
 
+        /// <summary>
+        /// Sends the amendment: the order's amount and price, a loop order's loop leg inside its
+        /// metadata, and the new prices of an if-done order's take-profit (limit) and stop-loss
+        /// (stop) legs, which share its OTO group. One request goes alone, several as a batch. The
+        /// live order is marked as being amended until the order book sees it amended or closed.
+        /// </summary>
+        private void AmendOrder()
+        {
+            var requests = new List<WorkingOrderAmendmentRequest>();
+            bool isLoopOrder = this.IsLoopOrder();
+            string amountText = isLoopOrder ? this.comboAmount.GetOrderAmountText() : this.tBoxAmount.Text;
+            decimal amount = new BrameVan.Portable.Finance.Amount(amountText, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.orderObj.CcyPair)).AbsoluteDecimalAmount;
+
+            var request = this.GetOrderAmendRequest(this.orderObj, amount, this.isPriceChanged ? this.pec.GetPrice() : 0);
+
+            if (isLoopOrder && (this.isLoopOrderAmountChanged || this.isLoopOrderPriceChanged))
+            {
+                decimal loopAmount = new BrameVan.Portable.Finance.Amount(this.comboLoopAmount.GetOrderAmountText(), ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.orderObj.CcyPair)).AbsoluteDecimalAmount;
+                request.OrderMetaData = new LoopOrderDetails(this.orderObj.MetaData).GetUpdatedMetaData(loopAmount, this.pecLoop.GetPrice());
+            }
+
+            requests.Add(request);
+
+            OrderBook orderBook = this.GetOrderBook();
+
+            if (!isLoopOrder && !string.IsNullOrEmpty(this.orderObj.OTOGroupId)
+                && ((this.hasIfDoneTPLimitOrder && this.isTPLimitPriceChanged) || (this.hasIfDoneSLTriggerOrder && this.isSLTriggerPriceChanged)))
+            {
+                foreach (var leg in orderBook.GetAllOpenOrders().Where(o => o.OTOGroupId == this.orderObj.OTOGroupId && o.OrderId != this.orderObj.OrderId))
+                {
+                    if (leg.OrderType == OrderTypes.LIMIT && this.isTPLimitPriceChanged)
+                    {
+                        requests.Add(this.GetOrderAmendRequest(leg, 0, this.pecTPLimit.GetPrice()));
+                    }
+                    else if (leg.OrderType == OrderTypes.STOP_LOSS_SINGLE && this.isSLTriggerPriceChanged)
+                    {
+                        requests.Add(this.GetOrderAmendRequest(leg, 0, this.pecSLTrigger.GetPrice()));
+                    }
+                }
+            }
+
+            foreach (var amendmentRequest in requests)
+            {
+                var liveOrder = orderBook.GetOrderByOrderId(amendmentRequest.OrderId);
+                if (liveOrder != null)
+                {
+                    liveOrder.AmendmentIsInProgress = true;
+                }
+
+                MessageLogger.Instance.LogMessage(MessageLogTypes.INFORMATION, "Order Amend View: amending OrderId: " + amendmentRequest.OrderId + "|" + Converter.ConvertToString(amendmentRequest.UpdatedAmount) + "|" + Converter.ConvertToString(amendmentRequest.UpdatedPrice) + "|" + Converter.ConvertToString(amendmentRequest.UpdatedStopPrice));
+            }
+
+            if (requests.Count == 1)
+            {
+                GridAPIClient.Instance.AmendOrder(requests[0]);
+            }
+            else
+            {
+                GridAPIClient.Instance.AmendOrderBatch(requests);
+            }
+        }
+
         private void UpdateOrderSummary()
         {
             var summaryMessage = new StringBuilder();
@@ -760,7 +823,7 @@ namespace PrineLia.UI
                 var slTriggerPrice = this.pecSLTrigger.GetFormattedPrice();
 
                 var stopLimitRate = this.orderObj.Price.ToString();
-                var order = new Portable.Finance.Amount(this.orderObj.MaxDisplaySize);
+                var order = new BrameVan.Portable.Finance.Amount(this.orderObj.MaxDisplaySize);
                 var maxDisplaySize = order.AbbreviatedAmount;
                 var dealtCcy = this.orderObj.DealtCcy;
                 var trigger = string.Empty;
@@ -1011,7 +1074,7 @@ namespace PrineLia.UI
         /// </summary>
         private bool AreNotEqual(decimal Amount1, string Amount2)
         {
-            var amount = new Portable.Finance.Amount(Amount2, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.orderObj.CcyPair));
+            var amount = new BrameVan.Portable.Finance.Amount(Amount2, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.orderObj.CcyPair));
             var decimalAmount = amount.AbsoluteDecimalAmount;
 
             return Amount1 != decimalAmount;

@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Common.DataStore;
-
 namespace PrineLia.UI
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BrameVan.Portable;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Globals;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Utils;
 
@@ -27,11 +26,11 @@ namespace PrineLia.UI
 
 		protected override string GetCustomerId()
 		{
-		    return GlobalData.UserInfo.UserName;
+		    return BrameVan.Portable.GlobalData.UserInfo.UserName;
 		}
 		protected override string GetCustomerOrg()
 		{
-			return GlobalData.UserInfo.UserOrganizationName;
+			return BrameVan.Portable.GlobalData.UserInfo.UserOrganizationName;
 		}
 		protected override String GetECNName()
 		{
@@ -68,7 +67,7 @@ namespace PrineLia.UI
         {
             // A provider is preferred only in test mode with a non-empty setting. Otherwise null
             // leaves no preference.
-            if (GlobalData.AppData.UserPermissionsObj.EnableTestMode == true && string.IsNullOrEmpty(userOptions.FXIOptionsObj.TestModePreferredProvider) == false)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableTestMode == true && string.IsNullOrEmpty(userOptions.FXIOptionsObj.TestModePreferredProvider) == false)
             {
                 return new List<string> { userOptions.FXIOptionsObj.TestModePreferredProvider };
             }
@@ -86,7 +85,7 @@ namespace PrineLia.UI
 
 		protected override String GetTenor()
 		{
-			return GlobalData.AppData.DefaultTenor;
+			return BrameVan.Portable.GlobalData.AppData.DefaultTenor;
 		}
 
         protected override string GetEndTime()
@@ -177,7 +176,7 @@ namespace PrineLia.UI
         String StartTime = String.Empty;
         if (OrderStartTimeParamsObj.OrderStartType == OrderStartTypes.StartIn)
         {
-            DateTime currentDateTimeInUtc = Portable.Utils.CommonUtils.GetCurrentDateTimeInUtc();
+            DateTime currentDateTimeInUtc = BrameVan.Portable.Utils.CommonUtils.GetCurrentDateTimeInUtc();
             StartTime = currentDateTimeInUtc.Add(OrderStartTimeParamsObj.StartTimeSpan).ToString("yyyyMMdd-HH:mm:ss");
         }
         else if (OrderStartTimeParamsObj.OrderStartType == OrderStartTypes.StartAt)

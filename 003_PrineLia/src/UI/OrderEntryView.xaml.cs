@@ -2517,6 +2517,11 @@ namespace PrineLia.UI
                 return 0;
             }
 
+            protected override decimal GetStopPrice()
+            {
+                return 0;
+            }
+
             protected override string GetStartTime()
             {
                 OrderStartTimeParams startTimeParams = this.nonFixingRiskNetInputEntryControl.orderStartTimeControl.StartTimeParams;
@@ -2682,6 +2687,11 @@ namespace PrineLia.UI
                 {
                     return this.twapOrderInputEntryControl.priceControlNoWorseThan.GetPrice();
                 }
+                return 0;
+            }
+
+            protected override decimal GetStopPrice()
+            {
                 return 0;
             }
 
@@ -3194,6 +3204,11 @@ namespace PrineLia.UI
             }
 
             protected override decimal GetPrice()
+            {
+                return 0;
+            }
+
+            protected override decimal GetStopPrice()
             {
                 return 0;
             }

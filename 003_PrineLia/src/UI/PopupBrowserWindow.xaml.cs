@@ -185,6 +185,21 @@ namespace PrineLia.UI
             ppDisp = wnd.NativeBrowser.Application;
         }
 
+        /// <summary>
+        /// Takes the native browser behind the WPF control once it exists, so that its new-window
+        /// requests open in the program's popup window and a script's window.close reaches it.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            _NativeBrowser = webBrowser.GetType().InvokeMember("ActiveXInstance", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, webBrowser, new object[0]) as SHDocVw.WebBrowser;
+            if (_NativeBrowser != null)
+            {
+                _NativeBrowser.NewWindow3 += OnNewWindowPopup;
+                _NativeBrowser.NewWindow2 += OnNewWindowPopup;
+                _NativeBrowser.WindowClosing += OnWindowClosing;
+            }
+        }
+
 		// OnNavigated Event Handler
 		#region UserControl_OnNavigated
 

@@ -7,7 +7,6 @@ using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.Finance;
 
-using PrineLia.GridAPI.Client;
 
 
 namespace PrineLia.UI
@@ -89,10 +88,10 @@ namespace PrineLia.UI
             {
                 switch (GroupBy)
                 {
-                    case PositionGroupBy.Customer:
+                    case PositionGroupBy.Account:
                         this.AccountOwnerName = TradeObj.CustomerAccount;
                         break;
-                    case PositionGroupBy.Dealer:
+                    case PositionGroupBy.Trader:
                         this.AccountOwnerName = TradeObj.Trader;
                         break;
                     case PositionGroupBy.Organization:

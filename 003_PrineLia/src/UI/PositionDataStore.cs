@@ -5,10 +5,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using Telerik.Windows.Data;
-using BrameVan.Portable.Core;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Reference_Data;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.GridAPI;
@@ -25,8 +23,8 @@ namespace PrineLia.UI
 
         private PositionDataStore()
         {
-            userOptions = GlobalData.AppData.OptionsObj as RefData.Options;
-            fxiRefData = GlobalData.AppData.FXIRefDataObj as RefData.FXIRefData;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as RefData.Options;
+            fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as RefData.FXIRefData;
 
             positionDataCollection = new RadObservableCollection<FXPosition>();
             pendingCancellationList = new Dictionary<string, PositionSubscriptionRequest>();
@@ -142,7 +140,7 @@ namespace PrineLia.UI
         {
             // Without either position view permission no subscription is made and no position
             // state is changed.
-            if (!GlobalData.AppData.UserPermissionsObj.ViewPositionsForTrader && !GlobalData.AppData.UserPermissionsObj.ViewPositionsForOrganization)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ViewPositionsForTrader && !BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ViewPositionsForOrganization)
                 return;
 
             if (RequestData == null)
@@ -197,7 +195,7 @@ namespace PrineLia.UI
             {
                 // The request goes either to the local PositionService or to the server, depending
                 // on the permission; the store listens to both sources.
-                if (GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement)
                     PositionService.GetInstance().Subscribe(RequestData);
                 else
                     GridAPIClient.Instance.SubscribeForPositionUpdates(RequestData);
@@ -550,11 +548,11 @@ namespace PrineLia.UI
                 NetAmountString = Formatter.FormatNumber(NetAmountString);
                 PositionObj.NetAmountText = NetAmountString;
 
-                string PositionRateString = Utils.GetFormattedRate((double)PositionObj.PositionRate, QuoteConvention, CCYPair.VariableCurrency, false);
+                string PositionRateString = BrameVan.Portable.Finance.Utils.GetFormattedRate((double)PositionObj.PositionRate, QuoteConvention, CCYPair.VariableCurrency, false);
                 PositionRateString = Formatter.FormatNumber(PositionRateString);
                 PositionObj.PositionRateText = PositionRateString;
 
-                string AvgRateString = Utils.GetFormattedRate((double)PositionObj.AvgRate, QuoteConvention, CCYPair.VariableCurrency, false);
+                string AvgRateString = BrameVan.Portable.Finance.Utils.GetFormattedRate((double)PositionObj.AvgRate, QuoteConvention, CCYPair.VariableCurrency, false);
                 AvgRateString = Formatter.FormatNumber(AvgRateString);
                 PositionObj.AvgRateText = AvgRateString;
 
@@ -562,7 +560,7 @@ namespace PrineLia.UI
                 NetBuyAmountString = Formatter.FormatNumber(NetBuyAmountString);
                 PositionObj.NetBuyAmountText = NetBuyAmountString;
 
-                string AvgBuyRateString = Utils.GetFormattedRate((double)PositionObj.AvgBuyRate, QuoteConvention, CCYPair.VariableCurrency, false);
+                string AvgBuyRateString = BrameVan.Portable.Finance.Utils.GetFormattedRate((double)PositionObj.AvgBuyRate, QuoteConvention, CCYPair.VariableCurrency, false);
                 AvgBuyRateString = Formatter.FormatNumber(AvgBuyRateString);
                 PositionObj.AvgBuyRateText = AvgBuyRateString;
 
@@ -570,7 +568,7 @@ namespace PrineLia.UI
                 NetSellAmountString = Formatter.FormatNumber(NetSellAmountString);
                 PositionObj.NetSellAmountText = NetSellAmountString;
 
-                string AvgSellRateString = Utils.GetFormattedRate((double)PositionObj.AvgSellRate, QuoteConvention, CCYPair.VariableCurrency, false);
+                string AvgSellRateString = BrameVan.Portable.Finance.Utils.GetFormattedRate((double)PositionObj.AvgSellRate, QuoteConvention, CCYPair.VariableCurrency, false);
                 AvgSellRateString = Formatter.FormatNumber(AvgSellRateString);
                 PositionObj.AvgSellRateText = AvgSellRateString;
 
@@ -579,7 +577,7 @@ namespace PrineLia.UI
 
                 // With client-side position management, profit texts get the base currency
                 // appended; a null unrealized profit shows NOT_APPLICABLE.
-                if (GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement && !string.IsNullOrEmpty(RealizedPNLString))
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement && !string.IsNullOrEmpty(RealizedPNLString))
                     PositionObj.RealizedPNLText = RealizedPNLString + " " + CCYPair.BaseCurrency;
                 else
                     PositionObj.RealizedPNLText = RealizedPNLString;
@@ -590,7 +588,7 @@ namespace PrineLia.UI
                     UnRealizedPNLString = Formatter.ApplyPrecision((double)PositionObj.UnRealizedPNL, fxiRefData.GetCurrencyPrecision(CCYPair.BaseCurrency));
                     UnRealizedPNLString = Formatter.FormatNumber(UnRealizedPNLString);
 
-                    if (GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement)
+                    if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement)
                         PositionObj.UnRealizedPNLText = UnRealizedPNLString + " " + CCYPair.BaseCurrency;
                     else
                         PositionObj.UnRealizedPNLText = UnRealizedPNLString;
@@ -801,7 +799,7 @@ namespace PrineLia.UI
             for(int i = 0; i < PendingCancellationRequests.Count; i++)
             {
                 MessageLogger.Instance.LogMessage(MessageLogTypes.INFORMATION, "Cancelling position subscription " + PendingCancellationRequests[i].RequestId);
-                if (GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement)
                     PositionService.GetInstance().CancelSubscription(PendingCancellationRequests[i]);
                 else
                     GridAPIClient.Instance.CancelPositionSubscription(PendingCancellationRequests[i]);

@@ -14,9 +14,6 @@ using Telerik.Windows.Controls.GridView;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.GridAPI;
-using PrineLia.GridAPI.Client;
-using PrineLia.Globals;
-
 using PrineLia;
 
 #endregion

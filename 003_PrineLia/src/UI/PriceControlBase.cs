@@ -1,5 +1,4 @@
 using System;
-using BrameVan.Common.DataStore;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;

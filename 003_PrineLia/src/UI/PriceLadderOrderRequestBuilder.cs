@@ -1,9 +1,5 @@
 namespace PrineLia.UI
 {
-    using Globals;
-    using Common.GridAPI.Client;
-    using DataStore.FX.Full;
-
     internal class PriceLadderOrderRequestBuilder : FXPriceGridOrderRequestBuilder
     {
         public PriceLadderOrderRequestBuilder()

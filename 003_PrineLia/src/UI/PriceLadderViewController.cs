@@ -39,7 +39,7 @@ namespace PrineLia.UI
             StringBuilder amountSb = new StringBuilder();
             for (int i = 0; i < FXPriceGridObj.BookDepth; i++)
             {
-                Portable.Finance.Amount amountObj = FXPriceGridObj.GetOrderAmount(i);
+                BrameVan.Portable.Finance.Amount amountObj = FXPriceGridObj.GetOrderAmount(i);
                 if (amountObj.AbsoluteDecimalAmount != 0)
                 {
                     amountSb.Append(amountObj.AbbreviatedAmount);

@@ -2,6 +2,7 @@ using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
 using System.Collections.Generic;
 using System.Windows.Controls;
+using BrameVan;
 
 namespace PrineLia.UI
 {

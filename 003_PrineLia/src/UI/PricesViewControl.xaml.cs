@@ -8,6 +8,7 @@ using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
 
 using BrameVan.Portable;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -87,7 +88,7 @@ namespace PrineLia.UI
         public void InitializePostLogin()
         {
             // get option object
-            userOptions = GlobalData.AppData.OptionsObj as Common.RefData.Options;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as BrameVan.Common.RefData.Options;
             // Rows from a previous session are dropped. RestoreLayout has to run again before any
             // prices show.
             pricesRowDataCollection.Clear();
@@ -207,11 +208,11 @@ namespace PrineLia.UI
             {
                 // The handler is removed before it is added, so repeated restores leave exactly
                 // one static subscription. Removing a handler that isn't attached does nothing.
-                Common.Data.ESPMarketDataBookCollection.MarketBookUpdateAvailable -= OnMarketBookUpdateAvailable;
+                BrameVan.Common.Data.ESPMarketDataBookCollection.MarketBookUpdateAvailable -= OnMarketBookUpdateAvailable;
             }
             finally
             {
-                Common.Data.ESPMarketDataBookCollection.MarketBookUpdateAvailable += OnMarketBookUpdateAvailable;
+                BrameVan.Common.Data.ESPMarketDataBookCollection.MarketBookUpdateAvailable += OnMarketBookUpdateAvailable;
             }
         }
         #endregion
@@ -227,8 +228,8 @@ namespace PrineLia.UI
             this.fxiComboBox = sender as FXIComboBox;
             e = new FXIComboBoxValidateEventArgs();
 
-            string msg = Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_ESP_CCY_PAIR_NOT_VALID");
-            string title = Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
+            string msg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_ESP_CCY_PAIR_NOT_VALID");
+            string title = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
             FXIAlertWindow objAlertWindow = new FXIAlertWindow(title, msg, AlertImages.Warning);
 
             objAlertWindow.ShowValidationError(null, ValidationErrorWindowButtons.Close, ValidationErrorWindowButtons.Close);
@@ -293,13 +294,13 @@ namespace PrineLia.UI
 
             // Because we have hard coded values for the live rates
             // Doesn't really matter for tenors other than spot 
-            Portable.Finance.CurrencyPair objCurrencyPair = new Portable.Finance.CurrencyPair(RowData.SelectedCcyPair);
+            BrameVan.Portable.Finance.CurrencyPair objCurrencyPair = new BrameVan.Portable.Finance.CurrencyPair(RowData.SelectedCcyPair);
 
             // The amount is quoted in the base currency of the pair.
             pg_DealingViewConfigUpdateInfo.DealtCcy = objCurrencyPair.BaseCurrency;
 
             // For Gold and silver take 1000
-            if (GlobalData.AppData.IsMetalCurrencyPair(RowData.SelectedCcyPair))
+            if (BrameVan.Portable.GlobalData.AppData.IsMetalCurrencyPair(RowData.SelectedCcyPair))
             {
                 // Metal pairs use 1000 units. Other pairs use 1,000,000.
                 pg_DealingViewConfigUpdateInfo.DealtAmount = 1000;
@@ -311,7 +312,7 @@ namespace PrineLia.UI
 
             pg_DealingViewConfigUpdateInfo.ID = RowData.Id;
             pg_DealingViewConfigUpdateInfo.MarketDataViewType = BrameVan.Portable.GridAPI.MarketDataViewTypes.MARKETDATA_FULL;
-            pg_DealingViewConfigUpdateInfo.FXIView = GlobalData.FXIViews.ESP;
+            pg_DealingViewConfigUpdateInfo.FXIView = BrameVan.Portable.GlobalData.FXIViews.ESP;
             pg_DealingViewConfigUpdateInfo.ModifiedProperty = DealingViewConfigProperties.CcyPairChanged;
             pg_DealingViewConfigUpdateInfo.ExcludeFromPanelLinking = true;
 
@@ -338,7 +339,7 @@ namespace PrineLia.UI
                 return;
             }
 
-            Common.Data.MarketDataBook marketDataBook = Common.Data.DataSrcHolder.GetInstance().GetMarketDataBookByViewId(RowData.Id);
+            BrameVan.Common.Data.MarketDataBook marketDataBook = BrameVan.Common.Data.DataSrcHolder.GetInstance().GetMarketDataBookByViewId(RowData.Id);
 
             if (marketDataBook == null)
             {
@@ -351,7 +352,7 @@ namespace PrineLia.UI
             {
                 // Index 0 is taken as the top of the book. The displayed price is big figure plus
                 // pips, joined as strings.
-                Common.Data.DataSrcRate rate = marketDataBook.BidRates[0];
+                BrameVan.Common.Data.DataSrcRate rate = marketDataBook.BidRates[0];
                 RowData.CurrentBid = rate.BigFigureWithSpread + rate.PipsWithSpread;
 
                 isUpdated = true;
@@ -359,7 +360,7 @@ namespace PrineLia.UI
 
             if (marketDataBook.OfferRates.Count > 0)
             {
-                Common.Data.DataSrcRate rate = marketDataBook.OfferRates[0];
+                BrameVan.Common.Data.DataSrcRate rate = marketDataBook.OfferRates[0];
                 RowData.CurrentOffer = rate.BigFigureWithSpread + rate.PipsWithSpread;
 
                 isUpdated = true;

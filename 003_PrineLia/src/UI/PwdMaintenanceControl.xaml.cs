@@ -27,7 +27,7 @@ namespace PrineLia.UI
 
         private void Initialize()
         {
-            this.textBoxUserName.Text = GlobalData.UserInfo.UserName;
+            this.textBoxUserName.Text = BrameVan.Portable.GlobalData.UserInfo.UserName;
             // A validation binding on Tag gives each box a binding expression, which MarkInvalid
             // and ClearInvalid need.
             UIHelpers.SetValidationBinding(this.passwordBoxPwd, PasswordBox.TagProperty);
@@ -98,7 +98,7 @@ namespace PrineLia.UI
             string oldPwd = BrameVan.Portable.GlobalData.UserInfo.Password;
             // The request is built on the UI thread because it reads the password boxes. The
             // worker only receives this request object.
-            ChangePasswordRequest pwdReq = new ChangePasswordRequest(GlobalData.UserInfo.UserOrganizationName, oldPwd, this.passwordBoxPwd.Password);
+            ChangePasswordRequest pwdReq = new ChangePasswordRequest(BrameVan.Portable.GlobalData.UserInfo.UserOrganizationName, oldPwd, this.passwordBoxPwd.Password);
 
             // The whole control stays disabled while the request runs, so a second Submit or Enter
             // cannot start another request. Line 169 re-enables it on every path.
@@ -147,12 +147,12 @@ namespace PrineLia.UI
                         // The stored password changes only after the server accepts. Line 97 sends
                         // it as the old password on the next change, so updating it earlier would
                         // break a retry after a failure.
-                        GlobalData.UserInfo.Password = this.passwordBoxPwd.Password;
+                        BrameVan.Portable.GlobalData.UserInfo.Password = this.passwordBoxPwd.Password;
                         MessageLogger.Instance.LogMessage(MessageLogTypes.GENERAL, LogLevels.DEBUG, "Password is changed sucessfully");
                     }
                     else
                     {
-                        string appName = GlobalData.ApplicationInfo.BrandingConfig.ApplicationName;
+                        string appName = BrameVan.Portable.GlobalData.ApplicationInfo.BrandingConfig.ApplicationName;
                         System.Object[] argsInString = { appName};
                         // The application name is passed as a format argument for the server's
                         // error text. The guidelines expander is opened so the password rules are

@@ -4,7 +4,6 @@ namespace PrineLia.UI
     /// Interaction logic for RFSSpotOutrightTradeView.xaml
     /// </summary>
     using BrameVan;
-    using PrineLia.UILib;
     using BrameVan.Common.Data;
     using BrameVan.Common.RefData;
     using BrameVan.Portable.Finance;
@@ -104,7 +103,7 @@ namespace PrineLia.UI
 
         public void InitializePostLogin(Control OwnerWindow)
         {
-            if (GlobalData.AppData.UserPermissionsObj.EnableGPSOneWayRFS)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableGPSOneWayRFS)
             {
                 configView = new RFSSpotOutrightOneWayConfigurationView();
             }
@@ -122,7 +121,7 @@ namespace PrineLia.UI
             configView.TenorDatePicker.DropDownOpened += OnDatePickerDropDownOpened;
             configView.TenorDatePicker.ValueChanged += OnTenorDatePickerValueChanged;
             UIHelpers.SetValidationBinding(configView.TenorDatePicker, Control.TagProperty);
-            userOptions = GlobalData.AppData.OptionsObj as Options;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             viewId = CommonUtils.CreateUniqueViewIdentifier();
             // Both counters start at the configured RFS expiry, in seconds.
             expiryCount = serverExpiryCount = userOptions.ICCOptionsObj.RFSExpiryTime;
@@ -131,14 +130,14 @@ namespace PrineLia.UI
             SubscribeToControlEvents();
             HandleRFSViewStateChange();
 
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 rfsMiFIDControl.Initialize(RFSUtils.GetMifidTakerCapacityList());
                 ShowMiFID();
             }
 
-            bidPriceControl.HideProviderName(!GlobalData.AppData.UserPermissionsObj.DisplayProviderNameInTradingUI);
-            offerPriceControl.HideProviderName(!GlobalData.AppData.UserPermissionsObj.DisplayProviderNameInTradingUI);
+            bidPriceControl.HideProviderName(!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.DisplayProviderNameInTradingUI);
+            offerPriceControl.HideProviderName(!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.DisplayProviderNameInTradingUI);
 
             selectedProviders = userOptions.FXIOptionsObj.GetRFSEnabledProvidersList();
             sortedProviders = userOptions.FXIOptionsObj.GetRFSEnabledProvidersList();
@@ -154,13 +153,13 @@ namespace PrineLia.UI
                 gridLPConfigPanel.Visibility =  Visibility.Collapsed;
             }
 
-            bidPriceControl.HideOutrightPoints = GlobalData.AppData.UserPermissionsObj.HideOutrightPoints;
-            offerPriceControl.HideOutrightPoints = GlobalData.AppData.UserPermissionsObj.HideOutrightPoints;
+            bidPriceControl.HideOutrightPoints = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideOutrightPoints;
+            offerPriceControl.HideOutrightPoints = BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideOutrightPoints;
         }
 
         private void ShowMiFID()
         {
-            if (!GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
                 return;
 
             // 108 is the configuration row height with the MiFID control shown; 72 is the height
@@ -172,7 +171,7 @@ namespace PrineLia.UI
 
         private void HideMiFID()
         {
-            if (!GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
                 return;
 
             this.rowConfiguration.Height = new GridLength(72);
@@ -258,7 +257,7 @@ namespace PrineLia.UI
             LayoutObj.RFSTradeSide = configView.GetTradeSide();
             LayoutObj.SetSortedProviders(sortedProviders);
             LayoutObj.SetSelectedProviders(selectedProviders);
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 LayoutObj.MifidDetails = rfsMiFIDControl.GetLayoutDetails();
             }
@@ -267,7 +266,7 @@ namespace PrineLia.UI
             if (NotesControl.checkBoxRember.IsChecked == true)
                 LayoutObj.Notes = NotesControl.textBoxOrderNotes.Text;
 
-            if (GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
                 LayoutObj.LegalEntiry = configView.GetSelectedLegalEntity();
 
             return LayoutObj;
@@ -332,7 +331,7 @@ namespace PrineLia.UI
                 else
                     sortedProviders = SortedProviderLists.Item1;
             }
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 rfsMiFIDControl.ResoreLayout(LayoutObj.MifidDetails);
             }
@@ -343,7 +342,7 @@ namespace PrineLia.UI
                 NotesControl.checkBoxRember.IsChecked = true;
             }
 
-            if (GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
             {
                 // With no saved legal entity, the user's default entity is loaded.
                 string LegalEntity = LayoutObj.LegalEntiry;
@@ -446,7 +445,7 @@ namespace PrineLia.UI
             if (string.IsNullOrEmpty(OrderAmountText))
                 return;
             string ErrorResourceId = string.Empty;
-            if (!InputValidator.ValidateAmount(ref OrderAmountText, false, selectedCcyPair, ref ErrorResourceId))
+            if (!InputValidator.ValidateAmount(ref OrderAmountText, false, selectedCcyPair, out ErrorResourceId))
                 return;
 
             if (ESPDealingUtils.ShouldAddThousandSeparator(OrderAmountText))
@@ -475,7 +474,7 @@ namespace PrineLia.UI
             if (string.IsNullOrEmpty(OrderAmountText))
                 return;
             string ErrorResourceId = string.Empty;
-            if (!InputValidator.ValidateAmount(ref OrderAmountText, false, selectedCcyPair, ref ErrorResourceId))
+            if (!InputValidator.ValidateAmount(ref OrderAmountText, false, selectedCcyPair, out ErrorResourceId))
                 return;
 
             // The normalized amount is written back only if validation changed it.
@@ -492,12 +491,12 @@ namespace PrineLia.UI
             string ErrorResourceId = string.Empty;
             // An invalid amount that is not in the list reverts to the last valid selection, and
             // the combo is told to reject the change.
-            if (!InputValidator.ValidateAmount(ref OrderAmountText, true, selectedCcyPair, ref ErrorResourceId))
+            if (!InputValidator.ValidateAmount(ref OrderAmountText, true, selectedCcyPair, out ErrorResourceId))
             {
                 if (ComboBox.EditableTextBox != null)
                 {
                     Amount amount = new Amount();
-                    string LastValidSelected = ComboBox.GetLastValidSelectedText(ref amount);
+                    string LastValidSelected = ComboBox.GetLastValidSelectedText(out amount);
                     ComboBox.EditableTextBox.Text = LastValidSelected;
                     ComboBox.EditableTextBox.Focus();
                     ComboBox.EditableTextBox.SelectAll();
@@ -617,13 +616,13 @@ namespace PrineLia.UI
             if (StringTenorValue == "SPOT" || StringTenorValue == "TOD" ||
                 StringTenorValue == "TOM" || StringTenorValue == currentDateTenor)
             {
-                if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
                 {
                     rfsMiFIDControl.CheckBoxMiFID.IsChecked = false;
                     HideMiFID();
                 }
             }
-            else if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            else if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 ShowMiFID();
             }
@@ -651,7 +650,7 @@ namespace PrineLia.UI
         {
             RFSPriceControlClickEventArgs priceControleventArgs = new RFSPriceControlClickEventArgs();
             priceControleventArgs.FXPriceControlBase = sender as FXPriceControlBase;
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 if (rfsMiFIDControl.CheckBoxMiFID.IsChecked == true)
                 {
@@ -827,7 +826,7 @@ namespace PrineLia.UI
                 DisableTrading();
                 // The panel is loaded after it finishes opening; its result is read back only when
                 // it has fully closed.
-                LiquidityProviderConfigDetails liquidityProviderConfigDetails = new LiquidityProviderConfigDetails(sortedProviders, selectedProviders);
+                LiquidityProviderConfigDetails liquidityProviderConfigDetails = new LiquidityProviderConfigDetails(sortedProviders, selectedProviders, RFSPriceSortType.Default);
                 lpConfigControl.LoadLPConfiguration(liquidityProviderConfigDetails);
             };
 
@@ -990,7 +989,7 @@ namespace PrineLia.UI
             RFSPriceRequestObj.DealtCcy = configView.DealtCcy;
             RFSPriceRequestObj.Expiry = userOptions.ICCOptionsObj.RFSExpiryTime;
             RFSPriceRequestObj.FullBookRequired = false;
-            RFSPriceRequestObj.Organization = GlobalData.UserInfo.OrganizationName;
+            RFSPriceRequestObj.Organization = BrameVan.Portable.GlobalData.UserInfo.OrganizationName;
             RFSPriceRequestObj.PriceType = TradeTypes.Outright;
             RFSPriceRequestObj.TradeSide = configView.GetTradeSide();
             string Tenor = configView.TenorDatePicker.GetSelectedDateTenor();
@@ -1013,15 +1012,15 @@ namespace PrineLia.UI
             // SPOT check.
             RFSPriceRequestObj.Channel = RFSPriceRequestObj.PriceType == TradeTypes.Spot ? "OCX/DT/RFS/SP" : "OCX/DT/RFS/OR";
             RFSPriceRequestObj.ViewId = ViewId;
-            if (GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowLegalEntityTrading)
                 RFSPriceRequestObj.Account = configView.GetSelectedLegalEntity();
             // Only providers the user selected are asked to quote.
             RFSPriceRequestObj.Providers.AddRange(selectedProviders);
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 if (rfsMiFIDControl.CheckBoxMiFID.IsChecked == true)
                 {
-                    if (GlobalData.AppData.UserPermissionsObj.AllowMTF)
+                    if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowMTF)
                         RFSPriceRequestObj.MTF = rfsMiFIDControl.CheckBoxMTF.IsChecked;
                     RadComboBoxItemEx IDM = rfsMiFIDControl.ComboBoxInvDecisionMaker.SelectedItem as RadComboBoxItemEx;
                     string IDMValue = IDM.Tag;
@@ -1302,7 +1301,7 @@ namespace PrineLia.UI
                     else
                     {
                         if (!string.IsNullOrEmpty(DealtAmount) &&
-                            Amount.IsValid(ref DealtAmount, false, ref ErrorResourceID))
+                            Amount.IsValid(ref DealtAmount, false, out ErrorResourceID))
                         {
                             // Abbreviated amounts have their decimal mark converted to the current
                             // number format.
@@ -1542,7 +1541,7 @@ namespace PrineLia.UI
             }
 
             // MiFID inputs are only validated while the panel is visible.
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid && GlobalData.AppData.UserPermissionsObj.AllowMTF && this.rfsMiFIDControl.Visibility == Visibility.Visible)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid && BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowMTF && this.rfsMiFIDControl.Visibility == Visibility.Visible)
             {
                 Dictionary<Control, string> DictMiFIDErrors = rfsMiFIDControl.ValidateInputParameters();
                 foreach (var mifidError in DictMiFIDErrors)
@@ -1564,12 +1563,12 @@ namespace PrineLia.UI
 
         private void ShowValidationAlert(string ErrorMessage, EventHandler<Telerik.Windows.Controls.WindowClosedEventArgs> Callback)
         {
-            FXIAlertWindow alertWindow = new FXIAlertWindow(GlobalData.ApplicationInfo.ApplicatiionTitle, ErrorMessage, AlertImages.Error);
+            FXIAlertWindow alertWindow = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, ErrorMessage, AlertImages.Error);
             if (Callback != null)
             {
                 alertWindow.Closed += Callback;
             }
-            alertWindow.ShowValidationError();
+            alertWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
         }
 
         private void HandleRFSRequestFailed(string ErrorCode)
@@ -1591,7 +1590,7 @@ namespace PrineLia.UI
         private Amount GetAmountObj(string AmountText)
         {
             if (string.IsNullOrEmpty(AmountText))
-                return new Amount(0);
+                return new Amount(0m);
 
             Amount Amount = new Amount(AmountText, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions, selectedCcyPair));
             return Amount;

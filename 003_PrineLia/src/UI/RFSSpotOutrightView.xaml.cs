@@ -10,19 +10,15 @@ using System.Windows.Media.Animation;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using BrameVan.Portable.Finance;
-using BrameVan.Portable.Globals.Data;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.RefData;
 
 using BrameVan.Common.RFS;
 using BrameVan.Common.Data;
-using BrameVan.Portable.GridAPI.Client;
-using PrineLia.GridAPI.Client;
-using BrameVan.Common.GridAPI.Client;
+using BrameVan;
 
-using PrineLia.UILib.Controls;
 
 namespace PrineLia.UI
 {

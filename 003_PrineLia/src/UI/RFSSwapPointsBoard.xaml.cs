@@ -8,6 +8,7 @@ namespace PrineLia.UI
     using BrameVan.Common.OrderManagement;
     using BrameVan.Portable.GlobalData;
     using System.Collections.Generic;
+    using BrameVan;
     
     #endregion
     

@@ -1,6 +1,4 @@
-using PrineLia.UILib;
 using BrameVan.Common.Data;
-using BrameVan.Common.DataStore;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RFS;
 using BrameVan.Portable.GlobalData;
@@ -14,7 +12,7 @@ using System.Windows.Controls;
 
 namespace PrineLia.UI
 {
-    public partial class RFSSwapView : UserControl, FXII.IDealingViewBase
+    public partial class RFSSwapView : UserControl, IDealingViewBase
     {
         private FXIPanel ownerWindow;
 
@@ -355,7 +353,7 @@ namespace PrineLia.UI
         {
             if (AppData.ActiveOrderQueryIsInProgress)
             {
-                ownerWindow.DisplayMessage(MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ACTIVE_ORDER_RETRIEVING_RFS"));
+                ownerWindow.DisplayMessage(MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ACTIVE_ORDER_RETRIEVING_RFS"), MesssageDisplayTypes.Information);
                 return true;
             }
 

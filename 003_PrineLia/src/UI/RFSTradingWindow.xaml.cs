@@ -11,6 +11,7 @@ using BrameVan.Portable.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Common.RFS;
 using BrameVan.Portable.GridAPI;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -186,7 +187,7 @@ namespace PrineLia.UI
         /// Displays the status of the order submitted by the trading window.
         /// </summary>
         /// <param name="OrderUpdatedEventArgsObj"></param>
-        public void DisplayOrderSubmissionStatus(Common.OrderManagement.OrderUpdatedEventArgs OrderUpdatedEventArgsObj)
+        public void DisplayOrderSubmissionStatus(BrameVan.Common.OrderManagement.OrderUpdatedEventArgs OrderUpdatedEventArgsObj)
         {
             //No implementation for RFS
         }
@@ -454,7 +455,7 @@ namespace PrineLia.UI
         /// Sets the RFS panel link controller.
         /// </summary>
         /// <param name="RFSPanelLinkController"></param>
-        public void SetRFSPanelLinkController(Common.RFSPanelLinkController RFSPanelLinkController)
+        public void SetRFSPanelLinkController(RFSPanelLinkController RFSPanelLinkController)
         {
             toolbar.SetRFSPanelLinkController(RFSPanelLinkController);            
         }
@@ -515,7 +516,7 @@ namespace PrineLia.UI
             try
             {
                 string Message = string.Empty;
-                MesssageDisplayTypes OrderResponsetype = MesssageDisplayTypes.INFO;
+                MesssageDisplayTypes OrderResponsetype = MesssageDisplayTypes.Information;
                 // Any other request state shows an empty INFO message.
                 if (e.RFSRequestObj.RequestState == RFSRequestStates.TRADE_REQUEST_SUBMISSION_SUCCESS)
                 {
@@ -526,12 +527,12 @@ namespace PrineLia.UI
                 {
                     string Key = e.RFSRequestObj.TurboMode ? "ID_STATUS_RFS_TURBO_TRADE_REQUEST_SUBMIT_FAILED" : "ID_STATUS_RFS_TRADE_REQUEST_SUBMIT_FAILED";
                     Message = MessageDisplayUtils.Instance.GetDisplayText(Key, e.RFSRequestObj.TransactionId);
-                    OrderResponsetype = MesssageDisplayTypes.ERROR;
+                    OrderResponsetype = MesssageDisplayTypes.Error;
                 }
                 else if (e.RFSRequestObj.RequestState == RFSRequestStates.PRICE_REQUEST_FAILED)
                 {
                     Message = MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_RFS_PRICE_REQUEST_FAILED");
-                    OrderResponsetype = MesssageDisplayTypes.ERROR;
+                    OrderResponsetype = MesssageDisplayTypes.Error;
                 }
 
                 this.fxiPanel.DisplayMessage(Message, OrderResponsetype);
@@ -553,7 +554,7 @@ namespace PrineLia.UI
             if (!AppData.IsTradingEnabled)
             {
                 string ErrMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_NO_TRADING_CREDENTIAL_ERR");
-                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.ERROR);
+                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.Error);
                 return;
             }
 
@@ -562,13 +563,13 @@ namespace PrineLia.UI
             if (!tradingEnabled)
             {
                 string ErrMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_RAPID_HIT_PROTECTION_DISABLE_TRADING", e.RFSTradeRequestObj.CcyPair);
-                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.ERROR);
+                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.Error);
                 return;
 
             }
 
             // This line is reached only after both checks pass.
-            Common.RFS.RFSRequestManager.Instance.SendRFSTradeRequest(e.RFSTradeRequestObj);
+            BrameVan.Common.RFS.RFSRequestManager.Instance.SendRFSTradeRequest(e.RFSTradeRequestObj);
         }
 
         /// <summary>

@@ -6,17 +6,14 @@ using BrameVan.Portable.Utils;
 using System.Windows.Controls;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.GridAPI;
-using PrineLia.UILib;
-using BrameVan.Common.ReferenceData;
 using BrameVan.Portable.GlobalData;
 using Telerik.Windows.Controls;
-using BrameVan.Common.Utils.ValidationUtils;
 using BrameVan.Common.Utils;
 using BrameVan.Common.Data;
 using System.Text.RegularExpressions;
 using BrameVan.Common.GridAPI;
-using BrameVan.Common.GridAPI.Event;
 using System.Windows.Interop;
+using static BrameVan.Common.Utils.ValidationUtils;
 
 namespace PrineLia.UI
 {
@@ -46,7 +43,7 @@ namespace PrineLia.UI
                 return false;
             }
 
-            string TenorUpper = Tenor.ConvertToUpper();
+            string TenorUpper = Converter.ConvertToUpper(Tenor);
 
             // Shortcuts stand for a near and far pair rather than one date, so they are rejected
             // here even when the supported list holds "ON", "TN" or "SN".
@@ -68,22 +65,22 @@ namespace PrineLia.UI
 
             bool IsTenorValid = false;
 
-            if (TenorUpper.IsAlphaNumeric(false))
+            if (Validator.IsAlphaNumeric(TenorUpper, false))
             {
                 // The first suffix that yields a positive number decides. With suffix "M", "3M"
                 // gives "3" and is valid, while "0M" gives 0 and the loop moves on.
                 foreach (string TenorSuffix in AppOptions.FXIOptionsObj.TenorSuffixList)
                 {
-                    string TenorSuffixUpper = TenorSuffix.ConvertToUpper();
+                    string TenorSuffixUpper = Converter.ConvertToUpper(TenorSuffix);
                     String Number = String.Empty;
 
                     //Tenor suffix not as substring in Tenor
-                    if (TenorUpper.EndsWith(TenorSuffixUpper, true))
+                    if (TenorUpper.EndsWith(TenorSuffixUpper, true, null))
                     {
                         Number = TenorUpper.Substring(0, TenorUpper.Length - TenorSuffixUpper.Length);
                     }
                     //For IMM preference
-                    else if (TenorUpper.StartsWith(TenorSuffixUpper, true) && TenorSuffixUpper == "IMM")
+                    else if (TenorUpper.StartsWith(TenorSuffixUpper, true, null) && TenorSuffixUpper == "IMM")
                     {
                         // For a tenor starting with "IMM", only the last character is taken as the
                         // number, so "IMM2" gives 2.
@@ -94,7 +91,7 @@ namespace PrineLia.UI
                     // falls into the catch so the next suffix can be tried.
                     try
                     {
-                        int OutputValue = Number.ParseInt();
+                        int OutputValue = Validator.ParseInt(Number);
                         if (OutputValue > 0)
                             return IsTenorValid = true;
                     }
@@ -124,12 +121,12 @@ namespace PrineLia.UI
             // read as a date.
             if (IsValidTenor(DateTenor))
             {
-                Tenor = DateTenor.Trim().ConvertToUpper();
+                Tenor = Converter.ConvertToUpper(DateTenor.Trim());
                 return;
             }
 
             if (TimeValidator.IsValidateDate(DateTenor, dateFormat))
-                DateTimeObj = DateTenor.ConvertToDateTime(dateFormat);
+                DateTimeObj = Converter.ConvertToDateTime(DateTenor, dateFormat);
         }
 
         /// <summary>
@@ -207,7 +204,7 @@ namespace PrineLia.UI
                 return false;
             }
 
-            TenorShortcut = TenorShortcut.ConvertToUpper();
+            TenorShortcut = Converter.ConvertToUpper(TenorShortcut);
             if (TenorShortcut == "ON" || TenorShortcut == "O/N" || TenorShortcut == "TN" ||
                 TenorShortcut == "T/N" || TenorShortcut == "SN" || TenorShortcut == "S/N")
             {
@@ -226,7 +223,7 @@ namespace PrineLia.UI
             NearTenor = String.Empty;
             FarTenor = String.Empty;
 
-            TenorShortcut = TenorShortcut.ConvertToUpper();
+            TenorShortcut = Converter.ConvertToUpper(TenorShortcut);
             if (TenorShortcut == "ON" || TenorShortcut == "O/N")
             {
                 NearTenor = "TOD";
@@ -260,30 +257,30 @@ namespace PrineLia.UI
                 return;
             }
 
-            Tenor = Tenor.ConvertToUpper();
+            Tenor = Converter.ConvertToUpper(Tenor);
 
-            if (Tenor.IsAlphaNumeric(false))
+            if (Validator.IsAlphaNumeric(Tenor, false))
             {
                 foreach (String TenorSuffixStr in AppOptions.FXIOptionsObj.TenorSuffixList)
                 {
-                    string TenorSuffixUpperCase = TenorSuffixStr.ConvertToUpper();
+                    string TenorSuffixUpperCase = Converter.ConvertToUpper(TenorSuffixStr);
 
                     String Num = String.Empty;
 
                     //Tenor suffix not as substring in Tenor
-                    if (Tenor.EndsWith(TenorSuffixUpperCase, true))
+                    if (Tenor.EndsWith(TenorSuffixUpperCase, true, null))
                     {
                         Num = Tenor.Substring(0, Tenor.Length - TenorSuffixUpperCase.Length);
                     }
                     //For IMM preference
-                    else if (Tenor.StartsWith(TenorSuffixUpperCase, true) && TenorSuffixUpperCase == "IMM")
+                    else if (Tenor.StartsWith(TenorSuffixUpperCase, true, null) && TenorSuffixUpperCase == "IMM")
                     {
                         Num = Tenor.Substring(Tenor.Length - 1);
                     }
 
                     try
                     {
-                        int OutputValue = Num.ParseInt();
+                        int OutputValue = Validator.ParseInt(Num);
                         if (OutputValue > 0)
                         {
                             TenorSuffix = TenorSuffixUpperCase;

@@ -1,5 +1,6 @@
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GridAPI;
+using BrameVan.Common.Data;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,6 @@
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Common.ReferenceData;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.Utils;
 
 namespace PrineLia.UI

@@ -15,7 +15,6 @@ namespace PrineLia.UI
     using BrameVan.Common.RefData;
     using BrameVan.Common.RFS;
     using BrameVan.Common.Utils;
-    using BrameVan.Common.Utils.ValidationUtils;
     using BrameVan.Portable.Finance;
     using BrameVan.Portable.GlobalData;
     using BrameVan.Portable.GridAPI;
@@ -31,6 +30,8 @@ namespace PrineLia.UI
     using System.Globalization;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.Navigation;
+    using BrameVan;
+    using static BrameVan.Common.Utils.ValidationUtils;
 
     using Window = System.Windows.Window;
     using Options = BrameVan.Common.RefData.Options;
@@ -111,8 +112,8 @@ namespace PrineLia.UI
         {
             // Requires the options object to be of type Options. A different type leaves
             // userOptions null and the next line throws.
-            userOptions = GlobalData.AppData.OptionsObj as Options;
-            viewId = Portable.Utils.CommonUtils.CreateUniqueViewIdentifier();
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
+            viewId = BrameVan.Portable.Utils.CommonUtils.CreateUniqueViewIdentifier();
             // The local and server countdowns both start from the configured expiry.
             expiryCount = serverExpiryCount = userOptions.ICCOptionsObj.RFSExpiryTime;
 
@@ -120,10 +121,10 @@ namespace PrineLia.UI
             this.HandleRFSViewStateChange();
             this.UpdateNumberFormat();
 
-            fxiRefData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
 
             // Show/Hide MiFID
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 this.mifidControl.Initialize();
                 this.ShowMiFID();
@@ -188,7 +189,7 @@ namespace PrineLia.UI
                         catch (Exception ExceptionObj)
                         {
                             MessageLogger.Instance.LogException(
-                                Portable.Utils.MessageLogTypes.ERROR,
+                                BrameVan.Portable.Utils.MessageLogTypes.ERROR,
                                 "Exception at RFSSpotOutrightTradeView.RestoreLayout ",
                                 ExceptionObj);
                         }
@@ -202,7 +203,7 @@ namespace PrineLia.UI
                 // throws and is caught and logged below.
                 this.LoadSDOrgDropdown(layout.SDOrg, layout.SDAccount);
 
-                if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
                 {
                     this.mifidControl.ResoreLayout(layout.MifidDetails);
                 }
@@ -219,7 +220,7 @@ namespace PrineLia.UI
             catch (Exception ExceptionObj)
             {
                 MessageLogger.Instance.LogException(
-                    Portable.Utils.MessageLogTypes.ERROR,
+                    BrameVan.Portable.Utils.MessageLogTypes.ERROR,
                     "Exception at SDSpotOutrightTradeView.RestoreLayout ",
                     ExceptionObj);
             }
@@ -408,7 +409,7 @@ namespace PrineLia.UI
                 layoutDetails.SDAccount = comboAccount.Text;
             }
 
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 layoutDetails.MifidDetails = mifidControl.GetLayoutDetails();
             }
@@ -439,7 +440,7 @@ namespace PrineLia.UI
         /// <param name="AnimationRequired">True if animation is needed. False otherwise.</param>
         public void UpdateOCXLayout(bool IsAttached, bool AnimationRequired)
         {
-            if (IsAttached && GlobalData.AppData.CurrentLayout.OCXLayoutType == OCXLayoutTypes.Full)
+            if (IsAttached && BrameVan.Portable.GlobalData.AppData.CurrentLayout.OCXLayoutType == OCXLayoutTypes.Full)
             {
                 // Scrolling and minimum sizes apply only when attached in the full layout.
                 // Otherwise the control shrinks freely.
@@ -478,7 +479,7 @@ namespace PrineLia.UI
                 comboAmount.SelectedIndex = 0;
             }
 
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 mifidControl.Clear();
             }
@@ -627,7 +628,7 @@ namespace PrineLia.UI
         {
             e = new FXIComboBoxValidateEventArgs();
             string ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_RFS_CCY_PAIR_NOT_VALID");
-            string Header = GlobalData.ApplicationInfo.ApplicatiionTitle; FXIAlertWindow alertWindow = new FXIAlertWindow(Header, ErrorMessage, AlertImages.Warning);
+            string Header = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle; FXIAlertWindow alertWindow = new FXIAlertWindow(Header, ErrorMessage, AlertImages.Warning);
             alertWindow.ShowValidationError(null, ValidationErrorWindowButtons.None, ValidationErrorWindowButtons.None);
             e.Cancel = true;
         }
@@ -680,7 +681,7 @@ namespace PrineLia.UI
 
             string ControlTagKeyVal = string.Empty;
 
-            bool valid = InputValidator.ValidateAmount(ref input, false, selectedCcyPair, ref ControlTagKeyVal);
+            bool valid = InputValidator.ValidateAmount(ref input, false, selectedCcyPair, out ControlTagKeyVal);
 
             if (!valid)
             {
@@ -728,7 +729,7 @@ namespace PrineLia.UI
 
             string ControlTagKeyVal = string.Empty;
 
-            bool valid = InputValidator.ValidateAmount(ref input, false, selectedCcyPair, ref ControlTagKeyVal);
+            bool valid = InputValidator.ValidateAmount(ref input, false, selectedCcyPair, out ControlTagKeyVal);
 
             if (!valid)
             {
@@ -757,13 +758,13 @@ namespace PrineLia.UI
 
             // Here the stricter validation mode is used. Invalid text is replaced by the last
             // valid selection and then selected for retyping, and the leave is cancelled.
-            bool valid = InputValidator.ValidateAmount(ref input, true, selectedCcyPair, ref ControlTagKeyVal);
+            bool valid = InputValidator.ValidateAmount(ref input, true, selectedCcyPair, out ControlTagKeyVal);
             if (!valid)
             {
                 if (objUserControl.EditableTextBox != null)
                 {
                     Amount amount = new Amount();
-                    string textInTextBox = objUserControl.GetLastValidSelectedText(ref amount);
+                    string textInTextBox = objUserControl.GetLastValidSelectedText(out amount);
                     objUserControl.EditableTextBox.Text = textInTextBox;
                     objUserControl.EditableTextBox.Focus();
                     objUserControl.EditableTextBox.SelectAll();
@@ -1047,10 +1048,10 @@ namespace PrineLia.UI
             // when the user may use positive spreads only. RFSPriceAccepted is not raised in that
             // case.
             if (TradeRequestEventArgs.IsSalesRateWroseThanCustomerRate &&
-                GlobalData.AppData.UserPermissionsObj.AllowSalesDealerPositiveSpreadsOnly)
+                BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowSalesDealerPositiveSpreadsOnly)
             {
                 this.negativeSpreadAlertWindow = new FXIAlertWindow(
-                    GlobalData.ApplicationInfo.ApplicatiionTitle,
+                    BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle,
                     MessageDisplayUtils.Instance.GetDisplayText("ID_SALES_DEALER_NEGATIVE_SPREADS"),
                     AlertImages.Warning);
 
@@ -1093,7 +1094,7 @@ namespace PrineLia.UI
                     decimal spotRate = customerRateCtrl.peOfferSpotRate.GetPrice();
                     decimal delta = finalPrice - spotRate;
 
-                    customerRateCtrl.upDownCustRateOfferPoints.Value = Convert.ToDouble(Portable.Finance.Utils.GetForwardPointsInPips(delta, fxRateBasis));
+                    customerRateCtrl.upDownCustRateOfferPoints.Value = Convert.ToDouble(BrameVan.Portable.Finance.Utils.GetForwardPointsInPips(delta, fxRateBasis));
                     this.UpdateCustomerPointsSpread(true);
                 }
                 else
@@ -1134,7 +1135,7 @@ namespace PrineLia.UI
                     decimal spotRate = customerRateCtrl.peBidSpotRate.GetPrice();
                     decimal delta = finalPrice - spotRate;
 
-                    customerRateCtrl.upDownCustRateBidPoints.Value = Convert.ToDouble(Portable.Finance.Utils.GetForwardPointsInPips(delta, fxRateBasis));
+                    customerRateCtrl.upDownCustRateBidPoints.Value = Convert.ToDouble(BrameVan.Portable.Finance.Utils.GetForwardPointsInPips(delta, fxRateBasis));
                     this.UpdateCustomerPointsSpread(true);
                 }
                 else
@@ -1344,7 +1345,7 @@ namespace PrineLia.UI
                 UpdateNonSpotLayout();
             }
            
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid)
             {
                 // Same-day and spot tenors untick and hide MiFID. Today's date is compared in the
                 // picker's own format.
@@ -1779,7 +1780,7 @@ namespace PrineLia.UI
             else
             {
                 decimal delta = offerRate - bidRate;
-                customerRateCtrl.spotRateSkewSpreadControl.Spread = Portable.Finance.Utils.GetSpreadInPips(fxRateBasis, Convert.ToDouble(delta));
+                customerRateCtrl.spotRateSkewSpreadControl.Spread = BrameVan.Portable.Finance.Utils.GetSpreadInPips(fxRateBasis, Convert.ToDouble(delta));
             }
 
             if (IsForceUpdate)
@@ -1927,7 +1928,7 @@ namespace PrineLia.UI
                 // Assumes the points control has a value whenever the spot is non-zero. A null
                 // Value throws on this cast.
                 decimal calculatedPips = (decimal)pointsControl.Value;
-                decimal decimalPoints = Portable.Finance.Utils.GetAbsolutePips(calculatedPips, selectedCcyPair);
+                decimal decimalPoints = BrameVan.Portable.Finance.Utils.GetAbsolutePips(calculatedPips, selectedCcyPair);
                 decimal finalPrice = spotRate + decimalPoints;
                 string finalPriceString = FormatterBase.Instance.GetFormattedPrice(finalPrice, selectedCcyPair, false);
                 finalPriceControl.UpdatePrice(finalPriceString);
@@ -2017,7 +2018,7 @@ namespace PrineLia.UI
             }
             catch (Exception ExceptionObj)
             {
-                MessageLogger.Instance.LogException(Portable.Utils.MessageLogTypes.ERROR, "Exception at SDSpotOutrightView.UpdateUI.", ExceptionObj);
+                MessageLogger.Instance.LogException(BrameVan.Portable.Utils.MessageLogTypes.ERROR, "Exception at SDSpotOutrightView.UpdateUI.", ExceptionObj);
             }
         }
 
@@ -2173,7 +2174,7 @@ namespace PrineLia.UI
             // The organisation defaults to the user's own and is replaced by the selected customer
             // organisation when one is chosen. The account is sent only when the account list has
             // items.
-            RFSPriceRequestObj.Organization = GlobalData.UserInfo.OrganizationName;
+            RFSPriceRequestObj.Organization = BrameVan.Portable.GlobalData.UserInfo.OrganizationName;
             string selectedCombo = GetSelectedSDOrgCombo();
             if (!string.IsNullOrEmpty(selectedCombo))
             {
@@ -2188,10 +2189,10 @@ namespace PrineLia.UI
             // MiFID fields are sent only when permitted, shown and ticked. The "None" entries in
             // the decision maker and capacity combos leave those fields unset. Both combos must
             // have a selection here, or the casts and ToString calls throw.
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid && mifidControl.Visibility == Visibility.Visible && 
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid && mifidControl.Visibility == Visibility.Visible && 
                 mifidControl.cbMiFID.IsChecked == true)
             {
-                if (GlobalData.AppData.UserPermissionsObj.AllowMTF)
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowMTF)
                 {
                     RFSPriceRequestObj.MTF = mifidControl.cbMTF.IsChecked;
                 }
@@ -2393,7 +2394,7 @@ namespace PrineLia.UI
         /// </summary>
         void LoadCcyPairs()
         {
-            Options options = GlobalData.AppData.OptionsObj as Options;
+            Options options = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
 
             try
             {
@@ -2576,7 +2577,7 @@ namespace PrineLia.UI
             }
 
             // MiFID inputs are validated only when MTF is allowed and MiFID is shown.
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid && GlobalData.AppData.UserPermissionsObj.AllowMTF && mifidControl.Visibility == Visibility.Visible)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid && BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowMTF && mifidControl.Visibility == Visibility.Visible)
             {
                 var mifidErrors = mifidControl.ValidateInputParameters();
 
@@ -2672,7 +2673,7 @@ namespace PrineLia.UI
                 else
                     if (
                     !string.IsNullOrEmpty(DealtAmount) &&
-                    Amount.IsValid(ref DealtAmount, false, ref ControlTagKeyVal)
+                    Amount.IsValid(ref DealtAmount, false, out ControlTagKeyVal)
                     )
                 {
                     if (Validator.IsAbbreviatedAmout(DealtAmount))
@@ -2816,7 +2817,7 @@ namespace PrineLia.UI
         /// <param name="ErrorMessage">Error message to be shown.</param>
         void ShowValidationAlert(string ErrorMessage, EventHandler<WindowClosedEventArgs> Callback)
         {
-            FXIAlertWindow alertWindow = new FXIAlertWindow(GlobalData.ApplicationInfo.ApplicatiionTitle, ErrorMessage, AlertImages.Warning);
+            FXIAlertWindow alertWindow = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, ErrorMessage, AlertImages.Warning);
             if (Callback != null)
             {
                 alertWindow.Closed += Callback;
@@ -2945,7 +2946,7 @@ namespace PrineLia.UI
             // units, then takes the same signed difference against the quote's forward points.
             if (currentRFSPriceRequest.PriceType == TradeTypes.Swap)
             {
-                forwardSpread = Portable.Finance.Utils.GetAbsolutePips((decimal)pointsControl.Value, currentRFSPriceRequest.CcyPair);
+                forwardSpread = BrameVan.Portable.Finance.Utils.GetAbsolutePips((decimal)pointsControl.Value, currentRFSPriceRequest.CcyPair);
 
                 if (TradeSide == RFSTradeSides.Sell)
                 {
@@ -2975,7 +2976,7 @@ namespace PrineLia.UI
             srfsPriceAcceptEventArgs.Provider = currentDataSrcRateObj.FXQuoteObj.Provider;
             srfsPriceAcceptEventArgs.TradeSide = TradeSide;
 
-            if (GlobalData.AppData.UserPermissionsObj.ShowMifid && mifidControl.cbMiFID.IsChecked == true)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowMifid && mifidControl.cbMiFID.IsChecked == true)
             {
                 srfsPriceAcceptEventArgs.NPFT = mifidControl.btnNPFT.IsChecked;
                 srfsPriceAcceptEventArgs.SFT = mifidControl.btnSecFinance.IsChecked;

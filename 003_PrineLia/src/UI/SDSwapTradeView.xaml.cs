@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Common.Utils.ValidationUtils;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.Finance;
@@ -18,8 +17,8 @@ using BrameVan.Common.Data;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RFS;
-using BrameVan.Common.Utils.TimeBasedNotification;
-using BrameVan.Common.Utils.ReferenceData;
+using BrameVan;
+using static BrameVan.Common.Utils.ValidationUtils;
 
 
 namespace PrineLia.UI
@@ -663,7 +662,7 @@ namespace PrineLia.UI
             string errorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_RFS_CCY_PAIR_NOT_VALID");
             string appName = ApplicationInfo.ApplicatiionTitle;
             FXIAlertWindow window = new FXIAlertWindow(appName, errorMessage, AlertImages.WARNING);
-            window.ShowValidationError();
+            window.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
             e.Cancel = true;
         }
 
@@ -688,7 +687,7 @@ namespace PrineLia.UI
             }
 
             string error = string.Empty;
-            if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, ref error))
+            if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, out error))
             {
                 return;
             }
@@ -711,7 +710,7 @@ namespace PrineLia.UI
             }
 
             string error = string.Empty;
-            if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, ref error))
+            if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, out error))
             {
                 return;
             }
@@ -749,7 +748,7 @@ namespace PrineLia.UI
             }
 
             string error = string.Empty;
-            if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, ref error))
+            if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, out error))
             {
                 return;
             }
@@ -781,7 +780,7 @@ namespace PrineLia.UI
 
             // Invalid text is replaced by the last valid entry and selected for retyping. The
             // combo is told to cancel.
-            if (!InputValidator.ValidateAmount(ref value, true, selectedCcyPair, ref error))
+            if (!InputValidator.ValidateAmount(ref value, true, selectedCcyPair, out error))
             {
                 if (null != comboBox.EditableTextBox)
                 {
@@ -1047,7 +1046,7 @@ namespace PrineLia.UI
             }
 
             // Dates before today in the application time zone cannot be picked.
-            datePicker.SelectableDateStart = Common.Utils.TimeUtils.GetCurrentAppTimeZoneDateTime();
+            datePicker.SelectableDateStart = BrameVan.Common.Utils.TimeUtils.GetCurrentAppTimeZoneDateTime();
         }
 
         void OnTradeTicketClosed(object sender, EventArgs e)
@@ -1115,7 +1114,7 @@ namespace PrineLia.UI
             {
                 negativeSpreadAlertWindow = new FXIAlertWindow(ApplicationInfo.ApplicatiionTitle, MessageDisplayUtils.Instance.GetDisplayText("ID_SALES_DEALER_NEGATIVE_SPREADS"), AlertImages.WARNING);
                 negativeSpreadAlertWindow.Closed += OnConfirmationAlertWindowClosed;
-                negativeSpreadAlertWindow.ShowValidationError();
+                negativeSpreadAlertWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
             }
             else
             {
@@ -1205,7 +1204,7 @@ namespace PrineLia.UI
             decimal sprate = dataSourceRate.FXQuoteObj.SpotRate;
 
             // Get Actual Swap Points.
-            decimal swappoints = Utils.GetAbsolutePips((decimal)numericUpDown.Value.Value, currentRFSPriceRequest.CcyPair);
+            decimal swappoints = BrameVan.Portable.Finance.Utils.GetAbsolutePips((decimal)numericUpDown.Value.Value, currentRFSPriceRequest.CcyPair);
 
             // Get Swap Point of our side.
             decimal tenorSpread = dataSourceRate.SwapPoints;
@@ -1749,7 +1748,7 @@ namespace PrineLia.UI
             {
                 spread = final_customer_swap_points - ourSwapPoints;
             }
-            spread = Utils.GetAbsolutePips(spread, selectedCcyPair);
+            spread = BrameVan.Portable.Finance.Utils.GetAbsolutePips(spread, selectedCcyPair);
             // For example, 1,000,000 base with a 0.0002 spread gives 200 in the term currency,
             // which is the unit shown beside the P&L.
             decimal notional = currentRFSPriceRequest.DealtAmount;
@@ -2315,7 +2314,7 @@ namespace PrineLia.UI
                 window.Closed += Callback;
             }
 
-            window.ShowValidationError();
+            window.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
         }
 
         /// <summary>

@@ -6,13 +6,13 @@ using System.Windows.Controls;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Common.OrderManagement;
-using BrameVan.Common.LinkedCurrencyPair;
 using BrameVan.Portable.Finance;
 using BrameVan.Common.Subscriptions;
 using BrameVan.Common.Data;
 using BrameVan.Portable.Utils;
 using BrameVan.Common.RFS;
 using Telerik.Windows.Controls;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -165,7 +165,7 @@ namespace PrineLia.UI
 
         public BrameVan.Portable.GlobalData.FXIViews FXIView
         {
-            get { return Portable.GlobalData.FXIViews.SalesDealerTradingWindow; }
+            get { return BrameVan.Portable.GlobalData.FXIViews.SalesDealerTradingWindow; }
         }
 
         public bool Attached
@@ -396,7 +396,7 @@ namespace PrineLia.UI
         {
             if (AppData.ActiveOrderQueryIsInProgress)
             {
-                this.ownerWindow.DisplayMessage(MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ACTIVE_ORDER_RETRIEVING_RFS"), MesssageDisplayTypes.INFO);
+                this.ownerWindow.DisplayMessage(MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ACTIVE_ORDER_RETRIEVING_RFS"), MesssageDisplayTypes.Information);
                 return true;
             }
 
@@ -412,7 +412,7 @@ namespace PrineLia.UI
             try
             {
                 string statusMessage = string.Empty;
-                MesssageDisplayTypes statusMsgType = MesssageDisplayTypes.SUCCESS;
+                MesssageDisplayTypes statusMsgType = MesssageDisplayTypes.Success;
 
                 // Any state other than the three handled here leaves statusMessage empty with
                 // SUCCESS type. The caller only passes the three handled states.
@@ -425,12 +425,12 @@ namespace PrineLia.UI
                 {
                     string messageKey = "ID_STATUS_RFS_TRADE_REQUEST_SUBMIT_FAILED";
                     statusMessage = MessageDisplayUtils.Instance.GetDisplayText(messageKey, RFSRequestObj.TransactionId);
-                    statusMsgType = MesssageDisplayTypes.ERROR;
+                    statusMsgType = MesssageDisplayTypes.Error;
                 }
                 else if (RFSRequestObj.RequestState == RFSRequestStates.PriceRejected)
                 {
                     statusMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_RFS_PRICE_REQUEST_FAILED");
-                    statusMsgType = MesssageDisplayTypes.ERROR;
+                    statusMsgType = MesssageDisplayTypes.Error;
                 }
 
                 this.fxiPanel.DisplayMessage(statusMessage, statusMsgType);
@@ -452,14 +452,14 @@ namespace PrineLia.UI
             if (!AppData.IsTradingEnabled)
             {
                 string statusMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_NO_TRADING_CREDENTIAL_ERR");
-                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.ERROR);
+                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.Error);
                 return;
             }
 
             if (!RapidHitProtector.Instance.IsTradingEnabled(RFSTradeRequestObj.CcyPair))
             {
                 string statusMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_RAPID_HIT_PROTECTION_DISABLE_TRADING", RFSTradeRequestObj.CcyPair);
-                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.ERROR);
+                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.Error);
                 return;
             }
 
@@ -586,7 +586,7 @@ namespace PrineLia.UI
                     return;
                 }                
 
-                if (e.FXIView == Portable.GlobalData.FXIViews.SpotOutrightTradeView)
+                if (e.FXIView == BrameVan.Portable.GlobalData.FXIViews.SpotOutrightTradeView)
                 {
                     SDSpotOutrightTradeView spotOutrightView = sender as SDSpotOutrightTradeView;
                     // The sender is cast to the ticket type implied by e.FXIView. The RFS request
@@ -606,7 +606,7 @@ namespace PrineLia.UI
 
                     this.SubmitRFSTradeRequest(rfsTradeRequest);
                 }
-                else if (e.FXIView == Portable.GlobalData.FXIViews.SwapTradeView)
+                else if (e.FXIView == BrameVan.Portable.GlobalData.FXIViews.SwapTradeView)
                 {
                     SDSwapTradeView swapView = sender as SDSwapTradeView;
                     RFSRequest rfsRequest = RFSRequestDetails.GetRFSRequestByViewId(swapView.ViewId);

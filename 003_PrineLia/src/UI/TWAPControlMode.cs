@@ -7,6 +7,8 @@ namespace PrineLia.UI
     {
         TWAP,
         LitSwitchAlgo,
-        DarkSwitchAlgo
+        DarkSwitchAlgo,
+        // The TWAP control calls the plain TWAP mode Normal.
+        Normal = TWAP
     }
 }

@@ -15,7 +15,8 @@ using BrameVan.Portable.Utils;
 using BrameVan.Portable.MathUtils;
 using Telerik.Windows.Controls.GridView;
 using BrameVan.Common.Utils;
-using BrameVan.Common.Utils.ValidationUtils;
+using static BrameVan.Common.Utils.ValidationUtils;
+using BrameVan.Common.Utils;
 using BrameVan.Common.RefData;
 
 namespace PrineLia.UI
@@ -498,7 +499,7 @@ namespace PrineLia.UI
                     string outMessageId = string.Empty;
                     string oDealtAmount = oAmount;
 
-                    bool dealtAmountValid = InputValidator.ValidateAmount(ref oDealtAmount, false, orderEntryView.SelectedCcyPair, ref outMessageId);
+                    bool dealtAmountValid = InputValidator.ValidateAmount(ref oDealtAmount, false, orderEntryView.SelectedCcyPair, out outMessageId);
                     if (dealtAmountValid)
                     {
                         oAmount = FormatterBase.Instance.AddThousandSeparator(oAmount);
@@ -532,7 +533,7 @@ namespace PrineLia.UI
             string oDealtAmount = orderAmountInputControl.textBoxAmount.Text;
             string outMessageId = string.Empty;
 
-            bool dealtAmountValid = InputValidator.ValidateAmount(ref oDealtAmount, false, orderEntryView.SelectedCcyPair, ref outMessageId);
+            bool dealtAmountValid = InputValidator.ValidateAmount(ref oDealtAmount, false, orderEntryView.SelectedCcyPair, out outMessageId);
             if (dealtAmountValid)
             {
                 orderAmountInputControl.textBoxAmount.Text = oDealtAmount;
@@ -632,7 +633,7 @@ namespace PrineLia.UI
         {
             string clipSize = this.textBoxClipSize.Text;
             string outMessageId = string.Empty;
-            bool bIsValid = AmountValidator.ValidateAmount(ref clipSize, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions, orderEntryView.SelectedCcyPair), ref outMessageId);
+            bool bIsValid = AmountValidator.ValidateAmount(ref clipSize, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions, orderEntryView.SelectedCcyPair), out outMessageId);
             if (bIsValid)
             {
                 //round clipsize to minclipsize multiple
@@ -688,7 +689,7 @@ namespace PrineLia.UI
             {
                 string outMessageId = string.Empty;
 
-                dealtAmountValid = InputValidator.ValidateAmount(ref oDealtAmount, false, orderEntryView.SelectedCcyPair, ref outMessageId);
+                dealtAmountValid = InputValidator.ValidateAmount(ref oDealtAmount, false, orderEntryView.SelectedCcyPair, out outMessageId);
                 if (dealtAmountValid)
                 {
                     textBoxShowAmount.Text = oDealtAmount;
@@ -1288,7 +1289,7 @@ namespace PrineLia.UI
             string strAmount = this.orderAmountInputControl.textBoxAmount.Text;
             string outMessageId = string.Empty;
 
-            bool validAmount = InputValidator.ValidateAmount(ref strAmount, false, orderEntryView.SelectedCcyPair, ref outMessageId);
+            bool validAmount = InputValidator.ValidateAmount(ref strAmount, false, orderEntryView.SelectedCcyPair, out outMessageId);
             if (!validAmount && !string.IsNullOrEmpty(outMessageId))
             {
                 errMessage = MessageDisplayUtils.Instance.GetDisplayText(outMessageId);
@@ -1464,7 +1465,7 @@ namespace PrineLia.UI
             string strAmount = textBoxClipSize.Text;
             string outMessageId = string.Empty;
 
-            bool validAmount = AmountValidator.ValidateAmount(ref strAmount, false, ref outMessageId);
+            bool validAmount = AmountValidator.ValidateAmount(ref strAmount, false, out outMessageId);
             if (!validAmount && !string.IsNullOrEmpty(outMessageId))
             {
                 errorMessage = MessageDisplayUtils.Instance.GetDisplayText(outMessageId);
@@ -1695,7 +1696,7 @@ namespace PrineLia.UI
             string sAmount = textBoxShowAmount.Text;
             string outMessageId = string.Empty;
 
-            bool bIsValid = AmountValidator.ValidateAmount(ref sAmount, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions, orderEntryView.SelectedCcyPair), ref outMessageId);
+            bool bIsValid = AmountValidator.ValidateAmount(ref sAmount, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(userOptions, orderEntryView.SelectedCcyPair), out outMessageId);
             if (!bIsValid && !string.IsNullOrEmpty(outMessageId))
             {
                 string errorMessage = MessageDisplayUtils.Instance.GetDisplayText(outMessageId);
@@ -2171,7 +2172,7 @@ namespace PrineLia.UI
             Amount amount = null;
             string strAmount = AmountText;
             string outMessageId = string.Empty;
-            bool isValidAmount = InputValidator.ValidateAmount(ref strAmount, false, orderEntryView.SelectedCcyPair, ref outMessageId);
+            bool isValidAmount = InputValidator.ValidateAmount(ref strAmount, false, orderEntryView.SelectedCcyPair, out outMessageId);
             if (isValidAmount)
             {
                 amount = new Amount(strAmount, false);

@@ -8,7 +8,6 @@ using BrameVan.Common.RefData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Serialization;
-using BrameVan.Portable.Server;
 using BrameVan.Portable.Utils;
 
 
@@ -143,7 +142,7 @@ namespace PrineLia.UI
         {
             // The options object is dereferenced without a null check; a missing Options or
             // SystemOptionsObj throws here, outside the try.
-            Options userOptions = GlobalData.AppData.OptionsObj as Options;
+            Options userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
             TradeHistoryQueryOptions historyQueryOptions = userOptions.SystemOptionsObj.TradeHistoryQueryOptionsObj;
             DateTime queriedTradeDate = DateTime.MinValue;
 
@@ -223,7 +222,7 @@ namespace PrineLia.UI
                 // The repository is copied so serialization works on a fixed list; the null branch
                 // below cannot run, because the constructor never returns null.
                 List<Order> orders = new List<Order>(BlottersDataStrore.Instance.OrdersRepository);
-                string OrdersFilename = GlobalData.AppData.SystemDirectory + GlobalData.AppFileInfoHelper.GetPersistOrdersFileName();
+                string OrdersFilename = BrameVan.Portable.GlobalData.AppData.SystemDirectory + BrameVan.Portable.GlobalData.AppFileInfoHelper.GetPersistOrdersFileName();
                 if (orders == null)
                 {
                     orders = new List<Order>();
@@ -262,7 +261,7 @@ namespace PrineLia.UI
             {
                 List<Dictionary<string, string>> tradesinfo = new List<Dictionary<string, string>>();
                 List<Trade> trades = new List<Trade>(BlottersDataStrore.Instance.TradesRepository);
-                string tradesFilename = GlobalData.AppData.SystemDirectory + GlobalData.AppFileInfoHelper.GetPersistTradesFileName();
+                string tradesFilename = BrameVan.Portable.GlobalData.AppData.SystemDirectory + BrameVan.Portable.GlobalData.AppFileInfoHelper.GetPersistTradesFileName();
                 
                 if (trades == null)
                 {

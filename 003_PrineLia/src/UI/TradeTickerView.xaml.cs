@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using GlobalData = BrameVan.Portable.GlobalData;
+using BrameVan;
 
 namespace PrineLia.UI
 {
@@ -67,12 +68,12 @@ namespace PrineLia.UI
         /// </summary>
         public void InitializePostLogin()
         {
-            fxiRefData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
             
             tradeTickDataSubscriber = TradeTickDataSubscriber.GetInstance();
             uiUpdater = new Action(UpdateUI);
 
-            if (!GlobalData.AppData.UserPermissionsObj.HideTradeTickModule)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideTradeTickModule)
             {
                 GridAPIClient.Instance.TradeTickUpdateReceived += OnTradeTickUpdateReceived;
                 TimerCallback timerCallback = new TimerCallback(UpdateUI);
@@ -93,7 +94,7 @@ namespace PrineLia.UI
         /// </summary>
         public void ChangeCcyPair(string CcyPairName)
         {
-            if (GlobalData.AppData.UserPermissionsObj.HideTradeTickModule)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.HideTradeTickModule)
                 return;
             if (string.IsNullOrEmpty(CcyPairName))
                 return;
@@ -120,7 +121,7 @@ namespace PrineLia.UI
                 return;
 
             #region Check User Permissions
-            if (GlobalData.AppData.UserPermissionsObj.ExcludeMarketRateTicks)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ExcludeMarketRateTicks)
                 return;
             #endregion
 
@@ -269,7 +270,7 @@ namespace PrineLia.UI
             dealingViewConfigUpdateInfoObj.DealtAmount = SUBSCRIPTION_DEALT_AMOUNT;
             dealingViewConfigUpdateInfoObj.DealtCcy = new BrameVan.Portable.Finance.CurrencyPair(currentCcyPair).BaseCurrency;
             dealingViewConfigUpdateInfoObj.Tenor = "SPOT";
-            dealingViewConfigUpdateInfoObj.FXIView = GlobalData.FXIViews.TradeTickerView;
+            dealingViewConfigUpdateInfoObj.FXIView = BrameVan.Portable.GlobalData.FXIViews.TradeTickerView;
             dealingViewConfigUpdateInfoObj.MarketDataViewType = MarketDataViewTypes.MarketTicks;
             dealingViewConfigUpdateInfoObj.ProviderList = GetProvidersForSubscription();
 
@@ -286,8 +287,8 @@ namespace PrineLia.UI
         /// </summary>
         private List<string> GetProvidersForSubscription()
         {
-            Options FXOptionsObj = GlobalData.AppData.OptionsObj as Options;
-            if(GlobalData.AppData.UserPermissionsObj.EnableTestMode && !string.IsNullOrEmpty(FXOptionsObj.FXIOptionsObj.TestModePreferredProvider))
+            Options FXOptionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
+            if(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.EnableTestMode && !string.IsNullOrEmpty(FXOptionsObj.FXIOptionsObj.TestModePreferredProvider))
             {
                 return new List<string> { FXOptionsObj.FXIOptionsObj.TestModePreferredProvider };
             }
@@ -307,7 +308,7 @@ namespace PrineLia.UI
         private void OnTradeTickUpdateReceived(object sender, TradeTickUpdateEventArgs e)
         {
             // Check User Permissions
-            if (GlobalData.AppData.UserPermissionsObj.ExcludeTradeTicks)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ExcludeTradeTicks)
                 return;
 
             lock (tickerDataReceived)

@@ -30,6 +30,19 @@ namespace PrineLia.UI
 			webBrowserHelp.Navigated += new System.Windows.Navigation.NavigatedEventHandler(OnNavigated);
 		}
 
+        /// <summary>
+        /// Takes the native browser behind the WPF control once it exists, so that its new-window
+        /// requests open in the program's popup window.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            nativeBrowser = webBrowserHelp.GetType().InvokeMember("ActiveXInstance", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, webBrowserHelp, new object[0]) as SHDocVw.WebBrowser;
+            if (nativeBrowser != null)
+            {
+                nativeBrowser.NewWindow3 += OnNewWindowPopup;
+            }
+        }
+
 		public void ApplyTheme()
 		{
 		}
@@ -40,7 +53,7 @@ namespace PrineLia.UI
 			{
 				string url = HelpUrl;
 
-				Title = GlobalData.ApplicationInfo.ApplicatiionTitle;
+				Title = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
                 this.Width = Application.Current.MainWindow.Width;
                 this.Height = Application.Current.MainWindow.Height;
                 Owner = Application.Current.MainWindow;
@@ -48,7 +61,7 @@ namespace PrineLia.UI
 
 				MessageLogger.Instance.LogMessage(MessageLogTypes.SYSTEM, "Help URL: " + url);
 
-				CookieContainer cookies = GridAPI.HttpManager.CookieCollection;
+				CookieContainer cookies = BrameVan.Portable.GridAPI.HttpManager.CookieCollection;
 
 				// CookieContainer exposes no way to list every cookie, so its private per-domain
 				// table is read by reflection; if the field name differs at run time, GetField
@@ -177,7 +190,7 @@ namespace PrineLia.UI
 
 			window = new PopupBrowserWindow();
 			
-			window.Title = GlobalData.ApplicationInfo.ApplicatiionTitle;
+			window.Title = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
 			window.Icon = Application.Current.MainWindow.Icon;
 
 			window.Show();

@@ -13,6 +13,15 @@ namespace BrameVan
         DealtAmount,
         Providers ,
         DealtCcy,
-        ViewClose
+        ViewClose,
+        All,
+        CCYPair = CcyPair,
+        CCY_PAIR = CcyPair,
+        CurrencyPair = CcyPair,
+        CcyPairChanged = CcyPair,
+        ActiveCcyPair = CcyPair,
+        DisplayedCcyPairTenor = CcyPair,
+        PROVIDER_LIST = Providers,
+        PreferredProvider = Providers
     }
 }

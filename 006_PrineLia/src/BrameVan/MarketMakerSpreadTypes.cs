@@ -7,6 +7,9 @@ namespace BrameVan
     {
         Mid,
         Bid,
-        Offer
+        Offer,
+        // The single (not one-sided) tier spread.
+        Buckets = Mid,
+        COMMON = Mid
     }
 }

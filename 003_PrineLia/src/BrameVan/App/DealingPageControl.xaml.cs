@@ -1,39 +1,18 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Media;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using System.Windows.Documents;
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
-using BrameVan.App.GlobalSettings;
-using BrameVan.App.UI;
-using BrameVan.Common.DataStore;
+using PrineLia.UI;
 using BrameVan.Common.OrderManagement;
-using BrameVan.Portable.GridAPI.Client;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.ZenvitoData;
 using BrameVan.Portable.Utils;
-using BrameVan.Portable.Utils.IPAddressManagement;
-using BrameVan.App.UILib;
-using BrameVan.Common.ReferenceData;
-using Telerik.Windows.Controls;
-using BrameVan.Common.Subscriptions;
-using BrameVan.App.GridAPI.Client;
-using BrameVan.Portable.Finance;
-using BrameVan.App.UI.Spreadsheet;
-using BrameVan.App.UIConfigUtility;
-using System.Printing;
-using BrameVan.Portable.GridAPI.Client.ErrorMonitoring;
 
-namespace BrameVan.App
+namespace PrineLia
 {
     public partial class DealingPageControl : UserControl
     {
@@ -44,20 +23,22 @@ namespace BrameVan.App
         /// <summary>
         /// Occurs when the layout has been restored to the default settings.
         /// </summary>
-        public event LayoutLoadEventHandler LayoutRestored;
+        public event LayoutLoadEventHandler LayoutRestored { add { di += value; } remove { di -= value; } }
+        private LayoutLoadEventHandler di;
 
         /// <summary>
         /// Occurs when there is a change of layout (VEF to LVF or LVF to VEF)
         /// </summary>
-        public event EventHandler LayoutTypeChanged;
+        public event EventHandler LayoutTypeChanged { add { dj += value; } remove { dj -= value; } }
+        private EventHandler dj;
 
         public event EventHandler SettingsPageClicked;
 
-        public event Action<object, bool> LoggedOut;
+        public event Action<object, bool> LoggedOut { add { dl += value; } remove { dl -= value; } }
+        private Action<object, bool> dl;
 
-        public event EventHandler PrimaryServerDisconneted;
-
-        public event EventHandler<InitializeEventArgs> InitializationCompleted;
+        public event EventHandler PrimaryServerDisconneted { add { onDisconnect += value; } remove { onDisconnect -= value; } }
+        private EventHandler onDisconnect;
 
         #region Delegates
 

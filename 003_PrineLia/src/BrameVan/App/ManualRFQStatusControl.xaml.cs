@@ -31,7 +31,7 @@ namespace BrameVan.App
         /// Buttons are wired before the request is stored. Every handler except Clear checks for a
         /// null request before raising its event.
         /// </summary>
-        public ManualRFQStatusControl(Portable.GridAPI.ManualRFQRequest MRFQRequest)
+        public ManualRFQStatusControl(BrameVan.Portable.GridAPI.ManualRFQRequest MRFQRequest)
         {
             InitializeComponent();
 
@@ -279,7 +279,7 @@ namespace BrameVan.App
                 if ((expiryTimeElapsed >= expiryStatusProgressBar.Minimum) && (expiryTimeElapsed <= expiryStatusProgressBar.Maximum))
                 {
                     expiryStatusProgressBar.Value = expiryTimeElapsed;
-                    textBlockExpiryTimeRemaining.Text = Portable.Utils.Converter.ConvertToString(expiryTimeElapsed);
+                    textBlockExpiryTimeRemaining.Text = BrameVan.Portable.Utils.Converter.ConvertToString(expiryTimeElapsed);
                 }
             }
         }
@@ -321,7 +321,7 @@ namespace BrameVan.App
                 {
                     // Price and Withdraw are never visible together: Withdraw only while Quoted,
                     // Price otherwise.
-                    if(request.State == Portable.GridAPI.MRFQRequestStates.Quoted )
+                    if(request.State == BrameVan.Portable.GridAPI.MRFQRequestStates.Quoted )
                     {
                         btnWithDraw.Visibility = Visibility.Visible;
                         btnPrice.Visibility = Visibility.Collapsed;
@@ -336,7 +336,7 @@ namespace BrameVan.App
                     // This block runs after the Quoted/else branch above and overrides it: once
                     // the request has left New, Price is always disabled, even when line 300 just
                     // enabled it from IsRatesAvailable.
-                    if (request.State != Portable.GridAPI.MRFQRequestStates.New)
+                    if (request.State != BrameVan.Portable.GridAPI.MRFQRequestStates.New)
                     {
                         btnPrice.IsEnabled = false;
                         btnEdit.IsEnabled = false;
@@ -365,24 +365,24 @@ namespace BrameVan.App
             // leaves the previous background in place.
             switch (request.State)
             {
-                case Portable.GridAPI.MRFQRequestStates.New:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.New:
                     controlBorder.Background = Application.Current.Resources["mpOSCNewStateBackground"] as SolidColorBrush;
                     break;
-                case Portable.GridAPI.MRFQRequestStates.Quoting:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.Quoting:
                     controlBorder.Background = Application.Current.Resources["mpOSCQuotingStateBackground"] as SolidColorBrush;
                     break;
-                case Portable.GridAPI.MRFQRequestStates.Quoted:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.Quoted:
                     controlBorder.Background = Application.Current.Resources["mpOSCQuotedStateBackground"] as SolidColorBrush;
                     break;
-                case Portable.GridAPI.MRFQRequestStates.Expired:
-                case Portable.GridAPI.MRFQRequestStates.Lost:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.Expired:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.Lost:
                     controlBorder.Background = Application.Current.Resources["mpOSCExpiredStateBackground"] as SolidColorBrush;
                     break;
-                case Portable.GridAPI.MRFQRequestStates.Rejected:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.Rejected:
                     controlBorder.Background = Application.Current.Resources["mpOSCRejectedStateBackground"] as SolidColorBrush;
                     break;
-                case Portable.GridAPI.MRFQRequestStates.Verified:
-                case Portable.GridAPI.MRFQRequestStates.Withdrawn:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.Verified:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.Withdrawn:
                     controlBorder.Background = Application.Current.Resources["mpOSCVerifiedStateBackground"] as SolidColorBrush;
                     break;
             }
@@ -396,7 +396,7 @@ namespace BrameVan.App
 
             string amount = request.DisplayAbbrivatedDealtAmount;
 
-            if(request.TradeType == Portable.GridAPI.TradeTypes.Swap || request.TradeType == Portable.GridAPI.TradeTypes.Forward)
+            if(request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
             {
                 // The far amount is appended only when it differs from the near amount. For
                 // example, "1M / 2M" versus plain "1M".
@@ -432,7 +432,7 @@ namespace BrameVan.App
             {
                 string tenor = request.DisplayValueDate;
                 // Swap and forward always show both value dates, even when they are the same.
-                if (request.TradeType == Portable.GridAPI.TradeTypes.Swap || request.TradeType == Portable.GridAPI.TradeTypes.Forward)
+                if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
                 {
                     tenor += " / " + request.DisplayFarValueDate;
                 }
@@ -466,21 +466,21 @@ namespace BrameVan.App
                 // placeholder also stays on a side the request did not ask for.
                 if (request.IsRatesAvailable)
                 {
-                    if(request.RequestedSide == Portable.GlobalData.RFSTradeSides.Two_Way || request.RequestedSide == Portable.GlobalData.RFSTradeSides.Bid)
+                    if(request.RequestedSide == BrameVan.Portable.GlobalData.RFSTradeSides.Two_Way || request.RequestedSide == BrameVan.Portable.GlobalData.RFSTradeSides.Bid)
                     {
-                        if (request.TradeType == Portable.GridAPI.TradeTypes.Spot)
+                        if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Spot)
                         {
                             bidRateBigFigure = request.BuyRate.DisplaySpreadedSpotRateCompnents.BigFigure;
                             bidRatePips = request.BuyRate.DisplaySpreadedSpotRateCompnents.Pips;
                             bidRateFracPips = request.BuyRate.DisplaySpreadedSpotRateCompnents.FractionalPips;
                         }
-                        else if(request.TradeType == Portable.GridAPI.TradeTypes.Outright)
+                        else if(request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Outright)
                         {
                             bidRateBigFigure = request.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.BigFigure;
                             bidRatePips = request.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.Pips;
                             bidRateFracPips = request.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.FractionalPips;
                         }
-                        else if (request.TradeType == Portable.GridAPI.TradeTypes.Swap || request.TradeType == Portable.GridAPI.TradeTypes.Forward)
+                        else if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
                         {
                             // Swap and forward quotes show only the swap points, in the bold pips
                             // run. The big figure and fractional runs are emptied, not left as
@@ -490,21 +490,21 @@ namespace BrameVan.App
                         }
                     }
 
-                    if (request.RequestedSide == Portable.GlobalData.RFSTradeSides.Two_Way || request.RequestedSide == Portable.GlobalData.RFSTradeSides.Offer)
+                    if (request.RequestedSide == BrameVan.Portable.GlobalData.RFSTradeSides.Two_Way || request.RequestedSide == BrameVan.Portable.GlobalData.RFSTradeSides.Offer)
                     {
-                        if (request.TradeType == Portable.GridAPI.TradeTypes.Spot)
+                        if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Spot)
                         {
                             offerRateBigFigure = request.SellRate.DisplaySpreadedSpotRateCompnents.BigFigure;
                             offerRatePips = request.SellRate.DisplaySpreadedSpotRateCompnents.Pips;
                             offerRateFracPips = request.SellRate.DisplaySpreadedSpotRateCompnents.FractionalPips;
                         }
-                        else if (request.TradeType == Portable.GridAPI.TradeTypes.Outright)
+                        else if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Outright)
                         {
                             offerRateBigFigure = request.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.BigFigure;
                             offerRatePips = request.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.Pips;
                             offerRateFracPips = request.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.FractionalPips;
                         }
-                        else if (request.TradeType == Portable.GridAPI.TradeTypes.Swap || request.TradeType == Portable.GridAPI.TradeTypes.Forward)
+                        else if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
                         {
                             offerRateFracPips = offerRateBigFigure = string.Empty;
                             offerRatePips = request.SellRate.DisplaySpreadedSwapPoints;
@@ -516,7 +516,7 @@ namespace BrameVan.App
                 // shows once, on the bid side. For example, bid "1.23" "45" "6" and offer "" "47"
                 // "2" read as 1.23456 / 472. This also blanks a "--" placeholder when rates are
                 // missing.
-                if (request.RequestedSide == Portable.GlobalData.RFSTradeSides.Two_Way)
+                if (request.RequestedSide == BrameVan.Portable.GlobalData.RFSTradeSides.Two_Way)
                 {
                     offerRateBigFigure = string.Empty;
                 }
@@ -532,19 +532,19 @@ namespace BrameVan.App
                 UpdateButtonStates();
             }
         }
-        private void UpdateLayout(Portable.GlobalData.RFSTradeSides RFSTradeSide, Portable.GridAPI.TradeTypes TradeType)
+        private void UpdateLayout(BrameVan.Portable.GlobalData.RFSTradeSides RFSTradeSide, BrameVan.Portable.GridAPI.TradeTypes TradeType)
         {
-            textBlockRFSTradeSide.Text = Portable.GridAPI.RFSTradeSidesDisplayNameMap.GetDisplayName(RFSTradeSide);
+            textBlockRFSTradeSide.Text = BrameVan.Portable.GridAPI.RFSTradeSidesDisplayNameMap.GetDisplayName(RFSTradeSide);
             // This raw enum name is a placeholder. UpdateUI overwrites it with DisplayTradeType,
             // and also sets the trade side text again.
             textBlockRFSTradeType.Text = TradeType.ToString();
 
             switch (RFSTradeSide)
             {
-                case Portable.GlobalData.RFSTradeSides.Bid:
+                case BrameVan.Portable.GlobalData.RFSTradeSides.Bid:
                     textBlockOfferRate.Visibility = Visibility.Collapsed;
                     break;
-                case Portable.GlobalData.RFSTradeSides.Offer:
+                case BrameVan.Portable.GlobalData.RFSTradeSides.Offer:
                     textBlockBidRate.Visibility = Visibility.Collapsed;
                     break;
                 default:
@@ -552,7 +552,7 @@ namespace BrameVan.App
             }
 
             // The " / " separator is kept only when both bid and offer are shown.
-            if ( RFSTradeSide != Portable.GlobalData.RFSTradeSides.Two_Way)
+            if ( RFSTradeSide != BrameVan.Portable.GlobalData.RFSTradeSides.Two_Way)
             {
                 textBlockRateSeparator.Visibility = Visibility.Collapsed;
             }

@@ -1,7 +1,6 @@
-using BrameVan.App.UI;
+using PrineLia.UI;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Resources;
 using BrameVan.Portable.Utils;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,7 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using System.Windows.Controls;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-namespace BrameVan.App
+namespace PrineLia
 {
     class MessagesViewHelper : MonitoringChildViewHelperBase
     {

@@ -9,6 +9,7 @@ using BrameVan.Portable;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
+using BrameVan;
 
 namespace PrineLia.MarketMaker.UI
 {

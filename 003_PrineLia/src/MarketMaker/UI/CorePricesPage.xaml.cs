@@ -14,6 +14,7 @@ namespace PrineLia.MarketMaker.UI
     using BrameVan.Portable;
     using BrameVan.Common.Data;
     using System.Windows.Threading;
+    using BrameVan;
 
     /// <summary>
     /// Interaction logic for CorePricesPage.xaml
@@ -57,7 +58,7 @@ namespace PrineLia.MarketMaker.UI
         {
             owner = Owner;
             owner.TransitionControlMargin = new System.Windows.Thickness(78, 0, 0, 0);
-            mmConfiguration = GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
+            mmConfiguration = BrameVan.Portable.GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
             mmConfiguration.TieredConfigUpdated += OnTieredConfigUpdated;
             mmConfiguration.CorePriceSettingsUpdated += OnTieredConfigUpdated;
             mmConfiguration.TieredPricesConfigUpdateFailed += OnTieredPricesConfigUpdateFailed;
@@ -78,7 +79,7 @@ namespace PrineLia.MarketMaker.UI
                 SkewedPricesDataStore.GetInstance().PricesUpdated += OnSkewedPricesUpdated;
             }
             this.SizeChanged += OnSizeChanged;
-            fxiRefData = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            fxiRefData = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
             foreach (var item in corePricesControls)
             {
                 item.InitializePostLogin();
@@ -351,7 +352,7 @@ namespace PrineLia.MarketMaker.UI
                 return strategyToUse;
             }
 
-            Common.Data.RiskWarehouseData riskWarehouseData = RiskWarehouseDataStore.GetInstance().GetRiskWarehouseData(selectedCcypair);
+            BrameVan.Common.Data.RiskWarehouseData riskWarehouseData = RiskWarehouseDataStore.GetInstance().GetRiskWarehouseData(selectedCcypair);
             if (riskWarehouseData != null && riskWarehouseData.CcyPairSnapShot != null && riskWarehouseData.CcyPairSnapShot.RiskMode == RiskModes.Greeks)
                 strategyToUse = MarketMakerAggregationStrategies.AdjustedWeightedAverage;
             return strategyToUse;
@@ -605,7 +606,7 @@ namespace PrineLia.MarketMaker.UI
                 case MarketMakerSpreadTypes.Bid:
                     spread = TierPriceConfigObj.BidSpread;
                     break;
-                case MarketMakerSpreadTypes.Ask:
+                case MarketMakerSpreadTypes.Offer:
                     spread = TierPriceConfigObj.OfferSpread;
                     break;
                 case MarketMakerSpreadTypes.Buckets:

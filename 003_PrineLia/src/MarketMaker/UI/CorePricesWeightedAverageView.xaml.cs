@@ -7,6 +7,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using BrameVan;
 
 namespace PrineLia.MarketMaker.UI {
     /// <summary>

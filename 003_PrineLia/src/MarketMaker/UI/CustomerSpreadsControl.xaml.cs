@@ -3,12 +3,14 @@ using BrameVan.Common.Data.MarketMaker;
 using BrameVan.Common.RefData;
 using BrameVan.Portable;
 using BrameVan.Portable.GridAPI;
+using static BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
 using BrameVan.Portable.Utils;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using BrameVan;
 
 namespace PrineLia.MarketMaker.UI
 {
@@ -58,7 +60,7 @@ namespace PrineLia.MarketMaker.UI
 
             string message = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_CUSTOMER_SPREADS_CUSTOMER_SELECTION");
 
-            FXIAlertWindow alertBox = new FXIAlertWindow(GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.Info);
+            FXIAlertWindow alertBox = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.Information);
             alertBox.ShowValidationError(null, ValidationErrorWindowButtons.None, ValidationErrorWindowButtons.None);
 
             // If no valid customer has been recorded yet, fall back to the first item. That needs
@@ -113,7 +115,7 @@ namespace PrineLia.MarketMaker.UI
         {
             // userOptions stays null until this runs after login, and is null if the options
             // object is not an Options.
-            this.userOptions = GlobalData.AppData.OptionsObj as Options;
+            this.userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
         }
 
         public void Clear()
@@ -233,7 +235,7 @@ namespace PrineLia.MarketMaker.UI
                 // Tier is the value set by the last UpdateUI(TierSpreads) call, and 0 before any
                 // such call.
                 EventArgs.Tier = this.Tier;
-                EventArgs.SpreadType = MarketMakerSpreadTypes.OfferSpread;
+                EventArgs.SpreadType = MarketMakerSpreadTypes.Offer;
                 this.SpreadValidated(this, ref EventArgs);
             }
         }
@@ -243,7 +245,7 @@ namespace PrineLia.MarketMaker.UI
             if (this.SpreadValidated != null)
             {
                 EventArgs.Tier = this.Tier;
-                EventArgs.SpreadType = MarketMakerSpreadTypes.BidSpread;
+                EventArgs.SpreadType = MarketMakerSpreadTypes.Bid;
                 this.SpreadValidated(this, ref EventArgs);
             }
         }

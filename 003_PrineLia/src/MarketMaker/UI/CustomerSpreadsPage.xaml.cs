@@ -18,7 +18,8 @@ namespace PrineLia.MarketMaker.UI
     using BrameVan.Common.RefData;
 
     using BrameVan.Portable.Utils;
-    using BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
+    using BrameVan;
+    using static BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
 
     public partial class CustomerSpreadsPage : UserControl
     {
@@ -65,8 +66,8 @@ namespace PrineLia.MarketMaker.UI
         public void InitializePostLogin(FXIPanel Owner)
         {
             this.owner = Owner;
-            this.userOptions = FXIPro.Portable.GlobalData.AppData.OptionsObj as Common.RefData.Options;
-            this.mmConfiguration = FXIPro.Portable.GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
+            this.userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as BrameVan.Common.RefData.Options;
+            this.mmConfiguration = BrameVan.Portable.GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
 
             try
             {
@@ -345,7 +346,7 @@ namespace PrineLia.MarketMaker.UI
                 return;
             }
 
-            this.owner.DisplayMessage(updateFailedErrorMsg, MesssageDisplayTypes.Error_Message);
+            this.owner.DisplayMessage(updateFailedErrorMsg, MesssageDisplayTypes.Error);
         }
         #endregion
 
@@ -378,7 +379,7 @@ namespace PrineLia.MarketMaker.UI
             this.streamsViewScrollViewer.Content = this.streamsView;
             this.detailsViewScrollViewer.Content = this.detailsView;
 
-            this.updateFailedErrorMsg = FXIPro.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_CUSTOMER_SPREADS_UPDATE_FAILED");
+            this.updateFailedErrorMsg = BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_CUSTOMER_SPREADS_UPDATE_FAILED");
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using BrameVan.Common.Data;
 using BrameVan.Common.Data.MarketMaker;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
+using static BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
 using BrameVan.Portable.Utils;
 using System;
 using System.Collections.Generic;
@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using PrineLia.UI;
 using System.Windows.Media;
+using BrameVan;
 
 namespace PrineLia.MarketMaker.UI
 {
@@ -42,8 +43,8 @@ namespace PrineLia.MarketMaker.UI
             owner = Owner;
             owner.TransitionControlMargin = new System.Windows.Thickness(78, 0, 0, 0);
 
-            userOptions = GlobalData.AppData.OptionsObj as Options;
-            mmConfiguration = GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
+            mmConfiguration = BrameVan.Portable.GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
             // Removing the handlers before adding them keeps a repeated post-login call from
             // subscribing twice to the singleton stores.
             try
@@ -168,7 +169,7 @@ namespace PrineLia.MarketMaker.UI
                 return;
             }
             string message = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_CUSTOMER_SPREADS_CUSTOMER_SELECTION");
-            FXIAlertWindow alertWindow = new FXIAlertWindow(GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.Error);
+            FXIAlertWindow alertWindow = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.Error);
             alertWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
 
             // Reverts to the last valid stream, or to the first item if none has been chosen. If

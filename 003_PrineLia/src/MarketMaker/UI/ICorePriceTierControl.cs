@@ -1,6 +1,7 @@
 using BrameVan.Common.Data.MarketMaker;
 using BrameVan.Portable.GridAPI;
 using System;
+using BrameVan;
 
 namespace PrineLia.MarketMaker.UI
 {

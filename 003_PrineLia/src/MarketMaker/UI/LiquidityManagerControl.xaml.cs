@@ -71,7 +71,7 @@ namespace PrineLia.MarketMaker.UI
 
         public void InitializePostLogin()
         {
-            userOptions = GlobalData.AppData.OptionsObj as Options;
+            userOptions = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
         }
 
         public void ApplyTheme()

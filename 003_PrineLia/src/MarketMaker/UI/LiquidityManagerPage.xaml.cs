@@ -14,6 +14,7 @@ namespace PrineLia.MarketMaker.UI
     using System;
     using BrameVan.Portable.GridAPI;
     using System.Collections.Generic;
+    using BrameVan;
     using GlobalData = BrameVan.Portable.GlobalData;
 
     public partial class LiquidityManagerPage : UserControl
@@ -46,7 +47,7 @@ namespace PrineLia.MarketMaker.UI
         public void InitializePostLogin(FXIPanel Owner)
         {
             owner = Owner;
-            mmConfiguration = GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
+            mmConfiguration = BrameVan.Portable.GlobalData.AppData.MarketMakerConfigurationObj as MarketMakerConfiguration;
             updateFailedErrorMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_PROVIDER_UPDATE_FAILED");
             #region Unsubscribe from event handlers
             try

@@ -33,7 +33,7 @@ namespace PrineLia.MarketMaker.UI
         private readonly string OVERRIDE_CORE_MID_OFF_TOOLTIP;
 
         private FXIRefData fxiRefData;
-        private Common.RefData.MarketMakerConfiguration mmConfiguration;
+        private BrameVan.Common.RefData.MarketMakerConfiguration mmConfiguration;
 
         private MarketMakerCcyPairConfigDetails ccypairConfigDetails;
 
@@ -88,7 +88,7 @@ namespace PrineLia.MarketMaker.UI
                 this.mmConfiguration.CorePriceSettingsUpdated -= new EventHandler<MarketMakerConfigUpdateEventArgs>(this.OnCorePriceSettingsUpdated);
                 this.mmConfiguration.CorePriceSettingsUpdateFailed -= new EventHandler(this.OnCorePriceSettingsUpdateFailed);
                 
-                SkewedPricesDataStore.GetInstance().PricesUpdated -= new EventHandler<Common.Data.DataUpdateEventArgs>(this.OnPricesUpdated);
+                SkewedPricesDataStore.GetInstance().PricesUpdated -= new EventHandler<BrameVan.Common.Data.DataUpdateEventArgs>(this.OnPricesUpdated);
                 this.mmConfiguration.TieredConfigUpdated -= new EventHandler<MarketMakerConfigUpdateEventArgs>(this.OnTieredConfigUpdated);
             }
             catch { }
@@ -150,7 +150,7 @@ namespace PrineLia.MarketMaker.UI
 
         public void ReleaseResources()
         {
-            SkewedPricesDataStore.GetInstance().PricesUpdated -= new EventHandler<Common.Data.DataUpdateEventArgs>(this.OnPricesUpdated);
+            SkewedPricesDataStore.GetInstance().PricesUpdated -= new EventHandler<BrameVan.Common.Data.DataUpdateEventArgs>(this.OnPricesUpdated);
             this.mmConfiguration.TieredConfigUpdated -= new EventHandler<MarketMakerConfigUpdateEventArgs>(this.OnTieredConfigUpdated);
             this.mmConfiguration.CorePriceSettingsUpdated -= new EventHandler<MarketMakerConfigUpdateEventArgs>(this.OnCorePriceSettingsUpdated);     
         }
@@ -238,7 +238,7 @@ namespace PrineLia.MarketMaker.UI
         /// Raised for updates across many pairs. Only an update that names the selected pair causes
         /// a redraw.
         /// </summary>
-        private void OnPricesUpdated(object sender, Common.Data.DataUpdateEventArgs e)
+        private void OnPricesUpdated(object sender, BrameVan.Common.Data.DataUpdateEventArgs e)
         {
             if (e == null || e.UpdatedCcyPairs == null || e.UpdatedCcyPairs.Count == 0)
             {

@@ -8,6 +8,15 @@ namespace PrineLia.UI
         Information,
         Error,
         ForcedLogout,
-        HighPriorityAlert
+        HighPriorityAlert,
+        Warning,
+        Question,
+        AuthorizationError,
+        NONE,
+        WARNING = Warning,
+        ALERT_WARNING = Warning,
+        INFO = Information,
+        ALERT_INFO = Information,
+        ALERT = HighPriorityAlert
     }
 }

@@ -7,6 +7,15 @@ namespace PrineLia.UI
     {
         Information,
         Success,
-        Error
+        Error,
+        INFO = Information,
+        Informational = Information,
+        NORMAL = Information,
+        Normal = Information,
+        ERROR = Error,
+        TextErrorColor = Error,
+        // Callers raise failed updates and not-submitted orders as warnings, which other views show as errors.
+        Warning = Error,
+        TextSuccessColor = Success
     }
 }

@@ -6,6 +6,8 @@ namespace PrineLia.UI
     public enum PriceDisplayModes
     {
         ESP,
-        RFS
+        RFS,
+        PRICING = ESP,
+        TRADING = RFS
     }
 }

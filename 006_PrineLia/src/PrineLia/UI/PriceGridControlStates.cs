@@ -6,6 +6,11 @@ namespace PrineLia.UI
     public enum PriceGridControlStates
     {
         Normal,
-        Maximized
+        Maximized,
+        // Named after the button shown: zoom in while normal, zoom out (min view) while maximized.
+        ZoomIn = Normal,
+        ZoomOut = Maximized,
+        ZoomedOut = Maximized,
+        MIN_VIEW = Maximized
     }
 }

@@ -7,6 +7,8 @@ namespace PrineLia.UI
     {
         Hours,
         Minutes,
-        Seconds
+        Seconds,
+        Minute = Minutes,
+        Second = Seconds
     }
 }

@@ -11,6 +11,10 @@ namespace PrineLia.UI
         Cancel,
         YesNo,
         Yes,
-        No
+        No,
+        None,
+        Okay = OK,
+        Close = OK,
+        OkCancel = YesNo
     }
 }

@@ -7,6 +7,9 @@ namespace PrineLia.UI
     {
         Added,
         Deleted,
-        Replaced
+        Replaced,
+        ADDED = Added,
+        Opened = Added,
+        Closed = Deleted
     }
 }

@@ -1,11 +1,8 @@
 using System.Windows.Media;
 
-using BrameVan.Common.DataObject;
-using BrameVan.Common.DataStore;
 
-using BrameVan.App.GridAPI.Client;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     public partial class BidPriceControl
     {

@@ -2,9 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using BrameVan.Common.UILib;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     public partial class CcyPairView : UserControl
     {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using BrameVan.Portable.Utils;
 using Telerik.Windows.Data;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     public class FXPosition : INotifyPropertyChanged
     {

@@ -1,9 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using BrameVan.Common.UILib;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     public partial class LiquidityProviderView : UserControl
     {

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using BrameVan.Portable.GlobalData;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     public partial class MonitoringViewsToolbar : UserControl
     {

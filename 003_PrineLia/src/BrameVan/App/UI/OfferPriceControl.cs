@@ -2,13 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using BrameVan.Portable.Globals;
 
-using BrameVan.Common.DataObject;
-using BrameVan.Common.DataStore;
-using BrameVan.App.GridAPI.Client;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     public partial class OfferPriceControl
     {

@@ -1,4 +1,4 @@
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     using BrameVan.Common.RefData;
     using BrameVan.Portable.GlobalData;
@@ -92,7 +92,7 @@ namespace BrameVan.App.UI
             if (OrderTypeCollection ==  null || OrderTypeCollection.Count == 0)
                 return;
 
-            FXIRefData fxiRefObj = GlobalData.AppData.FXIRefDataObj as FXIRefData;
+            FXIRefData fxiRefObj = BrameVan.Portable.GlobalData.AppData.FXIRefDataObj as FXIRefData;
 
             // set the default order type
             selectedOrderType = DefaultOrderType;
@@ -181,7 +181,7 @@ namespace BrameVan.App.UI
                 algoOrdersPanel.Visibility = System.Windows.Visibility.Collapsed;
             }
 
-            if (!GlobalData.AppData.UserPermissionsObj.AllowNonFixingRiskNetOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowNonFixingRiskNetOrders)
             {
                 buttonNonFixingRiskNetOrderType.Visibility = System.Windows.Visibility.Collapsed;
             }
@@ -190,26 +190,26 @@ namespace BrameVan.App.UI
             // button can be visible but disabled.
             buttonNonFixingRiskNetOrderType.IsEnabled = fxiRefObj.RiskNetRefData.RiskNetEnabled;
 
-            if (!GlobalData.AppData.UserPermissionsObj.AllowOCXFixingOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowOCXFixingOrders)
             {
                 buttonFixingRiskNetOrderType.Visibility = System.Windows.Visibility.Collapsed;
             }
 
             buttonFixingRiskNetOrderType.IsEnabled = fxiRefObj.RiskNetRefData.FixingEnabled;
 
-            if (!GlobalData.AppData.UserPermissionsObj.AllowTPSLOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowTPSLOrders)
             {
                 buttonTPSLOrderType.Visibility = System.Windows.Visibility.Collapsed;
             }
 
             // The permission check comes after the stop dropdown is filled, so stop types can be
             // listed yet the button still hidden.
-            if (!GlobalData.AppData.UserPermissionsObj.AllowStopOrders)
+            if (!BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.AllowStopOrders)
             {
                 stopOrdersMenuButton.Visibility = System.Windows.Visibility.Collapsed;
             }
 
-            if (!(GlobalData.AppData.UserPermissionsObj.ShowLoopOrders))
+            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.ShowLoopOrders))
             {
                 buttonLoopOrderType.Visibility = System.Windows.Visibility.Collapsed;
                 rowLoopOrderType.Height = new GridLength(0);

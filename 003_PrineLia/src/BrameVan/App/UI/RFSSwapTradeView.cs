@@ -17,12 +17,11 @@ using BrameVan.Portable;
 using System.Text;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using BrameVan.Portable.Utils.DataInterfaces;
-using BrameVan.Common.Utils.ValidationUtils;
 using System.Linq;
-using BrameVan.Common.Utils.Formatters;
+using BrameVan;
+using static BrameVan.Common.Utils.ValidationUtils;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
 	/// <summary>
 	/// Interaction logic for RFSSwapTradeView.xaml
@@ -714,7 +713,7 @@ namespace BrameVan.App.UI
 				return;
 
 			string error = string.Empty;
-			if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, ref error, null))
+			if (!InputValidator.ValidateAmount(ref value, false, selectedCcyPair, out error, null))
 				return;
 
 			// A near amount change is copied to the far leg unless the swap is mismatched.
@@ -738,7 +737,7 @@ namespace BrameVan.App.UI
 
 			string error = string.Empty;
 
-			if (!InputValidator.ValidateAmount(ref value, false,selectedCcyPair, ref error, null))
+			if (!InputValidator.ValidateAmount(ref value, false,selectedCcyPair, out error, null))
 				return;
 
 			// Thousand separators are inserted as the user types. The handler is detached while
@@ -771,7 +770,7 @@ namespace BrameVan.App.UI
 
 			string error = string.Empty;
 
-			if (!InputValidator.ValidateAmount(ref value, false,selectedCcyPair, ref error, null))
+			if (!InputValidator.ValidateAmount(ref value, false,selectedCcyPair, out error, null))
 				return;
 
 			if (value != comboObj.EditableTextBox.Text)
@@ -797,12 +796,12 @@ namespace BrameVan.App.UI
 			string error = string.Empty;
 
 			// Validate Amount
-			if (!InputValidator.ValidateAmount(ref value, true, selectedCcyPair, ref error, null))
+			if (!InputValidator.ValidateAmount(ref value, true, selectedCcyPair, out error, null))
 			{
 				if (comboControl.EditableTextBox != null)
 				{
 					Amount amountObj = new Amount();
-					string lastValidSelection = comboControl.GetLastValidSelectedText(ref amountObj);
+					string lastValidSelection = comboControl.GetLastValidSelectedText(out amountObj);
 					comboControl.EditableTextBox.Text = lastValidSelection;
 					comboControl.EditableTextBox.Focus();
 					comboControl.EditableTextBox.SelectAll();
@@ -823,7 +822,7 @@ namespace BrameVan.App.UI
 			if (this.amountControlValidated.EditableTextBox != null)
 			{
 				Amount amountObj = new Amount();
-				string lastValidSelection = this.amountControlValidated.GetLastValidSelectedText(ref amountObj);
+				string lastValidSelection = this.amountControlValidated.GetLastValidSelectedText(out amountObj);
 				this.amountControlValidated.EditableTextBox.Text = lastValidSelection;
 				this.amountControlValidated.EditableTextBox.Focus();
 				this.amountControlValidated.EditableTextBox.SelectAll();
@@ -1204,7 +1203,7 @@ namespace BrameVan.App.UI
 				validationErrorMessageWindow.Closed += Callback;
 			}
 
-			validationErrorMessageWindow.ShowValidationError();
+			validationErrorMessageWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
 		}
 
 		private void SubscribeToControlEvents()
@@ -1265,13 +1264,13 @@ namespace BrameVan.App.UI
 		
 		private void CreatePriceControls()
 		{
-			this.bidPriceControl = new FXBidPriceControlSwap(CommonUtils.CreateUniqueViewIdentifier(), true);
+			this.bidPriceControl = new FXBidPriceControlSwap(CommonUtils.CreateUniqueViewIdentifier(), true, 0);
 			this.bidPriceControl.Margin = new Thickness(4);
 			Grid.SetRow(this.bidPriceControl, 0);
 			Grid.SetColumn(this.bidPriceControl, 0);
 			this.priceControlContainer.Children.Add(this.bidPriceControl);
 
-			this.offerPriceControl = new FXOfferPriceControlSwap(CommonUtils.CreateUniqueViewIdentifier(), false);
+			this.offerPriceControl = new FXOfferPriceControlSwap(CommonUtils.CreateUniqueViewIdentifier(), false, 0);
 			this.offerPriceControl.Margin = new Thickness(4);
 			Grid.SetRow(this.offerPriceControl, 0);
 			Grid.SetColumn(this.offerPriceControl, 1);
@@ -1326,13 +1325,13 @@ namespace BrameVan.App.UI
 			columnDefinition.Width = new GridLength(1, GridUnitType.Star);
 			this.priceDetailsGrid.ColumnDefinitions.Add(columnDefinition);
 
-			this.bidPriceDetailsControl = new FXBidPriceDetailsControlSwap(CommonUtils.CreateUniqueViewIdentifier(), true);
+			this.bidPriceDetailsControl = new FXBidPriceDetailsControlSwap(CommonUtils.CreateUniqueViewIdentifier(), true, 0);
 			this.bidPriceDetailsControl.Margin = new Thickness(4);
 			Grid.SetRow(this.bidPriceDetailsControl, 0);
 			Grid.SetColumn(this.bidPriceDetailsControl, 0);
 			this.priceDetailsGrid.Children.Add(this.bidPriceDetailsControl);
 
-			this.offerPriceDetailsControl = new FXOfferPriceDetailsControlSwap(CommonUtils.CreateUniqueViewIdentifier(), false);
+			this.offerPriceDetailsControl = new FXOfferPriceDetailsControlSwap(CommonUtils.CreateUniqueViewIdentifier(), false, 0);
 			this.offerPriceDetailsControl.Margin = new Thickness(4);
 			Grid.SetRow(this.offerPriceDetailsControl, 0);
 			Grid.SetColumn(this.offerPriceDetailsControl, 1);
@@ -1720,7 +1719,7 @@ namespace BrameVan.App.UI
 
 			// A restored amount is used only if it is valid. Otherwise index 0 is selected, which
 			// assumes at least one configured amount exists.
-			if (!string.IsNullOrEmpty(DealtAmount) && Amount.IsValid(ref DealtAmount, false, ref errorMessage))
+			if (!string.IsNullOrEmpty(DealtAmount) && Amount.IsValid(ref DealtAmount, false, out errorMessage))
 			{
                 if (Validator.IsAbbreviatedAmout(DealtAmount))
                 {
@@ -1953,7 +1952,7 @@ namespace BrameVan.App.UI
 
 			//(1) validating the deal sizes
 			string dealtAmountToValidate = this.configView.ComboBoxNearAmount.EditableTextBox.Text;
-			bool valid = AmountValidator.ValidateAmount(ref dealtAmountToValidate, false, ref errorResource);
+			bool valid = AmountValidator.ValidateAmount(ref dealtAmountToValidate, false, out errorResource);
 			if(valid == false && !string.IsNullOrEmpty(errorResource))
 			{
 				error = MessageDisplayUtils.Instance.GetDisplayText(errorResource);
@@ -1961,7 +1960,7 @@ namespace BrameVan.App.UI
 			}
 
 			string farDealtAmountToValidate = this.configView.ComboBoxFarAmount.EditableTextBox.Text;
-			valid = AmountValidator.ValidateAmount(ref farDealtAmountToValidate, false, ref errorResource);
+			valid = AmountValidator.ValidateAmount(ref farDealtAmountToValidate, false, out errorResource);
 			if(valid == false && !string.IsNullOrEmpty(errorResource))
 			{
 				error = MessageDisplayUtils.Instance.GetDisplayText(errorResource);

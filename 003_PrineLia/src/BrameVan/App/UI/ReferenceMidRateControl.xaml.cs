@@ -1,4 +1,4 @@
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     using BrameVan.Common.Data;
     using System.Windows;
@@ -34,7 +34,7 @@ namespace BrameVan.App.UI
             }
 
             var displayMid = DisplayFXBenchmarkPriceObj.DisplayMid;
-            midRateControl.SetPrice(displayMid.BigFigure, displayMid.Pips, displayMid.FractionalPips);
+            midRateControl.SetPrice(displayMid.BigFigure, displayMid.Pips, displayMid.FractionalPips, 0);
         }
 
         public void ClearPrice()

@@ -6,12 +6,12 @@ using System.Threading.Tasks;
 using BrameVan.Portable;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
-using BrameVan.Common.DataStore;
+using BrameVan.Common.Data;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Portable.GlobalData;
 using Order = BrameVan.Common.GridAPI.Order;
 
-namespace BrameVan.App.UI
+namespace PrineLia.UI
 {
     internal class TradeHistoryProcessor
     {
