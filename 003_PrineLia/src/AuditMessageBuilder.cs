@@ -283,7 +283,7 @@ namespace PrineLia
                     object[] values = new object[11];
                     // The enum name (Buy/Sell) is used as is here, not localized, unlike the
                     // Bid/Offer text for orders.
-                    values.SetValue(displaysSideDealtCcy.ToString(), 0);
+                    values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 0);
                     values.SetValue(TradeObj.DisplayDealtAmount, 1);
                     values.SetValue(TradeObj.DisplayOrderAmount, 2);
                     values.SetValue(TradeObj.DealtCcy, 3);
@@ -310,7 +310,7 @@ namespace PrineLia
                     else
                     {
                         object[] values = new object[10];
-                        values.SetValue(displaysSideDealtCcy.ToString(), 0);
+                        values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 0);
                         values.SetValue(TradeObj.DisplayDealtAmount, 1);
                         values.SetValue(TradeObj.DealtCcy, 2);
                         values.SetValue(ccyPair.BaseCurrency == TradeObj.DealtCcy ? TradeObj.DisplayTermAmount : TradeObj.DisplayBaseAmount, 3);
@@ -326,7 +326,7 @@ namespace PrineLia
                 else if (TradeObj.TradingEvent == TradingEvents.TradeCancelled)
                 {
                     object[] values = new object[6]; 
-                    values.SetValue(displaysSideDealtCcy.ToString(), 0);
+                    values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 0);
                     values.SetValue(TradeObj.DisplayDealtAmount, 1);
                     values.SetValue(TradeObj.DealtCcy, 2);
                     values.SetValue(varCcy, 3);
@@ -346,7 +346,7 @@ namespace PrineLia
                 // The rejected layout leaves out the counter amount; slot 7 carries the reject
                 // reason.
                 object[] values = new object[8];
-                values.SetValue(displaysSideDealtCcy.ToString(), 0);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 0);
                 values.SetValue(TradeObj.DisplayDealtAmount, 1);
                 values.SetValue(TradeObj.DealtCcy, 2);
                 values.SetValue(varCcy, 3);
@@ -759,7 +759,7 @@ namespace PrineLia
                 values = new object[8];
                 values.SetValue(OrderObj.DisplayMarketRate, 0);
                 values.SetValue(displayBuySell, 1);
-                values.SetValue(displaysSideDealtCcy.ToString(), 2);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 2);
                 values.SetValue(OrderObj.DisplayOrderAmount, 3);
                 values.SetValue(OrderObj.DealtCcy, 4);
                 values.SetValue(varCcy, 5);
@@ -778,7 +778,7 @@ namespace PrineLia
                 values = new object[8];
                 values.SetValue(OrderObj.DisplayPrice, 0);
                 values.SetValue(displayBuySell, 1);
-                values.SetValue(displaysSideDealtCcy.ToString(), 2);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 2);
                 values.SetValue(OrderObj.DisplayOrderAmount, 3);
                 values.SetValue(OrderObj.DealtCcy, 4);
                 values.SetValue(varCcy, 5);
@@ -791,7 +791,7 @@ namespace PrineLia
                 // by the default key.
                 values.SetValue(string.Empty, 0);
                 values.SetValue(displayBuySell, 1);
-                values.SetValue(displaysSideDealtCcy.ToString(), 2);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 2);
                 values.SetValue(OrderObj.DisplayOrderAmount, 3);
                 values.SetValue(OrderObj.DealtCcy, 4);
                 values.SetValue(varCcy, 5);
@@ -801,7 +801,7 @@ namespace PrineLia
             {
                 values.SetValue(OrderObj.DisplayPrice, 0);
                 values.SetValue(displayBuySell, 1);
-                values.SetValue(displaysSideDealtCcy.ToString(), 2);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 2);
                 values.SetValue(OrderObj.DisplayOrderAmount, 3);
                 values.SetValue(OrderObj.DealtCcy, 4);
                 values.SetValue(varCcy, 5);
@@ -843,7 +843,7 @@ namespace PrineLia
                 actionId = "ID_MKT_ORDER_AMENDED_TRADING_EVENT";
                 values.SetValue(OrderObj.DisplayMarketRate, 0);
                 values.SetValue(displayBuySell, 1);
-                values.SetValue(displaysSideDealtCcy.ToString(), 2);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 2);
                 values.SetValue(OrderObj.DisplayOrderAmount, 3);
                 values.SetValue(OrderObj.DealtCcy, 4);
                 values.SetValue(varCcy, 5);
@@ -862,7 +862,7 @@ namespace PrineLia
                 actionId = "ID_STP_ORDER_AMENDED_TRADING_EVENT";
                 values.SetValue(OrderObj.DisplayPrice, 0);
                 values.SetValue(displayBuySell, 1);
-                values.SetValue(displaysSideDealtCcy.ToString(), 2);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 2);
                 values.SetValue(OrderObj.DisplayOrderAmount, 3);
                 values.SetValue(OrderObj.DealtCcy, 4);
                 values.SetValue(varCcy, 5);
@@ -877,7 +877,7 @@ namespace PrineLia
             {
                 values.SetValue(OrderObj.DisplayPrice, 0);
                 values.SetValue(displayBuySell, 1);
-                values.SetValue(displaysSideDealtCcy.ToString(), 2);
+                values.SetValue(Converter.ConvertToString(displaysSideDealtCcy), 2);
                 values.SetValue(OrderObj.DisplayOrderAmount, 3);
                 values.SetValue(OrderObj.DealtCcy, 4);
                 values.SetValue(varCcy, 5);
@@ -1221,14 +1221,14 @@ namespace PrineLia
                 farTenor = TradeObj.DisplayFarValueDate;
             }
             object[] values = new object[16];
-            values.SetValue(tradeSide.ToString(), 0);
+            values.SetValue(Converter.ConvertToString(tradeSide), 0);
             values.SetValue(TradeObj.DisplayDealtAmount, 1);
             values.SetValue(TradeObj.DealtCcy, 2);
             values.SetValue(ccyPair.BaseCurrency == TradeObj.DealtCcy ? TradeObj.DisplayTermAmount : TradeObj.DisplayBaseAmount, 3);
             values.SetValue(varCcy, 4);
             values.SetValue(firstLegTenor, 5);
 
-            values.SetValue(tradeSideDealCcy2ndLeg.ToString(), 6);
+            values.SetValue(Converter.ConvertToString(tradeSideDealCcy2ndLeg), 6);
             values.SetValue(TradeObj.DisplayFarDealtAmount, 7);
             values.SetValue(TradeObj.DealtCcy, 8);
             // The far counter amount follows the same base/term rule as the near leg, so it is in

@@ -22,6 +22,7 @@ using BrameVan.Common.Subscriptions;
 using System.Collections.Generic;
 using System.Threading;
 using BrameVan.Common.Data;
+using Common = BrameVan.Common;
 
 namespace PrineLia
 {

@@ -404,7 +404,7 @@ namespace PrineLia
                     fxAlertWindow.Tag = e;
                     fxAlertWindow.Closed += new EventHandler<Telerik.Windows.Controls.WindowClosedEventArgs>(OnFillAtMktUserConfirmWindowClosed);
 
-                    fxAlertWindow.ShowValidationError(null);
+                    fxAlertWindow.ShowValidationError(null, ValidationErrorWindowButtons.YesNo, ValidationErrorWindowButtons.No);
                 }
                 else
                 {

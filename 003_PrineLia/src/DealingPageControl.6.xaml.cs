@@ -30,6 +30,7 @@ using System.Windows.Media.Animation;
 using PrineLia.UILib;
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
+using PrineLia.GlobalData;
 
 
 namespace PrineLia

@@ -24,6 +24,8 @@ using BrameVan.Portable.Finance;
 using PrineLia.UI;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.Spreadsheet;
+using BrameVan;
+using Screen = System.Windows.Forms.Screen;
 
 namespace PrineLia
 {
@@ -234,7 +236,7 @@ namespace PrineLia
             Clear();
 
             //Ir is a specific room so, we are clearing at app level (On session disconnect)
-            if (AppData.ApplicationInfo.ProductCode == ProductCodes.IR)
+            if (ApplicationInfo.ProductCode == ProductCodes.IR)
             {
                 RiskWarehouseDataStore.GetInstance().ReleaseResources();
             }
@@ -350,14 +352,14 @@ namespace PrineLia
         {
             try
             {
-                List<Screen> all_screens = Screen.AllScreens;
+                List<Screen> all_screens = Screen.AllScreens.ToList();
                 if (all_screens != null && all_screens.Count > 0)
                 {
                     MessageLogger.Instance.LogMessage("No of monitors: " + Converter.ConvertToString(all_screens.Count));
                     StringBuilder screenlog = new StringBuilder();
                     foreach (Screen item in all_screens)
                     {
-                        screenlog.Append((item.IsPrimary ? "Primary" : "Secondary") + "|" + Converter.ConvertToString(item.Bounds.Width) + "|" + Converter.ConvertToString(item.Bounds.Height));
+                        screenlog.Append((item.Primary ? "Primary" : "Secondary") + "|" + Converter.ConvertToString(item.Bounds.Width) + "|" + Converter.ConvertToString(item.Bounds.Height));
                         screenlog.Append("\t\t");
                     }
                     MessageLogger.Instance.LogMessage("monitor details: " + screenlog.ToString());

@@ -25,6 +25,7 @@ using BrameVan.Portable.Utils;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 using PrineLia.UILib;
+using Portable = BrameVan.Portable;
 
 namespace PrineLia
 {

@@ -317,7 +317,7 @@ namespace PrineLia
 
             // An empty pair means the link type is unused. Only link types that have a pair are
             // saved as global links without a window id.
-            foreach (PanelLinks PanelLinkType in Enum.GetValues(typeof(PanelLinks)))
+            foreach (PanelLinks PanelLinkType in Enum.GetValues(typeof(PanelLinks)).Cast<PanelLinks>().Distinct())
             {
                 String CurrencyPair = PanelLinkHelper.GetPanelLinkCcyPair(PanelLinkType, "");
 

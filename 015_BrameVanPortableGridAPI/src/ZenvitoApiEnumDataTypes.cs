@@ -29,8 +29,6 @@ namespace BrameVan.Portable.GridAPI
         Completed,
         DEAL_PENDING,
         DONE_NK_AWAY,
-        DealReceived,
-        Done,
         ERROR,
         ERROR_REPORT_FROM_SERVER,
         FAILURE,
@@ -66,7 +64,10 @@ namespace BrameVan.Portable.GridAPI
         Timeout,
         EXPIRED = Expired,
         Cancelled = CANCELLED,
-        Failure = FAILURE
+        Failure = FAILURE,
+        // A deal done: RFSRequestManager sets TradeVerified, the views and RapidHitProtector read these names.
+        Done = TradeVerified,
+        DealReceived = TradeVerified
     };
 
     public enum OrderStartTypes

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -44,7 +45,7 @@ namespace PrineLia.UI
                 button.Click += OnViewButtonClick;
             }
 
-            comboPanelLink.ItemsSource = Enum.GetValues(typeof(PanelLinks));
+            comboPanelLink.ItemsSource = Enum.GetValues(typeof(PanelLinks)).Cast<PanelLinks>().Distinct().ToList();
             comboPanelLink.SelectionChanged += OnPanelLinkSelectionChanged;
         }
 

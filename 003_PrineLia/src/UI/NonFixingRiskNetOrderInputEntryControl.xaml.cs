@@ -208,7 +208,7 @@ namespace PrineLia.UI
         {
             string modifiedAmountString = orderAmountInputControl.textBoxAmount.Text;
 
-            if (InputValidator.GetFormattedAmountOnNumberFormatChange(ref modifiedAmountString))
+            if (FormatterBase.Instance.GetFormattedAmountOnNumberFormatChange(ref modifiedAmountString))
             {
                 if (orderAmountInputControl.textBoxAmount.Text != modifiedAmountString)
                 {
@@ -282,7 +282,7 @@ namespace PrineLia.UI
             // The amount is parsed without the automatic unit shortcut, and only its absolute
             // value is shown, since the side comes from the buy/sell combo.
             Amount orderAmount = new Amount(orderAmountString, false);
-            orderAmountString = Formatter.Instance.GetFormattedValue(orderAmount.AbsoluteDecimalAmount);
+            orderAmountString = FormatterBase.Instance.GetFormattedValue(orderAmount.AbsoluteDecimalAmount);
 
             string tooltip = orderAmountActionString + " " + orderAmountString + " " + dealtCurrency;
 
@@ -368,7 +368,7 @@ namespace PrineLia.UI
             // The formatting should not occur if the intermediate text is a decimal indicator and/or 'M'/'m'
             if (isValidAmount && ESPDealingUtils.ShouldAddThousandSeparator(amountText))
             {
-                amountText = Formatter.Instance.AddThousandSeparator(amountText);
+                amountText = FormatterBase.Instance.AddThousandSeparator(amountText);
 
                 // Only apply changes we actually made
                 if (amountText != textBoxAmount.Text)

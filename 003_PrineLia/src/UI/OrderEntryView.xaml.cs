@@ -1386,7 +1386,7 @@ namespace PrineLia.UI
         {
             FXIAlertWindow errorWindow = new FXIAlertWindow(MessageDisplayUtils.Instance.GetDisplayText("ID_VALIDATION_ERROR_CAPTION"), ErrorMessage, AlertImages.Error);
 
-            errorWindow.ShowValidationError(ErrorControl);
+            errorWindow.ShowValidationError(ErrorControl, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
         }
 
         /// <summary>

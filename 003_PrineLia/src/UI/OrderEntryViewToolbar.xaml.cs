@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -23,7 +24,7 @@ namespace PrineLia.UI
         {
             InitializeComponent();
 
-            comboPanelLink.ItemsSource = Enum.GetValues(typeof(PanelLinks));
+            comboPanelLink.ItemsSource = Enum.GetValues(typeof(PanelLinks)).Cast<PanelLinks>().Distinct().ToList();
             comboPanelLink.SelectionChanged += OnPanelLinkSelectionChanged;
         }
 

@@ -507,7 +507,7 @@ namespace PrineLia.UI
 
                 // Orders that come back from the persistence query as GTC get no card and no
                 // top-of-book subscription.
-                if (orderObj.ReceivedInPersistenceOrderQuery && orderObj.ExecutionStrategyType == ExecutionStrategies.GTC)
+                if (orderObj.ReceivedInPersistenceOrderQuery && orderObj.TimeInForce == OrderExpiryTypes.GTC)
                 {
                     // Non-executable order for which we are not interested
                     return;

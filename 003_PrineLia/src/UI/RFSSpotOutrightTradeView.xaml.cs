@@ -232,8 +232,7 @@ namespace PrineLia.UI
                         configView.ComboBoxAmount.EditableTextBox.Text = AmountText;
                 }
                 else
-                    configView.ComboBoxAmount.EditableTextBox.Text = userOptions.FXIOptionsObj.GetDealSize(selectedCcyPair, BrameVan.Portable.Globals.FXPairTypes.SPOT,
-                        Converter.ConvertToBool(FormatterBase.Instance.GetReverseDealtCurrencySide(), true));
+                    configView.ComboBoxAmount.EditableTextBox.Text = userOptions.FXIOptionsObj.GetDealSize(selectedCcyPair, "SPOT", TradeSide.BuyOrSell, true);
             }
 
             configView.ComboBoxAmount.ClearLastValidSelectedText();
@@ -1485,7 +1484,7 @@ namespace PrineLia.UI
             string ErrorMessage = string.Empty;
             string ErrorResourceId = string.Empty;
             string OrderAmountText = configView.ComboBoxAmount.EditableTextBox.Text;
-            bool IsValidOrderAmount = InputValidator.ValidateAmount(ref OrderAmountText, false, out ErrorResourceId);
+            bool IsValidOrderAmount = InputValidator.ValidateAmount(ref OrderAmountText, false, selectedCcyPair, out ErrorResourceId);
             if (!IsValidOrderAmount && !string.IsNullOrEmpty(ErrorResourceId))
             {
                 ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText(ErrorResourceId);

@@ -337,7 +337,7 @@ namespace PrineLia.UI
                 }
                 else
                 {
-                    this.comboAmount.EditableTextBox.Text = userOptions.FXIOptionsObj.GetDealSize(comboCcyPair.Text, "SPOT", TradeSide.None);
+                    this.comboAmount.EditableTextBox.Text = userOptions.FXIOptionsObj.GetDealSize(comboCcyPair.Text, "SPOT", TradeSide.None, true);
                 }
             }
             this.comboAmount.ClearLastValidSelectedText();
@@ -1780,7 +1780,7 @@ namespace PrineLia.UI
             else
             {
                 decimal delta = offerRate - bidRate;
-                customerRateCtrl.spotRateSkewSpreadControl.Spread = BrameVan.Portable.Finance.Utils.GetSpreadInPips(fxRateBasis, Convert.ToDouble(delta));
+                customerRateCtrl.spotRateSkewSpreadControl.Spread = Convert.ToDecimal(BrameVan.Portable.Finance.Utils.GetSpreadInPips(fxRateBasis, Convert.ToDouble(delta)));
             }
 
             if (IsForceUpdate)
@@ -2535,9 +2535,9 @@ namespace PrineLia.UI
                 retval.Errors.Add(comboCcyPair, MessageDisplayUtils.Instance.GetDisplayText("ID_RFS_CCY_PAIR_NOT_VALID"));
             }
 
-            // The ccy pair is not used in this amount check. An invalid amount is reported only
+            // An invalid amount is reported only
             // when the validator supplies a message key.
-            bool valid = InputValidator.ValidateAmount(ref amount, false, ref ControlTagKeyVal);
+            bool valid = InputValidator.ValidateAmount(ref amount, false, selectedCcyPair, out ControlTagKeyVal);
             if (!valid && !string.IsNullOrEmpty(ControlTagKeyVal))
             {
                 errorMessage = MessageDisplayUtils.Instance.GetDisplayText(ControlTagKeyVal);

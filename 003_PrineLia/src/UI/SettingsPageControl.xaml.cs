@@ -95,6 +95,15 @@ namespace PrineLia.UI
             return true;
         }
 
+        /// <summary>
+        /// Drops the session's options at logout; the next login builds them again.
+        /// </summary>
+        public void ReleaseResources()
+        {
+            userOptions = null;
+            ccyPairOptionsHelper = null;
+        }
+
         public void ApplyTheme()
         {
             generalSettings.ApplyTheme();
