@@ -3,6 +3,7 @@ using BrameVan.Common.Data;
 using BrameVan.Common.Data.MarketMaker;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
+using static BrameVan.Common.OrderManagement.OrderBook;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Subscriptions;
 using BrameVan.Common.Utils;

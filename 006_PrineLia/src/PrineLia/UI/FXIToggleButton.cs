@@ -46,10 +46,37 @@ namespace PrineLia.UI
     }
 
     /// <summary>
-    /// Button showing the dealt currency of the pair; its users swap Content between the base and
-    /// the term currency on each click.
+    /// Button showing the dealt currency of the pair (its Content); a click swaps it between the
+    /// base and the term currency before the users' Click handlers run.
     /// </summary>
     public class FXIDealtCcyPairToggleButton : Telerik.Windows.Controls.RadButton
     {
+        private BrameVan.Portable.Finance.CurrencyPair ccyPair;
+
+        /// <summary>
+        /// A new pair starts dealt in its base currency.
+        /// </summary>
+        public BrameVan.Portable.Finance.CurrencyPair CcyPair
+        {
+            get { return ccyPair; }
+            set
+            {
+                ccyPair = value;
+                DealtCcy = value == null ? null : value.BaseCurrency;
+            }
+        }
+
+        public string DealtCcy
+        {
+            get { return Content as string; }
+            set { Content = value; }
+        }
+
+        protected override void OnClick()
+        {
+            if (ccyPair != null)
+                DealtCcy = ccyPair.GetCurrency2(DealtCcy);
+            base.OnClick();
+        }
     }
 }
