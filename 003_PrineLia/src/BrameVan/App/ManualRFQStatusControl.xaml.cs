@@ -537,7 +537,7 @@ namespace BrameVan.App
             textBlockRFSTradeSide.Text = BrameVan.Portable.GridAPI.RFSTradeSidesDisplayNameMap.GetDisplayName(RFSTradeSide);
             // This raw enum name is a placeholder. UpdateUI overwrites it with DisplayTradeType,
             // and also sets the trade side text again.
-            textBlockRFSTradeType.Text = TradeType.ToString();
+            textBlockRFSTradeType.Text = BrameVan.Portable.Utils.Converter.ConvertToString(TradeType);
 
             switch (RFSTradeSide)
             {
