@@ -36,7 +36,7 @@ namespace Tests.CommonLibs
 
         public static void Init()
         {
-            if (MessageLogger.Instance == null) MessageLogger.Instance = new NullLogger();
+            if (MessageLogger.Instance == null) MessageLogger.Instance = new PrineLia.Utils.AppMessageLogger();
             if (FormatterBase.Instance == null) FormatterBase.Instance = new BrameVan.Common.Utils.FormatUtils();
             SerializationUtils.Instance = new XmlSerialization();
             Dir = Path.Combine(Path.GetTempPath(), "commonlibs_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
@@ -70,21 +70,5 @@ namespace Tests.CommonLibs
             public override object Deserialize(string FileName) { throw new NotSupportedException(); }
         }
 
-        class NullLogger : MessageLogger
-        {
-            public override void Initialize(string UserName, string UserOrg, string AppVersion, string BuildTimeStamp) { }
-            public override void InitializePostLogin() { }
-            public override void LogMessage(string MessageText) { }
-            public override void LogMessage(MessageLogTypes MsgLogType, string MessageText) { }
-            public override void LogMessage(MessageLogTypes MsgLogType, LogLevels LogLevel, string MessageText) { }
-            public override void LogException(MessageLogTypes MsgLogType, string MessageContext, Exception ExceptionObj) { }
-            public override string GetInMemoryLogs(MessageLogTypes MsgLogType) { return ""; }
-            public override List<string> GetLogs() { return new List<string>(); }
-            public override string BackupLogs() { return ""; }
-            public override string BackupLogs(string OrgName, string UserName) { return ""; }
-            public override void ClearInMemoryLogs() { }
-            public override string GetLogDirectory() { return Dir; }
-            public override void Close() { }
-        }
     }
 }

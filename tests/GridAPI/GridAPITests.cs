@@ -25,7 +25,7 @@ namespace Tests.GridAPI
     {
         public GridAPITests()
         {
-            if (MessageLogger.Instance == null) MessageLogger.Instance = new QuietLogger();
+            if (MessageLogger.Instance == null) MessageLogger.Instance = new PrineLia.Utils.AppMessageLogger();
             if (MessageDisplayUtils.Instance == null) MessageDisplayUtils.Instance = new KeyText();
             MD5CryptoService.Instance = new CommonMD5CryptoService();
         }
@@ -205,21 +205,5 @@ namespace Tests.GridAPI
             public override string GetDisplayText(string ResourceKey, object[] ResourceValueParams) { return ResourceKey; }
         }
 
-        class QuietLogger : MessageLogger
-        {
-            public override void Initialize(string UserName, string UserOrg, string AppVersion, string BuildTimeStamp) { }
-            public override void InitializePostLogin() { }
-            public override void LogMessage(string MessageText) { }
-            public override void LogMessage(MessageLogTypes MsgLogType, string MessageText) { }
-            public override void LogMessage(MessageLogTypes MsgLogType, LogLevels LogLevel, string MessageText) { }
-            public override void LogException(MessageLogTypes MsgLogType, string MessageContext, Exception ExceptionObj) { }
-            public override string GetInMemoryLogs(MessageLogTypes MsgLogType) { return ""; }
-            public override List<string> GetLogs() { return new List<string>(); }
-            public override string BackupLogs() { return ""; }
-            public override string BackupLogs(string OrgName, string UserName) { return ""; }
-            public override void ClearInMemoryLogs() { }
-            public override string GetLogDirectory() { return Path.GetTempPath(); }
-            public override void Close() { }
-        }
     }
 }

@@ -31,7 +31,7 @@ namespace Tests.OrderManagement
             {
                 if (controller != null)
                     return;
-                MessageLogger.Instance = new NullLogger();
+                MessageLogger.Instance = new PrineLia.Utils.AppMessageLogger();
                 MessageDisplayUtils.Instance = new KeyText();
                 AppData.UserPermissionsObj = new UserPermissions { ShowLoopOrders = true };
                 SessionControlParameters.WaitTimeToDisplayPendingAlert = 3000;
@@ -373,22 +373,6 @@ namespace Tests.OrderManagement
         public override void SetProxyInfo() { }
     }
 
-    class NullLogger : MessageLogger
-    {
-        public override void Initialize(string UserName, string UserOrg, string AppVersion, string BuildTimeStamp) { }
-        public override void InitializePostLogin() { }
-        public override void LogMessage(string MessageText) { }
-        public override void LogMessage(MessageLogTypes MsgLogType, string MessageText) { }
-        public override void LogMessage(MessageLogTypes MsgLogType, LogLevels LogLevel, string MessageText) { }
-        public override void LogException(MessageLogTypes MsgLogType, string MessageContext, Exception ExceptionObj) { }
-        public override string GetInMemoryLogs(MessageLogTypes MsgLogType) { return string.Empty; }
-        public override List<string> GetLogs() { return new List<string>(); }
-        public override string BackupLogs() { return string.Empty; }
-        public override string BackupLogs(string OrgName, string UserName) { return string.Empty; }
-        public override void ClearInMemoryLogs() { }
-        public override string GetLogDirectory() { return string.Empty; }
-        public override void Close() { }
-    }
 
     class KeyText : MessageDisplayUtils
     {
