@@ -143,16 +143,14 @@ namespace PrineLia.UI
             }
         }
 
-        private void OnCancelClick(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Each tab cancels with its own Cancel button (the General tab's also undoes the theme and
+        /// thousand-separator changes that apply at once); the page reports it once the tab has.
+        /// </summary>
+        private void OnTabButtonClick(object sender, RoutedEventArgs e)
         {
-            generalSettings.IsUserCancelling = true;
-            tradingSettings.IsUserCancelling = true;
-            orderSettings.IsUserCancelling = true;
-            generalSettings.ClearErrors();
-            tradingSettings.ClearErrors();
-            orderSettings.ClearErrors();
-            PopulateOptions();
-            if (SettingsCancelled != null)
+            FrameworkElement button = e.OriginalSource as FrameworkElement;
+            if (button != null && button.Name == "btnCancel" && SettingsCancelled != null)
             {
                 SettingsCancelled(this, EventArgs.Empty);
             }
