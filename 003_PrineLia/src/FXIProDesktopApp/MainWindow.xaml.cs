@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Interop;
 using BrameVan.Common.Utils;
 using BrameVan.Portable.GlobalData;
@@ -15,7 +16,8 @@ namespace FXIProDesktopApp
     /// <summary>
     /// The program's window: it sets up the shared services, starts the dealing page and the
     /// login controller, and moves between the login page and the dealing page for the session:
-    /// login, logout, lost-session reconnect and exit.
+    /// login, logout, lost-session reconnect and exit. A page serves one session: after a logout or
+    /// a lost session a fresh page takes its place for the next login.
     /// </summary>
     public partial class MainWindow : Window
     {
@@ -38,13 +40,14 @@ namespace FXIProDesktopApp
             InitializeComponent();
             Title = MessageDisplayUtils.Instance.GetDisplayText("ID_PRODUCT_TITLE");
 
-            dealingPage.LoggedOut += OnLoggedOut;
-            dealingPage.PrimaryServerDisconneted += OnPrimaryServerDisconnected;
-            dealingPage.Initialize();
+            StartDealingPage();
             if (!dealingPage.Initialized)
             {
                 return;
             }
+            // Restores the saved window size, position, state and torn-off panels once the page
+            // has its layout.
+            Loaded += (sender, e) => dealingPage.HandlePageLoadComplete();
             Title = ApplicationInfo.ApplicatiionTitle;
 
             loginViewController = new LoginViewController(loginPage);
@@ -66,21 +69,52 @@ namespace FXIProDesktopApp
             }
         }
 
+        private void StartDealingPage()
+        {
+            dealingPage.LoggedOut += OnLoggedOut;
+            dealingPage.PrimaryServerDisconneted += OnPrimaryServerDisconnected;
+            dealingPage.Initialize();
+            if (IsLoaded)
+            {
+                dealingPage.HandlePageLoadComplete();
+            }
+        }
+
+        /// <summary>
+        /// Discards the old page, whose resources are released, and puts a fresh one in its place.
+        /// </summary>
+        private void ReplaceDealingPage()
+        {
+            dealingPage.UnRegisterEvents();
+            dealingPage.Dispose();
+            Grid grid = (Grid)dealingPage.Parent;
+            int index = grid.Children.IndexOf(dealingPage);
+            grid.Children.RemoveAt(index);
+            dealingPage = new DealingPageControl() { Visibility = Visibility.Collapsed };
+            grid.Children.Insert(index, dealingPage);
+            StartDealingPage();
+        }
+
         private void OnLoginCompleted(object sender, LoginResponseEventArgs e)
         {
             loginViewController.CloseView();
             reconnectStatus.Visibility = Visibility.Collapsed;
-            dealingPage.SetHostConnected(loginViewController.GetHostConnected());
-            dealingPage.Visibility = Visibility.Visible;
+            bool reconnected = reconnecting;
             if (reconnecting)
             {
-                // The session is back: the page keeps its views and only its connections restart.
+                // The lost session's page was only cleared: it is released, and the new session
+                // gets a fresh page set up as after any login.
                 reconnecting = false;
-                dealingPage.Reconnect();
+                dealingPage.ReleaseResources();
+                ReplaceDealingPage();
             }
-            else
+            dealingPage.SetHostConnected(loginViewController.GetHostConnected());
+            dealingPage.Visibility = Visibility.Visible;
+            dealingPage.InitializePostLogin();
+            if (reconnected)
             {
-                dealingPage.InitializePostLogin();
+                // The shared trade-tick feeds belong to the lost session and are requested again.
+                dealingPage.Reconnect();
             }
             loggedIn = true;
         }
@@ -117,10 +151,20 @@ namespace FXIProDesktopApp
             }));
         }
 
+        /// <summary>
+        /// The page reports the window hidden when an installed update restarts the program: this
+        /// process then ends. Otherwise the login page comes back, with a fresh page for the next
+        /// login.
+        /// </summary>
         private void OnLoggedOut(object sender, bool IsVisible)
         {
             loggedIn = false;
-            dealingPage.Visibility = Visibility.Collapsed;
+            if (!IsVisible)
+            {
+                Application.Current.Shutdown();
+                return;
+            }
+            ReplaceDealingPage();
             loginPage.Visibility = Visibility.Visible;
         }
 
