@@ -787,7 +787,7 @@ namespace PrineLia
         /// <summary>
         /// The update check runs on its own thread so that the network work does not block the UI.
         /// </summary>
-        private void UpgradeApp()
+        internal void UpgradeApp()
         {
             ThreadStart upgradeAppThreadStart = new ThreadStart(this.UpgradeAppAsync);
             Thread upgradeAppThread = new Thread(upgradeAppThreadStart);

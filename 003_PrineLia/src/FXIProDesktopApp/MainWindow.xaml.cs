@@ -136,7 +136,7 @@ namespace FXIProDesktopApp
         private void OnAppVersionUnsupported(object sender, EventArgs e)
         {
             new FXIUpgradeAlertWindow().ShowDialog();
-            ClickOnceUpdater.Update(string.Empty, 0, string.Empty, string.Empty);
+            dealingPage.UpgradeApp();
         }
 
         private void OnPrimaryServerDisconnected(object sender, EventArgs e)
