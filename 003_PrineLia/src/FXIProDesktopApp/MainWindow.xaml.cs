@@ -81,12 +81,11 @@ namespace FXIProDesktopApp
         }
 
         /// <summary>
-        /// Discards the old page, whose resources are released, and puts a fresh one in its place.
+        /// Puts a fresh page in the place of the old one, which has released its resources (a forced
+        /// logout may still be sending the server logout through it).
         /// </summary>
         private void ReplaceDealingPage()
         {
-            dealingPage.UnRegisterEvents();
-            dealingPage.Dispose();
             Grid grid = (Grid)dealingPage.Parent;
             int index = grid.Children.IndexOf(dealingPage);
             grid.Children.RemoveAt(index);
