@@ -574,7 +574,7 @@ namespace PrineLia.UI
         Grid popUpChild;
         public FXIRadDropDownButton()
         {
-            Style =  this.Resources["FXIQuickOrderButtonStyle"] as Style;
+            Style =  Application.Current.Resources["FXIQuickOrderButtonStyle"] as Style;
             this.Loaded += OnLoaded;
         }
 
