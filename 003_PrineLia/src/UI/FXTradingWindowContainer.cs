@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -25,6 +26,7 @@ namespace PrineLia.UI
         private List<FXTradingWindow> tradingWindows = new List<FXTradingWindow>();
         private RFSPanelLinkController rfsPanelLinkController;
         private string header;
+        private string id;
 
         public event DealingViewConfigUpdateEventHandler DealingViewConfigUpdated;
         public event EventHandler<OrderSubmitRequestEventArgs> OrderSubmissionRequested;
@@ -49,13 +51,30 @@ namespace PrineLia.UI
                 TradingWindow.DealingViewConfigUpdated += OnDealingViewConfigUpdated;
                 TradingWindow.OrderSubmissionRequested += OnOrderSubmissionRequested;
                 TradingWindow.OrderBatchSubmissionRequested += OnOrderBatchSubmissionRequested;
-                TradingWindow.CcyPairLinkUpdated += OnCcyPairLinkUpdated;
                 TradingWindow.SwapPointControlClicked += OnSwapPointControlClicked;
             }
         }
 
-        /// <summary>Tab id; panel links and saved layouts are keyed by it.</summary>
-        public string Id { get; set; }
+        /// <summary>
+        /// Tab id; panel links and saved layouts are keyed by it. It is handed on to the ESP window
+        /// of each trading window, whose views link their pairs under it.
+        /// </summary>
+        public string Id
+        {
+            get { return id; }
+            set
+            {
+                id = value;
+
+                foreach (FXTradingWindow TradingWindow in tradingWindows)
+                {
+                    foreach (ESPTradingWindow EspTradingWindow in TradingWindow.GetTradingChildWindows().OfType<ESPTradingWindow>())
+                    {
+                        EspTradingWindow.Id = value;
+                    }
+                }
+            }
+        }
 
         public string Header
         {
@@ -205,7 +224,6 @@ namespace PrineLia.UI
                 TradingWindow.DealingViewConfigUpdated -= OnDealingViewConfigUpdated;
                 TradingWindow.OrderSubmissionRequested -= OnOrderSubmissionRequested;
                 TradingWindow.OrderBatchSubmissionRequested -= OnOrderBatchSubmissionRequested;
-                TradingWindow.CcyPairLinkUpdated -= OnCcyPairLinkUpdated;
                 TradingWindow.SwapPointControlClicked -= OnSwapPointControlClicked;
                 TradingWindow.ReleaseResources();
             }
@@ -251,11 +269,51 @@ namespace PrineLia.UI
             }
         }
 
+        /// <summary>
+        /// Shows as many trading windows as the current layout has columns (two extended, one
+        /// compact), as ESPTradingWindow.UpdateOCXLayout does with its rows: with animation the
+        /// change starts after 200 ms and runs 400 ms, otherwise it is immediate.
+        /// </summary>
         public void UpdateOCXLayout(bool AnimationRequired)
         {
             foreach (FXTradingWindow TradingWindow in tradingWindows)
             {
                 TradingWindow.UpdateOCXLayout(AnimationRequired);
+            }
+
+            int delay = AnimationRequired ? 200 : 0;
+            int duration = AnimationRequired ? 400 : 0;
+
+            new Task(() =>
+                {
+                    System.Threading.Thread.Sleep(delay);
+                    this.Dispatcher.BeginInvoke(new Action(() => UpdateColumnSizes(duration)));
+                }
+            ).Start();
+        }
+
+        /// <summary>
+        /// Columns beyond the layout's trading window column count collapse to 0 stars, the others
+        /// take 1 star; only columns whose size must change are animated.
+        /// </summary>
+        private void UpdateColumnSizes(int Duration)
+        {
+            for (int columnCounter = 0; columnCounter < mainGrid.ColumnDefinitions.Count; columnCounter++)
+            {
+                ColumnDefinition Column = mainGrid.ColumnDefinitions[columnCounter];
+                bool show = columnCounter < AppData.CurrentLayout.TradingWindowColumnCount;
+
+                if (show == (Column.Width.Value != 0))
+                {
+                    continue;
+                }
+
+                GridLengthAnimation gridLengthAnimation = new GridLengthAnimation();
+                gridLengthAnimation.From = new GridLength(show ? 0 : 1, GridUnitType.Star);
+                gridLengthAnimation.To = new GridLength(show ? 1 : 0, GridUnitType.Star);
+                gridLengthAnimation.Duration = new TimeSpan(0, 0, 0, 0, Duration);
+
+                Column.BeginAnimation(ColumnDefinition.WidthProperty, gridLengthAnimation);
             }
         }
 
@@ -280,14 +338,6 @@ namespace PrineLia.UI
             if (OrderBatchSubmissionRequested != null)
             {
                 OrderBatchSubmissionRequested(sender, e);
-            }
-        }
-
-        private void OnCcyPairLinkUpdated(object sender, CcyPairLinkEventArgs e)
-        {
-            if (CcyPairLinkUpdated != null)
-            {
-                CcyPairLinkUpdated(sender, e);
             }
         }
 
