@@ -49,8 +49,16 @@ namespace PrineLia.UI
             comboPanelLink.SelectionChanged += OnPanelLinkSelectionChanged;
         }
 
+        /// <summary>
+        /// The user's Hide*Module permissions collapse the matching view buttons, the views that
+        /// ESPTradingViewsContainer.RestoreLayout falls back from.
+        /// </summary>
         public void InitializePostLogin()
         {
+            buttonFullBook.Visibility = AppData.UserPermissionsObj.HideFullBookModule ? Visibility.Collapsed : Visibility.Visible;
+            buttonLadder.Visibility = AppData.UserPermissionsObj.HideLadderModule ? Visibility.Collapsed : Visibility.Visible;
+            buttonPrices.Visibility = AppData.UserPermissionsObj.HideWatchlistModule ? Visibility.Collapsed : Visibility.Visible;
+            buttonChart.Visibility = AppData.UserPermissionsObj.HideChartsModule ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public void SelectView(FXIViews SelectedView)
