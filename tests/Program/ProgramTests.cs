@@ -143,8 +143,8 @@ namespace Tests.Program
 
         static string[] Boards(ApplicationLayout Layout)
         {
-            return Layout.DealingViews.FXTradingWindowContainerLayoutObj.FXTradingWindowLayoutList[0]
-                .ESPTradingWindowLayoutObj.ESPTradingViewsContainerLayoutList
+            return Layout.DealingViews.FXTradingWindowContainerLayoutObj.FXTradingWindowLayoutList
+                .SelectMany(w => w.ESPTradingWindowLayoutObj.ESPTradingViewsContainerLayoutList)
                 .Select(v => string.Join(" ", v.FXBoardLayoutObj.CcyPairTenorList.Select(c => c.CcyPairName))).ToArray();
         }
     }
