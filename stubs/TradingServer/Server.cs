@@ -323,6 +323,7 @@ namespace TradingServer
             });
             reply.Cookies.Add("JSESSIONID=" + s.Id + "; Path=/");
             reply.Cookies.Add("SSO_TOKEN=" + s.SsoToken + "; Path=/");
+            PushOrderExecution(s);
             return reply;
         }
 
