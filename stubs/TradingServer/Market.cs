@@ -28,6 +28,11 @@ namespace TradingServer
 
         public decimal Pip { get { return 1m / PipsFactor; } }
 
+        // Decimals of the points in which the client shows a spread: pips with one decimal
+        // (3 for EUR/USD and USD/JPY), so that 10^(Precision - PointsPrecision + 2) scales a rate
+        // difference to pips.
+        public int PointsPrecision { get { return Precision - (int)Math.Round(Math.Log10((double)PipsFactor)) + 2; } }
+
         // Tiers of 1, 2 and 3 million per provider; provider i quotes 0.2 pip wider than i-1 and
         // each tier 0.3 pip wider than the one before.
         public const int Tiers = 3;
@@ -125,6 +130,9 @@ namespace TradingServer
         }
 
         public static DateTime SpotDate() { return AddBusinessDays(DateTime.UtcNow.Date, 2); }
+
+        // A pair's spot value date as the reference data carries it.
+        public static string SpotDateText() { return SpotDate().ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture); }
 
         // "SPOT", "TOD", "TOM", "1W", "2M", "1Y" or a date MM/dd/yyyy; null when not understood.
         public static DateTime? ValueDate(string text)

@@ -395,15 +395,14 @@ namespace TradingServer
 
         public JObject RefData(Pair p)
         {
-            int points = p.PipsFactor == 100m ? 2 : 4;
             return new JObject
             {
                 ["instrument"] = p.Name, ["instrumentType"] = "SPOT",
-                ["spotPrecision"] = p.Precision, ["spotPointsPrecision"] = p.Precision - points,
+                ["spotPrecision"] = p.Precision, ["spotPointsPrecision"] = p.PointsPrecision,
                 ["forwardPointsPrecision"] = 2, ["pipsFactor"] = (int)p.PipsFactor,
-                ["inverseSpotPrecision"] = p.Precision, ["inverseSpotPointsPrecision"] = p.Precision - points,
+                ["inverseSpotPrecision"] = p.Precision, ["inverseSpotPointsPrecision"] = p.PointsPrecision,
                 ["inverseForwardPointsPrecision"] = 2, ["inversePipsFactor"] = (int)p.PipsFactor,
-                ["nonDeliverable"] = false, ["spotValueDate"] = Market.SpotDate().ToString("MM/dd/yyyy"),
+                ["nonDeliverable"] = false, ["spotValueDate"] = Market.SpotDateText(),
                 ["aggregationProviders"] = new JArray(p.Providers)
             };
         }
