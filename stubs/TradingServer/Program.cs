@@ -1,7 +1,9 @@
 // Stand-in trading server (not part of the product): a loopback HTTP server for running the
 // GridAPI client's jobs on this machine; memory only, no persistence.
-//   mono TradingServer.exe --port 8080 [--seed 1] [--user name/org/password/PERM1,PERM2 ...] [--quiet]
-// Without --user it knows one user: trader1 / ORG1 / secret1 with permissions RFS,OMS.
+//   mono TradingServer.exe --port 8080 [--seed 1] [--user name/org/password/PERM1,PERM2[/FLAG1,FLAG2] ...] [--quiet]
+// Without --user it knows one user: trader1 / ORG1 / secret1 with permissions RFS,OMS. User flags:
+// changePassword (the user must change the password before dealing) and agreementPending (the
+// legal agreement is not yet accepted).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -25,7 +27,7 @@ namespace TradingServer
                     case "--quiet": quiet = true; break;
                     case "--user":
                         var u = ParseUser(next);
-                        if (u == null) { Console.Error.WriteLine("--user wants name/org/password[/PERMS]"); return 2; }
+                        if (u == null) { Console.Error.WriteLine("--user wants name/org/password[/PERMS[/changePassword,agreementPending]]"); return 2; }
                         users.Add(u);
                         i++;
                         break;
@@ -34,7 +36,7 @@ namespace TradingServer
             }
             if (port <= 0 || port > 65535)
             {
-                Console.Error.WriteLine("usage: TradingServer.exe --port N [--seed N] [--user name/org/password/PERMS ...] [--quiet]");
+                Console.Error.WriteLine("usage: TradingServer.exe --port N [--seed N] [--user name/org/password/PERMS[/FLAGS] ...] [--quiet]");
                 return 2;
             }
             if (users.Count == 0) users.Add(new User { Name = "trader1", Org = "ORG1", Password = "secret1", Permissions = "RFS,OMS" });
@@ -53,9 +55,16 @@ namespace TradingServer
 
         public static User ParseUser(string spec)
         {
-            var parts = (spec ?? "").Split(new[] { '/' }, 4);
+            var parts = (spec ?? "").Split(new[] { '/' }, 5);
             if (parts.Length < 3 || parts[0] == "" || parts[1] == "") return null;
-            return new User { Name = parts[0], Org = parts[1], Password = parts[2], Permissions = parts.Length > 3 ? parts[3] : "" };
+            var user = new User { Name = parts[0], Org = parts[1], Password = parts[2], Permissions = parts.Length > 3 ? parts[3] : "" };
+            foreach (var flag in parts.Length > 4 ? parts[4].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : new string[0])
+            {
+                if (flag == "changePassword") user.MustChangePassword = true;
+                else if (flag == "agreementPending") user.AgreementPending = true;
+                else return null;
+            }
+            return user;
         }
     }
 }

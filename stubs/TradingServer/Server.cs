@@ -172,6 +172,7 @@ namespace TradingServer
                     case "/auth/reLogin": return DealingLogin(r);
                     case "/sso/logout":
                     case "/auth/logout": return SsoLogout(r);
+                    case "/auth/resetPassword": return ResetPassword(r);
                 }
                 if (r.Session == null)
                     return Reply.Of(Error("SESSION_NOT_FOUND", "no session for this request; log in first"));
@@ -214,7 +215,9 @@ namespace TradingServer
                     case "/trade/confirmTrade": return ConfirmTrade(r);
                     case "/trade/q": return TradesBy(r, t => t.Time.Date == DateTime.UtcNow.Date);
                     case "/trade/getTradesByTradeId": return TradesBy(r, t => Ids(r.Query["tradeIds"]).Contains(t.TradeId));
-                    case "/refdata/mifid/users": return Reply.Of(new JArray());
+                    case "/refdata/mifid/users": return MifidUsers(r);
+                    case "/auth/legalAgreement": return LegalAgreement(r);
+                    case "/auth/legalAgreement/accept": r.Session.User.AgreementPending = false; return Reply.Of(Ok());
                     case "/rfs/subscribe": return RfsSubscribe(r);
                     case "/rfs/accept": return RfsAccept(r);
                     case "/rfs/nothingdone": return RfsWithdraw(r, null, true);
@@ -293,9 +296,18 @@ namespace TradingServer
             if (user == null) return Reply.Of(error);
             User ssoUser;
             bool sso = r.SsoToken != null && ssoTokens.TryGetValue(r.SsoToken, out ssoUser) && ssoUser == user;
-            var s = new Session { Id = Guid.NewGuid().ToString("N"), SsoToken = sso ? r.SsoToken : Guid.NewGuid().ToString("N"), User = user };
+            string token = sso ? r.SsoToken : Guid.NewGuid().ToString("N");
+            ssoTokens[token] = user;
+            if (user.MustChangePassword)
+            {
+                // No dealing session until the password is changed; the token names the user to
+                // /auth/resetPassword.
+                var refused = Reply.Of(new JObject { ["status"] = "OK", ["changePassword"] = true });
+                refused.Cookies.Add("SSO_TOKEN=" + token + "; Path=/");
+                return refused;
+            }
+            var s = new Session { Id = Guid.NewGuid().ToString("N"), SsoToken = token, User = user };
             sessions[s.Id] = s;
-            ssoTokens[s.SsoToken] = user;
             string brand = (string)body.SelectToken("loginParams.brand");
             var info = new JObject
             {
@@ -313,8 +325,8 @@ namespace TradingServer
             var reply = Reply.Of(new JObject
             {
                 ["status"] = "OK",
-                ["legalAgreementStatus"] = true,
-                ["changePassword"] = false,
+                ["legalAgreementStatus"] = !user.AgreementPending,
+                ["changePassword"] = user.MustChangePassword,
                 ["tenors"] = "TOD,TOM,SPOT,1W,2W,1M,2M,3M,6M,1Y",
                 ["tenorSuffix"] = "",
                 ["defaultTwapSize"] = "1000000",
@@ -324,6 +336,45 @@ namespace TradingServer
             reply.Cookies.Add("JSESSIONID=" + s.Id + "; Path=/");
             reply.Cookies.Add("SSO_TOKEN=" + s.SsoToken + "; Path=/");
             return reply;
+        }
+
+        // {"oldPassword", "newPassword"} in plain text, from the user of the session or of the SSO
+        // token; the new password holds from the next login on.
+        Reply ResetPassword(Request r)
+        {
+            User user = null;
+            if (r.Session != null) user = r.Session.User;
+            else if (r.SsoToken != null) ssoTokens.TryGetValue(r.SsoToken, out user);
+            if (user == null) return Reply.Of(Error("SESSION_NOT_FOUND", "no session for this request; log in first"));
+            var body = r.Json();
+            if (body == null) return Reply.Of(Error("INVALID_REQUEST", "body is not JSON"));
+            if ((string)body["oldPassword"] != user.Password) return Reply.Of(Error("Invalid old password"));
+            user.Password = (string)body["newPassword"] ?? "";
+            user.MustChangePassword = false;
+            return Reply.Of(Ok());
+        }
+
+        // The agreement the client shows before a user who has not yet accepted it may deal.
+        Reply LegalAgreement(Request r)
+        {
+            var o = Ok();
+            o["legalAgreement"] = "<html><body><p>Legal agreement between the trading server stand-in and " + WebUtility.HtmlEncode(r.Session.User.Org)
+                + ", for the user " + WebUtility.HtmlEncode(r.Session.User.Name) + ".</p></body></html>";
+            return Reply.Of(o);
+        }
+
+        // The users of the requesting user's organisation, each an executing user and an
+        // investment decision maker.
+        Reply MifidUsers(Request r)
+        {
+            var a = new JArray();
+            foreach (var u in users.Values.Where(u => string.Equals(u.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase)).OrderBy(u => u.Name))
+                a.Add(new JObject
+                {
+                    ["id"] = u.Name, ["name"] = u.Name, ["shortCode"] = u.Name.ToUpperInvariant(), ["organization"] = u.Org,
+                    ["executingUser"] = true, ["executingFirm"] = false, ["investmentDecisionMaker"] = true
+                });
+            return Reply.Of(a);
         }
 
         // The primary heartbeat carries the server clock; past 30 minutes of a token it also asks

@@ -9,6 +9,8 @@ namespace TradingServer
     public class User
     {
         public string Name, Org, Password, Permissions;
+        public bool MustChangePassword;   // the next login is refused until /auth/resetPassword
+        public bool AgreementPending;     // the legal agreement is not yet accepted
         public string Account { get { return Org + "-LE"; } }
     }
 
