@@ -61,7 +61,12 @@ namespace Tests.TradingServer
 
         public void StartServer()
         {
-            Server = new Stand.Server(Port, 7, new[] { new Stand.User { Name = User, Org = Org, Password = Password, Permissions = "RFS,OMS" } });
+            Server = new Stand.Server(Port, 7, new[]
+            {
+                new Stand.User { Name = User, Org = Org, Password = Password, Permissions = "RFS,OMS" },
+                new Stand.User { Name = "newtrader", Org = Org, Password = "first1", Permissions = "RFS,OMS", MustChangePassword = true },
+                new Stand.User { Name = "agreeing", Org = Org, Password = "secret2", Permissions = "RFS,OMS", AgreementPending = true },
+            });
             Server.Start();
         }
 
