@@ -75,7 +75,6 @@ namespace Telerik.Windows.Controls.ChartView
         public VerticalAlignment VerticalAlignment { get; set; }
         public HorizontalAlignment HorizontalAlignment { get; set; }
         public double HorizontalOffset { get; set; }
-        public double VerticalOffset { get; set; }
         public Style DefaultVisualStyle { get; set; }
     }
 
@@ -165,7 +164,6 @@ namespace Telerik.Windows.Controls.ChartView
         public Brush ElementBrush { get; set; }
         public DataTemplate LabelTemplate { get; set; }
         public string LabelFormat { get; set; }
-        public object Title { get; set; }
 
         internal PanZoomBar PanZoomBar { get { return panZoomBar; } }
 
@@ -275,10 +273,9 @@ namespace Telerik.Windows.Controls.ChartView
 
     public class LineSeries : CartesianSeries
     {
-        public LineSeries() { Stroke = Brushes.SteelBlue; StrokeThickness = 1.5; }
+        public LineSeries() { Stroke = Brushes.SteelBlue; }
 
         public Brush Stroke { get; set; }
-        public double StrokeThickness { get; set; }
 
         internal override void Draw(DrawingContext dc, Func<object, double?> x, Func<double, double> y, double step)
         {
@@ -296,7 +293,7 @@ namespace Telerik.Windows.Controls.ChartView
                     started = true;
                 }
             }
-            dc.DrawGeometry(null, new Pen(Stroke, StrokeThickness), line);
+            dc.DrawGeometry(null, new Pen(Stroke, 1.5), line);
         }
     }
 
@@ -358,14 +355,12 @@ namespace Telerik.Windows.Controls.ChartView
         public static readonly DependencyProperty LabelProperty = DependencyProperty.Register("Label", typeof(object), typeof(CartesianGridLineAnnotation), new PropertyMetadata(null, LinearAxis.Redraw));
         public static readonly DependencyProperty AxisProperty = DependencyProperty.Register("Axis", typeof(CartesianAxis), typeof(CartesianGridLineAnnotation), new PropertyMetadata(null, LinearAxis.Redraw));
 
-        public CartesianGridLineAnnotation() { Stroke = Brushes.Gray; StrokeThickness = 1; }
+        public CartesianGridLineAnnotation() { Stroke = Brushes.Gray; }
 
         public object Value { get { return GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
         public object Label { get { return GetValue(LabelProperty); } set { SetValue(LabelProperty, value); } }
         public CartesianAxis Axis { get { return (CartesianAxis)GetValue(AxisProperty); } set { SetValue(AxisProperty, value); } }
         public Brush Stroke { get; set; }
-        public double StrokeThickness { get; set; }
-        public DoubleCollection DashArray { get; set; }
         public ChartAnnotationLabelDefinition LabelDefinition { get; set; }
     }
 
@@ -557,7 +552,7 @@ namespace Telerik.Windows.Controls
                 double? value = CartesianSeries.Number(annotation.Value);
                 if (!value.HasValue) continue;
                 bool vertical = annotation.Axis != null && annotation.Axis == horizontalAxis;
-                var pen = new Pen(annotation.Stroke, annotation.StrokeThickness) { DashStyle = annotation.DashArray != null ? new DashStyle(annotation.DashArray, 0) : DashStyles.Solid };
+                var pen = new Pen(annotation.Stroke, 1);
                 if (vertical) { double? px = linearX ? x(value.Value) : null; if (px.HasValue) dc.DrawLine(pen, new Point(px.Value, area.Top), new Point(px.Value, area.Bottom)); }
                 else dc.DrawLine(pen, new Point(area.Left, y(value.Value)), new Point(area.Right, y(value.Value)));
             }

@@ -46,11 +46,9 @@ namespace Telerik.Windows.DragDrop
     {
         public GiveFeedbackEventArgs(System.Windows.GiveFeedbackEventArgs inner) : base(inner.RoutedEvent, inner.Source)
         {
-            Effects = inner.Effects;
             UseDefaultCursors = inner.UseDefaultCursors;
         }
 
-        public DragDropEffects Effects { get; private set; }
         public bool UseDefaultCursors { get; set; }
     }
 
@@ -182,7 +180,6 @@ namespace Telerik.Windows.Controls
 
         public event RoutedEventHandler DropDownOpening;
         public event RoutedEventHandler DropDownOpened;
-        public event RoutedEventHandler DropDownClosed;
 
         protected override void OnClick()
         {
@@ -199,23 +196,12 @@ namespace Telerik.Windows.Controls
                 button.DropDownOpening?.Invoke(button, args);
                 button.DropDownOpened?.Invoke(button, args);
             }
-            else
-            {
-                button.DropDownClosed?.Invoke(button, args);
-            }
         }
     }
 
     public class RadRangeBaseValueChangedEventArgs : RoutedEventArgs
     {
-        public RadRangeBaseValueChangedEventArgs(RoutedEvent routedEvent, object source, double? oldValue, double? newValue) : base(routedEvent, source)
-        {
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-
-        public double? OldValue { get; private set; }
-        public double? NewValue { get; private set; }
+        public RadRangeBaseValueChangedEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source) { }
     }
 
     /// <summary>Base of view models: raises PropertyChanged.</summary>

@@ -14,7 +14,6 @@ namespace Telerik.Windows.Data
 {
     public interface ISuspendNotifications
     {
-        bool NotificationsSuspended { get; }
         void SuspendNotifications();
         void ResumeNotifications();
     }
@@ -159,19 +158,17 @@ namespace Telerik.Windows.Data
             set { this.value = value; OnPropertyChanged("Value"); }
         }
 
-        public bool IsCaseSensitive { get; set; }
-
-        /// <summary>Compares the operand with Value by Operator; strings without case unless IsCaseSensitive.</summary>
+        /// <summary>Compares the operand with Value by Operator; strings without case.</summary>
         protected Expression CreateComparison(Expression operand)
         {
             if (Value == UnsetValue) return Expression.Constant(true);
-            var test = (Func<object, bool>)(o => Compare(o, Operator, Value, IsCaseSensitive));
+            var test = (Func<object, bool>)(o => Compare(o, Operator, Value));
             return Expression.Invoke(Expression.Constant(test), Expression.Convert(operand, typeof(object)));
         }
 
-        private static bool Compare(object left, FilterOperator op, object right, bool caseSensitive)
+        private static bool Compare(object left, FilterOperator op, object right)
         {
-            var comparison = caseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
+            var comparison = StringComparison.CurrentCultureIgnoreCase;
             string leftText = left == null ? null : left.ToString();
             string rightText = right == null ? string.Empty : right.ToString();
             switch (op)
@@ -214,24 +211,16 @@ namespace Telerik.Windows.Data
         }
     }
 
-    /// <summary>Tests the item's Member property (a dotted path) against Value.</summary>
+    /// <summary>Tests the item's member (a dotted property path) against Value.</summary>
     public class FilterDescriptor : OperatorValueFilterDescriptorBase
     {
-        private string member;
-
-        public FilterDescriptor() { }
+        private readonly string member;
 
         public FilterDescriptor(string member, FilterOperator filterOperator, object filterValue)
         {
             this.member = member;
             Operator = filterOperator;
             Value = filterValue;
-        }
-
-        public string Member
-        {
-            get { return member; }
-            set { member = value; OnPropertyChanged("Member"); }
         }
 
         protected override Expression CreateFilterExpression(ParameterExpression parameterExpression)
@@ -353,9 +342,7 @@ namespace Telerik.Windows.Data
         public int Count { get { return items.Count; } }
         public object this[int index] { get { return items[index]; } set { items[index] = value; } }
         public object CurrentAddItem { get { return Editable.CurrentAddItem; } }
-        public object CurrentEditItem { get { return Editable.CurrentEditItem; } }
         public Predicate<object> Filter { get { return items.Filter; } set { items.Filter = value; } }
-        public SortDescriptionCollection SortDescriptions { get { return items.SortDescriptions; } }
 
         public int Add(object item) { return items.Add(item); }
         public void Clear() { items.Clear(); }
@@ -367,8 +354,6 @@ namespace Telerik.Windows.Data
         public void Refresh() { items.Refresh(); }
         public void EditItem(object item) { Editable.EditItem(item); }
         public void CommitEdit() { Editable.CommitEdit(); }
-        public void CancelEdit() { Editable.CancelEdit(); }
-        public void CommitNew() { Editable.CommitNew(); }
         public void CancelNew() { Editable.CancelNew(); }
         public IEnumerator GetEnumerator() { return ((IEnumerable)items).GetEnumerator(); }
 

@@ -24,14 +24,12 @@ namespace Telerik.Windows.Controls.Gauge
     {
         public static readonly DependencyProperty MinProperty = DependencyProperty.Register("Min", typeof(double), typeof(GaugeRange), new PropertyMetadata(0.0, Redraw));
         public static readonly DependencyProperty MaxProperty = DependencyProperty.Register("Max", typeof(double), typeof(GaugeRange), new PropertyMetadata(0.0, Redraw));
-        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(Brush), typeof(GaugeRange), new PropertyMetadata(null, Redraw));
         public static readonly DependencyProperty IndicatorBackgroundProperty = DependencyProperty.Register("IndicatorBackground", typeof(Brush), typeof(GaugeRange), new PropertyMetadata(null, Redraw));
 
         internal ScaleBase Owner { get; set; }
 
         public double Min { get { return (double)GetValue(MinProperty); } set { SetValue(MinProperty, value); } }
         public double Max { get { return (double)GetValue(MaxProperty); } set { SetValue(MaxProperty, value); } }
-        public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush IndicatorBackground { get { return (Brush)GetValue(IndicatorBackgroundProperty); } set { SetValue(IndicatorBackgroundProperty, value); } }
 
         internal static void Redraw(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -171,8 +169,6 @@ namespace Telerik.Windows.Controls.Gauge
                 double length = i % (parts / major) == 0 ? 8 : i % Math.Max(1, MinorTicks) == 0 ? 5 : 3;
                 dc.DrawLine(tickPen, PointAt(value, 0, size), PointAt(value, length, size));
             }
-            foreach (var range in ranges.Where(r => r.Background != null))
-                dc.DrawGeometry(range.Background, null, Band(range.Min, range.Max, 10, 4, size));
             foreach (var bar in indicators.OfType<BarIndicator>())
                 dc.DrawGeometry(IndicatorBrush(bar), null, Band(Min, bar.ShownValue, 16, 6, size));
             foreach (var marker in indicators.OfType<Marker>())

@@ -227,12 +227,10 @@ namespace Telerik.Windows.Controls
         {
             Item = item;
             Column = column;
-            DataControl = dataControl;
         }
 
         public object Item { get; private set; }
         public GridViewColumn Column { get; private set; }
-        public GridViewDataControl DataControl { get; private set; }
     }
 
     public class GridViewCellValidationResult
@@ -271,12 +269,11 @@ namespace Telerik.Windows.Controls
 
     public class GridViewCellValidatingEventArgs : RoutedEventArgs
     {
-        public GridViewCellValidatingEventArgs(GridViewCell cell, GridViewRow row, FrameworkElement editingElement, object oldValue, object newValue)
+        public GridViewCellValidatingEventArgs(GridViewCell cell, GridViewRow row, FrameworkElement editingElement, object newValue)
         {
             Cell = cell;
             Row = row;
             EditingElement = editingElement;
-            OldValue = oldValue;
             NewValue = newValue;
             IsValid = true;
         }
@@ -284,7 +281,6 @@ namespace Telerik.Windows.Controls
         public GridViewCell Cell { get; private set; }
         public GridViewRow Row { get; private set; }
         public FrameworkElement EditingElement { get; private set; }
-        public object OldValue { get; private set; }
         public object NewValue { get; private set; }
         public bool IsValid { get; set; }
         public string ErrorMessage { get; set; }
@@ -292,19 +288,17 @@ namespace Telerik.Windows.Controls
 
     public class GridViewCellEditEndedEventArgs : RoutedEventArgs
     {
-        public GridViewCellEditEndedEventArgs(GridViewCell cell, GridViewEditAction editAction, FrameworkElement editingElement, object oldData, object newData)
+        public GridViewCellEditEndedEventArgs(GridViewCell cell, GridViewEditAction editAction, FrameworkElement editingElement, object newData)
         {
             Cell = cell;
             EditAction = editAction;
             EditingElement = editingElement;
-            OldData = oldData;
             NewData = newData;
         }
 
         public GridViewCell Cell { get; private set; }
         public GridViewEditAction EditAction { get; private set; }
         public FrameworkElement EditingElement { get; private set; }
-        public object OldData { get; private set; }
         public object NewData { get; private set; }
     }
 
@@ -344,25 +338,18 @@ namespace Telerik.Windows.Controls
         public GridViewDataControl OwnerGridViewItemsControl { get; private set; }
     }
 
-    public class GridViewDeletedEventArgs : EventArgs
-    {
-        public GridViewDeletedEventArgs(IEnumerable<object> items) { Items = items; }
-
-        public IEnumerable<object> Items { get; private set; }
-    }
+    public class GridViewDeletedEventArgs : EventArgs { }
 
     public class GridViewPreparingCellForEditEventArgs : EventArgs
     {
-        public GridViewPreparingCellForEditEventArgs(GridViewRow row, GridViewColumn column, FrameworkElement editingElement)
+        public GridViewPreparingCellForEditEventArgs(GridViewRow row, GridViewColumn column)
         {
             Row = row;
             Column = column;
-            EditingElement = editingElement;
         }
 
         public GridViewRow Row { get; private set; }
         public GridViewColumn Column { get; private set; }
-        public FrameworkElement EditingElement { get; private set; }
     }
 
     /// <summary>Level of a tree list: where the children of each row come from.</summary>
@@ -578,9 +565,7 @@ namespace Telerik.Windows.Controls.GridView
 
     public interface IDistinctValuesFilterDescriptor
     {
-        IEnumerable<object> DistinctValues { get; }
         void AddDistinctValue(object value);
-        void RemoveDistinctValue(object value);
         void Clear();
     }
 
@@ -588,7 +573,6 @@ namespace Telerik.Windows.Controls.GridView
     {
         GridViewColumn Column { get; }
         IDistinctValuesFilterDescriptor DistinctFilter { get; }
-        bool IsActive { get; }
         void Clear();
     }
 
@@ -604,11 +588,9 @@ namespace Telerik.Windows.Controls.GridView
         public GridViewColumn Column { get; private set; }
         public IDistinctValuesFilterDescriptor DistinctFilter { get { return this; } }
         public bool IsActive { get { return values.Count > 0; } }
-        public IEnumerable<object> DistinctValues { get { return values; } }
         public bool NotificationsSuspended { get { return suspendCount > 0; } }
 
         public void AddDistinctValue(object value) { if (!values.Contains(value)) { values.Add(value); Changed(); } }
-        public void RemoveDistinctValue(object value) { if (values.Remove(value)) Changed(); }
         public void Clear() { if (values.Count > 0) { values.Clear(); Changed(); } }
 
         public void SuspendNotifications() { suspendCount++; }
@@ -691,7 +673,6 @@ namespace Telerik.Windows.Controls.GridView
         private readonly Dictionary<Type, Func<object, bool>> compiledFilters = new Dictionary<Type, Func<object, bool>>();
         private readonly DataItemCollection items;
         private bool syncing;
-        private object editOldValue;
         private List<GridViewCellValidationResult> rowErrors = new List<GridViewCellValidationResult>();
 
         static GridViewDataControl()
@@ -943,16 +924,10 @@ namespace Telerik.Windows.Controls.GridView
             base.OnAddingNewItem(e);
         }
 
-        protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)
-        {
-            base.OnBeginningEdit(e);
-            editOldValue = (e.Column as GridViewColumn)?.GetValue(e.Row.Item);
-        }
-
         protected override void OnPreparingCellForEdit(DataGridPreparingCellForEditEventArgs e)
         {
             base.OnPreparingCellForEdit(e);
-            PreparingCellForEdit?.Invoke(this, new GridViewPreparingCellForEditEventArgs(e.Row as GridViewRow, e.Column as GridViewColumn, e.EditingElement as FrameworkElement));
+            PreparingCellForEdit?.Invoke(this, new GridViewPreparingCellForEditEventArgs(e.Row as GridViewRow, e.Column as GridViewColumn));
         }
 
         protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
@@ -963,7 +938,7 @@ namespace Telerik.Windows.Controls.GridView
             var editingElement = e.EditingElement as FrameworkElement;
             if (e.EditAction == DataGridEditAction.Commit && !e.Cancel)
             {
-                var args = new GridViewCellValidatingEventArgs(cell, row, editingElement, editOldValue, EditedValue(editingElement));
+                var args = new GridViewCellValidatingEventArgs(cell, row, editingElement, EditedValue(editingElement));
                 CellValidating?.Invoke(this, args);
                 if (cell != null) cell.ToolTip = args.IsValid ? null : args.ErrorMessage;
                 if (!args.IsValid)
@@ -974,8 +949,7 @@ namespace Telerik.Windows.Controls.GridView
             }
             var action = e.EditAction == DataGridEditAction.Commit ? GridViewEditAction.Commit : GridViewEditAction.Cancel;
             object newData = EditedValue(editingElement);
-            object oldData = editOldValue;
-            Dispatcher.BeginInvoke(new Action(() => CellEditEnded?.Invoke(this, new GridViewCellEditEndedEventArgs(cell, action, editingElement, oldData, newData))), DispatcherPriority.Background);
+            Dispatcher.BeginInvoke(new Action(() => CellEditEnded?.Invoke(this, new GridViewCellEditEndedEventArgs(cell, action, editingElement, newData))), DispatcherPriority.Background);
         }
 
         protected override void OnRowEditEnding(DataGridRowEditEndingEventArgs e)

@@ -198,7 +198,7 @@ namespace Telerik.Windows.Controls
         {
             var control = (RadNumericUpDown)d;
             if (control.textBox != null) control.textBox.Text = control.FormatValue((double?)e.NewValue);
-            control.ValueChanged?.Invoke(control, new RadRangeBaseValueChangedEventArgs(null, control, (double?)e.OldValue, (double?)e.NewValue));
+            control.ValueChanged?.Invoke(control, new RadRangeBaseValueChangedEventArgs(null, control));
         }
 
         private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { d.CoerceValue(ValueProperty); }
@@ -307,12 +307,7 @@ namespace Telerik.Windows.Controls
             set { SetValue(ItemsSourceProperty, value); }
         }
 
-        /// <summary>Property path of the text an item is matched and shown by; empty means ToString.</summary>
-        public string TextSearchPath { get; set; }
-
-        public TextSearchMode TextSearchMode { get; set; }
-
-        public HighlightBehavior HighlightBehavior { get; set; } = new HighlightBehavior();
+        private readonly HighlightBehavior highlightBehavior = new HighlightBehavior();
 
         public bool IsDropDownOpen { get { return popup.IsOpen; } }
 
@@ -348,12 +343,12 @@ namespace Telerik.Windows.Controls
             {
                 foreach (object item in ItemsSource)
                 {
-                    if (item != null && HighlightBehavior.Matches(HighlightBehavior.ItemText(item, TextSearchPath), text, TextSearchMode)) matches.Add(item);
+                    if (item != null && HighlightBehavior.Matches(HighlightBehavior.ItemText(item, null), text, TextSearchMode.StartsWith)) matches.Add(item);
                 }
             }
             updating = true;
             list.ItemsSource = matches;
-            list.SelectedIndex = HighlightBehavior != null ? HighlightBehavior.FindHighlightedIndex(text, matches, Enumerable.Empty<object>(), TextSearchPath, TextSearchMode) : -1;
+            list.SelectedIndex = highlightBehavior.FindHighlightedIndex(text, matches, Enumerable.Empty<object>(), null, TextSearchMode.StartsWith);
             updating = false;
             popup.MinWidth = ActualWidth;
             popup.IsOpen = matches.Count > 0;
@@ -390,7 +385,7 @@ namespace Telerik.Windows.Controls
             popup.IsOpen = false;
             if (item == null) return;
             SelectedItem = item;
-            SearchText = HighlightBehavior.ItemText(item, TextSearchPath);
+            SearchText = HighlightBehavior.ItemText(item, null);
         }
 
         private static void OnSearchTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -34,12 +34,6 @@ namespace Telerik.Windows.Zip
 
         public ZipArchiveEntry CreateEntry(string entryName) { return new ZipArchiveEntry(archive.CreateEntry(entryName)); }
 
-        public ZipArchiveEntry GetEntry(string entryName)
-        {
-            var entry = archive.GetEntry(entryName);
-            return entry != null ? new ZipArchiveEntry(entry) : null;
-        }
-
         public void Dispose() { archive.Dispose(); }
     }
 
@@ -53,11 +47,8 @@ namespace Telerik.Windows.Zip
 
         public string FullName { get { return entry.FullName; } }
         public string Name { get { return entry.Name; } }
-        public long Length { get { return entry.Length; } }
 
         public Stream Open() { return opened = entry.Open(); }
-
-        public void Delete() { entry.Delete(); }
 
         public void Dispose()
         {
