@@ -61,8 +61,13 @@ namespace Tests.TradingServer
 
         public void StartServer()
         {
-            Server = new Stand.Server(Port, 7, new[] { new Stand.User { Name = User, Org = Org, Password = Password, Permissions = "RFS,OMS" },
-                new Stand.User { Name = "viewer1", Org = "ORG2", Password = "secret2", Permissions = "RFS,VIEWONLY" } });
+            Server = new Stand.Server(Port, 7, new[]
+            {
+                new Stand.User { Name = User, Org = Org, Password = Password, Permissions = "RFS,OMS" },
+                new Stand.User { Name = "newtrader", Org = Org, Password = "first1", Permissions = "RFS,OMS", MustChangePassword = true },
+                new Stand.User { Name = "agreeing", Org = Org, Password = "secret2", Permissions = "RFS,OMS", AgreementPending = true },
+                new Stand.User { Name = "viewer1", Org = "ORG2", Password = "secret2", Permissions = "RFS,VIEWONLY" },
+            });
             Server.Start();
         }
 
