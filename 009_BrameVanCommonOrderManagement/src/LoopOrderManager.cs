@@ -101,7 +101,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override OrderTypes GetOrderType()
             {
-                return OrderTypes.Stream;
+                return OrderTypes.STREAMING_PRICE;
             }
 
             protected override List<string> GetPreferredProviders()

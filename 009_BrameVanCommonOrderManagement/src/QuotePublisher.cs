@@ -45,8 +45,8 @@ namespace BrameVan.Common.OrderManagement
                 return;
             }
 
-            // A pegged order with no price yet has nothing to show.
-            if ((OrderObj.ExecutionStrategyType == OrderTypes.PEG) && (OrderObj.Price == 0))
+            // An MA activation limit order with no price yet has nothing to show.
+            if ((OrderObj.ExecutionStrategyType == OrderTypes.MAActivationLimitOrder) && (OrderObj.Price == 0))
             {
                 return;
             }
@@ -55,7 +55,7 @@ namespace BrameVan.Common.OrderManagement
             Boolean IsBid = (OrderObj.BuySell == OrderSides.BUY) ? true : false;
 
             // Take-profit and stop-loss orders sit on the side opposite the order's direction.
-            if (OrderObj.ExecutionStrategyType == OrderTypes.TPSL)
+            if ((OrderObj.ExecutionStrategyType == OrderTypes.MATakeProfit) || (OrderObj.ExecutionStrategyType == OrderTypes.MAStopLoss) )
             {
                 IsBid = !IsBid;
             }

@@ -13,7 +13,7 @@ namespace BrameVan.Common.RefData
 
         public MidOrderOptions()
         {
-            this.OrderType = OrderTypes.PEG;
+            this.OrderType = OrderTypes.SPOT_MID;
             this.OrderExpiryType = OrderExpiryTypes.DO;
             // GTTExpiryTime is set even under the day expiry so that switching to good-til-time
             // starts from 5.
@@ -50,9 +50,9 @@ namespace BrameVan.Common.RefData
             }
             set
             {
-                // Only limit, peg and non-fixing RiskNet orders are accepted. Other values are
+                // Only new-order, spot-mid and spot-outright-mid are accepted. Other values are
                 // dropped without notice.
-                if ((value == OrderTypes.Limit) || (value == OrderTypes.PEG) || (value == OrderTypes.NonFixingRiskNet))
+                if ((value == OrderTypes.NEW_ORDER) || (value == OrderTypes.SPOT_MID) || (value == OrderTypes.SPOT_OUTRIGHT_MID))
                 {
                     this.orderType = value;
                 }

@@ -51,13 +51,13 @@ namespace BrameVan.Common.RefData
             TradeAlertEvents selectedEvent = TradeAlertEventsDisplayNameMap.GetValueFromDisplayName(AlertEvent);
             switch (selectedEvent)
             {
-                case TradeAlertEvents.TradeIsVerified:
+                case TradeAlertEvents.TradeVerification:
                     dealAlert = notificationOptions.TradeVerificationAlert;
                     break;
-                case TradeAlertEvents.OrderHasExpired:
+                case TradeAlertEvents.OrderExpiry:
                     dealAlert = notificationOptions.OrderExpiryAlert;
                     break;
-                case TradeAlertEvents.OrderIsCancelled:
+                case TradeAlertEvents.OrderCancellation:
                     dealAlert = notificationOptions.OrderCancellationAlert;
                     break;            
             }

@@ -116,10 +116,12 @@ namespace BrameVan.Portable.GridAPI
         OrderSubmissionPending,
         OrderPending,
         RFSTradeConfirmationDelayed,
-        // Members the upper parts use, then other names they use for members above.
-        TradeCanceled,
-        TradeConfirmation,
+        // An RFS request the server rejected: no alert window or sound handles it (see README).
         RFSRequestRejected,
+        // Other names the upper parts use for members above: a fill is a verified trade, a
+        // cancelled trade is reported as a cancellation.
+        TradeConfirmation = TradeIsVerified,
+        TradeCanceled = OrderIsCancelled,
         TradeVerification = TradeIsVerified,
         Verification = TradeIsVerified,
         OrderExpired = OrderHasExpired,

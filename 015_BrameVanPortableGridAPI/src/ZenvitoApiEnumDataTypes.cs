@@ -9,7 +9,9 @@ namespace BrameVan.Portable.GridAPI
     /// </summary>
     public enum OrderStates
     {
-        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled
+        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled,
+        // An order whose trade was cancelled: Order.ProcessCancelledTrade marks a closed order Cancelled.
+        OrderTCS = Cancelled
     };
 
     public enum RFSRequestStates
@@ -90,23 +92,24 @@ namespace BrameVan.Portable.GridAPI
         TWAPOrder = TWAP, PegOrder = PEG, Peg = PEG, TPSLOrder = TPSL, LoopOrder = Loop, LOOP = Loop,
         NonFixingRiskNetOrder = NonFixingRiskNet, FixingRiskNetOrder = FixingRiskNet,
         LitSwitchAlgo = LitSwitch, DarkSwitchAlgo = DarkSwitch,
-        // Members the upper parts use, then other names they use for members above.
-        MKTRange = 1013,
-        Existing,
-        FxDealOrder,
+        // Members the upper parts test for that nothing in this program sends (see README).
+        FxDealOrder = 1013,
         FxOrder,
         IfDoneOrder,
-        LINKED,
         NetAmount,
-        None,
-        PegMarket,
-        PegToMidLimit,
-        RiskNet,
-        RiskNetDirected,
-        STOP_LOSS_SINGLE,
         STP,
         STPThresholdLmt,
         TpSlDealOrder,
+        // Other names the upper parts use for the types above: a market order sent with a market
+        // range, the mid order types (limit, peg, non-fixing RiskNet), a stop order, a loop.
+        MKTRange = Market, PegMarket = Market, None = Market, OneClickOrder = Market, Ioc = Market,
+        NEW_ORDER = Limit,
+        SPOT_MID = PEG, MidOrder = PEG, PegToMidLimit = PEG, MAActivationLimitOrder = PEG,
+        SPOT_OUTRIGHT_MID = NonFixingRiskNet, OCXRiskNet = NonFixingRiskNet, RiskNet = NonFixingRiskNet, RiskNetDirected = NonFixingRiskNet, Existing = NonFixingRiskNet,
+        STOP_LOSS_SINGLE = Stop,
+        MATakeProfit = TPSL, MAStopLoss = TPSL,
+        LINKED = Loop,
+        STREAMING_PRICE = Stream,
         ALGO_TIME_WEIGHTED = TWAP,
         ALGO_HIT_LIT_POOLS = LitSwitch,
         ALGO_HIT_DARK_POOLS = DarkSwitch,

@@ -33,7 +33,10 @@ namespace BrameVan.Portable.GridAPI
     /// </summary>
     public enum MarketDataViewTypes
     {
-        Aggregated, FullBook, VWAP, BestPrice, MULTI_TIER_MARKET, PriceAtSize, CALCON, FullDepth, MARKETDATA_FULL, MINIMAL_SIZE_ONLY, MarketTicks, Normal, OrderEntryView, PartialDepth, REGULAR_SIZE_ONLY, StreamingWithDepth, FULLBOOK = FullBook
+        Aggregated, FullBook, VWAP, BestPrice, MULTI_TIER_MARKET, PriceAtSize, CALCON, FullDepth, MARKETDATA_FULL, MINIMAL_SIZE_ONLY, MarketTicks, Normal, OrderEntryView, PartialDepth, REGULAR_SIZE_ONLY, StreamingWithDepth, FULLBOOK = FullBook,
+        // The price tiles' main view: one price per side for the tile's amount (the best price is
+        // the tile's second subscription).
+        Top = VWAP
     }
 
     public enum MethodType

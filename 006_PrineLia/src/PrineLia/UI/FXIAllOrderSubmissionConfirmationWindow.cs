@@ -28,7 +28,7 @@ namespace PrineLia.UI
 
             // One-click and mid orders keep the style's fixed size; every other order type resizes
             // to fit the message.
-            bool IsOneClickOrder = OrderType == OrderTypes.MarketOrder || OrderType == OrderTypes.PegOrder;
+            bool IsOneClickOrder = OrderType == OrderTypes.OneClickOrder || OrderType == OrderTypes.MidOrder;
             if (!IsOneClickOrder)
             {
                 // NaN clears any fixed size so that sizing to content can take effect.

@@ -1044,12 +1044,12 @@ namespace PrineLia.UI
 
         protected MarketDataViewTypes GetMarkettDataViewType()
         {
-            MarketDataViewTypes marketDataViewType = MarketDataViewTypes.BestPrice;
+            MarketDataViewTypes marketDataViewType = MarketDataViewTypes.Top;
 
             switch (dealingViewType)
             {
                 case FXIViews.FXBoard:
-                    marketDataViewType = MarketDataViewTypes.BestPrice;
+                    marketDataViewType = MarketDataViewTypes.Top;
                     break;
 
                 case FXIViews.PriceLadder:
@@ -1803,7 +1803,7 @@ namespace PrineLia.UI
                     disableMidRateTrading = true;
                     disabledMessage = string.Empty;
                 }
-                else if ((midOrderType == OrderTypes.NonFixingRiskNet) && (!fxiRefData.RiskNetRefData.RiskNetEnabled))
+                else if ((midOrderType == OrderTypes.RiskNet) && (!fxiRefData.RiskNetRefData.RiskNetEnabled))
                 {
                     disableMidRateTrading = true;
                     disabledMessage = string.Empty;
@@ -1813,7 +1813,7 @@ namespace PrineLia.UI
                     disableMidRateTrading = true;
                     disabledMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_MID_ORDER_DEALT_CCY");
                 }
-                else if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == OrderTypes.NonFixingRiskNet)
+                else if (userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType == OrderTypes.RiskNet)
                 {                    
                     if ((fxiRefData != null) && (!fxiRefData.RiskNetRefData.NonFixingRiskNetDataCollection.
                             GetRiskNetReferenceData().GetCcyPairs().Contains(selectedCcyPair)))

@@ -97,7 +97,7 @@ namespace PrineLia.UI
                 {
                     radioBtnPeg.IsChecked = true;
                 }
-                else if (orderType == OrderTypes.NonFixingRiskNet)
+                else if (orderType == OrderTypes.OCXRiskNet)
                 {
                     radioBtnOCXRiskNet.IsChecked = true;
                 }
@@ -185,7 +185,7 @@ namespace PrineLia.UI
                 else if (radioBtnPeg.IsChecked == true)
                     userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType = OrderTypes.PegOrder;
                 else if (radioBtnOCXRiskNet.IsChecked == true)
-                    userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType = OrderTypes.NonFixingRiskNet;
+                    userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderType = OrderTypes.OCXRiskNet;
 
                 // Fill is written only when its button is checked; any other state, including both
                 // buttons unchecked, saves CancelOrder.
