@@ -424,8 +424,8 @@ namespace PrineLia
             }
 
             NotificationData notificationData = null;
-            // Only the OrderTCS and OrderCanceled states raise an alert. A cancel event in any
-            // other state is dropped.
+            // Only the OrderTCS, OrderCanceled and Expired states raise an alert. A cancel event
+            // in any other state is dropped.
             if (e.OrderObj.OrderState == OrderStates.OrderTCS)
             {
                 notificationData = new NotificationData
@@ -439,6 +439,14 @@ namespace PrineLia
                 notificationData = new NotificationData
                 {
                     AlertEvent = TradeAlertEvents.OrderCanceled,
+                    OrderObj = e.OrderObj
+                };
+            }
+            else if (e.OrderObj.OrderState == OrderStates.Expired)
+            {
+                notificationData = new NotificationData
+                {
+                    AlertEvent = TradeAlertEvents.OrderExpired,
                     OrderObj = e.OrderObj
                 };
             }
