@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
 using BrameVan.Common.Data;
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.GridAPI;
@@ -248,6 +247,13 @@ namespace BrameVan.Common.OrderManagement
                     }
                     if (OrderBaseObj.VerifiedTradeIds != null)
                         orderObj.VerifiedTradeIds = new List<string>(OrderBaseObj.VerifiedTradeIds);
+                    // An update carrying metadata (an amended loop leg or if-done order) replaces
+                    // it, and the if-done TP/SL prices and loop details are read from it again.
+                    if (OrderBaseObj.MetaData != null)
+                    {
+                        orderObj.MetaData = OrderBaseObj.MetaData;
+                        OrderMetadataProcessor.Process(orderObj);
+                    }
                     receivedStates[orderObj.OrderId] = OrderBaseObj.OrderState;
                     orderObj.OrderState = GetNextState(orderObj, OrderBaseObj.OrderState);
                 }
@@ -268,7 +274,7 @@ namespace BrameVan.Common.OrderManagement
                 orderObj.UpdatedProperties.Clear();
             }
 
-            orderObj.EndEdit(updatedProperties.Distinct().ToList());
+            orderObj.EndEdit(updatedProperties);
 
             OrderStates newState = orderObj.OrderState;
             if (newState != oldState)
@@ -300,9 +306,19 @@ namespace BrameVan.Common.OrderManagement
             if (Trades == null || Trades.Count == 0)
                 return;
 
-            foreach (var group in Trades.Where(t => t != null && !string.IsNullOrEmpty(t.OrderId)).GroupBy(t => t.OrderId))
+            Dictionary<string, List<Trade>> tradesByOrder = new Dictionary<string, List<Trade>>();
+            foreach (Trade tradeObj in Trades)
             {
-                Order orderObj = GetOrderByOrderId(group.Key);
+                if (tradeObj == null || string.IsNullOrEmpty(tradeObj.OrderId))
+                    continue;
+                if (!tradesByOrder.ContainsKey(tradeObj.OrderId))
+                    tradesByOrder[tradeObj.OrderId] = new List<Trade>();
+                tradesByOrder[tradeObj.OrderId].Add(tradeObj);
+            }
+
+            foreach (KeyValuePair<string, List<Trade>> orderTrades in tradesByOrder)
+            {
+                Order orderObj = GetOrderByOrderId(orderTrades.Key);
                 if (orderObj == null)
                     continue;
 
@@ -314,12 +330,12 @@ namespace BrameVan.Common.OrderManagement
                     wasClosed = orderObj.IsClosed;
                     updatedProperties.AddRange(orderObj.UpdatedProperties);
                     orderObj.BeginEdit();
-                    newTrades = ProcessTrades(orderObj, group.ToList());
+                    newTrades = ProcessTrades(orderObj, orderTrades.Value);
                     orderObj.ApplyingFormattingForUpdatedProperties();
                     updatedProperties.AddRange(orderObj.UpdatedProperties);
                     orderObj.UpdatedProperties.Clear();
                 }
-                orderObj.EndEdit(updatedProperties.Distinct().ToList());
+                orderObj.EndEdit(updatedProperties);
 
                 if (newTrades.Count == 0)
                     continue;
@@ -344,11 +360,29 @@ namespace BrameVan.Common.OrderManagement
             NotifyOpenOrdersCountChanged();
         }
 
+        /// <summary>
+        /// The server refused an amendment: the order is no longer being amended and can be
+        /// amended again.
+        /// </summary>
+        public void ProcessOrderAmendmentFailure(string OrderId)
+        {
+            Order orderObj = GetOrderByOrderId(OrderId);
+            if (orderObj == null || !orderObj.AmendmentIsInProgress)
+                return;
+
+            lock (orderObj.SyncObject)
+            {
+                orderObj.AmendmentIsInProgress = false;
+            }
+            Raise(OrderUpdated, orderObj, true);
+        }
+
         public void ProcessOrderBatchCancellationFailure()
         {
-            foreach (Order orderObj in orders.Values.Where(o => o.OrderState == OrderStates.Cancelling).ToList())
+            foreach (Order orderObj in orders.Values)
             {
-                RestoreStateAfterCancellationFailure(orderObj);
+                if (orderObj.OrderState == OrderStates.Cancelling)
+                    RestoreStateAfterCancellationFailure(orderObj);
             }
             NotifyOpenOrdersCountChanged();
         }
@@ -362,8 +396,11 @@ namespace BrameVan.Common.OrderManagement
             if (CcyPairs == null || CcyPairs.Count == 0)
                 return;
 
-            foreach (Order orderObj in GetAllOpenOrders().Where(o => CcyPairs.Contains(o.CcyPair)))
+            foreach (Order orderObj in GetAllOpenOrders())
             {
+                if (!CcyPairs.Contains(orderObj.CcyPair))
+                    continue;
+
                 var price = BenchmarkDataStore.GetInstance().GetBenchmarkPrice(orderObj.CcyPair);
                 if (price == null || price.Mid == 0)
                     continue;
@@ -434,15 +471,18 @@ namespace BrameVan.Common.OrderManagement
         public void NotifyOpenOrdersCountChanged()
         {
             List<Order> openOrders = GetAllOpenOrders();
-            int suspended = openOrders.Count(o => o.OrderState == OrderStates.Suspended);
+            int suspended = 0;
+            foreach (Order orderObj in openOrders)
+            {
+                if (orderObj.OrderState == OrderStates.Suspended)
+                    suspended++;
+            }
 
-            var openHandler = OpenOrdersCountChanged;
-            if (openHandler != null)
-                openHandler(this, new OpenOrdersCountChangedEventArg { Count = openOrders.Count });
+            if (OpenOrdersCountChanged != null)
+                OpenOrdersCountChanged(this, new OpenOrdersCountChangedEventArg { Count = openOrders.Count });
 
-            var countsHandler = SuspendedOrdersCountChanged;
-            if (countsHandler != null)
-                countsHandler(this, new OrdersCountChangedEventArgs { SuspenedOrdersCount = suspended, NonSuspenedOrdersCount = openOrders.Count - suspended, OpenOrdersCount = openOrders.Count });
+            if (SuspendedOrdersCountChanged != null)
+                SuspendedOrdersCountChanged(this, new OrdersCountChangedEventArgs { SuspenedOrdersCount = suspended, NonSuspenedOrdersCount = openOrders.Count - suspended, OpenOrdersCount = openOrders.Count });
         }
 
         #endregion
@@ -464,7 +504,12 @@ namespace BrameVan.Common.OrderManagement
             if (string.IsNullOrEmpty(ClientOrderId))
                 return null;
 
-            return orders.Values.FirstOrDefault(o => o.ClientOrderId == ClientOrderId);
+            foreach (Order orderObj in orders.Values)
+            {
+                if (orderObj.ClientOrderId == ClientOrderId)
+                    return orderObj;
+            }
+            return null;
         }
 
         /// <summary>
@@ -475,7 +520,12 @@ namespace BrameVan.Common.OrderManagement
             if (OrderObj == null || string.IsNullOrEmpty(OrderObj.OUOGroupId))
                 return null;
 
-            return orders.Values.FirstOrDefault(o => o.OUOGroupId == OrderObj.OUOGroupId && o.OrderId != OrderObj.OrderId);
+            foreach (Order orderObj in orders.Values)
+            {
+                if (orderObj.OUOGroupId == OrderObj.OUOGroupId && orderObj.OrderId != OrderObj.OrderId)
+                    return orderObj;
+            }
+            return null;
         }
 
         /// <summary>
@@ -483,12 +533,18 @@ namespace BrameVan.Common.OrderManagement
         /// </summary>
         public List<Order> GetAllOpenOrders()
         {
-            return orders.Values.Where(o => !o.IsClosed && !o.InPreRateFinalState).ToList();
+            List<Order> openOrders = new List<Order>();
+            foreach (Order orderObj in orders.Values)
+            {
+                if (!orderObj.IsClosed && !orderObj.InPreRateFinalState)
+                    openOrders.Add(orderObj);
+            }
+            return openOrders;
         }
 
         public List<string> GetAllOrderIds()
         {
-            return orders.Keys.ToList();
+            return new List<string>(orders.Keys);
         }
 
         /// <summary>
@@ -496,7 +552,13 @@ namespace BrameVan.Common.OrderManagement
         /// </summary>
         public List<string> GetAllLoopOrderLinkIds()
         {
-            return GetAllOpenOrders().Where(o => !string.IsNullOrEmpty(o.LoopOrderLinkId)).Select(o => o.LoopOrderLinkId).Distinct().ToList();
+            List<string> linkIds = new List<string>();
+            foreach (Order orderObj in GetAllOpenOrders())
+            {
+                if (!string.IsNullOrEmpty(orderObj.LoopOrderLinkId) && !linkIds.Contains(orderObj.LoopOrderLinkId))
+                    linkIds.Add(orderObj.LoopOrderLinkId);
+            }
+            return linkIds;
         }
 
         public void Clear()
@@ -586,23 +648,28 @@ namespace BrameVan.Common.OrderManagement
         /// </summary>
         private void RaiseTradeEvents(Order OrderObj, List<Trade> NewTrades, List<string> VerifiedTradeIds)
         {
-            if (NewTrades != null && NewTrades.Count > 0)
-            {
-                var handler = TradesProcessed;
-                if (handler != null)
-                    handler(this, new TradesProcessedEventArgs { Trades = NewTrades });
-            }
+            if (NewTrades != null && NewTrades.Count > 0 && TradesProcessed != null)
+                TradesProcessed(this, new TradesProcessedEventArgs { Trades = NewTrades });
 
             if (VerifiedTradeIds == null || VerifiedTradeIds.Count == 0)
                 return;
 
-            List<string> missing = VerifiedTradeIds.Where(id => !string.IsNullOrEmpty(id) && !OrderObj.VerifiedTrades.Any(t => t != null && t.TradeId == id)).Distinct().ToList();
-            if (missing.Count > 0)
+            List<string> received = new List<string>();
+            foreach (Trade tradeObj in OrderObj.VerifiedTrades)
             {
-                var handler = QueryPendingTrades;
-                if (handler != null)
-                    handler(this, new QueryPendingTradesEventArgs { TradeIds = missing });
+                if (tradeObj != null)
+                    received.Add(tradeObj.TradeId);
             }
+
+            List<string> missing = new List<string>();
+            foreach (string tradeId in VerifiedTradeIds)
+            {
+                if (!string.IsNullOrEmpty(tradeId) && !received.Contains(tradeId) && !missing.Contains(tradeId))
+                    missing.Add(tradeId);
+            }
+
+            if (missing.Count > 0 && QueryPendingTrades != null)
+                QueryPendingTrades(this, new QueryPendingTradesEventArgs { TradeIds = missing });
         }
 
         private void RestoreStateAfterCancellationFailure(Order OrderObj)

@@ -50,6 +50,7 @@ namespace BrameVan.Common.OrderManagement
                 GridAPIClient.Instance.OrderCancellationAcknowledged -= OnOrderCancellationAcknowledged;
                 GridAPIClient.Instance.ResumeOrderRequestAcknowledged -= OnResumeOrderRequestAcknowledged;
                 GridAPIClient.Instance.SuspendOrderRequestAcknowledged -= OnSuspendOrderRequestAcknowledged;
+                GridAPIClient.Instance.OrderAmendmentRequestAcknowledged -= OnOrderAmendmentRequestAcknowledged;
             }
             finally
             {
@@ -57,6 +58,7 @@ namespace BrameVan.Common.OrderManagement
                 GridAPIClient.Instance.OrderCancellationAcknowledged += OnOrderCancellationAcknowledged;
                 GridAPIClient.Instance.ResumeOrderRequestAcknowledged += OnResumeOrderRequestAcknowledged;
                 GridAPIClient.Instance.SuspendOrderRequestAcknowledged += OnSuspendOrderRequestAcknowledged;
+                GridAPIClient.Instance.OrderAmendmentRequestAcknowledged += OnOrderAmendmentRequestAcknowledged;
             }
 
             // The trader manager is always initialised. The chief dealer manager is initialised
@@ -144,6 +146,7 @@ namespace BrameVan.Common.OrderManagement
                     GridAPIClient.Instance.OrderCancellationAcknowledged -= OnOrderCancellationAcknowledged;
                     GridAPIClient.Instance.ResumeOrderRequestAcknowledged -= OnResumeOrderRequestAcknowledged;
                     GridAPIClient.Instance.SuspendOrderRequestAcknowledged -= OnSuspendOrderRequestAcknowledged;
+                    GridAPIClient.Instance.OrderAmendmentRequestAcknowledged -= OnOrderAmendmentRequestAcknowledged;
                 }
             }
             catch (Exception ex)
@@ -316,6 +319,23 @@ namespace BrameVan.Common.OrderManagement
             {
                 MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "Order Resume sucessfull. OrderId:" + e.OrderId);
             }
+        }
+
+        /// <summary>
+        /// To process the Order amendment response
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnOrderAmendmentRequestAcknowledged(object sender, OrderAmendmentAckEventArgs e)
+        {
+            // A refused amendment leaves the order amendable again, in whichever book holds it.
+            if (e == null || e.RequestData == null || e.Successful)
+                return;
+
+            MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "Order amendment failed. OrderId: " + e.RequestData.OrderId);
+            OrderBook.ESPOrderBookInstance.ProcessOrderAmendmentFailure(e.RequestData.OrderId);
+            if (cdOrderBookManager != null)
+                ChiefDealerOrderBook.ESPOrderBookInstance.ProcessOrderAmendmentFailure(e.RequestData.OrderId);
         }
 
         #region Public Properties
