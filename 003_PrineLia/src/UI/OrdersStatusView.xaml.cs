@@ -505,9 +505,9 @@ namespace PrineLia.UI
 
                 #endregion
 
-                // Orders that come back from the persistence query as GTC get no card and no
-                // top-of-book subscription.
-                if (orderObj.ReceivedInPersistenceOrderQuery && orderObj.TimeInForce == OrderExpiryTypes.GTC)
+                // Loop orders that come back from the persistence query get no card and no
+                // top-of-book subscription: the order book manager cancels them after the restore.
+                if (orderObj.ReceivedInPersistenceOrderQuery && orderObj.ExecutionStrategyType == OrderTypes.Loop)
                 {
                     // Non-executable order for which we are not interested
                     return;
