@@ -14,8 +14,10 @@ namespace TradingServer
     public class Order
     {
         public string OrderId, ClientOrderId, TransactionId, SessionId, Instrument, DealtCcy, Side, Type, Tif;
-        public string Org, UserId, Account, TradeChannel, State = "Accepted", ExecState = "ACTIVE", CancelledBy = "";
-        public decimal Amount, Limit, Stop, Range, MinQty, MaxShow, Filled, FillRate;
+        public string Org, UserId, Account, TradeChannel, State = "Accepted", ExecState = "ACTIVE", CancelledBy = "", MetaData;
+        public decimal Amount, Limit, Stop, Range, MinQty, MaxShow, Filled, FillRate, ExpiryTime;
+        // Fields of the request that the order reply carries back as sent.
+        public JObject Echo = new JObject();
         public decimal? OrigRate, OrigAmount;
         public bool Triggered, CancelBySystem;
         public DateTime Submitted = DateTime.UtcNow, Modified = DateTime.UtcNow, ExpiresAt = DateTime.MaxValue;
@@ -36,7 +38,14 @@ namespace TradingServer
     {
         readonly Dictionary<string, Order> orders = new Dictionary<string, Order>();
         readonly Dictionary<string, Trade> trades = new Dictionary<string, Trade>();
-        static readonly string[] OrderTypeNames = { "Market", "Limit", "Stop", "StopLimit" };
+        // The order types the client's builders send, by their code: market (a market range
+        // included), limit, stop, stop-limit, pegged (the mid orders) and stream (a loop's next
+        // order, a limit at the loop's price).
+        static readonly Dictionary<int, string> OrderTypeNames = new Dictionary<int, string>
+        {
+            [0] = "Market", [1] = "Limit", [2] = "Stop", [3] = "StopLimit", [1005] = "PEG", [1010] = "Stream"
+        };
+        static readonly string[] EchoedFields = { "execFlags", "orderNotes", "executionStrategyName", "strategyType", "omsOrder" };
         static readonly string[] ExpiryNames = { "GTC", "IOC", "FOK", "GTD", "DO", "GTF" };
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
@@ -48,6 +57,14 @@ namespace TradingServer
             int i;
             if (int.TryParse(s, out i)) return i >= 0 && i < names.Length ? names[i] : null;
             return names.FirstOrDefault(n => string.Equals(n, s.Replace("_", ""), StringComparison.OrdinalIgnoreCase));
+        }
+
+        static string OrderTypeName(JToken t)
+        {
+            int code;
+            string name;
+            if (t != null && int.TryParse(t.ToString(), out code)) return OrderTypeNames.TryGetValue(code, out name) ? name : null;
+            return EnumName(t, OrderTypeNames.Values.ToArray());
         }
 
         static decimal Num(JToken t)
@@ -234,12 +251,15 @@ namespace TradingServer
             {
                 OrderId = NextId("O"), TransactionId = NextId("FXI"), SessionId = s.Id, ClientOrderId = (string)o["clientOrderId"],
                 Instrument = p == null ? (string)o["instrument"] : p.Name, DealtCcy = (string)o["dealtInstrument"],
-                Side = EnumName(o["orderSide"], new[] { "BUY", "SELL" }), Type = EnumName(o["orderType"], OrderTypeNames),
+                Side = EnumName(o["orderSide"], new[] { "BUY", "SELL" }), Type = OrderTypeName(o["orderType"]),
                 Tif = EnumName(o["expiryType"], ExpiryNames) ?? "GTC", Amount = Num(o["amount"]), Limit = Num(o["limitPrice"]),
                 Stop = Num(o["stopPrice"]), Range = Num(o["marketRange"]), MinQty = Num(o["minQty"]), MaxShow = Num(o["maxShow"]),
                 Org = (string)o["customerOrg"] ?? s.User.Org, UserId = (string)o["customerId"] ?? s.User.Name,
-                Account = (string)o["customerAccount"] ?? s.User.Account, TradeChannel = (string)o["tradeChannel"] ?? ""
+                Account = (string)o["customerAccount"] ?? s.User.Account, TradeChannel = (string)o["tradeChannel"] ?? "",
+                MetaData = (string)o["orderMetadata"]
             };
+            foreach (string field in EchoedFields)
+                if (o[field] != null) order.Echo[field] = o[field].DeepClone();
             if (p == null) error = "INVALID_INSTRUMENT";
             else if (order.DealtCcy != p.Base && order.DealtCcy != p.Term) error = "INVALID_DEALT_CCY";
             else if (order.Side == null) error = "INVALID_ORDER_SIDE";
@@ -251,9 +271,9 @@ namespace TradingServer
             if (error != null) return null;
             if (order.Tif == "GTD")
             {
-                // expiryTime: seconds from now
-                decimal secs = Num(o["expiryTime"]);
-                if (secs > 0) order.ExpiresAt = DateTime.UtcNow.AddSeconds((double)secs);
+                // expiryTime: milliseconds from now
+                order.ExpiryTime = Num(o["expiryTime"]);
+                if (order.ExpiryTime > 0) order.ExpiresAt = DateTime.UtcNow.AddMilliseconds((double)order.ExpiryTime);
             }
             orders[order.OrderId] = order;
             return order;
@@ -291,9 +311,10 @@ namespace TradingServer
         }
 
         // Executes the order when the current quote allows it: a market order at once (within
-        // marketRange of its price when a range is given), a limit order when the offer (buying
-        // the base currency) or bid (selling it) reaches the limit, a stop order once that side
-        // touches the stop. IOC/FOK orders that cannot execute now are cancelled; GTD orders
+        // marketRange of its price when a range is given), a limit or stream order when the offer
+        // (buying the base currency) or bid (selling it) reaches the limit, a stop order once that
+        // side touches the stop, a pegged order at the mid once the mid is within its limit (at
+        // once when it has none). IOC/FOK orders that cannot execute now are cancelled; GTD orders
         // expire at their time.
         void Work(Order o)
         {
@@ -310,11 +331,16 @@ namespace TradingServer
                 else { if (o.Tif == "IOC" || o.Tif == "FOK") Finish(o, "Cancelled", true); return; }
             }
             bool ok;
+            decimal rate = level.Rate;
             switch (o.Type)
             {
                 case "Market":
                 case "Stop":
                     ok = o.Range <= 0 || o.Limit <= 0 || Math.Abs(level.Rate - o.Limit) <= o.Range;
+                    break;
+                case "PEG":
+                    rate = p.Round(p.Mid);
+                    ok = o.Limit <= 0 || (buy ? rate <= o.Limit : rate >= o.Limit);
                     break;
                 default:
                     ok = buy ? level.Rate <= o.Limit : level.Rate >= o.Limit;
@@ -325,10 +351,10 @@ namespace TradingServer
                 if (o.Tif == "IOC" || o.Tif == "FOK" || o.Type == "Market" || o.Type == "Stop") Finish(o, "Cancelled", true);
                 return;
             }
-            var t = NewTrade(p, o.Side == "BUY", o.DealtCcy, o.Amount - o.Filled, level.Rate, level.Provider, o.Org, o.UserId, o.Account, Market.SpotDate());
+            var t = NewTrade(p, o.Side == "BUY", o.DealtCcy, o.Amount - o.Filled, rate, level.Provider, o.Org, o.UserId, o.Account, Market.SpotDate());
             t.OrderId = o.OrderId;
             o.Trades.Add(t);
-            o.FillRate = level.Rate;
+            o.FillRate = rate;
             o.Filled = o.Amount;
             Finish(o, "Filled", false);
         }
@@ -391,7 +417,7 @@ namespace TradingServer
                 ["instrument"] = o.Instrument, ["currency"] = o.DealtCcy, ["orderType"] = o.Type, ["limitRate"] = o.Limit,
                 ["stopPrice"] = o.Stop, ["range"] = o.Range, ["minQuantity"] = o.MinQty, ["maxShow"] = o.MaxShow,
                 ["execFlags"] = new JArray(), ["orderSide"] = o.Side, ["amount"] = o.Amount, ["timeInForce"] = o.Tif,
-                ["expiryTime"] = o.ExpiresAt == DateTime.MaxValue ? 0 : (long)(o.ExpiresAt - DateTime.UtcNow).TotalSeconds,
+                ["expiryTime"] = o.ExpiryTime,
                 ["customerOrg"] = o.Org, ["customerAccount"] = o.Account, ["customerId"] = o.UserId,
                 ["fillRate"] = o.Filled > 0 ? (JToken)o.FillRate : "", ["filledAmount"] = o.Filled, ["unfilledAmount"] = o.Amount - o.Filled,
                 ["pendingAmount"] = "0", ["triggerReached"] = o.Triggered, ["orderStatus"] = o.State, ["executionState"] = o.ExecState,
@@ -402,6 +428,8 @@ namespace TradingServer
                 ["tradeIds"] = new JArray(o.Trades.Select(t => t.TradeId)), ["tradeChannel"] = o.TradeChannel,
                 ["acceptedTrade"] = null, ["trades"] = new JArray(o.Trades.Select(TradeJson))
             };
+            foreach (var field in o.Echo) j[field.Key] = field.Value.DeepClone();
+            if (o.MetaData != null) j["orderMetaData"] = o.MetaData;
             if (o.OrigRate.HasValue) j["origOrderRate"] = o.OrigRate.Value;
             if (o.OrigAmount.HasValue) j["origOrderAmount"] = o.OrigAmount.Value;
             return j;
@@ -447,10 +475,12 @@ namespace TradingServer
             if (o == null) return Error(error);
             decimal rate = Num(body["newOrderRate"]), amount = Num(body["newOrderAmount"]), trigger = Num(body["newTriggerRate"]);
             if (amount > 0 && amount <= o.Filled) return Error("INVALID_AMOUNT");
+            if (trigger > 0 && o.Type != "Stop" && o.Type != "StopLimit") return Error("INVALID_STOP_PRICE");
             if (!o.OrigRate.HasValue) { o.OrigRate = o.Limit; o.OrigAmount = o.Amount; }
             if (rate > 0) o.Limit = rate;
             if (amount > 0) o.Amount = amount;
             if (trigger > 0) o.Stop = trigger;
+            if (body["orderMetaData"] != null) o.MetaData = (string)body["orderMetaData"];
             if (o.State != "Suspended") o.State = "Amended";
             Changed(o);
             Work(o);
