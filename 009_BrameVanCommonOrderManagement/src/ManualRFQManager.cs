@@ -166,7 +166,7 @@ namespace BrameVan.Common.OrderManagement
             // sent; the pause gives the begin-edit call time to take effect first.
             Action task = new Action(() =>
             {
-                if (RequestObj.State == MRFQRequestStates.PENDING)
+                if (RequestObj.State == MRFQRequestStates.PendingClient)
                 {
                     GridAPIClient.Instance.BeginManualRFQQuoteEdit(RequestObj);
                     Thread.Sleep(500);
@@ -230,7 +230,7 @@ namespace BrameVan.Common.OrderManagement
 
             Action task = new Action(() =>
             {
-                if (RequestObj.State == MRFQRequestStates.PENDING)
+                if (RequestObj.State == MRFQRequestStates.PendingClient)
                 {
                     GridAPIClient.Instance.BeginManualRFQQuoteEdit(RequestObj);
                 }

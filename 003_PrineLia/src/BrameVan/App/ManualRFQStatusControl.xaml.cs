@@ -361,8 +361,8 @@ namespace BrameVan.App
         /// </summary>
         private void UpdateBackground()
         {
-            // Expired and Lost share one brush, as do Verified and Withdrawn. Any state not listed
-            // leaves the previous background in place.
+            // Expired and Lost share one brush, as do both verified states and Withdrawn. Any state
+            // not listed leaves the previous background in place.
             switch (request.State)
             {
                 case BrameVan.Portable.GridAPI.MRFQRequestStates.New:
@@ -382,6 +382,7 @@ namespace BrameVan.App
                     controlBorder.Background = Application.Current.Resources["mpOSCRejectedStateBackground"] as SolidColorBrush;
                     break;
                 case BrameVan.Portable.GridAPI.MRFQRequestStates.Verified:
+                case BrameVan.Portable.GridAPI.MRFQRequestStates.VERIFIED_SELL:
                 case BrameVan.Portable.GridAPI.MRFQRequestStates.Withdrawn:
                     controlBorder.Background = Application.Current.Resources["mpOSCVerifiedStateBackground"] as SolidColorBrush;
                     break;
@@ -396,7 +397,7 @@ namespace BrameVan.App
 
             string amount = request.DisplayAbbrivatedDealtAmount;
 
-            if(request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
+            if(request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.FwdFwd)
             {
                 // The far amount is appended only when it differs from the near amount. For
                 // example, "1M / 2M" versus plain "1M".
@@ -431,8 +432,8 @@ namespace BrameVan.App
             else
             {
                 string tenor = request.DisplayValueDate;
-                // Swap and forward always show both value dates, even when they are the same.
-                if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
+                // Swap and forward-forward always show both value dates, even when they are the same.
+                if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.FwdFwd)
                 {
                     tenor += " / " + request.DisplayFarValueDate;
                 }
@@ -480,11 +481,11 @@ namespace BrameVan.App
                             bidRatePips = request.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.Pips;
                             bidRateFracPips = request.BuyRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.FractionalPips;
                         }
-                        else if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
+                        else if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.FwdFwd)
                         {
-                            // Swap and forward quotes show only the swap points, in the bold pips
-                            // run. The big figure and fractional runs are emptied, not left as
-                            // "--".
+                            // Swap and forward-forward quotes show only the swap points, in the
+                            // bold pips run. The big figure and fractional runs are emptied, not
+                            // left as "--".
                             bidRateFracPips = bidRateBigFigure = string.Empty;
                             bidRatePips = request.BuyRate.DisplaySpreadedSwapPoints;
                         }
@@ -504,7 +505,7 @@ namespace BrameVan.App
                             offerRatePips = request.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.Pips;
                             offerRateFracPips = request.SellRate.NearLegDetails.DisplaySpreadedFwdRateCompnents.FractionalPips;
                         }
-                        else if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Forward)
+                        else if (request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.Swap || request.TradeType == BrameVan.Portable.GridAPI.TradeTypes.FwdFwd)
                         {
                             offerRateFracPips = offerRateBigFigure = string.Empty;
                             offerRatePips = request.SellRate.DisplaySpreadedSwapPoints;
