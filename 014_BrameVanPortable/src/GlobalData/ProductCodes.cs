@@ -9,19 +9,21 @@ namespace BrameVan.Portable.GlobalData
         MarketMaker,
         FXTrading,
         BrokerDesktop,
-        FMM,
         FX,
         FXIESPPro,
         FXIP,
         FXPRICING,
         IR,
-        MD,
-        MM,
         OCX,
         PRODUCT_FXIPRO_EXCEL,
         Ralvinor,
         Retail,
         SingleFXPro,
-        Zenvito_Dealer
+        Zenvito_Dealer,
+        // The market-maker product under the names the dealing page (FMM, MD: set for the IMM
+        // brand), the settings page (MD) and the orders blotter (MM) use.
+        FMM = MarketMaker,
+        MD = MarketMaker,
+        MM = MarketMaker
     }
 }
