@@ -41,7 +41,7 @@ namespace PrineLia.UI
         #region IDealingViewBase Members
         public void InitializePostLogin(Control OwnerWindow)
         {
-            this.ownerWindow = (OwnerWindow as FXIPanel);
+            this.ownerWindow = this.fxiPanel;
             this.sdViewsToolbar.InitializePostLogin();
             this.sdSpotOutrightView.InitializePostLogin(OwnerWindow);
             this.sdSwapView.InitializePostLogin(OwnerWindow);
