@@ -1,51 +1,218 @@
-// Stand-in trading server (not part of the product): the market maker's customer-spread update,
-// POST /fxi/admin/marketmaker/coreprice/streamprice/update with
-// {"org","cp","std":[{"sn":stream,"ts":[{"tid","bsp","osp","st"}]}]}. An accepted update replaces
-// the stream spreads the server holds for that org and pair (read back by CustomerSpreads); a body
-// without a pair, or with a tier lacking its index or a spread, is refused.
+// Stand-in trading server (not part of the product): the market maker's configuration, kept per
+// org (the session's, which brokerOrgName and org must name) and pair, as the market-maker pages
+// load and change it. Under /fxi/admin/marketmaker/coreprice:
+//   broker/get                   {"cps":[pair,..]}             broker/create {"org","cps"}
+//   provider/get?ccyPair         {"cp","ps":{lp:"on|off"}}     provider/create {"org","cp","ps"}
+//   tierprice/get?ccyPair        {"cp","td":[{"ta","bosp","bidsp","offersp"}],"minSpEn"}
+//                                                              tierprice/create {"org","cp","td","minSpEn"}
+//   pricing/get?ccyPair          {"cp","pm","mr","sp","sm","sk","aggregationStrategy"}
+//                                                              pricing/create, same fields and "org"
+//   streamprice/get?ccyPair      {"cp","std":[{"sn","ts":[{"tid","ta","bsp","osp","st"}]}]}
+//                                                              streamprice/update {"org","cp","std"}
+// and POST /fxi/fxiapi/maker/pricecontrol/channel/get [pair,..] {"channelSettings":[{"CurrencyPair",
+// "ESP","RFS",<channel>:"ON|OFF",..}]}, channel/set with one such object.
+// What the org has not set comes from the market: every pair it quotes; each pair's providers on;
+// one tier per market tier (1, 2, 3 million) at the market's spread for that size; the core price
+// in AUTO mode at the market's best spread; one customer stream and one channel, ON, per org of the
+// other users, with zero spreads. In AUTO mode the core price is the market's mid as it moves.
+// An update is answered {"status":"OK"} when accepted and replaces what the org had; a refused one
+// gets an error code and changes nothing.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace TradingServer
 {
     public partial class Server
     {
-        // stream spreads by "org|pair"
-        readonly Dictionary<string, JArray> customerSpreads = new Dictionary<string, JArray>();
+        // by "org|kind" (kind "cps") or "org|pair|kind" (ps, td, cpr, std, ch), as last set
+        readonly Dictionary<string, JToken> marketMaker = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
+        static readonly string[] ChannelStateNames = { "ON", "OFF", "OPEN", "CLOSED" };
 
         public JArray CustomerSpreads(string org, string ccyPair)
         {
             lock (sync)
             {
-                JArray streams;
-                return customerSpreads.TryGetValue(org + "|" + ccyPair, out streams) ? (JArray)streams.DeepClone() : null;
+                JToken streams;
+                return marketMaker.TryGetValue(org + "|" + ccyPair + "|std", out streams) ? (JArray)streams.DeepClone() : null;
             }
+        }
+
+        JToken Stored(string key)
+        {
+            JToken t;
+            return marketMaker.TryGetValue(key, out t) ? t.DeepClone() : null;
+        }
+
+        List<string> Customers(string org)
+        {
+            return users.Values.Select(u => u.Org).Where(o => !string.Equals(o, org, StringComparison.OrdinalIgnoreCase))
+                .Distinct(StringComparer.OrdinalIgnoreCase).OrderBy(o => o).ToList();
+        }
+
+        JArray Tiers(string org, Pair p)
+        {
+            var td = Stored(org + "|" + p.Name + "|td") as JArray;
+            if (td != null) return td;
+            td = new JArray();
+            for (int t = 0; t < Pair.Tiers; t++)
+            {
+                decimal spread = p.SpreadPips + 0.6m * t;
+                td.Add(new JObject { ["ta"] = 1000000m * (t + 1), ["bosp"] = spread, ["bidsp"] = spread / 2, ["offersp"] = spread / 2 });
+            }
+            return td;
+        }
+
+        JObject CorePrice(string org, Pair p)
+        {
+            var o = Stored(org + "|" + p.Name + "|cpr") as JObject
+                ?? new JObject { ["pm"] = "AUTO", ["sp"] = p.SpreadPips, ["sm"] = "AUTO", ["sk"] = 0m, ["aggregationStrategy"] = "BestPriceMidRate" };
+            if (string.Equals((string)o["pm"], "AUTO", StringComparison.OrdinalIgnoreCase)) o["mr"] = p.Mid;
+            o["cp"] = p.Name;
+            return o;
+        }
+
+        JArray Streams(string org, Pair p)
+        {
+            var tiers = Tiers(org, p);
+            var std = Stored(org + "|" + p.Name + "|std") as JArray
+                ?? new JArray(Customers(org).Select(c => new JObject
+                {
+                    ["sn"] = c, ["ts"] = new JArray(tiers.Select((t, i) => new JObject { ["tid"] = i + 1, ["bsp"] = 0m, ["osp"] = 0m, ["st"] = "PIPS" }))
+                }));
+            foreach (var tier in std.SelectMany(s => (s["ts"] as JArray) ?? new JArray()))
+            {
+                int i = (int)tier["tid"] - 1;
+                if (i >= 0 && i < tiers.Count) tier["ta"] = tiers[i]["ta"];
+            }
+            return std;
+        }
+
+        JObject Channels(string org, Pair p)
+        {
+            var o = Stored(org + "|" + p.Name + "|ch") as JObject;
+            if (o != null) return o;
+            o = new JObject { ["CurrencyPair"] = p.Name, ["ESP"] = "ON", ["RFS"] = "ON" };
+            foreach (var c in Customers(org)) o[c] = "ON";
+            return o;
         }
 
         Reply MarketMakerAdmin(Request r, string p)
         {
             if (r.Session == null)
                 return Reply.Of(Error("SESSION_NOT_FOUND", "no session for this request; log in first"));
-            if (p != "/coreprice/streamprice/update")
-                return NotFound("/fxi/admin/marketmaker" + p);
+            string org = r.Session.User.Org;
+            bool get = p.EndsWith("/get");
+            JObject b = get ? null : r.Json();
+            string named = get ? r.Query["brokerOrgName"] : (string)b?["org"];
+            if (!get && b == null) return Reply.Of(Error("INVALID_REQUEST", "body is not JSON"));
+            if (!string.Equals(named, org, StringComparison.OrdinalIgnoreCase)) return Reply.Of(Error("NOT_PERMITTED", "the session's org is " + org));
 
-            JObject b = r.Json();
-            JArray streams = b == null ? null : b["std"] as JArray;
-            string pair = b == null ? null : (string)b["cp"];
-            if (string.IsNullOrEmpty(pair) || streams == null)
-                return Reply.Of(Error("INVALID_REQUEST", "cp and std are required"));
-            foreach (JToken stream in streams)
+            if (p == "/coreprice/broker/get")
             {
-                JArray tiers = stream["ts"] as JArray;
-                if (string.IsNullOrEmpty((string)stream["sn"]) || tiers == null)
-                    return Reply.Of(Error("INVALID_REQUEST", "each stream needs sn and ts"));
-                foreach (JToken tier in tiers)
-                {
-                    if (tier["tid"] == null || tier["bsp"] == null || tier["osp"] == null)
-                        return Reply.Of(Error("INVALID_REQUEST", "each tier needs tid, bsp and osp"));
-                }
+                var cps = Stored(org + "|cps") ?? new JArray(Market.Pairs.Keys);
+                return Reply.Of(new JObject { ["status"] = "OK", ["cps"] = cps });
             }
-            customerSpreads[r.Session.User.Org + "|" + pair] = streams;
+            if (p == "/coreprice/broker/create")
+            {
+                var cps = b["cps"] as JArray;
+                if (cps == null || cps.Any(c => Market.Find((string)c) == null)) return Reply.Of(Error("CCY_PAIR_NOT_SUPPORTED"));
+                marketMaker[org + "|cps"] = cps;
+                return Reply.Of(Ok());
+            }
+
+            var pair = Market.Find(get ? r.Query["ccyPair"] : (string)b["cp"]);
+            if (pair == null) return Reply.Of(Error("CCY_PAIR_NOT_SUPPORTED"));
+            string key = org + "|" + pair.Name + "|";
+            switch (p)
+            {
+                case "/coreprice/provider/get":
+                    var ps = Stored(key + "ps") ?? new JObject(pair.Providers.Select(lp => new JProperty(lp, "on")));
+                    return Reply.Of(new JObject { ["status"] = "OK", ["cp"] = pair.Name, ["ps"] = ps });
+                case "/coreprice/tierprice/get":
+                    return Reply.Of(new JObject { ["status"] = "OK", ["cp"] = pair.Name, ["td"] = Tiers(org, pair), ["minSpEn"] = Stored(key + "minSpEn") ?? false });
+                case "/coreprice/pricing/get":
+                    var cpr = CorePrice(org, pair);
+                    cpr["status"] = "OK";
+                    return Reply.Of(cpr);
+                case "/coreprice/streamprice/get":
+                    return Reply.Of(new JObject { ["status"] = "OK", ["cp"] = pair.Name, ["std"] = Streams(org, pair) });
+
+                case "/coreprice/provider/create":
+                    var states = b["ps"] as JObject;
+                    if (states == null || states.Properties().Any(x => !pair.Providers.Contains(x.Name)))
+                        return Reply.Of(Error("PROVIDER_NOT_SUPPORTED"));
+                    if (states.Properties().Any(x => (string)x.Value != "on" && (string)x.Value != "off"))
+                        return Reply.Of(Error("INVALID_REQUEST", "a provider is on or off"));
+                    marketMaker[key + "ps"] = states;
+                    return Reply.Of(Ok());
+                case "/coreprice/tierprice/create":
+                    var td = b["td"] as JArray;
+                    if (td == null || td.Count == 0 || td.Any(t => Num(t["ta"]) <= 0 || Num(t["bosp"]) < 0))
+                        return Reply.Of(Error("INVALID_REQUEST", "each tier needs a positive ta and a bosp of at least 0"));
+                    marketMaker[key + "td"] = new JArray(td.Select(t => new JObject { ["ta"] = Num(t["ta"]), ["bosp"] = Num(t["bosp"]), ["bidsp"] = Num(t["bidsp"]), ["offersp"] = Num(t["offersp"]) }));
+                    marketMaker[key + "minSpEn"] = b["minSpEn"] != null && (bool)b["minSpEn"];
+                    return Reply.Of(Ok());
+                case "/coreprice/pricing/create":
+                    string pm = Mode(b["pm"]), sm = Mode(b["sm"]);
+                    string strategy = (string)b["aggregationStrategy"];
+                    if (pm == null || sm == null || !new[] { "BestPriceMidRate", "WeightedAverage", "AdjustedWeightedAverage" }.Contains(strategy))
+                        return Reply.Of(Error("INVALID_REQUEST", "pm and sm are AUTO or MANUAL; aggregationStrategy BestPriceMidRate, WeightedAverage or AdjustedWeightedAverage"));
+                    if (pm == "MANUAL" && Num(b["mr"]) <= 0) return Reply.Of(Error("INVALID_PRICE", "a MANUAL price needs mr"));
+                    marketMaker[key + "cpr"] = new JObject
+                    {
+                        ["pm"] = pm, ["mr"] = Num(b["mr"]), ["sp"] = Num(b["sp"]), ["sm"] = sm, ["sk"] = Num(b["sk"]), ["aggregationStrategy"] = strategy
+                    };
+                    return Reply.Of(Ok());
+                case "/coreprice/streamprice/update":
+                    var streams = b["std"] as JArray;
+                    if (streams == null) return Reply.Of(Error("INVALID_REQUEST", "cp and std are required"));
+                    foreach (JToken stream in streams)
+                    {
+                        JArray tiers = stream["ts"] as JArray;
+                        if (string.IsNullOrEmpty((string)stream["sn"]) || tiers == null)
+                            return Reply.Of(Error("INVALID_REQUEST", "each stream needs sn and ts"));
+                        if (tiers.Any(tier => tier["tid"] == null || tier["bsp"] == null || tier["osp"] == null))
+                            return Reply.Of(Error("INVALID_REQUEST", "each tier needs tid, bsp and osp"));
+                    }
+                    marketMaker[key + "std"] = streams;
+                    return Reply.Of(Ok());
+            }
+            return NotFound("/fxi/admin/marketmaker" + p);
+        }
+
+        static string Mode(JToken t)
+        {
+            string s = ((string)t ?? "").ToUpperInvariant();
+            return s == "AUTO" || s == "MANUAL" ? s : null;
+        }
+
+        // channel/get: the pairs asked for that the market quotes. channel/set: every state ON,
+        // OFF, OPEN or CLOSED (kept as ON or OFF).
+        Reply MarketMakerChannels(Request r, bool set)
+        {
+            string org = r.Session.User.Org;
+            JToken body;
+            try { body = JToken.Parse(r.Text); } catch { body = null; }
+            if (!set)
+            {
+                var asked = body as JArray;
+                if (asked == null) return Reply.Of(Error("INVALID_REQUEST", "body is a list of pairs"));
+                var list = asked.Select(x => Market.Find((string)x)).Where(x => x != null).Select(x => Channels(org, x));
+                return Reply.Of(new JObject { ["status"] = "OK", ["channelSettings"] = new JArray(list) });
+            }
+            var o = body as JObject;
+            var pair = o == null ? null : Market.Find((string)o["CurrencyPair"]);
+            if (pair == null) return Reply.Of(Error("CCY_PAIR_NOT_SUPPORTED"));
+            var kept = new JObject { ["CurrencyPair"] = pair.Name };
+            foreach (var c in o.Properties().Where(x => x.Name != "CurrencyPair"))
+            {
+                int i = Array.FindIndex(ChannelStateNames, n => string.Equals(n, (string)c.Value, StringComparison.OrdinalIgnoreCase));
+                if (i < 0) return Reply.Of(Error("INVALID_REQUEST", c.Name + " is ON or OFF"));
+                kept[c.Name] = ChannelStateNames[i % 2];
+            }
+            marketMaker[org + "|" + pair.Name + "|ch"] = kept;
             return Reply.Of(Ok());
         }
     }

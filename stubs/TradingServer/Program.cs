@@ -1,7 +1,9 @@
 // Stand-in trading server (not part of the product): a loopback HTTP server for running the
 // GridAPI client's jobs on this machine; memory only, no persistence.
 //   mono TradingServer.exe --port 8080 [--seed 1] [--user name/org/password/PERM1,PERM2 ...] [--quiet]
-// Without --user it knows one user: trader1 / ORG1 / secret1 with permissions RFS,OMS.
+//        [--manual-rfq ORG:PAIR:AMOUNT[:SIDE[:TENOR]] ...]
+// Without --user it knows one user: trader1 / ORG1 / secret1 with permissions RFS,OMS. Each
+// --manual-rfq makes a manual RFQ for the dealers of ORG (see ManualRfq.cs).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -15,6 +17,7 @@ namespace TradingServer
             int port = 0, seed = 1;
             bool quiet = false;
             var users = new List<User>();
+            var manualRfqs = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
                 string next = i + 1 < args.Length ? args[i + 1] : null;
@@ -23,6 +26,7 @@ namespace TradingServer
                     case "--port": int.TryParse(next, out port); i++; break;
                     case "--seed": int.TryParse(next, out seed); i++; break;
                     case "--quiet": quiet = true; break;
+                    case "--manual-rfq": manualRfqs.Add(next); i++; break;
                     case "--user":
                         var u = ParseUser(next);
                         if (u == null) { Console.Error.WriteLine("--user wants name/org/password[/PERMS]"); return 2; }
@@ -34,7 +38,7 @@ namespace TradingServer
             }
             if (port <= 0 || port > 65535)
             {
-                Console.Error.WriteLine("usage: TradingServer.exe --port N [--seed N] [--user name/org/password/PERMS ...] [--quiet]");
+                Console.Error.WriteLine("usage: TradingServer.exe --port N [--seed N] [--user name/org/password/PERMS ...] [--quiet] [--manual-rfq ORG:PAIR:AMOUNT[:SIDE[:TENOR]] ...]");
                 return 2;
             }
             if (users.Count == 0) users.Add(new User { Name = "trader1", Org = "ORG1", Password = "secret1", Permissions = "RFS,OMS" });
@@ -42,6 +46,8 @@ namespace TradingServer
             using (var server = new Server(port, seed, users))
             {
                 if (!quiet) server.Log = Console.Out;
+                try { manualRfqs.ForEach(spec => server.AddManualRfq(spec)); }
+                catch (ArgumentException e) { Console.Error.WriteLine(e.Message); return 2; }
                 server.Start();
                 Console.WriteLine("TradingServer listening on http://127.0.0.1:" + port + "/ (seed " + seed + ", users: " + string.Join(", ", users.ConvertAll(x => x.Name + "/" + x.Org)) + ")");
                 var stop = new ManualResetEvent(false);

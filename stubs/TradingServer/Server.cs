@@ -218,8 +218,12 @@ namespace TradingServer
                     case "/rfs/subscribe": return RfsSubscribe(r);
                     case "/rfs/accept": return RfsAccept(r);
                     case "/rfs/nothingdone": return RfsWithdraw(r, null, true);
+                    case "/manualrfq/messages": return ManualRfqMessages(r);
+                    case "/maker/pricecontrol/channel/get":
+                    case "/maker/pricecontrol/channel/set": return MarketMakerChannels(r, p.EndsWith("/set"));
                 }
                 if (p.StartsWith("/rfs/withdraw/")) return RfsWithdraw(r, p.Substring("/rfs/withdraw/".Length), false);
+                if (p.StartsWith("/manualrfq/")) return ManualRfqCall(r, p);
             }
             return NotFound(p);
         }
@@ -305,7 +309,7 @@ namespace TradingServer
                 ["minElapsedTimeToDetectNetworkFailure"] = "5000",
                 ["userDefaultLegalEntity"] = user.Account,
                 ["userAssociatedLegalEntities"] = user.Account,
-                ["broker"] = "false",
+                ["broker"] = Dealer(user) ? "true" : "false",
                 ["brokerOrg"] = "NULL",
                 ["mifidEnabled"] = "false",
                 ["sessionId"] = s.Id

@@ -61,7 +61,8 @@ namespace Tests.TradingServer
 
         public void StartServer()
         {
-            Server = new Stand.Server(Port, 7, new[] { new Stand.User { Name = User, Org = Org, Password = Password, Permissions = "RFS,OMS" } });
+            Server = new Stand.Server(Port, 7, new[] { new Stand.User { Name = User, Org = Org, Password = Password, Permissions = "RFS,OMS" },
+                new Stand.User { Name = "dealer1", Org = "BANK1", Password = "secret2", Permissions = "MP,ManualRFQ,MM" } });
             Server.Start();
         }
 

@@ -1,0 +1,87 @@
+// Market-maker page: with the market-maker product (the IMM brand), the program's login permissions
+// enable the module and MainWindowHelper.RestoreMarketMakerConfiguration (003) loads the pairs,
+// providers, tiers, core prices, customer spreads and channels from the stand-in trading server
+// through MarketMakerConfigurationHelper into the MarketMakerConfiguration (010) the pages read.
+using System.Linq;
+using BrameVan.Common.RefData;
+using BrameVan.Portable.GlobalData;
+using BrameVan.Portable.GridAPI;
+using Tests.CommonLibs;
+using Tests.TradingServer;
+using Xunit;
+
+namespace Tests.RFS
+{
+    [Collection("standin")]
+    public class MarketMakerConfigTests : DealerSession
+    {
+        readonly StandInFixture fx;
+        readonly object configuration = AppData.MarketMakerConfigurationObj;
+
+        public MarketMakerConfigTests(StandInFixture fixture)
+        {
+            fx = fixture;
+            // DealingPageControl.InitializeEx sets this for the IMM brand.
+            ApplicationInfo.ProductCode = ProductCodes.MD;
+            LogIn();
+            Assert.True(AppData.UserPermissionsObj.EnableMarketMakerModule);
+        }
+
+        public override void Dispose()
+        {
+            AppData.MarketMakerConfigurationObj = configuration;
+            base.Dispose();
+        }
+
+        static MarketMakerConfiguration Load()
+        {
+            TestEnv.CallStatic(System.Type.GetType("PrineLia.UI.MainWindowHelper, PrineLia", true), "RestoreMarketMakerConfiguration");
+            var loaded = (MarketMakerConfiguration)AppData.MarketMakerConfigurationObj;
+            Assert.True(loaded.RestoreSuccessful);
+            return loaded;
+        }
+
+        [Fact]
+        public void PageLoadsTheServersConfiguration()
+        {
+            var loaded = Load();
+
+            Assert.Equal(fx.Server.Market.Pairs.Keys.OrderBy(p => p), loaded.GetCcyPairs().OrderBy(p => p));
+            var details = loaded.GetCcyPairConfigurationDetails("GBP/USD");
+            Assert.Equal(new[] { "LP1", "LP2", "LP3" }, details.Providers.Select(p => p.Name));
+            Assert.All(details.Providers, p => Assert.Equal(MarketMakerProviderStatus.on, p.Status));
+            Assert.Equal(new[] { 1000000m, 2000000m, 3000000m }, details.CoreTieredPricesSettings.TieredPricesConfigList.Select(t => t.Size));
+            // Core prices follow the market's quotes.
+            Assert.Equal(MarketMakerPricingModes.AUTO, details.CorePriceSettings.PricingMode);
+            Assert.InRange(details.CorePriceSettings.ManualPrice, 1.25m, 1.28m);
+            // One customer stream and one channel for each customer org (trader1's ORG1).
+            Assert.Equal("ORG1", details.CustomerSpreads.StreamSpreadsCollection.Single().Name);
+            Assert.Equal(3, details.CustomerSpreads.StreamSpreadsCollection[0].TierSpreadsCollection.Count);
+            Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ESPWorkflowState);
+            Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ChannelStates["ORG1"]);
+        }
+
+        // Edits on the liquidity, core prices, customer spreads and channel pages are kept by the
+        // server and come back on the next load.
+        [Fact]
+        public void PageChangesComeBackOnTheNextLoad()
+        {
+            var loaded = Load();
+            decimal mid = loaded.GetCcyPairConfigurationDetails("EUR/USD").CorePriceSettings.ManualPrice;
+
+            loaded.Update("EUR/USD", new MarketMakerProviderData("LP2", MarketMakerProviderStatus.off));
+            loaded.UpdateCorePriceSettings("EUR/USD", MarketMakerPricingModes.MANUAL);
+            loaded.UpdateCustomerSpreadsSettings("EUR/USD", "ORG1", 0.5m, true, 1, true);
+            loaded.UpdateChannelState("EUR/USD", "ORG1", MarketMakerChannelStates.CLOSED);
+
+            Wait(() =>
+            {
+                var details = Load().GetCcyPairConfigurationDetails("EUR/USD");
+                return details.Providers.Single(p => p.Name == "LP2").Status == MarketMakerProviderStatus.off
+                    && details.CorePriceSettings.PricingMode == MarketMakerPricingModes.MANUAL && details.CorePriceSettings.ManualPrice == mid
+                    && details.CustomerSpreads.StreamSpreadsCollection[0].TierSpreadsCollection.Select(t => t.BidSpread).SequenceEqual(new[] { 0.5m, 0.5m, 0.5m })
+                    && details.ChannelSettings.ChannelStates["ORG1"] == MarketMakerChannelStates.OFF ? details : null;
+            });
+        }
+    }
+}
