@@ -67,6 +67,7 @@ namespace Tests.TradingServer
                 new Stand.User { Name = "newtrader", Org = Org, Password = "first1", Permissions = "RFS,OMS", MustChangePassword = true },
                 new Stand.User { Name = "agreeing", Org = Org, Password = "secret2", Permissions = "RFS,OMS", AgreementPending = true },
                 new Stand.User { Name = "viewer1", Org = "ORG2", Password = "secret2", Permissions = "RFS,VIEWONLY" },
+                new Stand.User { Name = "dealer1", Org = "BANK1", Password = "secret2", Permissions = "MP,ManualRFQ,MM" },
             });
             Server.Start();
         }
