@@ -67,6 +67,16 @@ namespace BrameVan.Portable.GridAPI
         OrderSubmitFailed = OrderSubmissionFailed,
         TradeConfirmationDelay = DealConfirmationDelayed,
         RFSTradeConfirmationDelay = RFSTradeConfirmationDelayed,
+        // RFSRequestManager's names for the RFS request events (a price withdrawal is audited as
+        // RFSWithdrawn; a rejected RFS trade is not acknowledged).
+        RfsPriceRespReceived = RFSSubmitted,
+        RfsPriceRespFailed = RFSSubmissionFailed,
+        TradePass = RFSWithdrawn,
+        RfsRequestExpired = RFSExpired,
+        RfsTradeRespReceived = RFSTradeRequestSubmitted,
+        RfsTradeRespFailed = RFSTradeRequestFailed,
+        TradeRespTimeout = RFSTradeConfirmationDelayed,
+        AckTradeResend = RFSTradeRejected,
         // Members the upper parts use, then other names they use for members above.
         ALLOCATED = 34,
         AllocationCancellation,

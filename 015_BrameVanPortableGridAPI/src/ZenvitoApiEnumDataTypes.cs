@@ -1,6 +1,6 @@
 namespace BrameVan.Portable.GridAPI
 {
-    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, SPOT = Spot, FXSPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright };
+    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, SPOT = Spot, FXSPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright, Deal = Spot };
 
     public enum PegTypes { Bid, Offer, Mid, PriceMove };
 
@@ -19,55 +19,73 @@ namespace BrameVan.Portable.GridAPI
         /// Pending.
         /// </summary>
         Withdrawn, Declined, Rejected, Expired, Pending, Active, Failed, Cancelling, TradePending, TradeRequestFailed, TradeRequestSuccessfull, TradeRejected, TradeConfirmationDelayed, TradeVerified,
-        // Members the upper parts use, then other names they use for members above.
-        AllTradesCompleted,
-        AllTradesStale,
-        CANCELLED,
+        // States of a sales-dealer request queue and others that the views test for but that
+        // RFSRequestManager has no counterpart for; nothing publishes them.
         CLEAR,
         COMPLETION_RECEIVED_FROM_SENDER_QUEUE,
         CREATED,
-        Completed,
-        DEAL_PENDING,
         DONE_NK_AWAY,
         ERROR,
         ERROR_REPORT_FROM_SERVER,
-        FAILURE,
-        Finished,
         JUST_TRADED_EVENT_RECEIVED,
         NA,
-        NOTHING_DONE,
         None,
         OPERATION_ABORTED,
-        OrderProcessingFailed,
-        PRICESTREAM,
-        PRICE_REJECTED,
-        PRICE_REQUEST_FAILED,
-        PriceAccepted,
-        PriceRejected,
         READY_TO_SEND,
         REQUEST_RETRY_INITIATED,
         REQUEST_RETRY_SENT,
-        REQUEST_SENDING_FAILED,
-        REQUEST_SENDING_SUCCEEDED,
-        RESPONSE_ERROR,
-        RFS_LAST_LOOK_REJECTED,
-        RFS_RECEIVED_PRICE,
-        RFS_TRADE_SUCCESS,
-        RequestRejected,
-        Requested,
         Returned,
-        SENT_TO_SERVER,
-        SERVER_COMPLETION,
-        SERVER_RESPONSE,
-        TRADE_REQUEST_SUBMISSION_FAILED,
-        TRADE_REQUEST_SUBMISSION_SUCCESS,
-        Timeout,
+        // Other names for the states RFSRequestManager publishes. The price request: pending,
+        // acknowledged (prices stream), failed, cancelling, withdrawn, expired.
+        PricingRequestInProgress = Pending,
+        PriceRequestSuccessfull = Active,
+        Streaming = Active,
+        Requested = Active,
+        RFS_RECEIVED_PRICE = Active,
+        SERVER_RESPONSE = Active,
+        PRICESTREAM = Active,
+        PriceRequestFailed = Failed,
+        RFSError = Failed,
+        FAILURE = Failed,
+        Failure = Failed,
+        RESPONSE_ERROR = Failed,
+        PRICE_REQUEST_FAILED = Failed,
+        PRICE_REJECTED = Failed,
+        PriceRejected = Failed,
+        RequestRejected = Failed,
+        PriceCancellationRequestInProgress = Cancelling,
+        PriceCancellationRequestSuccessfull = Withdrawn,
+        Cancelled = Withdrawn,
+        CANCELLED = Withdrawn,
+        NOTHING_DONE = Withdrawn,
         EXPIRED = Expired,
-        Cancelled = CANCELLED,
-        Failure = FAILURE,
-        // A deal done: RFSRequestManager sets TradeVerified, the views and RapidHitProtector read these names.
+        AllTradesStale = Expired,
+        // The trade request: sent, acknowledged, refused by the server (or the send failed).
+        DealInProgress = TradePending,
+        AwaitingTradeResult = TradePending,
+        DEAL_PENDING = TradePending,
+        SENT_TO_SERVER = TradePending,
+        DealSubmissionInProgress = TradeRequestSuccessfull,
+        Completed = TradeRequestSuccessfull,
+        SERVER_COMPLETION = TradeRequestSuccessfull,
+        PriceAccepted = TradeRequestSuccessfull,
+        REQUEST_SENDING_SUCCEEDED = TradeRequestSuccessfull,
+        RFS_TRADE_SUCCESS = TradeRequestSuccessfull,
+        Ignored = TradeRejected,
+        OrderProcessingFailed = TradeRejected,
+        REQUEST_SENDING_FAILED = TradeRejected,
+        RFS_LAST_LOOK_REJECTED = TradeRejected,
+        TRADE_REQUEST_SUBMISSION_FAILED = TradeRejected,
+        // The RFS spot ticket hands Done, Failed and Timeout on to RFSTradingWindow, which reports
+        // TRADE_REQUEST_SUBMISSION_SUCCESS, PRICE_REQUEST_FAILED and TRADE_REQUEST_SUBMISSION_FAILED.
+        Timeout = TradeRejected,
+        TradeExecutionFailed = TradeRequestFailed,
+        // The deal done: the trade is stored on the request.
         Done = TradeVerified,
-        DealReceived = TradeVerified
+        DealReceived = TradeVerified,
+        Finished = TradeVerified,
+        AllTradesCompleted = TradeVerified,
+        TRADE_REQUEST_SUBMISSION_SUCCESS = TradeVerified
     };
 
     public enum OrderStartTypes

@@ -480,19 +480,19 @@ namespace PrineLia.UI
         {
             switch (RFSRequestState)
             {
-                case RFSRequestStates.Active:
+                case RFSRequestStates.Streaming:
                     RFSViewState = RFSViewStates.Active;
                     break;
 
-                case RFSRequestStates.TradePending:
+                case RFSRequestStates.AwaitingTradeResult:
                     RFSViewState = RFSViewStates.TradePending;
                     break;
 
-                case RFSRequestStates.Withdrawn:
+                case RFSRequestStates.Cancelled:
                 case RFSRequestStates.Expired:
-                case RFSRequestStates.Declined:
-                case RFSRequestStates.Failed:
-                case RFSRequestStates.TradeVerified:
+                case RFSRequestStates.Ignored:
+                case RFSRequestStates.RFSError:
+                case RFSRequestStates.Completed:
                     RFSViewState = RFSViewStates.None;
                     break;
             }

@@ -639,7 +639,6 @@ namespace PrineLia.UI
 				}
 
 				case RFSRequestStates.None:
-				case RFSRequestStates.Cancelled:
 				case RFSRequestStates.Withdrawn:
 				case RFSRequestStates.Rejected:
 				case RFSRequestStates.Completed:

@@ -158,7 +158,7 @@ namespace BrameVan.Common.RFS
                 return;
             lock (rfsRequestObj.LockObj)
             {
-                rfsRequestObj.RequestState = RFSRequestStates.Cancelling;
+                rfsRequestObj.RequestState = RFSRequestStates.PriceCancellationRequestInProgress;
             }
             MessageLogger.Instance.LogMessage("RFS: Sending Nothing Done Request to GridAPI:" + rfsRequestObj.ReferenceId);
             GridAPIClient.Instance.CancelRFSPrice(NothingDoneRequest);
@@ -177,7 +177,7 @@ namespace BrameVan.Common.RFS
 
             lock (rfsRequestObj.LockObj)
             {
-                rfsRequestObj.RequestState = RFSRequestStates.Cancelling;
+                rfsRequestObj.RequestState = RFSRequestStates.PriceCancellationRequestInProgress;
             }
             MessageLogger.Instance.LogMessage("RFS: Sending Price Cancellation Request to GridAPI:" + rfsRequestObj.ReferenceId);
             GridAPIClient.Instance.CancelRFSPrice(rfsRequestObj.ReferenceId);
@@ -197,14 +197,14 @@ namespace BrameVan.Common.RFS
                 return;
             }
             // TradeRequest is set before the send, so a repeated call for the same request is
-            // treated as a duplicate. The state becomes TradePending only after the send
+            // treated as a duplicate. The state becomes DealInProgress only after the send
             // returns.
             rfsReqObj.TradeRequest = RFSTradeRequestObj;
             MessageLogger.Instance.LogMessage("RFS: Dispatching Trade Request to Grid API:" + rfsReqObj.ReferenceId + "|" + RFSTradeRequestObj.TradeSide + "|" + Converter.ConvertToString(RFSTradeRequestObj.AcceptedPrice) + "|" + RFSTradeRequestObj.RFSQuoteId);
             GridAPIClient.Instance.SendRFSTradeRequest(RFSTradeRequestObj);
             lock (rfsReqObj.LockObj)
             {
-                rfsReqObj.RequestState = RFSRequestStates.TradePending;
+                rfsReqObj.RequestState = RFSRequestStates.DealInProgress;
             }
             NotifyRFSRequestUpdate(rfsReqObj);
         }
@@ -256,9 +256,9 @@ namespace BrameVan.Common.RFS
                         else if (rfsResponse.State == RFSRequestStates.TradeConfirmationDelayed)
                         {
                             // A delayed-confirmation update is dropped once the trade outcome is
-                            // already final, so a late update cannot overwrite TradeVerified or
-                            // TradeRequestFailed.
-                            if (rfsReqObj.RequestState == RFSRequestStates.TradeRequestFailed || rfsReqObj.RequestState == RFSRequestStates.TradeVerified)
+                            // already final, so a late update cannot overwrite Done or
+                            // TradeExecutionFailed.
+                            if (rfsReqObj.RequestState == RFSRequestStates.TradeExecutionFailed || rfsReqObj.RequestState == RFSRequestStates.Done)
                             {
                                 MessageLogger.Instance.LogMessage("RFS: Trade Confirmation delayed is ignored. Trade message received: " + rfsReqObj.ReferenceId + "|" + rfsReqObj.RequestState);
                                 continue;
@@ -284,9 +284,9 @@ namespace BrameVan.Common.RFS
             {
                 if (tradeObj.Rejected)
                 {
-                    // A rejected trade is tagged as rejected before it is logged and passed to
+                    // A rejected trade is tagged for ack resend before it is logged and passed to
                     // listeners.
-                    tradeObj.TradingEvent = TradingEvents.RFSTradeRejected;
+                    tradeObj.TradingEvent = TradingEvents.AckTradeResend;
                 }
                 AddTradeToRFSRequest(tradeObj);
                 MessageLogger.Instance.LogMessage("RFS: Trade Message received:" + tradeObj.RFSRequestId + "|" + tradeObj.TradeId + "|" + tradeObj.TradingEvent);
@@ -313,7 +313,7 @@ namespace BrameVan.Common.RFS
                 return;
 
             // This must run before the trade is stored, because the synthesized ack only acts
-            // while the state is still TradePending.
+            // while the state is still DealInProgress.
             ValidateRFSTradeAcknowledgement(TradeObj);
 
             var rfsReqObj = GetRFSRequestByReferenceId(TradeObj.RFSRequestId);
@@ -331,7 +331,7 @@ namespace BrameVan.Common.RFS
                     // amount trade.
                     TradeObj.IsFullAmountTrade = rfsReqObj.TurboMode;
                     rfsReqObj.Trades.Add(TradeObj);
-                    rfsReqObj.RequestState = (TradeObj.Rejected ? RFSRequestStates.TradeRequestFailed : RFSRequestStates.TradeVerified);
+                    rfsReqObj.RequestState = (TradeObj.Rejected ? RFSRequestStates.TradeExecutionFailed : RFSRequestStates.Done);
                     isDuplicate = true;
                     TradeObj.ApplyFormatting(true);
                 }
@@ -340,11 +340,16 @@ namespace BrameVan.Common.RFS
             {
                 MessageLogger.Instance.LogMessage("RFS: Ignoring dupilcation Trade:" + TradeObj.RFSRequestId + TradeObj.TradeId);
             }
+            else
+            {
+                // Listeners (the trade windows, RapidHitProtector) learn of the deal as Done.
+                NotifyRFSRequestUpdate(rfsReqObj);
+            }
         }
 
         /// <summary>
-        /// If a trade arrives while the request is still TradePending, a successful trade-request
-        /// ack is built here and run first. This moves the request to TradeRequestSuccessfull and
+        /// If a trade arrives while the request is still DealInProgress, a successful trade-request
+        /// ack is built here and run first. This moves the request to DealSubmissionInProgress and
         /// notifies listeners before the trade itself is recorded.
         /// </summary>
         private void ValidateRFSTradeAcknowledgement(Trade TradeObj)
@@ -352,7 +357,7 @@ namespace BrameVan.Common.RFS
             var rfsReqObj = GetRFSRequestByReferenceId(TradeObj.RFSRequestId);
             if (rfsReqObj == null)
                 return;
-            if (rfsReqObj.RequestState == RFSRequestStates.TradePending)
+            if (rfsReqObj.RequestState == RFSRequestStates.DealInProgress)
             {
                 RFSResponse response = new RFSResponse(true);
                 response.ClientReferenceId = rfsReqObj.ClientReferenceId;
@@ -367,15 +372,15 @@ namespace BrameVan.Common.RFS
             if (e == null || e.Response == null)
                 return;
             var rfsReqObj = GetRFSRequestByClientReferenceId(e.Response.ClientReferenceId);
-            // A trade ack is only applied while the request is TradePending. Late or repeated
+            // A trade ack is only applied while the request is DealInProgress. Late or repeated
             // acks leave the state unchanged.
-            if (rfsReqObj == null || rfsReqObj.RequestState != RFSRequestStates.TradePending)
+            if (rfsReqObj == null || rfsReqObj.RequestState != RFSRequestStates.DealInProgress)
                 return;
             rfsReqObj.TimeStamp = e.Response.EventTime;
             if (e.Response.IsSuccessful)
             {
                 MessageLogger.Instance.LogMessage("RFS: Trade request submission Successfull...:" + rfsReqObj.ReferenceId);
-                rfsReqObj.RequestState = RFSRequestStates.TradeRequestSuccessfull;
+                rfsReqObj.RequestState = RFSRequestStates.DealSubmissionInProgress;
             }
             else
             {
@@ -404,11 +409,11 @@ namespace BrameVan.Common.RFS
             lock (rfsReqObj.LockObj)
             {
                 // A successful ack is applied only if the request is still
-                // Pending. If the state has already moved on, for example to a
+                // PricingRequestInProgress. If the state has already moved on, for example to a
                 // cancellation, the identifiers are left as they are.
-                if (e.Response.IsSuccessful && rfsReqObj.RequestState == RFSRequestStates.Pending)
+                if (e.Response.IsSuccessful && rfsReqObj.RequestState == RFSRequestStates.PricingRequestInProgress)
                 {
-                    rfsReqObj.RequestState = RFSRequestStates.Active;
+                    rfsReqObj.RequestState = RFSRequestStates.PriceRequestSuccessfull;
                     // On success the ReferenceId changes from the client id to the gateway's
                     // RequestId. State updates, cancellation acks and trades are all matched by
                     // ReferenceId, so they can only find this request after this point.
@@ -430,7 +435,7 @@ namespace BrameVan.Common.RFS
                 }
                 else if (!e.Response.IsSuccessful)
                 {
-                    rfsReqObj.RequestState = RFSRequestStates.Failed;
+                    rfsReqObj.RequestState = RFSRequestStates.PriceRequestFailed;
                     // On failure the ReferenceId is set to the client id, so lookups by
                     // ReferenceId still resolve to this request.
                     rfsReqObj.ReferenceId = rfsReqObj.ClientReferenceId;
@@ -468,7 +473,7 @@ namespace BrameVan.Common.RFS
                 rfsReqObj.TimeStamp = e.Response.EventTime;
                 if (rfsReqObj.IsActive)
                 {
-                    rfsReqObj.RequestState = RFSRequestStates.Withdrawn;
+                    rfsReqObj.RequestState = RFSRequestStates.PriceCancellationRequestSuccessfull;
                     RFSRequestDetails.Remove(rfsReqObj.ViewId);
                 }
             }
@@ -502,33 +507,33 @@ namespace BrameVan.Common.RFS
 
         /// <summary>
         /// Maps a request state to the trading event reported to listeners. Any state not listed,
-        /// such as TradePending or TradeVerified, is reported as None.
+        /// such as DealInProgress or Done, is reported as None.
         /// </summary>
         private TradingEvents GetTradingEvent(RFSRequestStates RFSRequestState)
         {
             TradingEvents tradingEvent = TradingEvents.None;
             switch (RFSRequestState)
             {
-                case RFSRequestStates.Active:
-                    tradingEvent = TradingEvents.RFSSubmitted;
+                case RFSRequestStates.PriceRequestSuccessfull:
+                    tradingEvent = TradingEvents.RfsPriceRespReceived;
                     break;
-                case RFSRequestStates.Failed:
-                    tradingEvent = TradingEvents.RFSSubmissionFailed;
+                case RFSRequestStates.PriceRequestFailed:
+                    tradingEvent = TradingEvents.RfsPriceRespFailed;
                     break;
-                case RFSRequestStates.Withdrawn:
-                    tradingEvent = TradingEvents.RFSCancelled;
+                case RFSRequestStates.PriceCancellationRequestSuccessfull:
+                    tradingEvent = TradingEvents.TradePass;
                     break;
                 case RFSRequestStates.Expired:
-                    tradingEvent = TradingEvents.RFSExpired;
+                    tradingEvent = TradingEvents.RfsRequestExpired;
                     break;
-                case RFSRequestStates.TradeRequestSuccessfull:
-                    tradingEvent = TradingEvents.RFSTradeRequestSubmitted;
+                case RFSRequestStates.DealSubmissionInProgress:
+                    tradingEvent = TradingEvents.RfsTradeRespReceived;
                     break;
                 case RFSRequestStates.TradeRejected:
-                    tradingEvent = TradingEvents.RFSTradeRequestFailed;
+                    tradingEvent = TradingEvents.RfsTradeRespFailed;
                     break;
                 case RFSRequestStates.TradeConfirmationDelayed:
-                    tradingEvent = TradingEvents.RFSTradeConfirmationDelayed;
+                    tradingEvent = TradingEvents.TradeRespTimeout;
                     break;
             }
             return tradingEvent;
@@ -546,7 +551,7 @@ namespace BrameVan.Common.RFS
 
         private void LogRFSPriceRequest(RFSPriceRequest RFSPriceRequestObj)
         {
-            if (RFSPriceRequestObj.PriceType == TradeTypes.Spot)
+            if (RFSPriceRequestObj.PriceType == TradeTypes.Deal)
             {
                 MessageLogger.Instance.LogMessage("RFS: Dispatching Price Request to GridAPI:" + RFSPriceRequestObj.CcyPair + "|" + RFSPriceRequestObj.PriceType + "|" + Converter.ConvertToString(RFSPriceRequestObj.DealtAmount) + "|" + RFSPriceRequestObj.DealtCcy + "|" + RFSPriceRequestObj.ViewId + "|" + RFSPriceRequestObj.ClientReferenceId);
             }
