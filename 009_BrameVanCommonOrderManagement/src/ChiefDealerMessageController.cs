@@ -220,7 +220,7 @@ namespace BrameVan.Common.OrderManagement
                 {
                     if (TradesProcessed != null && t.Count != 0)
                         TradesProcessed(this, new TradesProcessedEventArgs() { Trades = t });
-                    // RFS trades, including generated far legs, are raised as a
+                    // Trades from suspended orders, including generated far legs, are raised as a
                     // separate event after the regular trades.
                     if (TradesProcessed != null && tFar.Count != 0)
                         TradesProcessed(this, new TradesProcessedEventArgs() { Trades = tFar });
@@ -366,7 +366,7 @@ namespace BrameVan.Common.OrderManagement
         }
 
         /// <summary>
-        /// Returns the regular trades and the RFS trades as two lists. Every trade is
+        /// Returns the regular trades and the suspended-order trades as two lists. Every trade is
         /// flagged as a supervisor message and formatted. Null entries are dropped, and null or
         /// empty input gives two empty lists.
         /// </summary>
@@ -384,12 +384,12 @@ namespace BrameVan.Common.OrderManagement
                     MessageLogger.Instance.LogMessage(MessageLogTypes.DEBUG, "Chief dealer: processing trade message:" + tradeObj.OrderId + "|" + tradeObj.TradeId);
                     tradeObj.IsChiefDealerMessage = true;
                     tradeObj.ApplyFormatting();
-                    if (tradeObj.TradingEvent == TradingEvents.RFSTradeVerified)
+                    if (tradeObj.TradingEvent == TradingEvents.OrderSuspended)
                     {
                         tradesFar.Add(tradeObj);
-                        // For swaps and forward-forwards, the far leg is generated from the near
+                        // For swaps and manual rollovers, the far leg is generated from the near
                         // leg and follows it in the list.
-                        if (tradeObj.TradeType == TradeTypes.Swap || tradeObj.TradeType == TradeTypes.FwdFwd)
+                        if (tradeObj.TradeType == TradeTypes.Swap || tradeObj.TradeType == TradeTypes.ManualRollover)
                         {
                             //swap far leg trade - generate from near leg trade
                             tradesFar.Add(tradeObj.GetFarLegTrade());

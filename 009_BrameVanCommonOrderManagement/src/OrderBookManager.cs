@@ -99,18 +99,18 @@ namespace BrameVan.Common.OrderManagement
             }
 
             // The closed check and the state change are made together under the order's lock, so
-            // an order that closes concurrently is not moved back to Cancelling.
+            // an order that closes concurrently is not moved back to PendingCancellation.
             lock (OrderObj.SyncObject)
             {
                 if (!OrderObj.IsClosed)
                 {
-                    OrderObj.OrderState = OrderStates.Cancelling;
+                    OrderObj.OrderState = OrderStates.PendingCancellation;
                 }
             }
 
             // This reads the state again after the lock, so the request is only sent when the
             // change above actually happened.
-            if (OrderObj.OrderState == OrderStates.Cancelling)
+            if (OrderObj.OrderState == OrderStates.PendingCancellation)
             {
                 List<string> propertiesList = new List<string>();
                 propertiesList.Add(Order.FNAME_ORDERSTATE);
@@ -529,7 +529,7 @@ namespace BrameVan.Common.OrderManagement
             // The market order is sent only when the cancellation ended as cancelled or partially
             // filled cancelled.
             if (OrderObj.OrderState == OrderStates.Cancelled
-                || OrderObj.OrderState == OrderStates.PreRateCancelled)
+                || OrderObj.OrderState == OrderStates.PartiallyFilledCancelled)
             {
                 if (FillAtMktRequestObj != null)
                     this.SubmitFillAtMarketOrder(FillAtMktRequestObj, OrderObj);

@@ -99,6 +99,7 @@ namespace BrameVan.Portable.GridAPI
         TradeExecutionStarted,
         TradeIndication,
         TradeInternalized,
+        OrderSuspended,
         TRADE_VERIFIED = TradeVerified,
         TradeCancellation = TradeCancelled,
         CANCEL = OrderCanceled,

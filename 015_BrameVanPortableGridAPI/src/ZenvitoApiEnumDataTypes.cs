@@ -1,6 +1,6 @@
 namespace BrameVan.Portable.GridAPI
 {
-    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, SPOT = Spot, FXSPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright, Deal = Spot };
+    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, Drawn, ManualRollover, SPOT = Spot, FXSPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright, Deal = Spot, Live = Spot, FXSwap = Swap, NDS = NDSwap };
 
     public enum PegTypes { Bid, Offer, Mid, PriceMove };
 
@@ -9,7 +9,7 @@ namespace BrameVan.Portable.GridAPI
     /// </summary>
     public enum OrderStates
     {
-        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled
+        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PartiallyFilledCancelled, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled, PendingCancellation = Cancelling
     };
 
     public enum RFSRequestStates

@@ -44,12 +44,11 @@ namespace PrineLia.UI
             var numofRFSactivetabs = twRFSTabStateMap.Values.Where(i => i).Count();
 
             // Exactly two, not at least two: a third open quote-request tab hides the indicator
-            // even when both views are shown. The link joins a swap-points board to the swap view
-            // of the other window (FXTradingWindowContainer.OnSwapPointControlClicked).
+            // even when both views are shown.
             bool isIf = numofRFSactivetabs == 2;
             if (isIf
-                && vtoolbarViews.Contains(FXIViews.RFSSwapPoints)
-                && vtoolbarViews.Contains(FXIViews.RFSSwap))
+                && vtoolbarViews.Contains(FXIViews.RFS_SPOT)
+                && vtoolbarViews.Contains(FXIViews.RFS_FORWARD))
             {
                 IsVisible = Visibility.Visible;
             }

@@ -86,6 +86,10 @@ namespace BrameVan.Portable.GlobalData
         Undefined,
         Unknown,
         ESPTradingWindow = ESPTRADINGWINDOW,
-        RFSTradingWindow = RFSTRADINGWINDOW
+        RFSTradingWindow = RFSTRADINGWINDOW,
+        // The two RFS views RFSPanelLinkController links across trading windows: a click on the
+        // swap-points (forward points) board sets the tenor of the other window's swap view.
+        RFS_SPOT = RFSSwap,
+        RFS_FORWARD = RFSSwapPoints
     }
 }

@@ -12,23 +12,27 @@ namespace BrameVan.Portable.GlobalData
         BUY = Buy,
         SELL = Sell,
         TWO_WAY = TwoWay,
-        // Members the upper parts use, then other names they use for members above.
-        BID,
-        OFFER,
+        // A mid side, which nothing requests.
         Mid,
-        None,
-        Dealer,
-        FarBuy,
-        FarSell,
+        // Other names the upper parts use for the sides above. A swap's side is its far leg's
+        // (ManualRFQRequest). A customer trading on the bid sells (the sales-dealer swap ticket's
+        // bid is its Buy/Sell button); the manual-RFQ pricer's bid and BuyOnly answer a BUY request.
         TWOWAY = TwoWay,
         Two_Way = TwoWay,
         Both = TwoWay,
+        Buy_Sell = TwoWay,
         BID_OFFER = TwoWay,
+        None = TwoWay,
+        Dealer = TwoWay,
         RFS_BUY = Buy,
         RFS_SELL = Sell,
+        FarBuy = Buy,
+        FarSell = Sell,
+        BID = Sell,
+        OFFER = Buy,
         BuyOnly = Buy,
         SellOnly = Sell,
-        Bid = BID,
-        Offer = OFFER
+        Bid = Buy,
+        Offer = Sell
     }
 }

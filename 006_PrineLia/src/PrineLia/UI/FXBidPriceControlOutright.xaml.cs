@@ -227,7 +227,7 @@ namespace PrineLia.UI
         {
             // Spot trades have no forward points, so the two rows are removed; hideOutrightPoints
             // removes them for any trade type.
-            if (TradeType == TradeTypes.Spot || hideOutrightPoints)
+            if (TradeType == TradeTypes.SPOT || hideOutrightPoints)
             {
                 // Hiding "Spot Reference" and "Swap Points" rows.
                 rowSpotRate.Height = new GridLength(0);

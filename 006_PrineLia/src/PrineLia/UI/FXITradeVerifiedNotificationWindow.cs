@@ -160,7 +160,7 @@ namespace PrineLia.UI
       object[] messageParams = null;
 
       //If Trade is Swap, then generate message depending on near dealt amount and far dealt amount
-      if (tradeObj.TradeType == TradeTypes.FwdFwd || tradeObj.TradeType == TradeTypes.Swap)
+      if (tradeObj.TradeType == TradeTypes.FXSwap || tradeObj.TradeType == TradeTypes.SWAP)
       {
         // Near and far amounts are compared exactly; any difference selects the mismatch template,
         // which takes one extra argument for the far amount.

@@ -2411,8 +2411,8 @@ namespace PrineLia.UI
             request.Expiry = 120;
             request.FullBookRequired = false;
             request.Organization = UserInfo.OrganizationName;
-            request.PriceType = TradeTypes.Spot;
-            request.TradeSide = RFSTradeSides.TwoWay;
+            request.PriceType = TradeTypes.Live;
+            request.TradeSide = RFSTradeSides.Buy_Sell;
             request.Tenor = "SPOT";
             request.Channel = "OCX/DT/BD/FA";
             request.ViewId = GetUID(0);

@@ -133,7 +133,7 @@ namespace PrineLia.UI
                 height = 460;
             }
 
-            if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.NDSwap)
+            if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.Drawn)
             {
                 height = 620;
             }
@@ -160,7 +160,7 @@ namespace PrineLia.UI
                 printTemplate = tradeTicketPrintTemplates[TradeTypes.Outright];
 
             }
-            else if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.NDSwap)
+            else if (TradeType == TradeTypes.Swap || TradeType == TradeTypes.Drawn)
             {
                 printTemplate = tradeTicketPrintTemplates[TradeTypes.Swap];
             }
@@ -736,7 +736,7 @@ namespace PrineLia.UI
                 printTemplateStr = printTemplateStr.Replace("$RATE$", Trade.DisplayRate);
                 printTemplateStr = printTemplateStr.Replace("$TENOR$", Trade.Tenor);
             }
-            else if (tradeType == TradeTypes.NDSwap || tradeType == TradeTypes.Swap)
+            else if (tradeType == TradeTypes.Drawn || tradeType == TradeTypes.Swap)
             {
 
                 printTemplateStr = printTemplateStr.Replace("$NEAR_BUYS$", buys + " " + buysAmount);

@@ -527,7 +527,7 @@ namespace PrineLia.UI
                         break;
 
                     case TradeTypes.Swap:
-                    case TradeTypes.NDSwap:
+                    case TradeTypes.NDS:
                         rowContent.Height = new GridLength(468);
                         break;
                 }
