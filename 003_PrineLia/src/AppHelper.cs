@@ -266,7 +266,7 @@ namespace PrineLia
 
             // Stays Live when the legacy ID is missing or empty. Host and credentials are then
             // left as they were, but the login details below are still written.
-            var serverHostOption = HostOptions.LIVE;
+            var serverHostOption = HostOptions.Live;
             XElement serverIdElement = fxiServerCfgDoc.XPathSelectElement("/ConnectionProperties/ID");
             if (serverIdElement != null && !string.IsNullOrEmpty(serverIdElement.Value))
             {
@@ -285,7 +285,7 @@ namespace PrineLia
 
                 if (serverIdElement.Value == "LIVE - LDN")
                 {
-                    serverHostOption = HostOptions.LIVE_LDN;
+                    serverHostOption = HostOptions.LiveLDN;
                     serverHost = "ldn.tradinghost.example"; // ldn
                     serverConfigCachePath = "FXI_LIVE - LDN_SS.obj"; 
                 }
@@ -294,7 +294,7 @@ namespace PrineLia
                 XElement hostOption = currentCfgDoc.XPathSelectElement("ConnectionProperties/HostOption");
                 if (hostOption != null)
                 {
-                    hostOption.Value = serverHostOption.ToString();
+                    hostOption.Value = Converter.ConvertToString(serverHostOption);
                 }
 
                 // Host
@@ -357,7 +357,7 @@ namespace PrineLia
             }
 
             XElement connection = new XElement("Connection", new object[]{
-                new XElement("HostOption", serverHostOption.ToString()),
+                new XElement("HostOption", Converter.ConvertToString(serverHostOption)),
                 new XElement("OrgName", orgName),
                 new XElement("UserName", userName)});
             connections.Add(connection);

@@ -169,7 +169,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override OrderExpiryTypes GetTimeInForce()
             {
-                return OrderExpiryTypes.GTC;
+                return OrderExpiryTypes.GOODTILLCANCELLED;
             }
 
             protected override string GetViewId()
@@ -331,7 +331,7 @@ namespace BrameVan.Common.OrderManagement
         {
             // Only a loop order that is filled starts the next step; the work runs on a
             // separate task so the order book event is not held up.
-            if ((int)e.OrderObj.ExecutionStrategyType == AutoExecutionStrategyType && e.OrderObj.OrderState == OrderStates.Filled)
+            if ((int)e.OrderObj.ExecutionStrategyType == AutoExecutionStrategyType && e.OrderObj.OrderState == OrderStates.DONE_FOR_DAY)
             {
                 System.Threading.Tasks.Task closedTask = new System.Threading.Tasks.Task(
                     delegate()
@@ -370,7 +370,7 @@ namespace BrameVan.Common.OrderManagement
 
                     // When both sides are done, the one with the later trade execution time drives
                     // the next order; if either time is missing the closed order is used.
-                    if (linkedOrder.OrderState == OrderStates.Filled && !string.IsNullOrEmpty(fwdOrderLoopOrder.ClientOrderId))
+                    if (linkedOrder.OrderState == OrderStates.DONE_FOR_DAY && !string.IsNullOrEmpty(fwdOrderLoopOrder.ClientOrderId))
                     {
                         DateTime? fwardTradeLastTime = linkedOrder.GetMaxTradeExecutionTime();
                         DateTime? revTradeLastTime = OrderObj.GetMaxTradeExecutionTime();

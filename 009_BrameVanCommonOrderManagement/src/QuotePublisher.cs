@@ -78,7 +78,7 @@ namespace BrameVan.Common.OrderManagement
                 // disappears from the book.
                 fxiQuotes.RemoveLegPrice(OrderObj.CcyPair, OrderObj.OrderId);
 
-                if ((!OrderObj.IsClosed) && (OrderObj.OrderState != OrderStates.Unknown))
+                if ((!OrderObj.IsClosed) && (OrderObj.OrderState != OrderStates.PreviewDisplayed))
                 {
                     fxiQuotes.AddLegPrice(OrderObj, IsBid);
                 }

@@ -547,7 +547,7 @@ namespace BrameVan.Common.OrderManagement
             // state is already completed or expired.
             if (e.OrderObj.ExecutionStrategyType != OrderTypes.Loop) return;
 
-            if (e.OrderObj.OrderState == OrderStates.Filled || e.OrderObj.OrderState == OrderStates.Expired)
+            if (e.OrderObj.OrderState == OrderStates.ORDER_COMPLETED || e.OrderObj.OrderState == OrderStates.ORDER_EXPIRED)
             {
                 OnESPOrderClosed(sender, e);
             }

@@ -96,14 +96,14 @@ namespace BrameVan.Common.RefData
                     // Providers are added through AddProvider with a request type instead of being
                     // assigned as lists. The same method fills both the streaming and the RFS
                     // lists, and the request type picks which one.
-                    pricePanelOption.AddProvider(provider, SubscriptionRequestTypes.ESP);
+                    pricePanelOption.AddProvider(provider, SubscriptionRequestTypes.StreamingPrices);
                 }
 
                 // Copy Selected Pricing provider list
                 for (int index = 0; index < ccyPairOptionsObj.PricePanelOptionsObj.SelectedProviderList.Count; index++)
                 {
                     Organization provider = ccyPairOptionsObj.PricePanelOptionsObj.SelectedProviderList[index];
-                    pricePanelOption.AddSelectedProvider(provider, SubscriptionRequestTypes.ESP);
+                    pricePanelOption.AddSelectedProvider(provider, SubscriptionRequestTypes.StreamingPrices);
                 }
 
 
@@ -111,14 +111,14 @@ namespace BrameVan.Common.RefData
                 for (int index = 0; index < ccyPairOptionsObj.PricePanelOptionsObj.RFSAvailableProviderList.Count; index++)
                 {
                     Organization provider = ccyPairOptionsObj.PricePanelOptionsObj.RFSAvailableProviderList[index];
-                    pricePanelOption.AddProvider(provider, SubscriptionRequestTypes.RFS);
+                    pricePanelOption.AddProvider(provider, SubscriptionRequestTypes.PricedRFS);
                 }
 
                 // Copy Selected RFS Pricing provider list
                 for (int index = 0; index < ccyPairOptionsObj.PricePanelOptionsObj.RFSSelectedProviderList.Count; index++)
                 {
                     Organization provider = ccyPairOptionsObj.PricePanelOptionsObj.RFSSelectedProviderList[index];
-                    pricePanelOption.AddSelectedProvider(provider, SubscriptionRequestTypes.RFS);
+                    pricePanelOption.AddSelectedProvider(provider, SubscriptionRequestTypes.PricedRFS);
                 }
 
                 // Copy TenorOptionsList List.

@@ -746,7 +746,7 @@ namespace BrameVan.Common.RefData
                 else
                 {
                     FXITenorOptions FXITenorOptionsObj = FXICcyPairOptionsObj.GetFXITenorOptions(TenorName);
-                    Size = (Side == TradeSide.BID ? FXITenorOptionsObj.LastDealtBidSize : FXITenorOptionsObj.LastDealtOfferSize);
+                    Size = (Side == TradeSide.Bid ? FXITenorOptionsObj.LastDealtBidSize : FXITenorOptionsObj.LastDealtOfferSize);
                 }
             }
             catch (Exception exc)
@@ -794,7 +794,7 @@ namespace BrameVan.Common.RefData
                             FXITenorOptionsObj.LastOfferOrderSize = FXICcyPairOptionsObj.OrderPanelOptionsObj.DefaultSize;
                         }
 
-                        Size = (Side == TradeSide.BID ? FXITenorOptionsObj.LastBidOrderSize : FXITenorOptionsObj.LastOfferOrderSize);
+                        Size = (Side == TradeSide.Bid ? FXITenorOptionsObj.LastBidOrderSize : FXITenorOptionsObj.LastOfferOrderSize);
                     }
                 }
             }
@@ -851,11 +851,11 @@ namespace BrameVan.Common.RefData
                     return;
 
                 FXITenorOptions FXITenorOptionsObj = FXICcyPairOptionsObj.GetFXITenorOptions(TenorName);
-                if (Side == TradeSide.BID || Side == TradeSide.BOTH)
+                if (Side == TradeSide.Bid || Side == TradeSide.BothSides)
                 {
                     FXITenorOptionsObj.LastDealtBidSize = DealtSize;
                 }
-                if (Side == TradeSide.OFFER || Side == TradeSide.BOTH)
+                if (Side == TradeSide.Offer || Side == TradeSide.BothSides)
                 {
                     FXITenorOptionsObj.LastDealtOfferSize = DealtSize;
                 }
@@ -886,11 +886,11 @@ namespace BrameVan.Common.RefData
                     FXITenorOptionsObj.LastOfferOrderSize = FXICcyPairOptionsObj.OrderPanelOptionsObj.DefaultSize;
                 }
 
-                if (Side == TradeSide.BOTH || Side == TradeSide.BID)
+                if (Side == TradeSide.BothSides || Side == TradeSide.Bid)
                 {
                     FXITenorOptionsObj.LastBidOrderSize = OrderSize;
                 }
-                if (Side == TradeSide.BOTH || Side == TradeSide.OFFER)
+                if (Side == TradeSide.BothSides || Side == TradeSide.Offer)
                 {
                     FXITenorOptionsObj.LastOfferOrderSize = OrderSize;
                 }
@@ -1247,11 +1247,11 @@ namespace BrameVan.Common.RefData
 
                         pricePanelOptions.LastDealtBidSize = metalDefaults.DealtAmount;
                         pricePanelOptions.LastDealtOfferSize = metalDefaults.DealtAmount;
-                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.BID, metalDefaults.DealtAmount);
-                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.OFFER, metalDefaults.DealtAmount);
+                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.Bid, metalDefaults.DealtAmount);
+                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.Offer, metalDefaults.DealtAmount);
 
-                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.BID, metalDefaults.DealtAmount);
-                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.OFFER, metalDefaults.DealtAmount);
+                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.Bid, metalDefaults.DealtAmount);
+                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.Offer, metalDefaults.DealtAmount);
 
                         fxiCcyPairOptions.OrderPanelOptionsObj.DefaultSize = metalDefaults.DealtAmount;
                     }
@@ -1688,14 +1688,14 @@ namespace BrameVan.Common.RefData
                     if (newOrgObj != null)
                     {
 
-                        if (!pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.ESP))
+                        if (!pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.AnyStreaming))
                         {
-                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.ESP);
+                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.AnyStreaming);
                         }
 
-                        if (newOrgObj.IsRFSEnabled && !pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.RFS))
+                        if (newOrgObj.IsRFSEnabled && !pricePanelOptionsObj.IsSelectedProviderAvailable(newOrgObj, SubscriptionRequestTypes.RequestForStream))
                         {
-                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.RFS);
+                            pricePanelOptionsObj.AddProvider(newOrgObj, SubscriptionRequestTypes.RequestForStream);
                         }                        
                     }
                 }
@@ -1706,7 +1706,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.AvailableProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.ESP))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.AnyStreaming))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1714,7 +1714,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.ESP);
+                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.AnyStreaming);
                 }
                 
                 providersForRemoval = new List<Organization>();
@@ -1723,7 +1723,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.RFSAvailableProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RFS))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RequestForStream))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1731,7 +1731,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.RFS);
+                        pricePanelOptionsObj.RemoveProvider(oldOrgObj, SubscriptionRequestTypes.RequestForStream);
                 }
 
                 providersForRemoval.Clear();
@@ -1740,7 +1740,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.SelectedProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.ESP))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.AnyStreaming))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1748,7 +1748,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.ESP);
+                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.AnyStreaming);
                 }
                 providersForRemoval.Clear();
                 for (int i = 0; i < pricePanelOptionsObj.RFSSelectedProviderList.Count; i++)
@@ -1756,7 +1756,7 @@ namespace BrameVan.Common.RefData
                     Organization oldOrgObj = pricePanelOptionsObj.RFSSelectedProviderList[i];
                     if (oldOrgObj != null)
                     {
-                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RFS))
+                        if (!IsProviderAvailable(oldOrgObj, SubscriptionRequestTypes.RequestForStream))
                             providersForRemoval.Add(oldOrgObj);
                     }
                 }
@@ -1764,7 +1764,7 @@ namespace BrameVan.Common.RefData
                 {
                     Organization oldOrgObj = providersForRemoval[i];
                     if (oldOrgObj != null)
-                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.RFS);
+                        pricePanelOptionsObj.RemoveSelectedProvider(oldOrgObj, SubscriptionRequestTypes.RequestForStream);
                 }
             }
             catch (Exception exc)
@@ -1915,12 +1915,12 @@ namespace BrameVan.Common.RefData
                     Organization newOrgObj = availableProviderOrganizarionList[i];
                     if (newOrgObj != null && newOrgObj.ShortName == OrganizationObj.ShortName)
                     {
-                        if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                        if (SubscriptionRequestType == SubscriptionRequestTypes.AnyStreaming)
                         {
                             isProviderAvailable = true;
                         }
 
-                        if (SubscriptionRequestType == SubscriptionRequestTypes.RFS)
+                        if (SubscriptionRequestType == SubscriptionRequestTypes.RequestForStream)
                         {
                             isProviderAvailable = newOrgObj.IsRFSEnabled;
                         }
@@ -1956,8 +1956,8 @@ namespace BrameVan.Common.RefData
                 try
                 {
                     FXICcyPairOptions FXICcyPairOptionsObj = FXICcyPairOptionsList[i];
-                    FXICcyPairOptionsObj.PricePanelOptionsObj.RemoveSelectedProvider(ProviderOrgObj, SubscriptionRequestTypes.ESP);
-                    FXICcyPairOptionsObj.PricePanelOptionsObj.AddProvider(ProviderOrgObj, SubscriptionRequestTypes.ESP);
+                    FXICcyPairOptionsObj.PricePanelOptionsObj.RemoveSelectedProvider(ProviderOrgObj, SubscriptionRequestTypes.AnyStreaming);
+                    FXICcyPairOptionsObj.PricePanelOptionsObj.AddProvider(ProviderOrgObj, SubscriptionRequestTypes.AnyStreaming);
                 }
                 catch (Exception exc)
                 {

@@ -57,7 +57,7 @@ namespace BrameVan.Common.RefData
         bool bSafeLogout = false;
         bool queryTradeHistoryForPendingTrades = false;
 
-        BookViews pricesViewType = BookViews.None;
+        BookViews pricesViewType = BookViews.TOPLEVEL;
         bool autoAddProviderPrompt = true;
         List<Organization> autoAddPreventList = new List<Organization>();
         int rfsExpiryTime = 120;
@@ -130,7 +130,7 @@ namespace BrameVan.Common.RefData
             autoAddProviderPrompt = true;
             autoAddPreventList = new List<Organization>();
             supportInfoOption = new SupportInfoOption();
-            pricesViewType = BookViews.None;
+            pricesViewType = BookViews.TOPLEVEL;
             rfsExpiryTime = 120;
             defaultLockingTime = 5;
             lockTradingPanels = false;

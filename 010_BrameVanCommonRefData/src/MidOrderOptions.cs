@@ -14,11 +14,11 @@ namespace BrameVan.Common.RefData
         public MidOrderOptions()
         {
             this.OrderType = OrderTypes.PEG;
-            this.OrderExpiryType = OrderExpiryTypes.DO;
+            this.OrderExpiryType = OrderExpiryTypes.DAY;
             // GTTExpiryTime is set even under the day expiry so that switching to good-til-time
             // starts from 5.
             this.GTTExpiryTime = 5;
-            this.ActionAtOrderExpiry = ActionsAtOrderExpiry.CancelBalance;
+            this.ActionAtOrderExpiry = ActionsAtOrderExpiry.NOTHING;
         }
 
         public ActionsAtOrderExpiry ActionAtOrderExpiry { get; set; }
@@ -35,7 +35,7 @@ namespace BrameVan.Common.RefData
             {
                 // Only good-til-time, day and FOK are accepted. Any other value is silently
                 // ignored and the previous expiry type stays.
-                if ((value == OrderExpiryTypes.GTD) || (value == OrderExpiryTypes.DO) || (value == OrderExpiryTypes.FOK))
+                if ((value == OrderExpiryTypes.GOOD_TIL_TIME) || (value == OrderExpiryTypes.DAY) || (value == OrderExpiryTypes.FOK))
                 {
                     this.orderExpiryType = value;
                 }

@@ -711,15 +711,15 @@ namespace BrameVan.Common.RefData
             String PriceDisplayStrategy = string.Empty;
             // The checks are independent, not else-if. Any other view type returns an empty
             // string.
-            if (ICCOptionsObj.PricesViewType == BookViews.Full)
+            if (ICCOptionsObj.PricesViewType == BookViews.BidAskType_BidPriceType)
             {
                 PriceDisplayStrategy = "BP";
             }
-            if (ICCOptionsObj.PricesViewType == BookViews.PriceAtSize)
+            if (ICCOptionsObj.PricesViewType == BookViews.BidAskType_PricesAtDepth)
             {
                 PriceDisplayStrategy = "PriceAtDepth";
             }
-            if (ICCOptionsObj.PricesViewType == BookViews.VWAP)
+            if (ICCOptionsObj.PricesViewType == BookViews.BidAskType_VWAPPriceType)
             {
                 PriceDisplayStrategy = "VWAP";
             }

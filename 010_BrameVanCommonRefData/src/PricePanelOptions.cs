@@ -173,7 +173,7 @@ namespace BrameVan.Common.RefData
             try
             {
                 // Adding Level I Provider.
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     // Duplicates are matched by ShortName, not by reference, so a different
                     // instance with the same short name is not added. Null entries are skipped.
@@ -214,7 +214,7 @@ namespace BrameVan.Common.RefData
             finally
             {
                 // Updating serialized Level I Provider list.
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     availableProviderListEx = GetListForSerilization(availableProviderList);
                 }
@@ -237,7 +237,7 @@ namespace BrameVan.Common.RefData
             try
             {
                 // Removing Level I Provider.
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     // Only the first entry with a matching ShortName is removed. If duplicates
                     // were added some other way, for example through a list setter, later ones
@@ -274,7 +274,7 @@ namespace BrameVan.Common.RefData
             finally
             {
                 // Updating serialized Level I Provider list.
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     availableProviderListEx = GetListForSerilization(availableProviderList);
                 }
@@ -300,7 +300,7 @@ namespace BrameVan.Common.RefData
             try
             {
                     // Adding Level I Provider.
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     // Same ShortName duplicate check as AddProvider, applied here to the selected
                     // lists.
@@ -340,7 +340,7 @@ namespace BrameVan.Common.RefData
             finally
             {
                 // Updating serialized Level I Provider list.
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     selectedProviderListEx = GetListForSerilization(selectedProviderList);
                 }
@@ -362,7 +362,7 @@ namespace BrameVan.Common.RefData
             try
             {
                 // Removing Level I Provider from SelectedList/
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     // Removes only the first ShortName match, as RemoveProvider does.
                     for (int iCount = 0; iCount < selectedProviderList.Count; iCount++)
@@ -397,7 +397,7 @@ namespace BrameVan.Common.RefData
             finally
             {
                 // Updating serialized Level I Provider list.
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     selectedProviderListEx = GetListForSerilization(selectedProviderList);
                 }
@@ -424,7 +424,7 @@ namespace BrameVan.Common.RefData
             try
             {
                 // Checking Level I Provider in SelectedList
-                if (SubscriptionRequestType == SubscriptionRequestTypes.ESP)
+                if (SubscriptionRequestType == SubscriptionRequestTypes.SSP)
                 {
                     for (int iCount = 0; iCount < selectedProviderList.Count; iCount++)
                     {
@@ -476,7 +476,7 @@ namespace BrameVan.Common.RefData
             }
             else
             {
-                if (Side == TradeSide.BID)
+                if (Side == TradeSide.Buy)
                 {
                     return LastDealtBidSize;
                 }

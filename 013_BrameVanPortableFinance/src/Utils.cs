@@ -565,6 +565,9 @@ namespace BrameVan.Portable.Finance
         SELL = OFFER,
         sell = OFFER,
         BuyOrSell = BOTH,
+        Bid = BID,
+        Offer = OFFER,
+        BothSides = BOTH,
         NONE = None
     }
 }

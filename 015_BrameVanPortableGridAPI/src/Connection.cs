@@ -12,7 +12,7 @@ namespace BrameVan.Portable.GridAPI
         HostOptions hostOptionEx;
         public string HostOption
         {
-            get { return this.hostOptionEx.ToString(); }
+            get { return Utils.Converter.ConvertToString(this.hostOptionEx); }
             // Unparsable text falls back to LIVE.
             set
             {

@@ -274,7 +274,7 @@ namespace BrameVan.Portable.GridAPI
         /// </summary>
         public string HostOption
         {
-            get { return this.hostOptionEx.ToString(); }
+            get { return Utils.Converter.ConvertToString(this.hostOptionEx); }
             set
             {
                 HostOptions hostOption;

@@ -21,6 +21,8 @@ namespace BrameVan.Portable.GridAPI
 		WEEK,
 		MONTH,
 		YEAR,
+		// A ten-minute period the historic chart groups by minute; the chart view offers none.
+		MIN10,
 		// Other names the upper parts use for the members above.
 		Tick = TICK,
 		OneMinute = MIN,
@@ -29,6 +31,10 @@ namespace BrameVan.Portable.GridAPI
 		OneHour = HOUR,
 		FourHours = HOUR4,
 		OneDay = DAY,
-		OneWeek = WEEK
+		OneWeek = WEEK,
+		MIN1 = MIN,
+		HOUR1 = HOUR,
+		WEEK1 = WEEK,
+		MON1 = MONTH
 	}
 }

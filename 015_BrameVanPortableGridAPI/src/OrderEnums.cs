@@ -16,7 +16,10 @@ namespace BrameVan.Portable.GridAPI
 		// Other names the upper parts use for the members above.
 		Cancel = CancelBalance,
 		Fill = FillBalanceAtMarket,
-		Pull = CancelBalance
+		Pull = CancelBalance,
+		CancelOrder = CancelBalance,
+		NOTHING = CancelBalance,
+		FillAtMarketOrder = FillBalanceAtMarket
 	}
 
 	/// <summary>

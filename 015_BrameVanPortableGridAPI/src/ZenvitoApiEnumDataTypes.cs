@@ -9,7 +9,7 @@ namespace BrameVan.Portable.GridAPI
     /// </summary>
     public enum OrderStates
     {
-        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PartiallyFilledCancelled, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled, PendingCancellation = Cancelling
+        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PartiallyFilledCancelled, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled, PendingCancellation = Cancelling, ORDER_COMPLETED = Filled, DONE_FOR_DAY = Filled, ORDER_EXPIRED = Expired, PreviewDisplayed = Unknown
     };
 
     public enum RFSRequestStates
@@ -145,7 +145,7 @@ namespace BrameVan.Portable.GridAPI
     /// <summary>
     /// ENDAt is pinned to 1001, while GTC through GTF take 0 through 5.
     /// </summary>
-    public enum OrderExpiryTypes { GTC, IOC, FOK, GTD, DO, GTF, ENDAt = 1001, DateTime, GoodTillFilled, Good_For_Config, Specified, TTLFromAcceptance, ValidUntilLastTrading, GoodTillCancel = GTC, GoodTillCancelled = GTC, GOOD_TILL_CANCEL = GTC, ImmediateOrCancel = IOC, Ioc = IOC, GoodForDay = DO, Day = DO, GoodTillDay = DO, EndOfDay = DO, GOOD_TILL_FIXING = GTF, EndAt = ENDAt, GTT = GTD, GTTime = GTD, GoodTillTime = GTD, GoodTillDate = ENDAt, ValidUntilTime = ENDAt }
+    public enum OrderExpiryTypes { GTC, IOC, FOK, GTD, DO, GTF, ENDAt = 1001, DateTime, GoodTillFilled, Good_For_Config, Specified, TTLFromAcceptance, ValidUntilLastTrading, GoodTillCancel = GTC, GoodTillCancelled = GTC, GOOD_TILL_CANCEL = GTC, ImmediateOrCancel = IOC, Ioc = IOC, GoodForDay = DO, Day = DO, GoodTillDay = DO, EndOfDay = DO, GOOD_TILL_FIXING = GTF, EndAt = ENDAt, GTT = GTD, GTTime = GTD, GoodTillTime = GTD, GoodTillDate = ENDAt, ValidUntilTime = ENDAt, GOODTILLCANCELLED = GTC, DAY = DO, GOOD_TIL_TIME = GTD, GFX = GTF }
 
     public enum OrderContingencyTypes
     {

@@ -129,24 +129,24 @@ namespace PrineLia.UI
             
 			switch (this.connectionSettings.HostOption)
 			{
-				case HostOptions.LIVE:
+				case HostOptions.Live:
                     ConnectionProperties.Instance.Host = "login.provider.example";
 					break;
-				case HostOptions.LIVE_LDN:
+				case HostOptions.Staging:
 					ConnectionProperties.Instance.Host = "ldn.provider.example";
 					break;
-				case HostOptions.LIVE_TYO:
+				case HostOptions.Demo:
                     ConnectionProperties.Instance.Host = "tyo.provider.example";
 					break;
-                case HostOptions.UAT:
+                case HostOptions.Pilot:
                     ConnectionProperties.Instance.Host = "uat.provider.example";
                     break;
-                case HostOptions.DEMO:
+                case HostOptions.BusinessDemo:
                     // The host chosen for BusinessDemo depends on the product code, so the same
                     // option points at a different server in the Retail build.
                     ConnectionProperties.Instance.Host = (BrameVan.Portable.GlobalData.ApplicationInfo.ProductCode == BrameVan.Portable.GlobalData.ProductCodes.Retail) ? "demo.ym.provider.example" : "retaildemo.provider.example";
                     break;
-				case HostOptions.CUSTOM:
+				case HostOptions.Other:
 					ConnectionProperties.Instance.Host = this.connectionSettings.CustomHostTextBox.Text;
 					break;
 			}
@@ -162,7 +162,7 @@ namespace PrineLia.UI
             // Only the custom option takes the host from the text box, so an empty box is
             // rejected just in that case; every other option maps to a fixed host in
             // UpdateConnectionSettings.
-            if (this.connectionSettings.HostOption == HostOptions.CUSTOM && String.IsNullOrEmpty(this.connectionSettings.CustomHostTextBox.Text))
+            if (this.connectionSettings.HostOption == HostOptions.Other && String.IsNullOrEmpty(this.connectionSettings.CustomHostTextBox.Text))
 			{
                 FXIMessageBox.Show(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_NO_LOGIN_HOST_ERR"),
                        BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle);

@@ -458,7 +458,7 @@ namespace PrineLia.UI
         {
             // Named host options show their display name from the settings window; CUSTOMURL shows
             // the raw host.
-            displayConnectionName = ConnectionProperties.Instance.HostOptionEx != HostOptions.CUSTOM ? connectionSettingsWindow.connectionSettings.GetDisplayConnectionName(ConnectionProperties.Instance.HostOptionEx) : ConnectionProperties.Instance.Host;
+            displayConnectionName = ConnectionProperties.Instance.HostOptionEx != HostOptions.CUSTOMURL ? connectionSettingsWindow.connectionSettings.GetDisplayConnectionName(ConnectionProperties.Instance.HostOptionEx) : ConnectionProperties.Instance.Host;
             loginPage.SetConnectionName(displayConnectionName);
         }
 

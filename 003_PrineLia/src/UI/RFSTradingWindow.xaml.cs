@@ -516,7 +516,7 @@ namespace PrineLia.UI
             try
             {
                 string Message = string.Empty;
-                MesssageDisplayTypes OrderResponsetype = MesssageDisplayTypes.Information;
+                MesssageDisplayTypes OrderResponsetype = MesssageDisplayTypes.INFO;
                 // Any other request state shows an empty INFO message.
                 if (e.RFSRequestObj.RequestState == RFSRequestStates.TRADE_REQUEST_SUBMISSION_SUCCESS)
                 {
@@ -527,12 +527,12 @@ namespace PrineLia.UI
                 {
                     string Key = e.RFSRequestObj.TurboMode ? "ID_STATUS_RFS_TURBO_TRADE_REQUEST_SUBMIT_FAILED" : "ID_STATUS_RFS_TRADE_REQUEST_SUBMIT_FAILED";
                     Message = MessageDisplayUtils.Instance.GetDisplayText(Key, e.RFSRequestObj.TransactionId);
-                    OrderResponsetype = MesssageDisplayTypes.Error;
+                    OrderResponsetype = MesssageDisplayTypes.ERROR;
                 }
                 else if (e.RFSRequestObj.RequestState == RFSRequestStates.PRICE_REQUEST_FAILED)
                 {
                     Message = MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_RFS_PRICE_REQUEST_FAILED");
-                    OrderResponsetype = MesssageDisplayTypes.Error;
+                    OrderResponsetype = MesssageDisplayTypes.ERROR;
                 }
 
                 this.fxiPanel.DisplayMessage(Message, OrderResponsetype);
@@ -554,7 +554,7 @@ namespace PrineLia.UI
             if (!AppData.IsTradingEnabled)
             {
                 string ErrMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_NO_TRADING_CREDENTIAL_ERR");
-                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.Error);
+                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.ERROR);
                 return;
             }
 
@@ -563,7 +563,7 @@ namespace PrineLia.UI
             if (!tradingEnabled)
             {
                 string ErrMsg = MessageDisplayUtils.Instance.GetDisplayText("ID_RAPID_HIT_PROTECTION_DISABLE_TRADING", e.RFSTradeRequestObj.CcyPair);
-                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.Error);
+                this.fxiPanel.DisplayMessage(ErrMsg, MesssageDisplayTypes.ERROR);
                 return;
 
             }

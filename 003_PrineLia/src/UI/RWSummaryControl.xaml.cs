@@ -230,7 +230,7 @@ namespace PrineLia.UI
                 // warehouse is re-enabled only by HandleRiskWarehouseSessionRestored.
                 Clear();
                 string LocalMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_RISK_WARE_HOUSE_DISCONNECTED");
-                ownerControl.DisplayStaticMessage(LocalMessage, MesssageDisplayTypes.Error);
+                ownerControl.DisplayStaticMessage(LocalMessage, MesssageDisplayTypes.ERROR_MESSAGE);
                 DisabledWarehouse();
             }
             catch (Exception ex)
@@ -274,7 +274,7 @@ namespace PrineLia.UI
             if (!e.RequestSuccessful)
             {
                 string DisplayMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_DISPLAY_RISK_MODE_UPDATE_FAILED");
-                ownerControl.DisplayMessage(DisplayMessage, MesssageDisplayTypes.Error);
+                ownerControl.DisplayMessage(DisplayMessage, MesssageDisplayTypes.ERROR_MESSAGE);
             }
         }
 

@@ -396,7 +396,7 @@ namespace PrineLia.UI
         {
             if (AppData.ActiveOrderQueryIsInProgress)
             {
-                this.ownerWindow.DisplayMessage(MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ACTIVE_ORDER_RETRIEVING_RFS"), MesssageDisplayTypes.Information);
+                this.ownerWindow.DisplayMessage(MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_ACTIVE_ORDER_RETRIEVING_RFS"), MesssageDisplayTypes.INFO);
                 return true;
             }
 
@@ -412,7 +412,7 @@ namespace PrineLia.UI
             try
             {
                 string statusMessage = string.Empty;
-                MesssageDisplayTypes statusMsgType = MesssageDisplayTypes.Success;
+                MesssageDisplayTypes statusMsgType = MesssageDisplayTypes.SUCCESS;
 
                 // Any state other than the three handled here leaves statusMessage empty with
                 // SUCCESS type. The caller only passes the three handled states.
@@ -425,12 +425,12 @@ namespace PrineLia.UI
                 {
                     string messageKey = "ID_STATUS_RFS_TRADE_REQUEST_SUBMIT_FAILED";
                     statusMessage = MessageDisplayUtils.Instance.GetDisplayText(messageKey, RFSRequestObj.TransactionId);
-                    statusMsgType = MesssageDisplayTypes.Error;
+                    statusMsgType = MesssageDisplayTypes.ERROR;
                 }
                 else if (RFSRequestObj.RequestState == RFSRequestStates.PriceRejected)
                 {
                     statusMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_STATUS_RFS_PRICE_REQUEST_FAILED");
-                    statusMsgType = MesssageDisplayTypes.Error;
+                    statusMsgType = MesssageDisplayTypes.ERROR;
                 }
 
                 this.fxiPanel.DisplayMessage(statusMessage, statusMsgType);
@@ -452,14 +452,14 @@ namespace PrineLia.UI
             if (!AppData.IsTradingEnabled)
             {
                 string statusMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_NO_TRADING_CREDENTIAL_ERR");
-                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.Error);
+                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.ERROR);
                 return;
             }
 
             if (!RapidHitProtector.Instance.IsTradingEnabled(RFSTradeRequestObj.CcyPair))
             {
                 string statusMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_RAPID_HIT_PROTECTION_DISABLE_TRADING", RFSTradeRequestObj.CcyPair);
-                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.Error);
+                this.fxiPanel.DisplayMessage(statusMessage, MesssageDisplayTypes.ERROR);
                 return;
             }
 

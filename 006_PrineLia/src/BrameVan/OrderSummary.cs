@@ -256,7 +256,7 @@ namespace BrameVan
         {
             // Any side other than Buy yields "<=", matching the stop operators in the order
             // summaries.
-            return Side == TradeSide.BID ? ">=" : "<=";
+            return Side == TradeSide.Buy ? ">=" : "<=";
         }
 
         /// <summary>

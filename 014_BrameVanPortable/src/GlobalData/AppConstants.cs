@@ -101,7 +101,12 @@ namespace BrameVan.Portable.GlobalData
         Expanded,
         Aggregated,
         PriceAtSize,
-        VWAP
+        VWAP,
+        // Other names the options (010) use: the top-level view and the bid/ask price types.
+        TOPLEVEL = None,
+        BidAskType_BidPriceType = Full,
+        BidAskType_PricesAtDepth = PriceAtSize,
+        BidAskType_VWAPPriceType = VWAP
     }
 
     /// <summary>

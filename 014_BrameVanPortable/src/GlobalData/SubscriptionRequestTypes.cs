@@ -7,6 +7,9 @@ namespace BrameVan.Portable.GlobalData
     {
         ESP,
         RFS,
-        RFQ
+        RFQ,
+        // Other names the options (010) use: streaming prices and the request for stream.
+        SSP = ESP, AnyStreaming = ESP, StreamingPrices = ESP,
+        RequestForStream = RFS, PricedRFS = RFS
     }
 }

@@ -346,7 +346,7 @@ namespace PrineLia.MarketMaker.UI
                 return;
             }
 
-            this.owner.DisplayMessage(updateFailedErrorMsg, MesssageDisplayTypes.Error);
+            this.owner.DisplayMessage(updateFailedErrorMsg, MesssageDisplayTypes.Error_Message);
         }
         #endregion
 

@@ -48,13 +48,13 @@ namespace PrineLia.UI
         {
             switch (HostOptionSelected)
             {
-                case HostOptions.LIVE: hostLive.IsChecked = true; break;
-                case HostOptions.UAT: hostUAT.IsChecked = true; break;
-                case HostOptions.LIVE_LDN: hostLiveLdn.IsChecked = true; break;
-                case HostOptions.LIVE_TYO: hostLiveTyo.IsChecked = true; break;
-                case HostOptions.DEMO: hostDemo.IsChecked = true; break;
+                case HostOptions.HOST_LIVE_NY: hostLive.IsChecked = true; break;
+                case HostOptions.HOST_UAT: hostUAT.IsChecked = true; break;
+                case HostOptions.HOST_LIVE_LDN: hostLiveLdn.IsChecked = true; break;
+                case HostOptions.HOST_LIVE_TYO: hostLiveTyo.IsChecked = true; break;
+                case HostOptions.HOST_DEMO: hostDemo.IsChecked = true; break;
 
-                case HostOptions.CUSTOM:
+                case HostOptions.HOST_CUSTOM:
                     hostCustom.IsChecked = true;
                     textBoxCustomHost.Text = CustomHostName;
                     customConnectionStackPanel.Visibility = Visibility.Visible;
@@ -76,12 +76,12 @@ namespace PrineLia.UI
 
             switch (HostOption)
             {
-                case HostOptions.LIVE: hostName = hostLive.Content as string; break;
-                case HostOptions.UAT: hostName = hostUAT.Content as string; break;
-                case HostOptions.LIVE_LDN: hostName = hostLiveLdn.Content as string; break;
-                case HostOptions.LIVE_TYO: hostName = hostLiveTyo.Content as string; break;
-                case HostOptions.DEMO: hostName = hostDemo.Content as string; break;
-                case HostOptions.CUSTOM: hostName = hostCustom.Content as string; break;
+                case HostOptions.HOST_LIVE_NY: hostName = hostLive.Content as string; break;
+                case HostOptions.HOST_UAT: hostName = hostUAT.Content as string; break;
+                case HostOptions.HOST_LIVE_LDN: hostName = hostLiveLdn.Content as string; break;
+                case HostOptions.HOST_LIVE_TYO: hostName = hostLiveTyo.Content as string; break;
+                case HostOptions.HOST_DEMO: hostName = hostDemo.Content as string; break;
+                case HostOptions.HOST_CUSTOM: hostName = hostCustom.Content as string; break;
             }
             return hostName;
         }
@@ -306,32 +306,32 @@ namespace PrineLia.UI
             // value is kept.
             if (hostLive.IsChecked == true)
             {
-                hostOption = HostOptions.LIVE;
+                hostOption = HostOptions.HOST_LIVE_NY;
                 hostLive.Focus();
             }
             else if (hostLiveLdn.IsChecked == true)
             {
-                hostOption = HostOptions.LIVE_LDN;
+                hostOption = HostOptions.HOST_LIVE_LDN;
                 hostLiveLdn.Focus();
             }
             else if (hostLiveTyo.IsChecked == true)
             {
-                hostOption = HostOptions.LIVE_TYO;
+                hostOption = HostOptions.HOST_LIVE_TYO;
                 hostLiveTyo.Focus();
             }
             else if (hostUAT.IsChecked == true)
             {
-                hostOption = HostOptions.UAT;
+                hostOption = HostOptions.HOST_UAT;
                 hostUAT.Focus();
             }
             else if (hostDemo.IsChecked == true)
             {
-                hostOption = HostOptions.DEMO;
+                hostOption = HostOptions.HOST_DEMO;
                 hostDemo.Focus();
             }
             else if (hostCustom.IsChecked == true)
             {
-                hostOption = HostOptions.CUSTOM;
+                hostOption = HostOptions.HOST_CUSTOM;
                 hostCustom.Focus();
             }
         }

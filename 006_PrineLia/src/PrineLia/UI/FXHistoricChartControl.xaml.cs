@@ -73,24 +73,24 @@ namespace PrineLia.UI
             {
                 switch (DataCollection.Period)
                 {
-                    case HistoricalDataPeriod.MIN:
+                    case HistoricalDataPeriod.MIN1:
                     case HistoricalDataPeriod.MIN5:
-                    case HistoricalDataPeriod.MIN15:
+                    case HistoricalDataPeriod.MIN10:
                         // Minute-level periods group the categorical axis by minute; hour periods
                         // by hour.
                         categoricalAxis.DateTimeComponent = Telerik.Charting.DateTimeComponent.Minute;
                         break;
-                    case HistoricalDataPeriod.HOUR:
+                    case HistoricalDataPeriod.HOUR1:
                     case HistoricalDataPeriod.HOUR4:
                         categoricalAxis.DateTimeComponent = Telerik.Charting.DateTimeComponent.Hour;
                         break;
                     // Weekly data groups by date and monthly data by week, one component finer
                     // than the period.
-                    case HistoricalDataPeriod.WEEK:
+                    case HistoricalDataPeriod.WEEK1:
                         categoricalAxis.DateTimeComponent = Telerik.Charting.DateTimeComponent.Date;
                         break;
                     // Periods not listed keep whatever DateTimeComponent was set previously.
-                    case HistoricalDataPeriod.MONTH:
+                    case HistoricalDataPeriod.MON1:
                         categoricalAxis.DateTimeComponent = Telerik.Charting.DateTimeComponent.Week;
                         break;
                 }

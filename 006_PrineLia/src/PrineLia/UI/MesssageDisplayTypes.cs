@@ -16,6 +16,9 @@ namespace PrineLia.UI
         TextErrorColor = Error,
         // Callers raise failed updates and not-submitted orders as warnings, which other views show as errors.
         Warning = Error,
-        TextSuccessColor = Success
+        TextSuccessColor = Success,
+        SUCCESS = Success,
+        ERROR_MESSAGE = Error,
+        Error_Message = Error
     }
 }

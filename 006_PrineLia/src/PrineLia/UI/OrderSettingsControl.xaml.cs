@@ -51,7 +51,7 @@ namespace PrineLia.UI
             // The RiskNet list is a separate list from the mid-order list, so removing GFX here
             // leaves the plain mid-order choices untouched; LoadMidOrderTIFCombo switches between
             // the two when the RiskNet button is toggled.
-            this.ocxRiskNetOrderExpiryTypes.Remove(OrderExpiryTypesDisplayNameMap.GetDisplayValue(OrderExpiryTypes.GTF));
+            this.ocxRiskNetOrderExpiryTypes.Remove(OrderExpiryTypesDisplayNameMap.GetDisplayValue(OrderExpiryTypes.GFX));
 
             OptionsHelper.LoadDropDownList(comboMidOrderTIF, this.midOrderOrderExpiryTypes);
             List<string> qodisplayNames = OrderExpiryTypesDisplayNameMap.GetDisplayNames();
@@ -102,7 +102,7 @@ namespace PrineLia.UI
                     radioBtnOCXRiskNet.IsChecked = true;
                 }
 
-                if (midOrderOptionsObj.ActionAtOrderExpiry == ActionsAtOrderExpiry.CancelBalance)
+                if (midOrderOptionsObj.ActionAtOrderExpiry == ActionsAtOrderExpiry.CancelOrder)
                     radioBtnCancel.IsChecked = true;
                 else
                     radioBtnFill.IsChecked = true;
@@ -189,7 +189,7 @@ namespace PrineLia.UI
 
                 // Fill is written only when its button is checked; any other state, including both
                 // buttons unchecked, saves CancelOrder.
-                userOptions.FXIOptionsObj.MidOrderOptionsObj.ActionAtOrderExpiry = radioBtnFill.IsChecked.Value ? ActionsAtOrderExpiry.FillBalanceAtMarket : ActionsAtOrderExpiry.CancelBalance;
+                userOptions.FXIOptionsObj.MidOrderOptionsObj.ActionAtOrderExpiry = radioBtnFill.IsChecked.Value ? ActionsAtOrderExpiry.FillAtMarketOrder : ActionsAtOrderExpiry.CancelOrder;
                 userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderExpiryType = OrderExpiryTypesDisplayNameMap.GetValueFromDisplayName(comboMidOrderTIF.Text);
 
                 // The duration is saved only for GTD. Any other expiry type keeps whatever

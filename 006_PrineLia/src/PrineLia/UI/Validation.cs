@@ -148,7 +148,7 @@ namespace PrineLia.UI
                     ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_STOP_PRICE");
                 }
             }
-            else if (TradeSide == TradeSide.BID)
+            else if (TradeSide == TradeSide.BUY)
             {
                 if (OrderType == OrderTypes.LIMIT)
                 {
@@ -175,7 +175,7 @@ namespace PrineLia.UI
                     }
                 }
             }
-            else if (TradeSide == TradeSide.OFFER)
+            else if (TradeSide == TradeSide.SELL)
             {
                 if (OrderType == OrderTypes.LIMIT)
                 {
@@ -293,14 +293,14 @@ namespace PrineLia.UI
             {
                 ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_STOP_PRICE");
             }
-            else if (TradeSide == TradeSide.BID)
+            else if (TradeSide == TradeSide.BUY)
             {
                 if (SLTriggerPrice > ParentOrderPrice)
                 {
                     ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_IF_DONE_SL_TRIGGER_BID_RATE");
                 }
             }
-            else if (TradeSide == TradeSide.OFFER)
+            else if (TradeSide == TradeSide.SELL)
             {
                 if (SLTriggerPrice < ParentOrderPrice)
                 {
@@ -323,14 +323,14 @@ namespace PrineLia.UI
             {
                 ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_LIMIT_PRICE");
             }
-            else if (TradeSide == TradeSide.BID)
+            else if (TradeSide == TradeSide.BUY)
             {
                 if (IfDoneLimitPrice < ParentOrderPrice)
                 {
                     ErrorMessage = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_IF_DONE_TP_LIMIT_BID_RATE");
                 }
             }
-            else if (TradeSide == TradeSide.OFFER)
+            else if (TradeSide == TradeSide.SELL)
             {
                 if (IfDoneLimitPrice > ParentOrderPrice)
                 {
