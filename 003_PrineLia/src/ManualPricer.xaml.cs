@@ -1103,7 +1103,7 @@ namespace PrineLia
         {
             FXIAlertWindow alertWindow = new FXIAlertWindow(BrameVan.Portable.Utils.MessageDisplayUtils.Instance.GetDisplayText("ID_VALIDATION_ERROR_CAPTION"), ErrorMessage, AlertImages.Error);
             alertWindow.Closed += new EventHandler<WindowClosedEventArgs>(OnErrorAlertWindowClosed);
-            alertWindow.ShowValidationError(ErrorControl, PrineLia.UI.ValidationErrorWindowButtons.OK, PrineLia.UI.ValidationErrorWindowButtons.OK);
+            alertWindow.ShowValidationError(ErrorControl, PrineLia.UI.ValidationErrorWindowButtons.OkOnly, PrineLia.UI.ValidationErrorWindowButtons.OkOnly);
         }
 
         private void OnErrorAlertWindowClosed(object sender, WindowClosedEventArgs e)

@@ -150,7 +150,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override List<OrderExecutionStrategies> GetExecutionStrategies()
             {
-                return new List<OrderExecutionStrategies>() { OrderExecutionStrategies.OK_TO_CROSS, OrderExecutionStrategies.BestPrice };
+                return new List<OrderExecutionStrategies>() { OrderExecutionStrategies.AUTO, OrderExecutionStrategies.PRICE_MATCH };
             }
 
             /// <summary>
@@ -189,7 +189,7 @@ namespace BrameVan.Common.OrderManagement
 
             protected override AlgoStrategyTypes GetAlgoStrategyType()
             {
-                return AlgoStrategyTypes.None;
+                return AlgoStrategyTypes.UNKNOWN;
             }
 
             protected override string GetExecutionStrategyName()

@@ -530,11 +530,11 @@ namespace BrameVan.Common.OrderManagement
 
                     switch (Response.SubmissionState)
                     {
-                        case PendingOrderSubmissionStates.Failed:
+                        case PendingOrderSubmissionStates.Failure:
                             //send Order Submission Pending & immidiately Order Submission Failure...
                             OrderBook.ESPOrderBookInstance.HandleOrderSubmissionFailure(OrderRequestObj);
                             break;
-                        case PendingOrderSubmissionStates.Submitted:
+                        case PendingOrderSubmissionStates.Timeout:
                             // Submitted returns order data, which is handed to the order book as a
                             // normal update; other states are ignored.
                             OrderBook.ESPOrderBookInstance.HandlerOrderUpdate(Response.OrderData);

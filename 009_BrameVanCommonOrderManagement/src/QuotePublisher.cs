@@ -40,7 +40,7 @@ namespace BrameVan.Common.OrderManagement
                 return;
             }
 
-            if (OrderObj.OrderExecutionState == OrderExecutionStates.STOPPED)
+            if (OrderObj.OrderExecutionState == OrderExecutionStates.AccountExecution)
             {
                 return;
             }
@@ -52,7 +52,7 @@ namespace BrameVan.Common.OrderManagement
             }
 
             //Puts the order in Ask on BuyOrder and vice versa.
-            Boolean IsBid = (OrderObj.BuySell == OrderSides.BUY) ? true : false;
+            Boolean IsBid = (OrderObj.BuySell == OrderSides.Buy) ? true : false;
 
             // Take-profit and stop-loss orders sit on the side opposite the order's direction.
             if (OrderObj.ExecutionStrategyType == OrderTypes.TPSL)

@@ -79,7 +79,7 @@ namespace BrameVan.Common.RefData
         private Dictionary<string, string> priceTiersSizesStringTable = new Dictionary<string, string>();
         private Dictionary<string, List<FXIExecutionRangeOptions>> executionRangeOptionsCache = new Dictionary<string, List<FXIExecutionRangeOptions>>();
         private List<string> newlyAddedCurrencyPairs = new List<string>();
-        private OrderExecutionModes orderExecutionMode = OrderExecutionModes.BestPriceOnly;
+        private OrderExecutionModes orderExecutionMode = OrderExecutionModes.Standard;
         private List<string> ndfCurrencyPairList = new List<string>();
         private MidOrderOptions midOrderOptions = new MidOrderOptions();
         #endregion

@@ -110,8 +110,8 @@ namespace BrameVan.Common.RefData
         public ICCOptions()
         {
 
-            timePrioritySortOption = TimePrioritySortOptions.FIFO_OnSamePrice;
-            sortPricesBy = PriceSortingPreferences.BySize;            
+            timePrioritySortOption = TimePrioritySortOptions.DISABLED;
+            sortPricesBy = PriceSortingPreferences.DEALED_VOLUME;            
             priceTakingOptions = new PriceTakingOptions();            
             orderExecutionOptions = new OrderExecutionOptions();            
             orderEntryOptions = new OrderEntryOptions();
@@ -1447,7 +1447,7 @@ namespace BrameVan.Common.RefData
         #region constructor
         public OrderExecutionOptions()
         {
-            orderExecutionMode = OrderExecutionModes.BestPriceOnly;
+            orderExecutionMode = OrderExecutionModes.FULL_OR_PARTIAL_FILL_IMMEDIATELY;
             executeIfTriggerIsInEffect = true;
             matchWithProviderIfTradeIsPending = true;
         }

@@ -457,7 +457,7 @@ namespace BrameVan.Common.RefData
             MarketMakerCcyPairConfigDetails ccyPairConfigDetails = marketMakerConfigData.CcyPairsConfigDetails[CcyPair];
             // The manual price is stored only while the pricing mode is OverridenPrice. In any
             // other mode the call is ignored.
-            if ((ccyPairConfigDetails.CorePriceSettings.PricingMode == MarketMakerPricingModes.MANUAL) 
+            if ((ccyPairConfigDetails.CorePriceSettings.PricingMode == MarketMakerPricingModes.OverridenPrice) 
                 && (ccyPairConfigDetails.CorePriceSettings.ManualPrice != ManualPrice))
             {
                 ccyPairConfigDetails.CorePriceSettings.ManualPrice = ManualPrice;
@@ -1567,11 +1567,11 @@ namespace BrameVan.Common.RefData
         {
             #region Pricing Mode
             if (A.PricingMode != B.PricingMode) { return false; }
-            if (A.PricingMode == MarketMakerPricingModes.AUTO)
+            if (A.PricingMode == MarketMakerPricingModes.MarketPrice)
             {
                 #region Skewing Mode
                 if (A.SkewingMode != B.SkewingMode) { return false; }
-                if (A.SkewingMode == MarketMakerSkewingModes.MANUAL)
+                if (A.SkewingMode == MarketMakerSkewingModes.ManualPrice)
                 {
                     if (A.Skew != B.Skew) { return false; }
                 } 

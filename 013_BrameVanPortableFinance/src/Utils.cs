@@ -568,6 +568,7 @@ namespace BrameVan.Portable.Finance
         Bid = BID,
         Offer = OFFER,
         BothSides = BOTH,
+        Deal = BOTH,
         NONE = None
     }
 }

@@ -20,6 +20,8 @@ namespace BrameVan.Portable.GridAPI
 		FXPlannerStrategyPage = FXB,
 		// Members the upper parts use.
 		MIDRATE = 2,
-		RefinitivWMR
+		RefinitivWMR,
+		// The source the board tile asks for its benchmark (IG) price.
+		PRMPFXIG
 	}
 }

@@ -14,7 +14,9 @@ namespace BrameVan.Portable.GridAPI
         on, off,
         // Other names the upper parts use for the members above.
         Provided = on,
-        Unprovided = off
+        Unprovided = off,
+        Enabled = on,
+        Disabled = off
     }
     /// <summary>
     /// Spread types for CorePriceSettings
@@ -35,11 +37,13 @@ namespace BrameVan.Portable.GridAPI
         AUTO, MANUAL, Manual = MANUAL,
         // Other names the upper parts use for the members above.
         Calculated = AUTO,
-        Normal = AUTO
+        Normal = AUTO,
+        MarketPrice = AUTO,
+        OverridenPrice = MANUAL
     }
     public enum MarketMakerSkewingModes
     {
-        AUTO, MANUAL, Manual = MANUAL, Auto = AUTO
+        AUTO, MANUAL, Manual = MANUAL, Auto = AUTO, ManualPrice = MANUAL
     }
 
     public enum MarketMakerChannelStates

@@ -45,6 +45,7 @@ namespace BrameVan.Portable.GridAPI
 		TWAP,
 		DarkSwitch = DARK_SWITCH,
 		LitSwitch = LIT_SWITCH,
-		Unknown = None
+		Unknown = None,
+		UNKNOWN = None
 	}
 }

@@ -155,13 +155,13 @@ namespace BrameVan.Portable.GridAPI
         None, OCO, OTO, OUO_ABSOLUTE, OUO_PROPORTIONAL
     };
 
-    public enum OrderExecutionStates { ACTIVE, STOPPED, INACTIVE, Completed };
+    public enum OrderExecutionStates { ACTIVE, STOPPED, INACTIVE, Completed, AccountExecution };
 
 
     public enum RiskNetMatchTypes { Once, Continuous, TIMED, WATER_FALL, MAKE };
     public enum OrderExecutionStrategies
     {
-        OK_TO_CROSS, PegToVWAP, BestPrice, CallFirst, StayOnBidSide, StayOnOfferSide, MidPrice, PrimaryPeg, TrailingStopPeg, TWAP, ProviderPriority, SizePriority, TimePriority, Sweep, TradingVenue, FixingMarket, FixingTWAP, AtRate, BESTIMMED, BESTPARTIAL, BidTrigger, FillOrKill, FillUsingTWAP, NONE, OfferTrigger, PRICE_MOVE, RISKNET_NONFIXING, Range, RiskNet, Standard, StopLossBid, StopLossOffer, StopTrigger, OkToCross = OK_TO_CROSS
+        OK_TO_CROSS, PegToVWAP, BestPrice, CallFirst, StayOnBidSide, StayOnOfferSide, MidPrice, PrimaryPeg, TrailingStopPeg, TWAP, ProviderPriority, SizePriority, TimePriority, Sweep, TradingVenue, FixingMarket, FixingTWAP, AtRate, BESTIMMED, BESTPARTIAL, BidTrigger, FillOrKill, FillUsingTWAP, NONE, OfferTrigger, PRICE_MOVE, RISKNET_NONFIXING, Range, RiskNet, Standard, StopLossBid, StopLossOffer, StopTrigger, AUTO, PRICE_MATCH, OkToCross = OK_TO_CROSS
     };
     /// <summary>
     /// BUY is zero and so is the default side.

@@ -281,7 +281,7 @@ namespace PrineLia.UI
             if (dealingPageControl.comboMMCcyPairs.Items != null && dealingPageControl.comboMMCcyPairs.Items.Count > 0)
             {
                 FXIAlertWindow windowValidationError = new FXIAlertWindow(strHeader, strMessage,
-                    AlertImages.Information);
+                    AlertImages.INFORMATION);
                 windowValidationError.ShowValidationError(null, ValidationErrorWindowButtons.None,
                     ValidationErrorWindowButtons.None);
             }

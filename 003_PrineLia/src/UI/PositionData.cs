@@ -88,10 +88,10 @@ namespace PrineLia.UI
             {
                 switch (GroupBy)
                 {
-                    case PositionGroupBy.Account:
+                    case PositionGroupBy.Customer:
                         this.AccountOwnerName = TradeObj.CustomerAccount;
                         break;
-                    case PositionGroupBy.Trader:
+                    case PositionGroupBy.Dealer:
                         this.AccountOwnerName = TradeObj.Trader;
                         break;
                     case PositionGroupBy.Organization:

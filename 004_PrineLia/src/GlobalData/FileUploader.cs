@@ -94,7 +94,7 @@ namespace PrineLia.GlobalData
                 byte[] compressedContent = BrameVan.Common.Utils.CompressionHelper.CompressFiles(configFiles);
                 FileUploadRequest uploadRequest = new FileUploadRequest();
                 uploadRequest.UploadContent = compressedContent;
-                uploadRequest.FileType = FileTypes.Configuration;
+                uploadRequest.FileType = FileTypes.Config;
                 uploadRequest.FileName = CONFIG_FILE_NAME;
                 uploadRequest.TimeStamp = timestamp;
                 uploadRequest.ClientReferenceId = CommonUtils.CreateUniqueIdentifier();

@@ -10,6 +10,10 @@ namespace BrameVan
         Offer,
         // The single (not one-sided) tier spread.
         Buckets = Mid,
-        COMMON = Mid
+        COMMON = Mid,
+        // The one-sided spreads.
+        BidSpread = Bid,
+        OfferSpread = Offer,
+        Ask = Offer
     }
 }

@@ -226,7 +226,8 @@ namespace BrameVan.Portable.GlobalData
         // Members the upper parts use, then other names they use for members above.
         GreenYellow,
         NONE = None,
-        Unknown = None
+        Unknown = None,
+        NonBest = None
     }
 
     /// <summary>

@@ -11,6 +11,9 @@ namespace BrameVan.Portable.GlobalData
         // Members the upper parts use.
         Aggregated,
         StandardNube,
-        UseOcxPricing
+        UseOcxPricing,
+        // Other names the settings and mid-rate controls (006) use.
+        OCX = Trading,
+        ReadOnly = ViewOnly
     }
 }

@@ -7,6 +7,9 @@ namespace BrameVan.Portable.GlobalData
     {
         BestPriceOnly,
         SweepMarket,
-        VWAP
+        VWAP,
+        // The options' default mode under its other names.
+        Standard = BestPriceOnly,
+        FULL_OR_PARTIAL_FILL_IMMEDIATELY = BestPriceOnly
     }
 }

@@ -12,6 +12,9 @@ namespace BrameVan.Portable.GlobalData
         // Position levels of the GridAPI (015) position request: per user, per legal entity.
         USER = Trader,
         LE = Account,
+        // The position view groups by customer account and by dealer.
+        Customer = Account,
+        Dealer = Trader,
         // Members the upper parts use.
         NetBySymbol = 4
     }

@@ -13,6 +13,8 @@ namespace BrameVan.Portable.GlobalData
         Bid,
         Upwards = Up,
         Downwards = Down,
-        NotAvailable = None
+        NotAvailable = None,
+        NoChange = None,
+        Same = None
     }
 }

@@ -7,6 +7,7 @@ namespace BrameVan.Portable.GlobalData
     {
         None,
         BySize,
-        ByCounterparty
+        ByCounterparty,
+        DEALED_VOLUME = BySize
     }
 }

@@ -10,6 +10,8 @@ namespace BrameVan.Portable.GlobalData
         // Members the upper parts use.
         FXIQuote,
         OCXQuote,
-        RateNotTradable
+        RateNotTradable,
+        // The rate of the user's own order.
+        User = Order
     }
 }

@@ -8,6 +8,8 @@ namespace BrameVan.Portable.GlobalData
         FIFO_OnSamePrice,
         LIFO_OnSamePrice,
         FIFO_OnPriceChange,
-        LIFO_OnPriceChange
+        LIFO_OnPriceChange,
+        // The options' default: no time priority beyond arrival order at one price.
+        DISABLED = FIFO_OnSamePrice
     }
 }

@@ -606,7 +606,7 @@ namespace PrineLia.MarketMaker.UI
                 case MarketMakerSpreadTypes.Bid:
                     spread = TierPriceConfigObj.BidSpread;
                     break;
-                case MarketMakerSpreadTypes.Offer:
+                case MarketMakerSpreadTypes.Ask:
                     spread = TierPriceConfigObj.OfferSpread;
                     break;
                 case MarketMakerSpreadTypes.Buckets:

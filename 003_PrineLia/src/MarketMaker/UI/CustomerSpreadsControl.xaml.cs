@@ -60,7 +60,7 @@ namespace PrineLia.MarketMaker.UI
 
             string message = MessageDisplayUtils.Instance.GetDisplayText("ID_INVALID_CUSTOMER_SPREADS_CUSTOMER_SELECTION");
 
-            FXIAlertWindow alertBox = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.Information);
+            FXIAlertWindow alertBox = new FXIAlertWindow(BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle, message, AlertImages.Info);
             alertBox.ShowValidationError(null, ValidationErrorWindowButtons.None, ValidationErrorWindowButtons.None);
 
             // If no valid customer has been recorded yet, fall back to the first item. That needs
@@ -235,7 +235,7 @@ namespace PrineLia.MarketMaker.UI
                 // Tier is the value set by the last UpdateUI(TierSpreads) call, and 0 before any
                 // such call.
                 EventArgs.Tier = this.Tier;
-                EventArgs.SpreadType = MarketMakerSpreadTypes.Offer;
+                EventArgs.SpreadType = MarketMakerSpreadTypes.OfferSpread;
                 this.SpreadValidated(this, ref EventArgs);
             }
         }
@@ -245,7 +245,7 @@ namespace PrineLia.MarketMaker.UI
             if (this.SpreadValidated != null)
             {
                 EventArgs.Tier = this.Tier;
-                EventArgs.SpreadType = MarketMakerSpreadTypes.Bid;
+                EventArgs.SpreadType = MarketMakerSpreadTypes.BidSpread;
                 this.SpreadValidated(this, ref EventArgs);
             }
         }

@@ -17,6 +17,8 @@ namespace PrineLia.UI
         ALERT_WARNING = Warning,
         INFO = Information,
         ALERT_INFO = Information,
-        ALERT = HighPriorityAlert
+        ALERT = HighPriorityAlert,
+        Info = Information,
+        INFORMATION = Information
     }
 }

@@ -97,7 +97,7 @@ namespace PrineLia.UI
                 DateTime timeStamp = data.TimeStamp;
                 // Adjust to local timezone only if the data is received in UTC format
                 if (FormatterBase.Instance.ApplicationTimeZone ==
-                    ApplicationTimeZones.System)
+                    ApplicationTimeZones.Local)
                 {
                     // ConvertTime treats an Unspecified-kind value as local, so only UTC or Local
                     // values change here.

@@ -82,7 +82,7 @@ namespace PrineLia.UI
                 // Any other indicator value leaves the arrows as they were.
                 switch (value)
                 {
-                    case PriceMovementIndicators.None:
+                    case PriceMovementIndicators.NoChange:
                         priceUpIndicator.Visibility = Visibility.Collapsed;
                         priceDownIndicator.Visibility = Visibility.Collapsed;
                         break;

@@ -167,7 +167,7 @@ namespace PrineLia.UI
 			{
 				switch (value)
 				{
-					case PriceMovementIndicators.None:
+					case PriceMovementIndicators.Same:
 					priceUpIndicator.Visibility = Visibility.Collapsed;
 					priceDownIndicator.Visibility = Visibility.Collapsed;
 					break;

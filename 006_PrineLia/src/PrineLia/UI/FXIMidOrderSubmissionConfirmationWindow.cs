@@ -47,13 +47,13 @@ namespace PrineLia.UI
             if (Ccy.BaseCurrency == strDealtCcy)
             {
                 strBuy_Sell = "SELL_TEXT_PROPER_CASE";
-                if (eventArgs.OrderSide == BidOffer.Bid)
+                if (eventArgs.OrderSide == BidOffer.BID)
                     strBuy_Sell = "BUY_TEXT_PROPER_CASE";
             }
             else
             {
                 strBuy_Sell = "BUY_TEXT_PROPER_CASE";
-                if (eventArgs.OrderSide == BidOffer.Bid)
+                if (eventArgs.OrderSide == BidOffer.BID)
                     strBuy_Sell = "SELL_TEXT_PROPER_CASE";
             }
             return MessageDisplayUtils.Instance.GetDisplayText(strBuy_Sell);

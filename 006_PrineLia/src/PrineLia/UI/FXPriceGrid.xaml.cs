@@ -651,7 +651,7 @@ namespace PrineLia.UI
                 else
                 {
                     string selectedCcyPairText = comboCcyPair.Text;
-                    string defaultOrderAmt = userOptions.FXIOptionsObj.GetDealSize(selectedCcyPairText, "SPOT", BrameVan.Portable.Finance.TradeSide.BOTH,false);
+                    string defaultOrderAmt = userOptions.FXIOptionsObj.GetDealSize(selectedCcyPairText, "SPOT", BrameVan.Portable.Finance.TradeSide.Deal,false);
                     comboOrderAmount.EditableTextBox.Text = defaultOrderAmt;
                     selectedOrderAmount = defaultOrderAmt;
                 }
@@ -1226,7 +1226,7 @@ namespace PrineLia.UI
         {
             // The mid panel shows the benchmark price for the pair, or clears when none is
             // available.
-            DisplayFXBenchmarkPrice fxigPrice = BenchmarkDataStore.GetInstance().GetFXBenchmarkPrice(FXBenchmarkPriceSources.FXB, selectedCcyPair);
+            DisplayFXBenchmarkPrice fxigPrice = BenchmarkDataStore.GetInstance().GetFXBenchmarkPrice(FXBenchmarkPriceSources.PRMPFXIG, selectedCcyPair);
             if (fxigPrice != null)
             {
                 midRateControl.UpdatePrice(fxigPrice);
@@ -1994,7 +1994,7 @@ namespace PrineLia.UI
                     priceMovementIndicator = PriceMovementIndicators.Up;
                 }
 
-                userOrder = ((marketData.DisplayType == RateControlDisplayTypes.Order) ? true : false);
+                userOrder = ((marketData.DisplayType == RateControlDisplayTypes.User) ? true : false);
                 if ((marketData.FXQuoteObj != null) && (!string.IsNullOrEmpty(marketData.FXQuoteObj.QuoteReferenceId)))
                 {
                     quoteId = marketData.FXQuoteObj.QuoteReferenceId;
@@ -2085,7 +2085,7 @@ namespace PrineLia.UI
             {                 
                 // The default size is fetched in invariant format and converted to the user's
                 // culture. If formatting fails, the raw string is still used.
-                string orderSize = options.FXIOptionsObj.GetDealSize(comboCcyPair.Text, "SPOT", BrameVan.Portable.Finance.TradeSide.BOTH, true);
+                string orderSize = options.FXIOptionsObj.GetDealSize(comboCcyPair.Text, "SPOT", BrameVan.Portable.Finance.TradeSide.Deal, true);
 
                 if (!string.IsNullOrWhiteSpace(orderSize))
                 {
@@ -2594,7 +2594,7 @@ namespace PrineLia.UI
             SetActiveCcyPairInOptions();
             if (CcyPairLinkUpdated != null)
             {
-                CcyPairLinkEventArgs eventArgs = new CcyPairLinkEventArgs(selectedCcyPair, dealingViewType, PanelLinks.None);
+                CcyPairLinkEventArgs eventArgs = new CcyPairLinkEventArgs(selectedCcyPair, dealingViewType, PanelLinks.NonBest);
                 CcyPairLinkUpdated(this, eventArgs);
             }
         }

@@ -121,7 +121,7 @@ namespace PrineLia.UI {
             if (userOptions.FXIOptionsObj.ApplicationTimeZone == ApplicationTimeZones.UTC) {
                 radioBtnUTC.IsChecked = true;
                 radioBtnLocal.IsChecked = false;
-            } else if (userOptions.FXIOptionsObj.ApplicationTimeZone == ApplicationTimeZones.System) {
+            } else if (userOptions.FXIOptionsObj.ApplicationTimeZone == ApplicationTimeZones.Local) {
                 radioBtnUTC.IsChecked = false;
                 radioBtnLocal.IsChecked = true;
             }
@@ -197,7 +197,7 @@ namespace PrineLia.UI {
                 if (radioBtnUTC.IsChecked.Value) {
                     userOptions.FXIOptionsObj.ApplicationTimeZone = ApplicationTimeZones.UTC;
                 } else if (radioBtnLocal.IsChecked.Value) {
-                    userOptions.FXIOptionsObj.ApplicationTimeZone = ApplicationTimeZones.System;
+                    userOptions.FXIOptionsObj.ApplicationTimeZone = ApplicationTimeZones.Local;
                 }
 
                 string thousandSepVal = comboBoxThousandSeparator.SelectedItem.ToString();

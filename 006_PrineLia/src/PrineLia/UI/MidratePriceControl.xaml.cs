@@ -244,7 +244,7 @@ namespace PrineLia.UI
             // ClearPrice), when the user's mode is read-only, or when DisableTrading was called
             // with true. Any one of these is enough. Because the check reads the displayed text, a
             // price whose Pips text is itself "--" also counts as no price.
-            if (this.pipsTextBlock.Text == "--" || BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == OCXTradingModes.ViewOnly || this.disableTrading)
+            if (this.pipsTextBlock.Text == "--" || BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == OCXTradingModes.ReadOnly || this.disableTrading)
             {
                 this.buttonBid.IsEnabled = false;
                 this.buttonOffer.IsEnabled = false;

@@ -104,7 +104,7 @@ namespace PrineLia.UI
                         var prvdr = new MktMakerViewProvider
                         {
                             Name = mktMkrProviderData.Name,
-                            Status = mktMkrProviderData.Status == MarketMakerProviderStatus.on ? true : false
+                            Status = mktMkrProviderData.Status == MarketMakerProviderStatus.Enabled ? true : false
                         };
 
                         ccyDetails.SelectedProviders.Add(prvdr);
@@ -261,7 +261,7 @@ namespace PrineLia.UI
                     ).ToList();
                 var mktmkrCcyPairConfigDetails = new MarketMakerCcyPairConfigDetails(ccy.CcyPair)
                 {
-                    Providers = ccy.SelectedProviders.Select(i => new MarketMakerProviderData(i.Name, i.Status ? MarketMakerProviderStatus.on : MarketMakerProviderStatus.off)).ToList()
+                    Providers = ccy.SelectedProviders.Select(i => new MarketMakerProviderData(i.Name, i.Status ? MarketMakerProviderStatus.Enabled : MarketMakerProviderStatus.Disabled)).ToList()
                 };
                 mktmkrCcyPairConfigDetails.CoreTieredPricesSettings.TieredPricesConfigList.Clear();
                 mktmkrCcyPairConfigDetails.CoreTieredPricesSettings.TieredPricesConfigList.AddRange(tieredConfigs);

@@ -79,7 +79,7 @@ namespace PrineLia.UI
             // The mid-order and quick-order sections are read only for OCX users, because
             // HandleUserPermissions collapses those rows for everyone else. The trigger and
             // order-status fields below are read in every mode.
-            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX)
             {
                 // Clears any cancel flag left over, so the cell and focus validators act normally
                 // again once the panel has been refilled.
@@ -143,7 +143,7 @@ namespace PrineLia.UI
 
         public void HandleNumberFormatChange()
         {
-            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading))
+            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX))
                 return;
 
             // Rows already in the grid hold PipTick text formatted with the old separator. They
@@ -177,7 +177,7 @@ namespace PrineLia.UI
             if (!ValidateAllControls())
                 return false;
 
-            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX)
             {
                 //Mid order
                 if (radioBtnLimit.IsChecked == true)
@@ -241,7 +241,7 @@ namespace PrineLia.UI
         {
             // The mid-order and quick-order checks run only in OCX mode, matching the sections
             // that are shown. The auto-clear check always runs.
-            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX)
             {
                 if (!this.ValidateMidTIF())
                 {
@@ -607,7 +607,7 @@ namespace PrineLia.UI
             // Users outside OCX mode get the mid-order and quick-order rows collapsed to zero
             // height. The validation and save code check the same mode, so those hidden fields are
             // neither checked nor saved.
-            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading))
+            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX))
             {
                 rowMidOrder.Height = new GridLength(0);
                 rowQuickOrder.Height = new GridLength(0);

@@ -141,7 +141,7 @@ namespace PrineLia.UI
                 break;
 
               case BrameVan.Portable.GridAPI.TradeTypes.Swap:
-              case BrameVan.Portable.GridAPI.TradeTypes.NDSwap:
+              case BrameVan.Portable.GridAPI.TradeTypes.NDS:
                   ht += 182;
                 break;
             }

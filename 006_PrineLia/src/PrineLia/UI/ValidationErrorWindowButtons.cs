@@ -15,6 +15,7 @@ namespace PrineLia.UI
         None,
         Okay = OK,
         Close = OK,
-        OkCancel = YesNo
+        OkCancel = YesNo,
+        OkOnly = OK
     }
 }
