@@ -57,7 +57,7 @@ namespace BrameVan.Common.RefData
         bool bSafeLogout = false;
         bool queryTradeHistoryForPendingTrades = false;
 
-        BookViews pricesViewType = BookViews.None;
+        BookViews pricesViewType = BookViews.TOPLEVEL;
         bool autoAddProviderPrompt = true;
         List<Organization> autoAddPreventList = new List<Organization>();
         int rfsExpiryTime = 120;
@@ -110,8 +110,8 @@ namespace BrameVan.Common.RefData
         public ICCOptions()
         {
 
-            timePrioritySortOption = TimePrioritySortOptions.FIFO_OnSamePrice;
-            sortPricesBy = PriceSortingPreferences.BySize;            
+            timePrioritySortOption = TimePrioritySortOptions.DISABLED;
+            sortPricesBy = PriceSortingPreferences.DEALED_VOLUME;            
             priceTakingOptions = new PriceTakingOptions();            
             orderExecutionOptions = new OrderExecutionOptions();            
             orderEntryOptions = new OrderEntryOptions();
@@ -130,7 +130,7 @@ namespace BrameVan.Common.RefData
             autoAddProviderPrompt = true;
             autoAddPreventList = new List<Organization>();
             supportInfoOption = new SupportInfoOption();
-            pricesViewType = BookViews.None;
+            pricesViewType = BookViews.TOPLEVEL;
             rfsExpiryTime = 120;
             defaultLockingTime = 5;
             lockTradingPanels = false;
@@ -1447,7 +1447,7 @@ namespace BrameVan.Common.RefData
         #region constructor
         public OrderExecutionOptions()
         {
-            orderExecutionMode = OrderExecutionModes.BestPriceOnly;
+            orderExecutionMode = OrderExecutionModes.FULL_OR_PARTIAL_FILL_IMMEDIATELY;
             executeIfTriggerIsInEffect = true;
             matchWithProviderIfTradeIsPending = true;
         }

@@ -565,6 +565,10 @@ namespace BrameVan.Portable.Finance
         SELL = OFFER,
         sell = OFFER,
         BuyOrSell = BOTH,
+        Bid = BID,
+        Offer = OFFER,
+        BothSides = BOTH,
+        Deal = BOTH,
         NONE = None
     }
 }

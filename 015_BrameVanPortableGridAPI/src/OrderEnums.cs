@@ -16,7 +16,10 @@ namespace BrameVan.Portable.GridAPI
 		// Other names the upper parts use for the members above.
 		Cancel = CancelBalance,
 		Fill = FillBalanceAtMarket,
-		Pull = CancelBalance
+		Pull = CancelBalance,
+		CancelOrder = CancelBalance,
+		NOTHING = CancelBalance,
+		FillAtMarketOrder = FillBalanceAtMarket
 	}
 
 	/// <summary>
@@ -42,6 +45,7 @@ namespace BrameVan.Portable.GridAPI
 		TWAP,
 		DarkSwitch = DARK_SWITCH,
 		LitSwitch = LIT_SWITCH,
-		Unknown = None
+		Unknown = None,
+		UNKNOWN = None
 	}
 }

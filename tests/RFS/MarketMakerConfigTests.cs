@@ -54,8 +54,8 @@ namespace Tests.RFS
             // Core prices follow the market's quotes.
             Assert.Equal(MarketMakerPricingModes.AUTO, details.CorePriceSettings.PricingMode);
             Assert.InRange(details.CorePriceSettings.ManualPrice, 1.25m, 1.28m);
-            // One customer stream and one channel for each customer org (trader1's ORG1).
-            Assert.Equal("ORG1", details.CustomerSpreads.StreamSpreadsCollection.Single().Name);
+            // One customer stream and one channel for each customer org (ORG1, ORG2).
+            Assert.Equal(new[] { "ORG1", "ORG2" }, details.CustomerSpreads.StreamSpreadsCollection.Select(s => s.Name).OrderBy(n => n));
             Assert.Equal(3, details.CustomerSpreads.StreamSpreadsCollection[0].TierSpreadsCollection.Count);
             Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ESPWorkflowState);
             Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ChannelStates["ORG1"]);

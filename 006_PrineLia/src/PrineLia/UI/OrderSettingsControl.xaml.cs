@@ -51,7 +51,7 @@ namespace PrineLia.UI
             // The RiskNet list is a separate list from the mid-order list, so removing GFX here
             // leaves the plain mid-order choices untouched; LoadMidOrderTIFCombo switches between
             // the two when the RiskNet button is toggled.
-            this.ocxRiskNetOrderExpiryTypes.Remove(OrderExpiryTypesDisplayNameMap.GetDisplayValue(OrderExpiryTypes.GTF));
+            this.ocxRiskNetOrderExpiryTypes.Remove(OrderExpiryTypesDisplayNameMap.GetDisplayValue(OrderExpiryTypes.GFX));
 
             OptionsHelper.LoadDropDownList(comboMidOrderTIF, this.midOrderOrderExpiryTypes);
             List<string> qodisplayNames = OrderExpiryTypesDisplayNameMap.GetDisplayNames();
@@ -79,7 +79,7 @@ namespace PrineLia.UI
             // The mid-order and quick-order sections are read only for OCX users, because
             // HandleUserPermissions collapses those rows for everyone else. The trigger and
             // order-status fields below are read in every mode.
-            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX)
             {
                 // Clears any cancel flag left over, so the cell and focus validators act normally
                 // again once the panel has been refilled.
@@ -102,7 +102,7 @@ namespace PrineLia.UI
                     radioBtnOCXRiskNet.IsChecked = true;
                 }
 
-                if (midOrderOptionsObj.ActionAtOrderExpiry == ActionsAtOrderExpiry.CancelBalance)
+                if (midOrderOptionsObj.ActionAtOrderExpiry == ActionsAtOrderExpiry.CancelOrder)
                     radioBtnCancel.IsChecked = true;
                 else
                     radioBtnFill.IsChecked = true;
@@ -143,7 +143,7 @@ namespace PrineLia.UI
 
         public void HandleNumberFormatChange()
         {
-            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading))
+            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX))
                 return;
 
             // Rows already in the grid hold PipTick text formatted with the old separator. They
@@ -177,7 +177,7 @@ namespace PrineLia.UI
             if (!ValidateAllControls())
                 return false;
 
-            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX)
             {
                 //Mid order
                 if (radioBtnLimit.IsChecked == true)
@@ -189,7 +189,7 @@ namespace PrineLia.UI
 
                 // Fill is written only when its button is checked; any other state, including both
                 // buttons unchecked, saves CancelOrder.
-                userOptions.FXIOptionsObj.MidOrderOptionsObj.ActionAtOrderExpiry = radioBtnFill.IsChecked.Value ? ActionsAtOrderExpiry.FillBalanceAtMarket : ActionsAtOrderExpiry.CancelBalance;
+                userOptions.FXIOptionsObj.MidOrderOptionsObj.ActionAtOrderExpiry = radioBtnFill.IsChecked.Value ? ActionsAtOrderExpiry.FillAtMarketOrder : ActionsAtOrderExpiry.CancelOrder;
                 userOptions.FXIOptionsObj.MidOrderOptionsObj.OrderExpiryType = OrderExpiryTypesDisplayNameMap.GetValueFromDisplayName(comboMidOrderTIF.Text);
 
                 // The duration is saved only for GTD. Any other expiry type keeps whatever
@@ -241,7 +241,7 @@ namespace PrineLia.UI
         {
             // The mid-order and quick-order checks run only in OCX mode, matching the sections
             // that are shown. The auto-clear check always runs.
-            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading)
+            if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX)
             {
                 if (!this.ValidateMidTIF())
                 {
@@ -607,7 +607,7 @@ namespace PrineLia.UI
             // Users outside OCX mode get the mid-order and quick-order rows collapsed to zero
             // height. The validation and save code check the same mode, so those hidden fields are
             // neither checked nor saved.
-            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.Trading))
+            if (!(BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.OCXTradingMode == BrameVan.Portable.GlobalData.OCXTradingModes.OCX))
             {
                 rowMidOrder.Height = new GridLength(0);
                 rowQuickOrder.Height = new GridLength(0);
