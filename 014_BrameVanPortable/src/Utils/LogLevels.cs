@@ -2,7 +2,9 @@ namespace BrameVan.Portable.Utils
 {
     /// <summary>
     /// WARN is zero, so default(LogLevels) is WARN.
-    /// Names that differ only in letter case share one value.
+    /// AppConfig's LogLevel is WARN (Live) or DEBUG; at WARN, messages logged at DEBUG are dropped.
+    /// Every other name is another name of one of the two: levels of detail (trace, verbose,
+    /// detailed, fine) are DEBUG, all others are WARN and always written.
     /// </summary>
     public enum LogLevels
     {
@@ -10,37 +12,37 @@ namespace BrameVan.Portable.Utils
         DEBUG,
         Debug = DEBUG,
         debug = DEBUG,
-        INFO = 2,
-        ERROR,
+        INFO = WARN,
+        ERROR = WARN,
         Error = ERROR,
-        Normal,
+        Normal = WARN,
         NORMAL = Normal,
-        hidden,
-        LVL_FULLDEBUG,
-        minimal,
-        INFORMATION,
-        SIMPLE,
-        DETAILED,
-        logINFO,
-        logERROR,
-        detail,
-        LOLO,
-        LOG_LEVEL_ERROR,
-        HIGH,
+        hidden = DEBUG,
+        LVL_FULLDEBUG = DEBUG,
+        minimal = WARN,
+        INFORMATION = WARN,
+        SIMPLE = WARN,
+        DETAILED = DEBUG,
+        logINFO = WARN,
+        logERROR = WARN,
+        detail = DEBUG,
+        LOLO = DEBUG,
+        LOG_LEVEL_ERROR = WARN,
+        HIGH = WARN,
         High = HIGH,
-        Warning,
-        VERBOSE,
-        TRACE,
-        LOGLVL_MEDIUM,
-        Fine,
-        DEBUGGING,
-        BASIC,
-        NormalMsg,
-        None,
-        Live,
-        Level1,
-        INTERCEPTED_MESSAGE,
-        DetailedMsg,
-        ADVANCED
+        Warning = WARN,
+        VERBOSE = DEBUG,
+        TRACE = DEBUG,
+        LOGLVL_MEDIUM = WARN,
+        Fine = DEBUG,
+        DEBUGGING = DEBUG,
+        BASIC = WARN,
+        NormalMsg = WARN,
+        None = WARN,
+        Live = WARN,
+        Level1 = WARN,
+        INTERCEPTED_MESSAGE = DEBUG,
+        DetailedMsg = DEBUG,
+        ADVANCED = DEBUG
     }
 }
