@@ -65,9 +65,9 @@ namespace BrameVan.Common.RefData
             this.orderExpiryAlert = new DealAlert();
             this.orderCancellationAlert = new DealAlert();
 
-            this.tradeVerificationAlert.DealEvent = TradeAlertEvents.TradeIsVerified.ToString();
-            this.orderExpiryAlert.DealEvent = TradeAlertEvents.OrderHasExpired.ToString();
-            this.orderCancellationAlert.DealEvent = TradeAlertEvents.OrderIsCancelled.ToString();
+            this.tradeVerificationAlert.DealEvent = Converter.ConvertToString(TradeAlertEvents.TradeIsVerified);
+            this.orderExpiryAlert.DealEvent = Converter.ConvertToString(TradeAlertEvents.OrderHasExpired);
+            this.orderCancellationAlert.DealEvent = Converter.ConvertToString(TradeAlertEvents.OrderIsCancelled);
 
             // Only these two alerts switch off RFS; the trade verification alert keeps the
             // DealAlert default of true.

@@ -350,7 +350,7 @@ namespace PrineLia.UI
                 }
 
                 // Enable Alert For Organization option only for Chief dealers in Organizations
-                if (selectedNotificationAlert.DealEvent == TradeAlertEvents.TradeIsVerified.ToString())
+                if (selectedNotificationAlert.DealEvent == Converter.ConvertToString(TradeAlertEvents.TradeIsVerified))
                 {
                     tradesPanel.IsEnabled = BrameVan.Portable.GlobalData.AppData.IsChiefDealerUser;
                     // Same precedence as in InitializePostLogin: the broker rule overrides the
