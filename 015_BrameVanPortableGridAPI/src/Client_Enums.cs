@@ -69,29 +69,36 @@ namespace BrameVan.Portable.GridAPI
         RFSTradeConfirmationDelay = RFSTradeConfirmationDelayed,
         // Members the upper parts use, then other names they use for members above.
         ALLOCATED = 34,
-        AllocationCancellation,
-        AllocationConflict,
         BoOrderCancelled,
         DealerMessage,
-        ESP,
-        FAIL,
-        FILL,
-        FINAL_TRADE_VERIFIED,
-        FXOrder,
-        NewInElite,
-        OrderPlacement,
-        PARTIAL_FILL,
         ProviderNotification,
-        RFS,
-        RejectedByElite,
-        TradeBooked,
-        TradeConflict,
-        TradeExecutionStarted,
-        TradeIndication,
-        TradeInternalized,
+        // The order book raises a new order as OrderSubmitted and a refused one as
+        // OrderSubmissionFailed; the blotter and the submission status read them so.
+        OrderPlacement = OrderSubmitted,
+        FILL = OrderSubmitted,
+        NewInElite = OrderSubmitted,
+        RejectedByElite = OrderSubmissionFailed,
+        CANCEL = OrderSubmissionFailed,
+        // An order (ESP) trade is TradeVerified, an RFS trade RFSTradeVerified; the message blotter
+        // styles and prints both kinds as verified.
+        ESP = TradeVerified,
+        FXOrder = TradeVerified,
+        PARTIAL_FILL = TradeVerified,
+        TradeBooked = TradeVerified,
+        RFS = RFSTradeVerified,
+        TradeIndication = RFSTradeVerified,
+        FINAL_TRADE_VERIFIED = RFSTradeVerified,
+        TradeInternalized = RFSTradeVerified,
+        // Cancellations reach the blotter as TradeCancelled (order trades) or RFSTradeCancelled
+        // (trades without an order, which only lose their row).
+        TradeConflict = TradeCancelled,
+        AllocationConflict = RFSTradeCancelled,
+        AllocationCancellation = RFSTradeCancelled,
+        FAIL = RFSTradeRejected,
+        // A pre-rate trade is verified again when its rate is final.
+        TradeExecutionStarted = PreRateVerified,
         TRADE_VERIFIED = TradeVerified,
         TradeCancellation = TradeCancelled,
-        CANCEL = OrderCanceled,
         REJECTED = TradeRejected,
         Rejected = TradeRejected
     }

@@ -40,7 +40,7 @@ namespace BrameVan.Portable.GridAPI
                     break;
                 // INACTIVE has no resource text and shows the enum member name as it is.
                 case OrderExecutionStates.INACTIVE:
-                    displayValue = OrderExecutionState.ToString();
+                    displayValue = Converter.ConvertToString(OrderExecutionState);
                     break;
             }
 

@@ -2,14 +2,16 @@ namespace BrameVan.Portable.GridAPI
 {
     public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, SPOT = Spot, FXSPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright };
 
-    public enum PegTypes { Bid, Offer, Mid, PriceMove };
+    public enum PegTypes { Bid, Offer, Mid, PriceMove = Mid };
 
     /// <summary>
     /// Unknown is zero, so an unset state reads as Unknown rather than as any real state.
     /// </summary>
     public enum OrderStates
     {
-        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PENDINGUPDATECANCEL, PendingExecution, WORKING, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled
+        Unknown, Failed, Pending, Activated, Partial, Filled, Rejected, Accepted, Cancelling, Cancelled, Replaced, Expired, Suspended, Resumed, Amended, Restated, NotifPending, PreAggregatedFill, PreRatePartial, PreRateFilled, PreRateCancelled, PreRateExpired, CHILDPENDINGEXEC, GROUPACTIVE, OrderTCS, PARENTPOUO, PARENTSTP, PendingExecution, PARTIALLYFILLED = Partial, PartialFilled = Partial, OrderCanceled = Cancelled,
+        // The blotter's active-orders filter names a working order and one being cancelled so.
+        WORKING = Activated, PENDINGUPDATECANCEL = Cancelling
     };
 
     public enum RFSRequestStates
@@ -72,7 +74,7 @@ namespace BrameVan.Portable.GridAPI
 
     public enum OrderStartTypes
     {
-        StartNow, StartIn, StartAt, AtlastPossibleMarketTime, ON_CHART_MARKER, ON_TRADE_CLICK, OrderStartNow = StartNow, NOW = StartNow, OrderStartIn = StartIn, In = StartIn, OrderStartAt = StartAt, At = StartAt, StartTime = StartAt, WaitTimeSpan = StartIn
+        StartNow, StartIn, StartAt, AtlastPossibleMarketTime, ON_CHART_MARKER, ON_TRADE_CLICK, OrderStartNow = StartNow, NOW = StartNow, OrderStartIn = StartIn, In = StartIn, OrderStartAt = StartAt, At = StartAt, StartTime = StartIn, WaitTimeSpan = StartIn
     }
 
     public enum OrderTypes
@@ -127,7 +129,7 @@ namespace BrameVan.Portable.GridAPI
     /// <summary>
     /// ENDAt is pinned to 1001, while GTC through GTF take 0 through 5.
     /// </summary>
-    public enum OrderExpiryTypes { GTC, IOC, FOK, GTD, DO, GTF, ENDAt = 1001, DateTime, GoodTillFilled, Good_For_Config, Specified, TTLFromAcceptance, ValidUntilLastTrading, GoodTillCancel = GTC, GoodTillCancelled = GTC, GOOD_TILL_CANCEL = GTC, ImmediateOrCancel = IOC, Ioc = IOC, GoodForDay = DO, Day = DO, GoodTillDay = DO, EndOfDay = DO, GOOD_TILL_FIXING = GTF, EndAt = ENDAt, GTT = GTD, GTTime = GTD, GoodTillTime = GTD, GoodTillDate = ENDAt, ValidUntilTime = ENDAt }
+    public enum OrderExpiryTypes { GTC, IOC, FOK, GTD, DO, GTF, ENDAt = 1001, Good_For_Config, Specified, DateTime = GTD, TTLFromAcceptance = GTD, GoodTillFilled = GTF, ValidUntilLastTrading = DO, GoodTillCancel = GTC, GoodTillCancelled = GTC, GOOD_TILL_CANCEL = GTC, ImmediateOrCancel = IOC, Ioc = IOC, GoodForDay = DO, Day = DO, GoodTillDay = DO, EndOfDay = DO, GOOD_TILL_FIXING = GTF, EndAt = ENDAt, GTT = GTD, GTTime = GTD, GoodTillTime = GTD, GoodTillDate = ENDAt, ValidUntilTime = ENDAt }
 
     public enum OrderContingencyTypes
     {
@@ -137,13 +139,15 @@ namespace BrameVan.Portable.GridAPI
         None, OCO, OTO, OUO_ABSOLUTE, OUO_PROPORTIONAL
     };
 
-    public enum OrderExecutionStates { ACTIVE, STOPPED, INACTIVE, Completed };
+    public enum OrderExecutionStates { ACTIVE, STOPPED, INACTIVE, Completed = INACTIVE };
 
 
     public enum RiskNetMatchTypes { Once, Continuous, TIMED, WATER_FALL, MAKE };
     public enum OrderExecutionStrategies
     {
-        OK_TO_CROSS, PegToVWAP, BestPrice, CallFirst, StayOnBidSide, StayOnOfferSide, MidPrice, PrimaryPeg, TrailingStopPeg, TWAP, ProviderPriority, SizePriority, TimePriority, Sweep, TradingVenue, FixingMarket, FixingTWAP, AtRate, BESTIMMED, BESTPARTIAL, BidTrigger, FillOrKill, FillUsingTWAP, NONE, OfferTrigger, PRICE_MOVE, RISKNET_NONFIXING, Range, RiskNet, Standard, StopLossBid, StopLossOffer, StopTrigger, OkToCross = OK_TO_CROSS
+        OK_TO_CROSS, PegToVWAP, BestPrice, CallFirst, StayOnBidSide, StayOnOfferSide, MidPrice, PrimaryPeg, TrailingStopPeg, TWAP, ProviderPriority, SizePriority, TimePriority, Sweep, TradingVenue, FixingMarket, FixingTWAP, AtRate, BESTIMMED, BESTPARTIAL, BidTrigger, FillOrKill, FillUsingTWAP, NONE, OfferTrigger, PRICE_MOVE, RISKNET_NONFIXING, Range, RiskNet, Standard, StopTrigger, OkToCross = OK_TO_CROSS,
+        // The amend view reads a stop order's trigger side under these names.
+        StopLossBid = BidTrigger, StopLossOffer = OfferTrigger
     };
     /// <summary>
     /// BUY is zero and so is the default side.
@@ -159,7 +163,7 @@ namespace BrameVan.Portable.GridAPI
     };
     public enum MifidEntityTypes { None, User, LegalEntity };
 
-    public enum RiskModes { AUTO, MANUAL, OFF, None, Greeks, MarginalCost, Discretionary, RiskModeOn = AUTO, BothSidesOn = AUTO, Off = OFF, RiskOff = OFF, RiskModeOff = OFF, BothSidesOff = OFF };
+    public enum RiskModes { AUTO, MANUAL, OFF, None, Greeks, MarginalCost, Discretionary = MANUAL, RiskModeOn = AUTO, BothSidesOn = AUTO, Off = OFF, RiskOff = OFF, RiskModeOff = OFF, BothSidesOff = OFF };
     public enum PollingTypes { HttpPoller, WebSocket, LongPolling = HttpPoller };
 
     //pendingOrdState checks

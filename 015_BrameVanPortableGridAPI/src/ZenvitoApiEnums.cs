@@ -33,7 +33,11 @@ namespace BrameVan.Portable.GridAPI
     /// </summary>
     public enum MarketDataViewTypes
     {
-        Aggregated, FullBook, VWAP, BestPrice, MULTI_TIER_MARKET, PriceAtSize, CALCON, FullDepth, MARKETDATA_FULL, MINIMAL_SIZE_ONLY, MarketTicks, Normal, OrderEntryView, PartialDepth, REGULAR_SIZE_ONLY, StreamingWithDepth, FULLBOOK = FullBook
+        Aggregated, FullBook, VWAP, BestPrice, MULTI_TIER_MARKET, PriceAtSize, MINIMAL_SIZE_ONLY, Normal, REGULAR_SIZE_ONLY,
+        // Other names the upper parts use for the view numbers the server knows (0 to 5, sent as
+        // numbers): top-of-book views are BestPrice, depth views FullBook.
+        FULLBOOK = FullBook, FullDepth = FullBook, MARKETDATA_FULL = FullBook, StreamingWithDepth = FullBook,
+        CALCON = BestPrice, MarketTicks = BestPrice, OrderEntryView = BestPrice, PartialDepth = BestPrice
     }
 
     public enum MethodType

@@ -689,8 +689,8 @@ namespace PrineLia.UI
         {
             OrderTypes OrderType = this.orderEntryView.GetSelectedOrderType();
 
-            // Arrow keys do not move focus into the price controls for market orders, where those
-            // controls are disabled.
+            // The bid and offer shortcuts do not move focus into the price controls for market
+            // orders, where those controls are disabled.
             if (KeypadCommand == KeypadCommands.Left && OrderType != OrderTypes.MarketOrder)
             {
                 this.priceControlBid.SetFocus();

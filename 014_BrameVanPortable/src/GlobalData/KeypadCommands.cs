@@ -34,9 +34,10 @@ namespace BrameVan.Portable.GlobalData
         OffAll,
         CalearAll,
         Cancel,
-        // Members the upper parts use, then other names they use for members above.
-        Left,
-        Right,
+        // Other names the upper parts use for members above: the order-entry controls take the
+        // bid and offer shortcuts as Left and Right (the bid and offer price controls).
+        Left = Bid,
+        Right = Offer,
         BidButtonClickCommand = Bid,
         OfferButtonClickCommand = Offer,
         BidPlusOneButtonClickCommand = BidPlusOne,

@@ -7,8 +7,8 @@ namespace BrameVan.Portable.GlobalData
     {
         Extended,
         Compact,
-        // Members the upper parts use, then other names they use for members above.
-        VERTICAL,
+        // Other names the upper parts use for the members above.
+        VERTICAL = Extended,
         CompactView = Compact,
         StandardView = Extended,
         Full = Extended

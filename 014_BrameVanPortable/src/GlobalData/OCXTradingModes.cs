@@ -8,9 +8,10 @@ namespace BrameVan.Portable.GlobalData
         None,
         Trading,
         ViewOnly,
-        // Members the upper parts use.
-        Aggregated,
-        StandardNube,
-        UseOcxPricing
+        // Other names the upper parts use for Trading, the mode the "OCX" permission sets: its
+        // mid-rate order types, TWAP fills at mid rate and the advanced-trading toggle.
+        Aggregated = Trading,
+        StandardNube = Trading,
+        UseOcxPricing = Trading
     }
 }

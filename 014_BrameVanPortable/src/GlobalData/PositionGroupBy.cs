@@ -12,7 +12,7 @@ namespace BrameVan.Portable.GlobalData
         // Position levels of the GridAPI (015) position request: per user, per legal entity.
         USER = Trader,
         LE = Account,
-        // Members the upper parts use.
-        NetBySymbol = 4
+        // The blotter's first group-by choice: positions netted per pair, with no owner level.
+        NetBySymbol = Summary
     }
 }

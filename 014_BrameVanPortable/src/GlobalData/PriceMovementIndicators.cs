@@ -8,9 +8,10 @@ namespace BrameVan.Portable.GlobalData
         None,
         Up,
         Down,
-        // Members the upper parts use, then other names they use for members above.
-        Ask,
-        Bid,
+        // Other names the upper parts use for the members above; the sales-dealer indicator shows a
+        // rising price as Ask and a falling one as Bid.
+        Ask = Up,
+        Bid = Down,
         Upwards = Up,
         Downwards = Down,
         NotAvailable = None

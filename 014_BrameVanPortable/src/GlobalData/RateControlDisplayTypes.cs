@@ -7,9 +7,10 @@ namespace BrameVan.Portable.GlobalData
     {
         Quote,
         Order,
-        // Members the upper parts use.
-        FXIQuote,
-        OCXQuote,
-        RateNotTradable
+        // Other names the data stores use: a provider's quote, and the user's own orders merged into
+        // the book (provider "FXI"), which the user cannot deal on.
+        OCXQuote = Quote,
+        FXIQuote = Order,
+        RateNotTradable = Order
     }
 }
