@@ -15,7 +15,7 @@ namespace BrameVan.Portable.GlobalData
         // The position view groups by customer account and by dealer.
         Customer = Account,
         Dealer = Trader,
-        // Members the upper parts use.
-        NetBySymbol = 4
+        // The blotter's first group-by choice: positions netted per pair, with no owner level.
+        NetBySymbol = Summary
     }
 }
