@@ -1,73 +1,78 @@
+using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.IO;
+using System.Net;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.Utils;
 using PrineLia.GlobalData;
+using Tests.TradingServer;
 using Xunit;
 
 namespace Tests.CommonData
 {
-    /// <summary>Log upload triggering (004 FileUploader with AppMessageLogger and Logger).</summary>
-    [Collection("commondata")]
+    /// <summary>Log upload (004 FileUploader with AppMessageLogger and Logger) to the stand-in trading server.</summary>
+    [Collection("standin")]
     public class LogUploadTests
     {
-        readonly GridStandIn Server;
+        readonly StandInFixture fx;
 
-        public LogUploadTests(GridStandIn StandIn)
+        public LogUploadTests(StandInFixture fixture)
         {
-            Server = StandIn;
-            Server.SetGlobals();
+            fx = fixture;
+            Assert.True(StandInFixture.Login().IsSuccessful);
         }
 
-        // The zip inside the multipart body, read back with the program's own CompressionHelper.
-        static Dictionary<string, string> Entries(byte[] Body)
+        // The Log.zip the stand-in holds for the session's user (it keeps an uploaded log under
+        // log/<name>, which its config download serves), read back with the program's own
+        // CompressionHelper; nothing when no log was uploaded.
+        Dictionary<string, string> UploadedLogs()
         {
-            int start = 0;
-            while (!(Body[start] == 'P' && Body[start + 1] == 'K' && Body[start + 2] == 3))
-                start++;
-            return CompressionHelper.DecompressConfigFiles(Body.Skip(start).ToArray());
+            var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + fx.Port + "/fxi/fxiapi/config/download?fileName=log/Log.zip");
+            request.CookieContainer = new CookieContainer();
+            request.CookieContainer.Add(new Cookie("JSESSIONID", GridAPIClient.Instance.GetSessionId(), "/", "127.0.0.1"));
+            using (var response = request.GetResponse())
+            using (var body = new MemoryStream())
+            {
+                response.GetResponseStream().CopyTo(body);
+                return CompressionHelper.DecompressConfigFiles(body.ToArray());
+            }
         }
 
         [Fact]
         public void TimerTriggerUploadsTheInMemoryLogsAndThenClearsThem()
         {
-            MessageLogger.Instance.LogMessage(MessageLogTypes.General, "first line");
+            string line = "first line " + Guid.NewGuid();
+            MessageLogger.Instance.LogMessage(MessageLogTypes.General, line);
             FileUploader.UploadLogFiles(false, LogUploadTriggers.Timer);
-            var sent = Server.Take("/log/upload?fileName=Log.zip");
-            Assert.Single(sent);
-            Assert.Contains("first line", Entries(sent[0].Value)[AppFileInfoHelper.GeneralLogFileName]);
-            Assert.DoesNotContain("first line", MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.General));
+            Assert.Contains(line, UploadedLogs()[AppFileInfoHelper.GeneralLogFileName]);
+            Assert.DoesNotContain(line, MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.General));
         }
 
         [Fact]
         public void WithoutASessionNoLogUploadIsSentAndTheLogsStay()
         {
+            string line = "kept line " + Guid.NewGuid();
             GridAPIClient.Instance.Logout();
-            try
-            {
-                MessageLogger.Instance.LogMessage(MessageLogTypes.General, "kept line");
-                FileUploader.UploadLogFiles(false, LogUploadTriggers.Timer);
-                Assert.Empty(Server.Take("/log/upload"));
-                Assert.Contains("kept line", MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.General));
-            }
-            finally
-            {
-                Server.Login();
-            }
+            MessageLogger.Instance.LogMessage(MessageLogTypes.General, line);
+            FileUploader.UploadLogFiles(false, LogUploadTriggers.Timer);
+            Assert.Contains(line, MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.General));
+            Assert.True(StandInFixture.Login().IsSuccessful);
+            string uploaded;
+            Assert.False(UploadedLogs().TryGetValue(AppFileInfoHelper.GeneralLogFileName, out uploaded) && uploaded.Contains(line));
         }
 
         [Fact]
         public void LogoutTriggerUploadsTheLogFilesOnDisk()
         {
-            MessageLogger.Instance.LogMessage(MessageLogTypes.Dealing, "dealing line");
+            string line = "dealing line " + Guid.NewGuid();
+            MessageLogger.Instance.LogMessage(MessageLogTypes.Dealing, line);
             FileUploader.UploadLogFiles(false, LogUploadTriggers.LOGGED_OFF);
-            var sent = Server.Take("/log/upload");
-            Assert.Single(sent);
-            Dictionary<string, string> files = Entries(sent[0].Value);
-            Assert.Contains("dealing line", files["u1_o1_FXIDealing.log"]);
-            Assert.Equal(5, files.Count);
+            Dictionary<string, string> files = UploadedLogs();
+            Assert.Contains(line, files[StandInFixture.User + "_" + StandInFixture.Org + "_FXIDealing.log"]);
+            foreach (string path in MessageLogger.Instance.GetLogs())
+                Assert.Contains(Path.GetFileName(path), files.Keys);
         }
     }
 }

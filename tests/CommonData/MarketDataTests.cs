@@ -1,26 +1,32 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
+using System.Threading;
 using BrameVan.Common.Data;
+using BrameVan.Common.GridAPI;
 using BrameVan.Common.RefData;
 using BrameVan.Common.Subscriptions;
+using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Utils;
+using Tests.TradingServer;
 using Xunit;
 
 namespace Tests.CommonData
 {
-    /// <summary>Rate aggregation into a book (007) and a market-book subscription sent to the server (011).</summary>
-    [Collection("commondata")]
+    /// <summary>
+    /// A market-book subscription (011) sent to the stand-in trading server, and rate aggregation
+    /// into a book (007).
+    /// </summary>
+    [Collection("standin")]
     public class MarketDataTests
     {
-        readonly GridStandIn Server;
-
-        public MarketDataTests(GridStandIn StandIn)
+        public MarketDataTests(StandInFixture fixture)
         {
-            Server = StandIn;
-            Server.SetGlobals();
+            AppData.UserPermissionsObj = new BrameVan.Portable.GlobalData.UserPermissions();
+            AppData.FXIRefDataObj = new FXIRefData { QuoteConventions = new FXRateBasisList(new[] { new FXRateBasis("EUR/USD") }) };
+            AppData.OptionsObj = new Options { ICCOptionsObj = new ICCOptions(), FXIOptionsObj = new FXIOptions() };
         }
 
         static ESPQuote Quote(string Provider, bool Bid, decimal Rate, decimal Size)
@@ -28,6 +34,51 @@ namespace Tests.CommonData
             return new ESPQuote { CcyPair = "EUR/USD", Provider = Provider, IsBid = Bid, Rate = Rate, Size = Size };
         }
 
+        [Fact]
+        public void MarketBookSubscriptionIsAnsweredWithBooksAndSentOncePerRequest()
+        {
+            Assert.True(StandInFixture.Login().IsSuccessful);
+            var manager = new ESPMarketBookSubscriptionManager(AppData.OptionsObj as Options);
+            var answered = new ConcurrentQueue<MarketBookSubscriptionResponse>();
+            var sent = new ConcurrentQueue<MarketBookSubscriptionResponse>();
+            var books = new ConcurrentQueue<ESPQuoteBook>();
+            manager.MarketBookSubscriptionResponseReceived += (s, e) => { foreach (var r in e.SubscriptionResponses) answered.Enqueue(r); };
+            MarketBookSubscriptionResponseEventHandler onServerAnswer = (s, e) => { foreach (var r in e.SubscriptionResponses) sent.Enqueue(r); };
+            MarketBookUpdateEventHandler onBook = (s, e) => { foreach (var b in e.ESPQuoteBookCollection) books.Enqueue(b); };
+            GridAPIClient.Instance.MarketBookSubscriptionResponseReceived += onServerAnswer;
+            GridAPIClient.Instance.MarketBookUpdateReceived += onBook;
+            try
+            {
+                var data = new SubscriptionRequestData { CcyPair = "EUR/USD", Tenor = "SPOT", DealtAmount = 1000000, MinFillSize = 1000, DealtCcy = "EUR", ProviderList = new List<string> { "LP1" }, ViewId = "sv1", RequestedView = "x", MarketDataViewType = MarketDataViewTypes.FullBook };
+                manager.Update(new[] { data });
+                // The server's answer to the subscription, and the manager's to the view.
+                var subscription = StandInFixture.Wait(() => sent.FirstOrDefault());
+                Assert.True(subscription.IsSucessful, subscription.ErrorCode);
+                Assert.True(StandInFixture.Wait(() => answered.FirstOrDefault()).IsSucessful);
+                var book = StandInFixture.Wait(() => books.FirstOrDefault(b => b.RequestId == subscription.RequestId && b.BidQuotes.Count > 0 && b.OfferQuotes.Count > 0));
+                Assert.Equal("EUR/USD", book.CcyPair);
+                Assert.All(book.BidQuotes.Concat(book.OfferQuotes), q => Assert.Equal("LP1", q.Provider));
+                Assert.True(book.BidQuotes.Max(q => q.Rate) < book.OfferQuotes.Min(q => q.Rate));
+
+                // The same request again for the same view sends nothing, nor does one with no providers configured.
+                int count = sent.Count;
+                manager.Update(new[] { data });
+                data.ViewId = "sv2";
+                data.ProviderList = null;
+                manager.Update(new[] { data });
+                Thread.Sleep(1500);
+                Assert.Equal(count, sent.Count);
+            }
+            finally
+            {
+                GridAPIClient.Instance.MarketBookSubscriptionResponseReceived -= onServerAnswer;
+                GridAPIClient.Instance.MarketBookUpdateReceived -= onBook;
+                manager.ReleaseResources();
+            }
+        }
+
+        // Hand-made provider books: fixed rates with two offers at one level and a zero-rate row,
+        // which the stand-in's moving quotes do not give on demand.
         [Fact]
         public void TwoProvidersQuotesAggregateIntoOneBook()
         {
@@ -48,27 +99,6 @@ namespace Tests.CommonData
             Assert.Equal((int)PriceGroupType.Inactive, mdb.OfferRates[2].PriceGroup);
             Assert.Equal((1.08512m + 1.08515m) / 2, mdb.MidRate);
             Assert.Null(DataSrcHolder.GetInstance().GetMarketDataBookByViewId("nosuchview"));
-        }
-
-        [Fact]
-        public void MarketBookSubscriptionIsSentToTheServer()
-        {
-            var manager = new ESPMarketBookSubscriptionManager(AppData.OptionsObj as Options);
-            var data = new SubscriptionRequestData { CcyPair = "EUR/USD", Tenor = "SPOT", DealtAmount = 1000000, MinFillSize = 1000, DealtCcy = "EUR", ProviderList = new List<string> { "LP1" }, ViewId = "sv1", RequestedView = "x", MarketDataViewType = MarketDataViewTypes.FullBook };
-            manager.Update(new[] { data });
-            var sent = Server.Take("/marketdata/subscribeBatch");
-            Assert.Single(sent);
-            string body = Encoding.UTF8.GetString(sent[0].Value);
-            Assert.Contains("EUR/USD", body);
-            Assert.Contains("LP1", body);
-
-            // The same request again for the same view sends nothing, nor does one with no providers configured.
-            manager.Update(new[] { data });
-            data.ViewId = "sv2";
-            data.ProviderList = null;
-            manager.Update(new[] { data });
-            Assert.Empty(Server.Take("/marketdata/subscribeBatch"));
-            manager.ReleaseResources();
         }
     }
 }

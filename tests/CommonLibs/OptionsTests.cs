@@ -16,7 +16,6 @@ namespace Tests.CommonLibs
     {
         static void WriteDefaults()
         {
-            TestEnv.Init();
             UserInfo.UserOrganizationName = "ORG"; UserInfo.UserName = "user"; ServerInfo.ServerName = "srv";
             AppData.ConfigFilesDownloaded = null;
             var defaults = new Options { ICCOptionsObj = new ICCOptions(), FXIOptionsObj = new FXIOptions() };
@@ -58,7 +57,6 @@ namespace Tests.CommonLibs
         [Fact]
         public void DefaultExecutionRangesComeFromTheEmbeddedTable()
         {
-            TestEnv.Init();
             DefaultFXIExecutionRangeHelper.Load();
             var ranges = DefaultFXIExecutionRangeHelper.GetExecutionRangeOptionsList("EUR/USD");
             Assert.Equal(new[] { 5000000m, 10000000m, 20000000m, 50000000m }, ranges.Select(r => r.DealtSize.AbsoluteDecimalAmount));
@@ -138,7 +136,6 @@ namespace Tests.CommonLibs
         [Fact]
         public void BootstrapperMigratesOldUserOptionsIntoTheDefaults()
         {
-            TestEnv.Init();
             XDocument target = NewDefaults();
             new OptionsMigrationBootstrapper(OldUserOptions("GTT"), target).Run();
 
@@ -158,7 +155,6 @@ namespace Tests.CommonLibs
         [Fact]
         public void MigrationStopsOnAMissingNodeAndKeepsUnknownTimeInForce()
         {
-            TestEnv.Init();
             XDocument target = NewDefaults();
             new OptionsMigrationBootstrapper(OldUserOptions("FOK"), target).Run();
             Assert.Equal("IOC", At(target, "/Options/ICCOptionsObj/PriceTakingOptionsObj/MarketOrderTimeInForce"));

@@ -19,7 +19,6 @@ namespace Tests.CommonLibs
 
         static FXIRefData LoadReply(string reply)
         {
-            TestEnv.Init();
             Loader.Load(true); // puts a fresh FXIRefData in AppData, as before the server query
             var parser = Type.GetType("BrameVan.Portable.GridAPI.ReferenceDataResponseProcessor, BrameVan.Portable.GridAPI");
             object parsed = TestEnv.CallStatic(parser, "ParseCcyPairsData", reply);

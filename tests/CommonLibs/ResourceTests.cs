@@ -1,31 +1,15 @@
-using System.IO;
 using BrameVan.Common;
 using Xunit;
 
 namespace Tests.CommonLibs
 {
+    // The trade-ticket templates themselves are read and filled in the ticket print (UILibTests).
     public class ResourceTests
     {
-        [Theory]
-        [InlineData("TradeTicket.html", "$SPOT_RATE$")]
-        [InlineData("OutrightTradeTicket.html", "$FWD_POINTS$")]
-        [InlineData("SwapTradeTicket.html", "$FAR_VALUE_DATE$")]
-        public void TradeTicketTemplatesAreEmbeddedWithThePrinterPlaceholders(string name, string legMarker)
-        {
-            using (var reader = new StreamReader(AppResourceManager.GetResource(name)))
-            {
-                string html = reader.ReadToEnd();
-                Assert.Contains("$TRADE_ID$", html);
-                Assert.Contains("$COPY_RIGHT_TEXT$", html);
-                Assert.Contains(legMarker, html);
-            }
-            // the prefixed name reaches the same resource
-            Assert.NotNull(AppResourceManager.GetResource("BrameVan.Common." + name));
-        }
-
         [Fact]
-        public void UnknownOrEmptyResourceNamesGiveNull()
+        public void PrefixedNamesReachTheResourceAndUnknownOrEmptyNamesGiveNull()
         {
+            Assert.NotNull(AppResourceManager.GetResource("BrameVan.Common.TradeTicket.html"));
             Assert.Null(AppResourceManager.GetResource(""));
             Assert.Null(AppResourceManager.GetResource(null));
             Assert.Null(AppResourceManager.GetResource("tradeticket.html"));

@@ -13,15 +13,14 @@ namespace Tests.CommonLibs
         [Fact]
         public void ConfigFilesSurviveACompressionRoundTrip()
         {
-            TestEnv.Init();
-            string onDisk = Path.Combine(TestEnv.Dir, "def_ICCOpt.xml");
+            string onDisk = Path.Combine(ProgramServices.StorageDirectory, "def_ICCOpt.xml");
             File.WriteAllText(onDisk, "<Options>é</Options>");
 
             byte[] zip = CompressionHelper.CompressFiles(new Dictionary<string, string>
             {
                 { onDisk, null },                                   // read from disk
                 { @"C:\cfg\layout.xml", "<Layout/>" },              // given content, stored under its file name
-                { Path.Combine(TestEnv.Dir, "missing.xml"), null }, // no such file: skipped
+                { Path.Combine(ProgramServices.StorageDirectory, "missing.xml"), null }, // no such file: skipped
             });
             Dictionary<string, string> files = CompressionHelper.DecompressConfigFiles(zip);
 
@@ -33,7 +32,6 @@ namespace Tests.CommonLibs
         [Fact]
         public void EmptyOrBrokenArchivesGiveNothing()
         {
-            TestEnv.Init();
             Assert.Null(CompressionHelper.DecompressFiles(new byte[0]));
             Assert.Empty(CompressionHelper.DecompressConfigFiles(new byte[0]));
             Assert.Empty(CompressionHelper.DecompressFiles(Encoding.ASCII.GetBytes("not a zip archive")));
@@ -57,7 +55,6 @@ namespace Tests.CommonLibs
         [Fact]
         public void AmountRulesAcceptUnitsAndRejectText()
         {
-            TestEnv.Init();
             string text = "1.5M";
             Assert.True(ValidationUtils.AmountValidator.ValidateAmount(ref text, false, out string error));
             text = "abc";
@@ -72,7 +69,6 @@ namespace Tests.CommonLibs
         [Fact]
         public void DisplayTextsComeFromTheShippedResource()
         {
-            TestEnv.Init();
             var texts = new AppMessageDisplayUtils();
             Assert.Equal("Buys", texts.GetDisplayText("BUYS_TEXT_PROPER_CASE"));
             Assert.Equal("Version unsupported app X", texts.GetDisplayText("ID_VERSION_UNSUPPORTED_APP", new object[] { "X" }));

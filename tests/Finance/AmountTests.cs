@@ -12,7 +12,7 @@ namespace Tests.Finance
     {
         public AmountTests()
         {
-            if (FormatterBase.Instance == null) FormatterBase.Instance = new FormatUtils();
+            ProgramServices.Install();
         }
 
         [Fact]

@@ -1,126 +1,37 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
-using System.Threading;
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Serialization;
-using BrameVan.Portable.Utils;
 using Newtonsoft.Json.Linq;
-using PrineLia.GridAPI;
 using Xunit;
 
 namespace Tests.GridAPI
 {
-    /// <summary>These tests set the program's global services, so they run apart from other collections.</summary>
-    [CollectionDefinition("gridapi", DisableParallelization = true)]
-    public class GridAPICollection { }
-
-    [Collection("gridapi")]
+    /// <summary>
+    /// Rules of the GridAPI client's request building and reply parsing (015) that the jobs run
+    /// against the stand-in server (tests/TradingServer) do not reach: the replies here are
+    /// hand-made because the stand-in never sends them (cut-short or odd fields, an expired
+    /// password, contingent orders, compact chief-dealer messages).
+    /// </summary>
     public class GridAPITests
     {
         public GridAPITests()
         {
-            if (MessageLogger.Instance == null) MessageLogger.Instance = new PrineLia.Utils.AppMessageLogger();
-            if (MessageDisplayUtils.Instance == null) MessageDisplayUtils.Instance = new KeyText();
-            MD5CryptoService.Instance = new CommonMD5CryptoService();
+            ProgramServices.Install();
         }
 
         [Fact]
-        public void LoginSignsOnKeepsTheSsoCookieAndStartsPolling()
+        public void AnExpiredPasswordFailsTheLogin()
         {
-            var requests = new List<string>();
-            var polled = new ManualResetEvent(false);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext c;
-                    try { c = listener.GetContext(); } catch { return; }
-                    string path = c.Request.Url.AbsolutePath, body = new StreamReader(c.Request.InputStream).ReadToEnd();
-                    lock (requests) requests.Add(path + " " + c.Request.Headers["Cookie"] + " " + body);
-                    string reply = "{\"status\":\"OK\"}";
-                    if (path.EndsWith("/sso/login")) c.Response.Headers.Add("Set-Cookie", "SSO_TOKEN=t1; Path=/");
-                    if (path.EndsWith("/dealingService/initialize")) reply = "{\"status\":\"OK\",\"legalAgreementStatus\":true,\"additionalInfo\":{\"persistentOrdersEnabled\":\"false\"}}";
-                    if (path == "/jmsproxy") { reply = "[]"; polled.Set(); }
-                    byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                    c.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    c.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-
-            var props = new ConnectionProperties { Scheme = HttpSchems.Http, Host = "127.0.0.1", Port = port.ToString() };
-            var client = (GridAPIClient)Activator.CreateInstance(typeof(GridAPIClient), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { props }, null);
-            try
-            {
-                LoginResponse login = client.Login(new LoginRequest("u1", "p", "o1"));
-
-                Assert.True(login.IsSuccessful, login.ErrorCode);
-                Assert.Equal("false", login.ParameterCollection["PERSISTENTORDERSENABLED"]);
-                Assert.True(polled.WaitOne(10000), "no poll");
-                lock (requests)
-                {
-                    Assert.StartsWith("/fxi/fxiapi/sso/login", requests[0]);
-                    Assert.Contains("\"pass\": \"83878c91171338902e0fe0fb97a8c47a\"", requests[0]);
-                    Assert.Contains(requests, r => r.StartsWith("/fxi/fxiapi/dealingService/initialize SSO_TOKEN=t1"));
-                }
-            }
-            finally
-            {
-                client.Logout();
-                listener.Stop();
-            }
-        }
-
-        [Fact]
-        public void ServerConfigFileSetsTheServerUrl()
-        {
-            string file = Path.Combine(Path.GetTempPath(), "ServerConfig_" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(file, "<ConnectionProperties><Host>127.0.0.1</Host><Scheme>Http</Scheme><Port>8080</Port><HostOption>CUSTOM</HostOption></ConnectionProperties>");
-            SerializationUtils.Instance = new XmlFileSerialization();
-            ConnectionPropertiesLoader.Instance = new AppConnectionPropertiesLoader();
-
-            ConnectionProperties.Load(file);
-
-            Assert.Equal("Http://127.0.0.1:8080", ConnectionProperties.Instance.GetHTTPServerURL());
-        }
-
-        [Fact]
-        public void LoginReplyRulesDecideSuccessAndErrorCodes()
-        {
-            LoginResponse ok = LoginResponseProcessor.Parse("{\"status\":\"OK\",\"tenors\":\"SPOT,1W\",\"additionalInfo\":{\"adminUrl\":\"x\"}}");
-            Assert.True(ok.IsSuccessful);
-            Assert.Equal("SPOT,1W", ok.ParameterCollection["TENORS"]);
-            Assert.Equal("x", ok.ParameterCollection["ADMINURL"]);
-
-            LoginResponse badPassword = LoginResponseProcessor.Parse("{\"status\":\"ERROR\",\"errorCode\":\"Invalid password\"}");
-            Assert.False(badPassword.IsSuccessful);
-            Assert.Equal("LOGIN: AUTHENTICATION_FAILURE", badPassword.ErrorCode);
-
             LoginResponse expired = LoginResponseProcessor.Parse("{\"status\":\"OK\",\"changePassword\":true}");
             Assert.False(expired.IsSuccessful);
             Assert.Equal("LOGIN: changePassword", expired.ErrorCode);
         }
 
         [Fact]
-        public void MarketDataBookSplitsQuotesBySideAndRejectsAShortHeader()
+        public void MarketDataBookTakesAQuoteWithoutItsIdAndRejectsAShortHeader()
         {
-            ESPQuoteBook book = MarketDataBookProcessor.Parse("[R1,5,EUR/USD,0,A,5,[0,1,1000000,LP1,1.08512,Q1,0],[1,2,2000000,LP2,1.08515,Q2]]");
-            Assert.Equal("R1", book.RequestId);
-            Assert.True(book.Active && book.DealtCcyBase);
-            Assert.Equal(1.08512m, book.BidQuotes[0].Rate);
-            Assert.Equal("Q1", book.BidQuotes[0].QuoteReferenceId);
+            ESPQuoteBook book = MarketDataBookProcessor.Parse("[R1,5,EUR/USD,0,A,5,[1,2,2000000,LP2,1.08515,Q2]]");
             Assert.Equal(2000000m, book.OfferQuotes[0].Size);
             Assert.Equal("", book.OfferQuotes[0].QuoteReferenceId);
 
@@ -187,23 +98,5 @@ namespace Tests.GridAPI
             Assert.Equal("O1", messages.OrderCollection[0].OrderId);
             Assert.Equal("EUR/USD", messages.OrderCollection[0].CcyPair);
         }
-
-        class XmlFileSerialization : SerializationUtils
-        {
-            public override object DeserializeXML(string FileName, Type TypeObj) { using (var s = File.OpenRead(FileName)) return DeserializeXML(s, TypeObj); }
-            public override object DeserializeXML(Stream StreamObj, Type TypeObj) { return new System.Xml.Serialization.XmlSerializer(TypeObj).Deserialize(StreamObj); }
-            public override bool SerializeAsXML(string FileName, Type TypeObj, object ObjectToSave) { throw new NotSupportedException(); }
-            public override string SerializeAsXML(Type TypeObj, object ObjectToSave) { throw new NotSupportedException(); }
-            public override void SaveConnectionProperties() { }
-            public override void Serialize(object ObjectToSave, string FileName) { throw new NotSupportedException(); }
-            public override object Deserialize(string FileName) { throw new NotSupportedException(); }
-        }
-
-        class KeyText : MessageDisplayUtils
-        {
-            public override string GetDisplayText(string ResourceKey) { return ResourceKey; }
-            public override string GetDisplayText(string ResourceKey, object[] ResourceValueParams) { return ResourceKey; }
-        }
-
     }
 }

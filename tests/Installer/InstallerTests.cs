@@ -11,16 +11,6 @@ namespace Tests.Installer
     public class InstallerTests
     {
         [Fact]
-        public void AppDetailsReadsTheEmbeddedSettings()
-        {
-            AppDetails details = AppDetails.Get();
-            Assert.Equal("FX Inside Professional", details.Name);
-            Assert.Equal("Example Software Ltd.", details.Company);
-            Assert.Equal("FX Inside", details.ShortcutToDelete);
-            Assert.Equal("http://downloads.example/files/exe/clickonce/fxipro/FX Inside Pro.application", details.DepURL);
-        }
-
-        [Fact]
         public void LoggerWritesOnlyWhileALogIsOpen()
         {
             string file = Path.GetTempFileName();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -7,102 +8,142 @@ using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Utils;
+using Tests.TradingServer;
 using Xunit;
 
 namespace Tests.OrderManagement
 {
     /// <summary>
     /// Order jobs through OrderBookManagerController and the order book, with the GridAPI client
-    /// the program creates. Its HTTP manager is replaced by one that records the requests; the
-    /// server's answers are raised through the client's own events.
+    /// the program creates, against the stand-in trading server. An answer the stand-in never
+    /// gives (a partial fill, a late or repeated update, a refused cancel, a lost acknowledgement,
+    /// an order's loop metadata) is raised by hand through the client's own event, as its response
+    /// processing raises it; the comment at each says which.
     /// </summary>
+    [Collection("standin")]
     public class OrderManagementTests
     {
-        static readonly object envLock = new object();
+        static readonly object setupLock = new object();
         static OrderBookManagerController controller;
         static int sequence;
 
         static OrderBook Book { get { return OrderBook.ESPOrderBookInstance; } }
+        static GridAPIClient Client { get { return GridAPIClient.Instance; } }
 
-        public OrderManagementTests()
+        public OrderManagementTests(StandInFixture fixture)
         {
-            lock (envLock)
+            Assert.True(StandInFixture.Login().IsSuccessful);
+            AppData.UserPermissionsObj = new UserPermissions { ShowLoopOrders = true };
+            SessionControlParameters.WaitTimeToDisplayPendingAlert = 3000;
+            lock (setupLock)
             {
-                if (controller != null)
-                    return;
-                MessageLogger.Instance = new PrineLia.Utils.AppMessageLogger();
-                MessageDisplayUtils.Instance = new KeyText();
-                AppData.UserPermissionsObj = new UserPermissions { ShowLoopOrders = true };
-                SessionControlParameters.WaitTimeToDisplayPendingAlert = 3000;
-                var props = new ConnectionProperties { Host = "127.0.0.1" };
-                GridAPIClient.Initialize(props);
-                typeof(GridAPIClientBase).GetField("httpManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GridAPIClient.Instance, Http);
-                controller = new OrderBookManagerController();
-                controller.InitializePostLogin();
+                if (controller == null)
+                {
+                    // As the dealing page does after login.
+                    controller = new OrderBookManagerController();
+                    controller.InitializePostLogin();
+                }
             }
         }
 
-        static readonly RecordingHttpManager Http = new RecordingHttpManager();
-
         [Fact]
-        public void SubmittedOrderReachesTheBookAndFollowsUpdatesAndFills()
+        public void SubmittedOrderIsAcknowledgedIntoTheBookAndClosedByItsFill()
         {
-            var request = NewRequest();
+            var request = NewRequest(OrderSides.BUY, OrderTypes.Market, 0m, OrderExpiryTypes.IOC);
             var submitted = Collect(h => Book.OrderSubmitted += h);
             var closed = Collect(h => Book.OrderClosed += h);
 
-            controller.SubmitOrder(request);
-            Assert.Same(request, Book.PendingOrderRequests[request.ClientOrderId]);
-            Assert.Contains(Http.Requests, r => r.Url.EndsWith("/fxi/fxiapi/order/place") && r.PostData.Contains(request.ClientOrderId));
+            Order order = Placed(request);
+            StandInFixture.Wait(() => order.IsClosed ? order : null);
 
-            string orderId = Acknowledge(request);
             Assert.False(Book.PendingOrderRequests.ContainsKey(request.ClientOrderId));
-            Order order = Book.GetOrderByOrderId(orderId);
-            Assert.Equal("V1", submitted.Single(e => e.OrderId == orderId).ViewId);
-
-            Update(orderId, request, OrderStates.Partial, 400000m, Fill("T" + orderId + "a", orderId, 400000m));
-            Assert.Equal(OrderStates.Partial, order.OrderState);
-            Assert.Equal(400000m, order.FilledAmount);
-            Assert.Equal(600000m, order.UnfilledAmount);
-            Assert.Contains(order, Book.GetAllOpenOrders());
-
-            Update(orderId, request, OrderStates.Filled, 1000000m, Fill("T" + orderId + "b", orderId, 600000m));
-            Assert.True(order.IsClosed);
+            Assert.Equal("V1", submitted.Single(e => e.OrderId == order.OrderId).ViewId);
+            Assert.Equal(OrderStates.Filled, order.OrderState);
             Assert.Equal(1000000m, order.FilledAmount);
-            Assert.Single(closed, e => e.OrderId == orderId);
+            Trade trade = Assert.Single(order.VerifiedTrades);
+            Assert.Equal(order.FillPrice, trade.Rate);
+            Assert.Single(closed, e => e.OrderId == order.OrderId);
             Assert.DoesNotContain(order, Book.GetAllOpenOrders());
+        }
+
+        [Fact]
+        public void ATradeIsAcknowledgedOnceAndARefusedAcknowledgementIsSentAgain()
+        {
+            var acks = new ConcurrentQueue<TradeAckResponseEventArgs>();
+            TradeAckEventHandler onAck = (s, e) => acks.Enqueue(e);
+            Client.TradeAckResponseReceived += onAck;
+            try
+            {
+                var request = NewRequest(OrderSides.BUY, OrderTypes.Market, 0m, OrderExpiryTypes.IOC);
+                Order order = Placed(request);
+                StandInFixture.Wait(() => order.IsClosed ? order : null);
+                string tradeId = order.VerifiedTrades.Single().TradeId;
+                Assert.True(StandInFixture.Wait(() => acks.FirstOrDefault(a => a.TradeId == tradeId)).Successful);
+
+                // The stand-in sends a trade once: the same trade reported again is raised by
+                // hand. It is not new and is not acknowledged again.
+                Update(order.OrderId, request, OrderStates.Filled, 1000000m, order.VerifiedTrades.Single());
+                Thread.Sleep(500);
+                Assert.Single(acks, a => a.TradeId == tradeId);
+
+                // A trade the stand-in does not know, raised by hand: the stand-in refuses its
+                // acknowledgement, which is sent again.
+                string unknown = "T" + request.ClientOrderId;
+                Update(order.OrderId, request, OrderStates.Filled, 1000000m, Fill(unknown, order.OrderId, 1000m));
+                StandInFixture.Wait(() => acks.Count(a => a.TradeId == unknown && !a.Successful) >= 2 ? acks : null);
+            }
+            finally
+            {
+                Client.TradeAckResponseReceived -= onAck;
+            }
         }
 
         [Fact]
         public void CancelMovesTheOrderToCancellingAndTheServerAnswerClosesOrRestoresIt()
         {
-            var request = NewRequest();
-            controller.SubmitOrder(request);
-            string orderId = Acknowledge(request);
-            Order order = Book.GetOrderByOrderId(orderId);
+            var request = Resting();
+            Order order = Placed(request);
 
             // The state change happens before the display refresh, which needs the WPF dispatcher
             // and so fails here, before the request to the server.
-            Assert.ThrowsAny<Exception>(() => controller.CancelOrder(new OrderCancelEventArgs { OrderId = orderId }));
+            Assert.ThrowsAny<Exception>(() => controller.CancelOrder(new OrderCancelEventArgs { OrderId = order.OrderId }));
             Assert.Equal(OrderStates.Cancelling, order.OrderState);
 
-            // A partial fill reported meanwhile keeps the cancel in progress.
-            Update(orderId, request, OrderStates.Partial, 100000m, Fill("T" + orderId, orderId, 100000m));
+            // The stand-in fills whole orders: a partial fill reported meanwhile is raised by hand.
+            // It keeps the cancel in progress.
+            Update(order.OrderId, request, OrderStates.Partial, 100000m);
             Assert.Equal(OrderStates.Cancelling, order.OrderState);
 
-            // The server refuses: the order goes back to the state it last reported.
+            // The stand-in refuses a cancel only for an order it no longer holds open, and its
+            // update then closes the order: a refusal for an open order is raised by hand. The
+            // order goes back to the state it last reported.
             var failed = Collect(h => Book.OrderCancellationFailed += h);
-            RaiseClientEvent("OrderCancellationAcknowledged", new OrderCancellationAckEventArgs(new OrderBase { OrderId = orderId, ClientOrderId = request.ClientOrderId }, false, false, "REFUSED"));
+            RaiseClientEvent("OrderCancellationAcknowledged", new OrderCancellationAckEventArgs(new OrderBase { OrderId = order.OrderId, ClientOrderId = request.ClientOrderId }, false, false, "REFUSED"));
             Assert.Equal(OrderStates.Partial, order.OrderState);
-            Assert.Single(failed, e => e.OrderId == orderId);
+            Assert.Single(failed, e => e.OrderId == order.OrderId);
 
-            // A cancel confirmed by the server closes the order; a late update does not reopen it.
+            // The cancel the manager sends after the display refresh: the stand-in confirms it and
+            // its update closes the order.
             var cancelled = Collect(h => Book.OrderCancelled += h);
-            Update(orderId, request, OrderStates.Cancelled, 100000m);
-            Assert.True(order.IsClosed);
-            Assert.Single(cancelled, e => e.OrderId == orderId);
-            Update(orderId, request, OrderStates.Pending, 100000m, version: 9);
+            var answers = new ConcurrentQueue<OrderCancellationAckEventArgs>();
+            OrderCancellationAckEventHandler onAnswer = (s, e) => answers.Enqueue(e);
+            Client.OrderCancellationAcknowledged += onAnswer;
+            try
+            {
+                Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
+                Assert.True(StandInFixture.Wait(() => answers.FirstOrDefault()).Successful);
+            }
+            finally
+            {
+                Client.OrderCancellationAcknowledged -= onAnswer;
+            }
+            StandInFixture.Wait(() => order.IsClosed ? order : null);
+            Assert.Equal(OrderStates.Cancelled, order.OrderState);
+            Assert.Single(cancelled, e => e.OrderId == order.OrderId);
+
+            // A late update, raised by hand as the stand-in sends none after the close, does not
+            // reopen it.
+            Update(order.OrderId, request, OrderStates.Pending, 100000m, version: 9);
             Assert.Equal(OrderStates.Cancelled, order.OrderState);
             Assert.DoesNotContain(order, Book.GetAllOpenOrders());
         }
@@ -110,134 +151,178 @@ namespace Tests.OrderManagement
         [Fact]
         public void AmendedOrderTakesTheNewAmountAndPriceAndAStaleUpdateIsIgnored()
         {
-            var request = NewRequest();
-            controller.SubmitOrder(request);
-            string orderId = Acknowledge(request);
-            Order order = Book.GetOrderByOrderId(orderId);
+            var request = Resting();
+            Order order = Placed(request);
             var amended = Collect(h => Book.OrderAmended += h);
+            var updates = new ConcurrentQueue<OrderBase>();
+            OrderUpdateEventHandler onUpdate = (s, e) => { foreach (var o in e.OrderCollection) updates.Enqueue(o); };
+            Client.OrderUpdateReceived += onUpdate;
+            try
+            {
+                Client.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = order.OrderId, UpdatedAmount = 2000000m, UpdatedPrice = 9.6m });
+                OrderBase first = StandInFixture.Wait(() => updates.FirstOrDefault(o => o.OrderId == order.OrderId && o.OrderAmount == 2000000m));
+                StandInFixture.Wait(() => order.OrderAmount == 2000000m ? order : null);
+                Assert.Equal(OrderStates.Amended, order.OrderState);
+                Assert.Equal(9.6m, order.Price);
+                Assert.Equal(2000000m, order.UnfilledAmount);
+                Assert.Single(amended, e => e.OrderId == order.OrderId);
 
-            Update(orderId, request, OrderStates.Amended, 0m, amount: 2000000m, price: 1.2m, version: 5);
-            Assert.Equal(2000000m, order.OrderAmount);
-            Assert.Equal(1.2m, order.Price);
-            Assert.Equal(2000000m, order.UnfilledAmount);
-            Assert.Single(amended, e => e.OrderId == orderId);
+                Client.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = order.OrderId, UpdatedAmount = 3000000m });
+                StandInFixture.Wait(() => order.OrderAmount == 3000000m ? order : null);
 
-            Update(orderId, request, OrderStates.Pending, 0m, amount: 1000000m, version: 4);
-            Assert.Equal(2000000m, order.OrderAmount);
-            Assert.Equal(OrderStates.Amended, order.OrderState);
-        }
-
-        [Fact]
-        public void NewTradesAreAcknowledgedAndAFailedAcknowledgementIsSentAgain()
-        {
-            var request = NewRequest();
-            controller.SubmitOrder(request);
-            string orderId = Acknowledge(request);
-            string tradeId = "T" + orderId;
-
-            Update(orderId, request, OrderStates.Partial, 300000m, Fill(tradeId, orderId, 300000m));
-            Assert.Equal(1, AckCount(tradeId));
-            // The same trade reported again is not new and not acknowledged again.
-            Update(orderId, request, OrderStates.Partial, 300000m, Fill(tradeId, orderId, 300000m));
-            Assert.Equal(1, AckCount(tradeId));
-
-            RaiseClientEvent("TradeAckResponseReceived", new TradeAckResponseEventArgs(tradeId, false, false, "ERR"));
-            Assert.True(WaitFor(() => AckCount(tradeId) == 2));
-            RaiseClientEvent("TradeAckResponseReceived", new TradeAckResponseEventArgs(tradeId, true, false, null));
-            Thread.Sleep(400);
-            Assert.Equal(2, AckCount(tradeId));
+                // The stand-in delivers its updates in order: the first amendment's update coming
+                // late is raised again by hand. It is older than the one applied and is ignored.
+                RaiseClientEvent("OrderUpdateReceived", new OrderUpdateEventArgs(new List<OrderBase> { first }));
+                Assert.Equal(3000000m, order.OrderAmount);
+                Assert.Equal(OrderStates.Amended, order.OrderState);
+            }
+            finally
+            {
+                Client.OrderUpdateReceived -= onUpdate;
+                Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
+            }
         }
 
         [Fact]
         public void VerifiedTradesMissingFromAnUpdateAreQueriedAndAddedWhenReceived()
         {
-            var request = NewRequest();
-            controller.SubmitOrder(request);
-            string orderId = Acknowledge(request);
-            string tradeId = "T" + orderId;
+            var request = Resting();
+            Order order = Placed(request);
+            string tradeId = "T" + request.ClientOrderId;
+            var answered = new ConcurrentQueue<Trade>();
+            TradeUpdateEventHandler onAnswer = (s, e) => answered.Enqueue(new Trade());
+            Client.PendingTradesReceived += onAnswer;
+            try
+            {
+                // The stand-in sends each trade with the update that names it: an update naming a
+                // verified trade without its details is raised by hand. The trade is queried from
+                // the stand-in, which answers that it holds no such trade.
+                Update(order.OrderId, request, OrderStates.Partial, 200000m, verifiedTradeIds: new List<string> { tradeId });
+                StandInFixture.Wait(() => answered.FirstOrDefault());
+                Assert.DoesNotContain(order.VerifiedTrades, t => t.TradeId == tradeId);
 
-            Update(orderId, request, OrderStates.Partial, 200000m, verifiedTradeIds: new List<string> { tradeId });
-            Assert.True(WaitFor(() => Http.Requests.Any(r => r.Url.Contains("getTradesByTradeId?tradeIds=" + tradeId))), "trade details query");
-
-            RaiseClientEvent("PendingTradesReceived", new TradeUpdateEventArgs(new List<Trade> { Fill(tradeId, orderId, 200000m) }));
-            Assert.Equal(200000m, Book.GetOrderByOrderId(orderId).FilledAmount);
+                // Details that do arrive, raised by hand, are added to their order.
+                RaiseClientEvent("PendingTradesReceived", new TradeUpdateEventArgs(new List<Trade> { Fill(tradeId, order.OrderId, 200000m) }));
+                Assert.Contains(order.VerifiedTrades, t => t.TradeId == tradeId);
+            }
+            finally
+            {
+                Client.PendingTradesReceived -= onAnswer;
+                Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
+            }
         }
 
+        // The stand-in neither keeps an order's metadata nor takes the stream orders a loop places
+        // next: the loop orders' acknowledgements and fills are raised by hand, and the next order
+        // the loop places goes to the stand-in.
         [Fact]
         public void AFilledLoopOrderPlacesTheOppositeOrderUntilItsLoopIsCancelled()
         {
-            string link = "L" + Interlocked.Increment(ref sequence);
-            var request = NewRequest("COT/LOOP,NLO/" + link + "/SELL/1.1/1000000");
-            controller.SubmitOrder(request);
-            string orderId = Acknowledge(request);
-            Assert.Equal(OrderTypes.Loop, Book.GetOrderByOrderId(orderId).ExecutionStrategyType);
+            string link = "L" + DateTime.UtcNow.Ticks;
+            var sent = new ConcurrentQueue<OrderRequest>();
+            // The requests the loop places carry the view "LOOP".
+            OrderSubmissionAckEventHandler onAnswer = (s, e) => { if (e.RequestObj != null && e.RequestObj.ViewId == "LOOP") sent.Enqueue(e.RequestObj); };
+            Client.OrderSubmissionAcknowledged += onAnswer;
+            try
+            {
+                var request = NewRequest(OrderSides.BUY, OrderTypes.Limit, 1.1m, OrderExpiryTypes.GTC, "COT/LOOP,NLO/" + link + "/SELL/1.1/1000000");
+                string orderId = Acknowledge(request);
+                Assert.Equal(OrderTypes.Loop, Book.GetOrderByOrderId(orderId).ExecutionStrategyType);
+                Update(orderId, request, OrderStates.Filled, 1000000m);
+                OrderRequest next = StandInFixture.Wait(() => sent.FirstOrDefault(r => r.MetaData != null && r.MetaData.Contains("NLO/" + link + "/BUY")));
+                Assert.Equal(OrderSides.SELL, next.BuySell);
+                Assert.Equal(1000000m, next.OrderAmount);
 
-            Update(orderId, request, OrderStates.Filled, 1000000m, Fill("T" + orderId, orderId, 1000000m));
-            OrderRequest next = null;
-            Assert.True(WaitFor(() => (next = PendingWithLink(link, "BUY")) != null), "opposite loop order");
-            Assert.Equal(OrderSides.SELL, next.BuySell);
-            Assert.Equal(1000000m, next.OrderAmount);
-
-            // The loop is stopped: its next completion places nothing.
-            string nextId = Acknowledge(next);
-            controller.CancelAllOrgOrders();
-            Update(nextId, next, OrderStates.Filled, 1000000m, Fill("T" + nextId, nextId, 1000000m));
-            Thread.Sleep(500);
-            Assert.Null(PendingWithLink(link, "SELL"));
+                // The loop is stopped while an order of it is open: its completion places nothing.
+                var open = NewRequest(OrderSides.SELL, OrderTypes.Limit, 1.1m, OrderExpiryTypes.GTC, next.MetaData);
+                string openId = Acknowledge(open);
+                controller.CancelAllOrgOrders();
+                Update(openId, open, OrderStates.Filled, 1000000m);
+                Thread.Sleep(1000);
+                Assert.DoesNotContain(sent, r => r.MetaData != null && r.MetaData.Contains("NLO/" + link + "/SELL"));
+            }
+            finally
+            {
+                Client.OrderSubmissionAcknowledged -= onAnswer;
+            }
         }
 
         [Fact]
         public void AnUnacknowledgedOrderRaisesOnePendingAlertAndIsQueriedAfterTheTimeout()
         {
-            var request = NewRequest();
-            request.TimeSubmitted = GeneralUtilsNow() - 3500;
+            // A request whose acknowledgement never comes, a time-out the stand-in does not
+            // produce: it is put in the book as the manager puts it before sending, and not sent.
+            var request = Resting();
+            request.TimeSubmitted = Now() - 3500;
             request.TimeLastQueriedForStatus = request.TimeSubmitted;
             var pending = Collect(h => Book.OrderSubmissionPending += h);
-            controller.SubmitOrder(request);
+            Book.AddOrderRequest(request);
+            try
+            {
+                StandInFixture.Wait(() => pending.FirstOrDefault(e => e.ClientOrderId == request.ClientOrderId));
+                Assert.True(request.TimeoutWarningIssued);
+                // The status query goes to the stand-in, which does not know the order: the
+                // request stays pending.
+                StandInFixture.Wait(() => request.TimeLastQueriedForStatus > request.TimeSubmitted && !request.QueryingPendingStatus ? request : null);
+                Thread.Sleep(1500);
+                Assert.Single(pending, e => e.ClientOrderId == request.ClientOrderId);
+                Assert.True(Book.PendingOrderRequests.ContainsKey(request.ClientOrderId));
 
-            Assert.True(WaitFor(() => pending.Any(e => e.ClientOrderId == request.ClientOrderId)), "pending alert");
-            Assert.True(request.TimeoutWarningIssued);
-            Assert.True(WaitFor(() => Http.Requests.Any(r => r.Url.Contains("/order/q?clientOrderId=" + request.ClientOrderId))), "status query");
-            Thread.Sleep(1500);
-            Assert.Single(pending, e => e.ClientOrderId == request.ClientOrderId);
-
-            // A request acknowledged in time raises no alert.
-            var onTime = NewRequest();
-            controller.SubmitOrder(onTime);
-            Acknowledge(onTime);
-            Thread.Sleep(1500);
-            Assert.DoesNotContain(pending, e => e.ClientOrderId == onTime.ClientOrderId);
+                // A request acknowledged in time raises no alert.
+                var onTime = Resting();
+                Order order = Placed(onTime);
+                Thread.Sleep(1500);
+                Assert.DoesNotContain(pending, e => e.ClientOrderId == onTime.ClientOrderId);
+                Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
+            }
+            finally
+            {
+                Book.HandleOrderSubmissionFailure(request);
+            }
         }
 
         #region helpers
 
-        static double GeneralUtilsNow()
+        static double Now()
         {
             return BrameVan.Common.Utils.GeneralUtils.GetCurrentTimeInMs();
         }
 
-        static OrderRequest NewRequest(string metaData = null)
+        static OrderRequest NewRequest(OrderSides side, OrderTypes type, decimal price, OrderExpiryTypes tif, string metaData = null)
         {
-            int n = Interlocked.Increment(ref sequence);
             return new OrderRequest
             {
-                ClientOrderId = "C" + n,
+                ClientOrderId = "OM" + DateTime.UtcNow.Ticks + "-" + Interlocked.Increment(ref sequence),
                 CcyPair = "EUR/USD",
                 DealtCcy = "EUR",
-                BuySell = OrderSides.BUY,
+                BuySell = side,
                 OrderAmount = 1000000m,
-                Price = 1.1m,
-                OrderType = OrderTypes.Limit,
-                TimeInForce = OrderExpiryTypes.GTC,
+                Price = price,
+                OrderType = type,
+                TimeInForce = tif,
                 ExecutionStrategies = new List<OrderExecutionStrategies>(),
-                TradeChannel = "DESKTOP",
-                CustomerId = "trader",
-                CustomerOrg = "org",
+                TradeChannel = "DNET/ESP",
+                CustomerId = StandInFixture.User,
+                CustomerOrg = StandInFixture.Org,
+                CustomerAccount = StandInFixture.Org + "-LE",
                 MetaData = metaData,
                 ViewId = "V1",
-                TimeSubmitted = GeneralUtilsNow(),
-                TimeLastQueriedForStatus = GeneralUtilsNow()
+                TimeSubmitted = Now(),
+                TimeLastQueriedForStatus = Now()
             };
+        }
+
+        // A sell far above the market rests at the stand-in until it is cancelled.
+        static OrderRequest Resting()
+        {
+            return NewRequest(OrderSides.SELL, OrderTypes.Limit, 9.5m, OrderExpiryTypes.GTC);
+        }
+
+        // Submits through the controller; the stand-in's acknowledgement puts the order in the book.
+        static Order Placed(OrderRequest request)
+        {
+            controller.SubmitOrder(request);
+            return StandInFixture.Wait(() => Book.GetOrderByClientOrderId(request.ClientOrderId));
         }
 
         static OrderBase OrderData(string orderId, OrderRequest request, OrderStates state, decimal filledReceived, decimal amount, decimal price, int version)
@@ -262,18 +347,21 @@ namespace Tests.OrderManagement
             return order;
         }
 
+        // A hand-made acknowledgement of a request that was not sent.
         static string Acknowledge(OrderRequest request)
         {
             string orderId = "O" + request.ClientOrderId;
-            var ack = new OrderSubmissionAckEventArgs { Successful = true, RequestObj = request, OrderObj = OrderData(orderId, request, OrderStates.Pending, 0m, request.OrderAmount, request.Price, 1) };
+            var ack = new OrderSubmissionAckEventArgs { Successful = true, RequestObj = request, OrderObj = OrderData(orderId, request, OrderStates.Pending, 0m, request.OrderAmount, request.Price, 0) };
             RaiseClientEvent("OrderSubmissionAcknowledged", ack);
             Assert.NotNull(Book.GetOrderByOrderId(orderId));
             return orderId;
         }
 
-        static void Update(string orderId, OrderRequest request, OrderStates state, decimal filledReceived, Trade trade = null, decimal? amount = null, decimal? price = null, int version = 2, List<string> verifiedTradeIds = null)
+        // A hand-made order update; version 0 carries no version, so the stand-in's own later
+        // updates still apply.
+        static void Update(string orderId, OrderRequest request, OrderStates state, decimal filledReceived, Trade trade = null, int version = 0, List<string> verifiedTradeIds = null)
         {
-            OrderBase data = OrderData(orderId, request, state, filledReceived, amount ?? request.OrderAmount, price ?? request.Price, version);
+            OrderBase data = OrderData(orderId, request, state, filledReceived, request.OrderAmount, request.Price, version);
             if (trade != null)
             {
                 data.TradeNotificationUpdates.Add(trade);
@@ -287,30 +375,6 @@ namespace Tests.OrderManagement
         static Trade Fill(string tradeId, string orderId, decimal amount)
         {
             return new Trade { TradeId = tradeId, OrderId = orderId, DealtAmount = amount, SettledAmount = amount * 1.1m, TermAmount = amount * 1.1m, TradingEvent = TradingEvents.TradeVerified, ExecutionTime = DateTime.UtcNow };
-        }
-
-        static OrderRequest PendingWithLink(string link, string side)
-        {
-            lock (Book.PendingOrderRequests)
-            {
-                return Book.PendingOrderRequests.Values.FirstOrDefault(r => r.MetaData != null && r.MetaData.Contains("NLO/" + link + "/" + side));
-            }
-        }
-
-        static int AckCount(string tradeId)
-        {
-            return Http.Requests.Count(r => r.Url.Contains("confirmTrade?transactionId=" + tradeId + "&"));
-        }
-
-        static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return condition();
         }
 
         static List<OrderUpdatedEventArgs> Collect(Action<EventHandler<OrderUpdatedEventArgs>> subscribe)
@@ -343,40 +407,5 @@ namespace Tests.OrderManagement
         }
 
         #endregion
-    }
-
-    class RecordingHttpManager : HttpManager
-    {
-        readonly List<RequestState> requests = new List<RequestState>();
-
-        public List<RequestState> Requests
-        {
-            get { lock (requests) return requests.ToList(); }
-        }
-
-        public override bool SendRequest(RequestState RequestStateObj)
-        {
-            lock (requests) requests.Add(RequestStateObj);
-            // Blocking queries wait on the event they carry: they are answered as failed.
-            var wait = RequestStateObj.AdditionalData as AutoResetEvent;
-            if (wait != null)
-            {
-                RequestStateObj.IsSuccessful = false;
-                wait.Set();
-            }
-            return true;
-        }
-
-        public override bool UploadFile(RequestState RequestStateObj) { return true; }
-        public override string GetSSOToken() { return string.Empty; }
-        public override Dictionary<string, string> GetCookies() { return new Dictionary<string, string>(); }
-        public override void SetProxyInfo() { }
-    }
-
-
-    class KeyText : MessageDisplayUtils
-    {
-        public override string GetDisplayText(string ResourceKey) { return ResourceKey; }
-        public override string GetDisplayText(string ResourceKey, object[] ResourceValueParams) { return ResourceKey; }
     }
 }

@@ -14,7 +14,6 @@ namespace Tests.Program
         [Fact]
         public void TradingPanelsLockOnceTheSetIdleMinutesHavePassed()
         {
-            TestEnv.Init();
             var options = new Options { ICCOptionsObj = new ICCOptions { LockTradingPanels = true, DefaultLockingTime = 0 } };
             AppData.OptionsObj = options;
             var locked = new ManualResetEventSlim();

@@ -10,8 +10,6 @@ using BrameVan.Portable.Serialization;
 using BrameVan.Portable.Utils;
 using Newtonsoft.Json.Linq;
 using PrineLia;
-using PrineLia.GridAPI;
-using PrineLia.Serialization;
 using Tests.CommonLibs;
 using Xunit;
 
@@ -25,13 +23,6 @@ namespace Tests.Program
     [Collection("commonlibs")]
     public class ProgramTests : RestoresGlobals
     {
-        public ProgramTests()
-        {
-            TestEnv.Init();
-            SerializationUtils.Instance = new AppSerializationUtils();
-            ConnectionPropertiesLoader.Instance = new AppConnectionPropertiesLoader();
-        }
-
         static string Shipped(string RelativePath)
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RelativePath);
@@ -102,9 +93,7 @@ namespace Tests.Program
         [Fact]
         public void OlderProductLayoutIsMigratedThenSavedAndRestoredFromTheLocalCache()
         {
-            var display = MessageDisplayUtils.Instance;
             string org = UserInfo.UserOrganizationName, user = UserInfo.UserName, server = ServerInfo.ServerName;
-            MessageDisplayUtils.Instance = new BrameVan.Common.Utils.AppMessageDisplayUtils();
             UserInfo.UserOrganizationName = "ORG1";
             UserInfo.UserName = "trader1";
             ServerInfo.ServerName = "127.0.0.1";
@@ -135,7 +124,6 @@ namespace Tests.Program
             LayoutManager.RestoreLayout(true);
             Assert.Equal(expected, Boards(AppData.Layout));
             Assert.Equal("DEFAULT", AppData.Layout.DealingViews.FXTradingWindowContainerLayoutObj.Id);
-            MessageDisplayUtils.Instance = display;
             UserInfo.UserOrganizationName = org;
             UserInfo.UserName = user;
             ServerInfo.ServerName = server;

@@ -44,10 +44,7 @@ namespace Tests.RFS
         [Fact]
         public void LowestTierEditShiftsTheHigherTiersAndTheServerKeepsTheNewSpreads()
         {
-            var login = new LoginRequest(StandInFixture.User, StandInFixture.Password, StandInFixture.Org);
-            login.AuthenticationMode = ConnectionProperties.Instance.AuthenticationMode;
-            login.AdditionalInfo = new Dictionary<string, string> { ["APP_VERSION"] = "1.0", ["BRAND"] = "OCX" };
-            Assert.True(GridAPIClient.Instance.Login(login).IsSuccessful);
+            Assert.True(StandInFixture.Login().IsSuccessful);
 
             var configuration = Configuration();
             var sent = new ManualResetEventSlim();
@@ -68,6 +65,10 @@ namespace Tests.RFS
         public void HigherTierEditOrEditWithoutAdjustChangesOnlyThatTier()
         {
             var configuration = Configuration();
+            // Each accepted edit goes to the server on a task of its own: the test waits for both,
+            // so none reaches the server after the test.
+            int sent = 0;
+            configuration.CustomerSpreadSettingsUpdated += (s, e) => Interlocked.Increment(ref sent);
 
             configuration.UpdateCustomerSpreadsSettings("EUR/USD", "GOLD", 2.2m, false, 2, true);
             configuration.UpdateCustomerSpreadsSettings("EUR/USD", "GOLD", 0.5m, true, 1, false);
@@ -76,6 +77,7 @@ namespace Tests.RFS
             configuration.UpdateCustomerSpreadsSettings("EUR/USD", "GOLD", 9m, true, 7, true);
 
             var tiers = Tiers(configuration);
+            StandInFixture.Wait(() => sent == 2 ? configuration : null);
             Assert.Equal(new[] { 0.5m, 2m, 3m }, tiers.Select(t => t.BidSpread));
             Assert.Equal(new[] { 1m, 2.2m, 3m }, tiers.Select(t => t.OfferSpread));
         }

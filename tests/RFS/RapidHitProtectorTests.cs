@@ -13,7 +13,7 @@ namespace Tests.RFS
         [Fact]
         public void ABlockedPairIsAnnouncedOnceAndOtherPairsStayTradable()
         {
-            if (MessageLogger.Instance == null) MessageLogger.Instance = new PrineLia.Utils.AppMessageLogger();
+            ProgramServices.Install();
             var protector = RapidHitProtector.Instance;
             var notices = new List<List<string>>();
             EventHandler<TradingCcyPairEventArgs> onUpdate = (s, e) => notices.Add(e.DisabledCcyPairs);

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using BrameVan.Common.GridAPI;
@@ -22,22 +21,10 @@ namespace Tests.RFS
     {
         public SalesDealerRFSJobTests(StandInFixture fixture) { }
 
-        static T Wait<T>(Func<T> probe) where T : class
-        {
-            var sw = Stopwatch.StartNew();
-            T found;
-            while ((found = probe()) == null && sw.ElapsedMilliseconds < 15000) Thread.Sleep(50);
-            Assert.True(found != null, "nothing arrived within 15 s");
-            return found;
-        }
-
         [Fact]
         public void CustomerBuyOfTheOfferBooksATradeOnTheRequest()
         {
-            var login = new LoginRequest(StandInFixture.User, StandInFixture.Password, StandInFixture.Org);
-            login.AuthenticationMode = ConnectionProperties.Instance.AuthenticationMode;
-            login.AdditionalInfo = new Dictionary<string, string> { ["APP_VERSION"] = "1.0", ["BRAND"] = "OCX" };
-            Assert.True(GridAPIClient.Instance.Login(login).IsSuccessful);
+            Assert.True(StandInFixture.Login().IsSuccessful);
 
             var manager = RFSRequestManager.Instance;
             manager.InitializePostLogin();
@@ -59,15 +46,15 @@ namespace Tests.RFS
                     TradeSide = RFSTradeSides.TwoWay, PriceType = TradeTypes.Spot, Organization = StandInFixture.Org,
                     Channel = FXIConstants.FXI_DEALING_CHANNEL_SALES_DEALER_RFS_SPOT
                 });
-                var active = Wait(() => updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.Active));
-                var offer = Wait(() => books.Where(b => b.RequestId == active.ReferenceId && b.OfferQuotes.Count > 0).Select(b => b.OfferQuotes[0]).LastOrDefault());
+                var active = StandInFixture.Wait(() => updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.Active));
+                var offer = StandInFixture.Wait(() => books.Where(b => b.RequestId == active.ReferenceId && b.OfferQuotes.Count > 0).Select(b => b.OfferQuotes[0]).LastOrDefault());
 
                 var request = SalesDealerTradeRequestTests.Build("SDSpotOutrightTradeRequestBuilder", active,
                     SalesDealerTradeRequestTests.AcceptArgs(offer.Rate, RFSTradeSides.Buy, null, offer.QuoteReferenceId, offer.Provider));
                 manager.SendRFSTradeRequest(request);
 
-                Wait(() => updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.TradePending));
-                var trade = Wait(() => trades.FirstOrDefault(t => t.RFSRequestId == active.ReferenceId));
+                StandInFixture.Wait(() => updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.TradePending));
+                var trade = StandInFixture.Wait(() => trades.FirstOrDefault(t => t.RFSRequestId == active.ReferenceId));
                 Assert.Equal(offer.Rate, trade.Rate);
                 Assert.Equal(OrderSides.BUY, trade.BuySell);
                 Assert.NotNull(updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.TradeRequestSuccessfull));

@@ -10,12 +10,6 @@ namespace Tests.Trading
     // Messages (audit) blotter: the entry AuditMessageBuilder makes for an order event.
     public class AuditMessageTests
     {
-        class KeyText : MessageDisplayUtils
-        {
-            public override string GetDisplayText(string ResourceKey) { return ResourceKey; }
-            public override string GetDisplayText(string ResourceKey, object[] ResourceValueParams) { return ResourceKey; }
-        }
-
         // AuditMessageBuilder is internal to the program.
         static AuditMessage Build(Order OrderObj, bool ReGenerate = false)
         {
@@ -31,8 +25,7 @@ namespace Tests.Trading
         [Fact]
         public void CancelledOmsOrder_ShowsRejected_WithOmsWording_BrokerCancelDoesNot()
         {
-            if (FormatterBase.Instance == null) FormatterBase.Instance = new BrameVan.Common.Utils.FormatUtils();
-            if (MessageDisplayUtils.Instance == null) MessageDisplayUtils.Instance = new KeyText();
+            ProgramServices.Install();
 
             AuditMessage oms = Build(Cancelled(TradingEvents.OrderCancelled, true));
             Assert.Equal("O1", oms.OrderId);
@@ -43,6 +36,7 @@ namespace Tests.Trading
             AuditMessage broker = Build(Cancelled(TradingEvents.BoOrderCancelled, true));
             Assert.Equal(MessageDisplayUtils.Instance.GetDisplayText("ORDER_CANCELLED_PROPER_CASE"), broker.DisplayTradingEvent);
             Assert.Equal(MessageDisplayUtils.Instance.GetDisplayText("ID_ORDER_CANCELLED_TRADING_EVENT", null), broker.LogMessage);
+            Assert.NotEqual(broker.DisplayTradingEvent, oms.DisplayTradingEvent);
 
             // Regenerated for a new log-on: only the time and the text are set.
             Assert.Null(Build(Cancelled(TradingEvents.OrderCancelled, true), true).OrderId);

@@ -21,7 +21,7 @@ namespace Tests.Trading
         [Fact]
         public void LinkedPair_RaisedOnce_KeptPerWindow_IgnoredWhileSuspended()
         {
-            if (BrameVan.Portable.Utils.FormatterBase.Instance == null) BrameVan.Portable.Utils.FormatterBase.Instance = new BrameVan.Common.Utils.FormatUtils();
+            ProgramServices.Install();
             object options = AppData.OptionsObj;
             AppData.OptionsObj = new Options { ICCOptionsObj = new ICCOptions(), FXIOptionsObj = new FXIOptions() };
             Call("Clear");

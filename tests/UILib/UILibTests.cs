@@ -17,9 +17,6 @@ namespace Tests.UILib
     {
         public UILibTests()
         {
-            TestEnv.Init();
-            if (MessageDisplayUtils.Instance == null) MessageDisplayUtils.Instance = new KeyText();
-            if (string.IsNullOrEmpty(ApplicationInfo.CopyrightText)) ApplicationInfo.CopyrightText = "\u00a9 Test";
             AppData.OptionsObj = new Options { ICCOptionsObj = new ICCOptions(), FXIOptionsObj = new FXIOptions() };
         }
 
@@ -87,7 +84,7 @@ namespace Tests.UILib
             Assert.Contains("EUR 1,000,000.00", html);
             Assert.Contains("USD 1,200,200.00", html);
             Assert.Contains("N/A", html);
-            Assert.Contains("&copy;", html);
+            Assert.Contains("&copy; Copyright", html);
             Assert.DoesNotContain("$TRADE_ID$", html);
             Assert.DoesNotContain("$SPOT_RATE$", html);
             // A sell swaps the sides: the account buys the term currency.
@@ -109,12 +106,6 @@ namespace Tests.UILib
             Assert.Contains("U-FAR", html);
             Assert.DoesNotContain("$FAR_", html);
             Assert.DoesNotContain("$NEAR_", html);
-        }
-
-        class KeyText : MessageDisplayUtils
-        {
-            public override string GetDisplayText(string ResourceKey) { return ResourceKey; }
-            public override string GetDisplayText(string ResourceKey, object[] ResourceValueParams) { return ResourceKey; }
         }
     }
 }
