@@ -1,90 +1,61 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using BrameVan.Common.Data;
-using BrameVan.Common.GridAPI;
-using BrameVan.Common.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
+using BrameVan.Portable.Serialization;
 using BrameVan.Portable.Utils;
-using PrineLia.GlobalData;
+using Tests.TradingServer;
 using Xunit;
 
 namespace Tests.CommonData
 {
     /// <summary>
-    /// Names the parts use for one value: the GridAPI layer's log names and levels reaching
-    /// AppMessageLogger's files, and an order trade's event read by the market snapshot query.
+    /// The GridAPI layer's log names and levels reaching AppMessageLogger's logs, through the market
+    /// snapshot query (007) the trade ticket makes, with the GridAPI client against the stand-in.
     /// </summary>
-    [Collection("commondata")]
+    [Collection("standin")]
     public class LogNamesTests
     {
-        readonly GridStandIn Server;
-
-        public LogNamesTests(GridStandIn StandIn)
-        {
-            Server = StandIn;
-            Server.SetGlobals();
-        }
-
-        [Fact]
-        public void LoginLoggedAsConnectionReachesTheGridApiLogAndItsUpload()
-        {
-            GridAPIClient.Instance.Logout();
-            MessageLogger.Instance.ClearInMemoryLogs();
-            Server.Login();
-
-            Assert.Contains("Sending SSO login request", MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.GridAPIClient));
-            Assert.DoesNotContain("Sending SSO login request", MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.General));
-
-            FileUploader.UploadLogFiles(false, LogUploadTriggers.Timer);
-            var sent = Server.Take("/log/upload?fileName=Log.zip");
-            Assert.Single(sent);
-            int start = 0;
-            while (!(sent[0].Value[start] == 'P' && sent[0].Value[start + 1] == 'K' && sent[0].Value[start + 2] == 3))
-                start++;
-            var files = CompressionHelper.DecompressConfigFiles(sent[0].Value.Skip(start).ToArray());
-            Assert.Contains("Sending SSO login request", files[AppFileInfoHelper.GridAPILogFileName]);
-        }
+        public LogNamesTests(StandInFixture fixture) { }
 
         static string QuerySnapshot()
         {
             var trade = new Trade { TradeId = "SNAP" + DateTime.UtcNow.Ticks, CcyPair = "EUR/USD", DealtCcy = "EUR" };
-            MarketSnapshotDataStore.GetInstance().GetSnapShot(trade);
+            // The stand-in does not serve the snapshot query: the store's processing of the
+            // failed answer (a collection without price lists) throws, after the request is logged.
+            Record.Exception(() => MarketSnapshotDataStore.GetInstance().GetSnapShot(trade));
             return trade.TradeId;
         }
 
+        // The query logs its URL at the detail level under a name of the GridAPIClient log; an
+        // order trade's snapshot is asked for as ESP.
         [Fact]
         public void ShippedLiveLevelDropsDetailLinesAndDebugKeepsThem()
         {
             ApplicationConfig previous = ApplicationInfo.AppConfig;
             try
             {
-                using (var file = File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config/AppConfig.xml")))
-                    ApplicationInfo.AppConfig = (ApplicationConfig)new XmlSerializer(typeof(ApplicationConfig)).Deserialize(file);
+                // As DealingPageControl.Initialize loads the shipped AppConfig.xml.
+                ApplicationInfo.AppConfig = (ApplicationConfig)SerializationUtils.Instance.DeserializeXML(
+                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config/AppConfig.xml"), typeof(ApplicationConfig));
                 MessageLogger.Instance.ClearInMemoryLogs();
                 string dropped = QuerySnapshot();
                 ApplicationInfo.AppConfig.LogLevel = LogLevels.DEBUG;
                 string kept = QuerySnapshot();
 
-                string gridLog = MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.GridAPIClient);
-                Assert.DoesNotContain("tradeId=" + dropped, gridLog);
-                Assert.Contains("Sending request to get market snapshot", gridLog);
-                Assert.Contains("tradeId=" + kept, gridLog);
+                // The request lines (a failed request is logged again, as an error, whatever the level).
+                string sent = string.Join("\n", MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.GridAPIClient).Split('\n')
+                    .Where(line => line.Contains("Sending request to get market snapshot")));
+                Assert.DoesNotContain("tradeId=" + dropped, sent);
+                Assert.Contains("tradeId=" + kept + "&type=ESP&", sent);
+                Assert.DoesNotContain("Sending request to get market snapshot", MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.General));
             }
             finally
             {
                 ApplicationInfo.AppConfig = previous;
             }
-        }
-
-        [Fact]
-        public void MarketSnapshotOfAnOrderTradeIsQueriedAsAnEspTrade()
-        {
-            var sent = Server.Take("/snapshot/market?tradeId=" + QuerySnapshot());
-            Assert.Single(sent);
-            Assert.Contains("type=ESP", sent[0].Key);
         }
     }
 }

@@ -40,13 +40,18 @@ namespace Tests.CommonData
             }
         }
 
+        // The login the constructor made is logged under the GridAPI layer's CONNECTION name, in
+        // the GridAPIClient log.
         [Fact]
         public void TimerTriggerUploadsTheInMemoryLogsAndThenClearsThem()
         {
             string line = "first line " + Guid.NewGuid();
             MessageLogger.Instance.LogMessage(MessageLogTypes.General, line);
             FileUploader.UploadLogFiles(false, LogUploadTriggers.Timer);
-            Assert.Contains(line, UploadedLogs()[AppFileInfoHelper.GeneralLogFileName]);
+            Dictionary<string, string> files = UploadedLogs();
+            Assert.Contains(line, files[AppFileInfoHelper.GeneralLogFileName]);
+            Assert.DoesNotContain("Sending SSO login request", files[AppFileInfoHelper.GeneralLogFileName]);
+            Assert.Contains("Sending SSO login request", files[AppFileInfoHelper.GridAPILogFileName]);
             Assert.DoesNotContain(line, MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.General));
         }
 

@@ -3,10 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using BrameVan.Common.RefData;
-using BrameVan.Common.Utils;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
-using BrameVan.Portable.Utils;
 using PrineLia.UI;
 using Tests.CommonLibs;
 using Xunit;
@@ -88,9 +86,6 @@ namespace Tests.HtmlPrinter
         [Fact]
         public void TradeTicketPrintsToTheNamedPrinterWhileTheDefaultStays()
         {
-            TestEnv.Init();
-            if (MessageDisplayUtils.Instance == null) MessageDisplayUtils.Instance = new AppMessageDisplayUtils();
-            if (string.IsNullOrEmpty(ApplicationInfo.CopyrightText)) ApplicationInfo.CopyrightText = "\u00a9 Test";
             AppData.OptionsObj = new Options { ICCOptionsObj = new ICCOptions(), FXIOptionsObj = new FXIOptions() };
             string dir = NewDir();
             string tradeId = "T" + new Random().Next(10000000, 99999999);

@@ -1,9 +1,7 @@
 using System.IO;
 using System.Linq;
 using BrameVan.Portable.GlobalData;
-using BrameVan.Portable.Serialization;
 using PrineLia;
-using PrineLia.Serialization;
 using PrineLia.UI;
 using Tests.CommonLibs;
 using Xunit;
@@ -21,8 +19,6 @@ namespace Tests.Trading
         [Fact]
         public void DefaultLayoutRestoresBothTradingWindowsWithTheirPairs()
         {
-            TestEnv.Init();
-            SerializationUtils.Instance = new AppSerializationUtils();
             string org = UserInfo.UserOrganizationName, user = UserInfo.UserName, server = ServerInfo.ServerName;
             UserInfo.UserOrganizationName = "ORG1";
             UserInfo.UserName = "trader1";
