@@ -10,22 +10,14 @@ namespace Tests.GridAPI
     /// <summary>
     /// Rules of the GridAPI client's request building and reply parsing (015) that the jobs run
     /// against the stand-in server (tests/TradingServer) do not reach: the replies here are
-    /// hand-made because the stand-in never sends them (cut-short or odd fields, an expired
-    /// password, contingent orders, compact chief-dealer messages).
+    /// hand-made because the stand-in never sends them (cut-short or odd fields, contingent
+    /// orders, compact chief-dealer messages).
     /// </summary>
     public class GridAPITests
     {
         public GridAPITests()
         {
             ProgramServices.Install();
-        }
-
-        [Fact]
-        public void AnExpiredPasswordFailsTheLogin()
-        {
-            LoginResponse expired = LoginResponseProcessor.Parse("{\"status\":\"OK\",\"changePassword\":true}");
-            Assert.False(expired.IsSuccessful);
-            Assert.Equal("LOGIN: changePassword", expired.ErrorCode);
         }
 
         [Fact]

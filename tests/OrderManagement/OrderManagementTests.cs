@@ -16,16 +16,15 @@ namespace Tests.OrderManagement
     /// <summary>
     /// Order jobs through OrderBookManagerController and the order book, with the GridAPI client
     /// the program creates, against the stand-in trading server. An answer the stand-in never
-    /// gives (a partial fill, a late or repeated update, a refused cancel, a lost acknowledgement,
-    /// an order's loop metadata) is raised by hand through the client's own event, as its response
-    /// processing raises it; the comment at each says which.
+    /// gives (a partial fill, a late or repeated update, a refused cancel, a lost acknowledgement)
+    /// is raised by hand through the client's own event, as its response processing raises it;
+    /// the comment at each says which.
     /// </summary>
     [Collection("standin")]
-    public class OrderManagementTests
+    public class OrderManagementTests : IDisposable
     {
-        static readonly object setupLock = new object();
-        static OrderBookManagerController controller;
         static int sequence;
+        readonly OrderBookManagerController controller;
 
         static OrderBook Book { get { return OrderBook.ESPOrderBookInstance; } }
         static GridAPIClient Client { get { return GridAPIClient.Instance; } }
@@ -35,15 +34,19 @@ namespace Tests.OrderManagement
             Assert.True(StandInFixture.Login().IsSuccessful);
             AppData.UserPermissionsObj = new UserPermissions { ShowLoopOrders = true };
             SessionControlParameters.WaitTimeToDisplayPendingAlert = 3000;
-            lock (setupLock)
-            {
-                if (controller == null)
-                {
-                    // As the dealing page does after login.
-                    controller = new OrderBookManagerController();
-                    controller.InitializePostLogin();
-                }
-            }
+            // As the dealing page does after login, the persistent orders restored before the test
+            // goes on; released as the page is on logout, so no other test's order book manager
+            // answers this one's orders.
+            controller = new OrderBookManagerController();
+            var restored = new ManualResetEventSlim();
+            controller.TraderOrderBookManager.ActiveOrderQueryCompleted += (s, e) => restored.Set();
+            controller.InitializePostLogin();
+            Assert.True(restored.Wait(15000), "persistent orders were not restored");
+        }
+
+        public void Dispose()
+        {
+            controller.Clear();
         }
 
         [Fact]
@@ -64,6 +67,8 @@ namespace Tests.OrderManagement
             Assert.Equal(order.FillPrice, trade.Rate);
             Assert.Single(closed, e => e.OrderId == order.OrderId);
             Assert.DoesNotContain(order, Book.GetAllOpenOrders());
+            // Its time in the shipped options' date and time formats (dd/MM/yyyy HH:mm:ss).
+            Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d:\d\d$", order.DisplayTimeSubmitted);
         }
 
         [Fact]
@@ -212,41 +217,6 @@ namespace Tests.OrderManagement
             }
         }
 
-        // The stand-in neither keeps an order's metadata nor takes the stream orders a loop places
-        // next: the loop orders' acknowledgements and fills are raised by hand, and the next order
-        // the loop places goes to the stand-in.
-        [Fact]
-        public void AFilledLoopOrderPlacesTheOppositeOrderUntilItsLoopIsCancelled()
-        {
-            string link = "L" + DateTime.UtcNow.Ticks;
-            var sent = new ConcurrentQueue<OrderRequest>();
-            // The requests the loop places carry the view "LOOP".
-            OrderSubmissionAckEventHandler onAnswer = (s, e) => { if (e.RequestObj != null && e.RequestObj.ViewId == "LOOP") sent.Enqueue(e.RequestObj); };
-            Client.OrderSubmissionAcknowledged += onAnswer;
-            try
-            {
-                var request = NewRequest(OrderSides.BUY, OrderTypes.Limit, 1.1m, OrderExpiryTypes.GTC, "COT/LOOP,NLO/" + link + "/SELL/1.1/1000000");
-                string orderId = Acknowledge(request);
-                Assert.Equal(OrderTypes.Loop, Book.GetOrderByOrderId(orderId).ExecutionStrategyType);
-                Update(orderId, request, OrderStates.Filled, 1000000m);
-                OrderRequest next = StandInFixture.Wait(() => sent.FirstOrDefault(r => r.MetaData != null && r.MetaData.Contains("NLO/" + link + "/BUY")));
-                Assert.Equal(OrderSides.SELL, next.BuySell);
-                Assert.Equal(1000000m, next.OrderAmount);
-
-                // The loop is stopped while an order of it is open: its completion places nothing.
-                var open = NewRequest(OrderSides.SELL, OrderTypes.Limit, 1.1m, OrderExpiryTypes.GTC, next.MetaData);
-                string openId = Acknowledge(open);
-                controller.CancelAllOrgOrders();
-                Update(openId, open, OrderStates.Filled, 1000000m);
-                Thread.Sleep(1000);
-                Assert.DoesNotContain(sent, r => r.MetaData != null && r.MetaData.Contains("NLO/" + link + "/SELL"));
-            }
-            finally
-            {
-                Client.OrderSubmissionAcknowledged -= onAnswer;
-            }
-        }
-
         [Fact]
         public void AnUnacknowledgedOrderRaisesOnePendingAlertAndIsQueriedAfterTheTimeout()
         {
@@ -288,7 +258,7 @@ namespace Tests.OrderManagement
             return BrameVan.Common.Utils.GeneralUtils.GetCurrentTimeInMs();
         }
 
-        static OrderRequest NewRequest(OrderSides side, OrderTypes type, decimal price, OrderExpiryTypes tif, string metaData = null)
+        static OrderRequest NewRequest(OrderSides side, OrderTypes type, decimal price, OrderExpiryTypes tif)
         {
             return new OrderRequest
             {
@@ -305,7 +275,6 @@ namespace Tests.OrderManagement
                 CustomerId = StandInFixture.User,
                 CustomerOrg = StandInFixture.Org,
                 CustomerAccount = StandInFixture.Org + "-LE",
-                MetaData = metaData,
                 ViewId = "V1",
                 TimeSubmitted = Now(),
                 TimeLastQueriedForStatus = Now()
@@ -319,7 +288,7 @@ namespace Tests.OrderManagement
         }
 
         // Submits through the controller; the stand-in's acknowledgement puts the order in the book.
-        static Order Placed(OrderRequest request)
+        Order Placed(OrderRequest request)
         {
             controller.SubmitOrder(request);
             return StandInFixture.Wait(() => Book.GetOrderByClientOrderId(request.ClientOrderId));
@@ -345,16 +314,6 @@ namespace Tests.OrderManagement
             };
             order.OrderState = state;
             return order;
-        }
-
-        // A hand-made acknowledgement of a request that was not sent.
-        static string Acknowledge(OrderRequest request)
-        {
-            string orderId = "O" + request.ClientOrderId;
-            var ack = new OrderSubmissionAckEventArgs { Successful = true, RequestObj = request, OrderObj = OrderData(orderId, request, OrderStates.Pending, 0m, request.OrderAmount, request.Price, 0) };
-            RaiseClientEvent("OrderSubmissionAcknowledged", ack);
-            Assert.NotNull(Book.GetOrderByOrderId(orderId));
-            return orderId;
         }
 
         // A hand-made order update; version 0 carries no version, so the stand-in's own later

@@ -3,7 +3,6 @@
 // server (stubs/TradingServer).
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -59,9 +58,7 @@ namespace Tests.OrderManagement
             AppData.OptionsObj = new Options { ICCOptionsObj = new ICCOptions(), FXIOptionsObj = new FXIOptions() };
             UserInfo.UserName = StandInFixture.User;
             UserInfo.UserOrganizationName = StandInFixture.Org;
-            var login = new LoginRequest(StandInFixture.User, StandInFixture.Password, StandInFixture.Org) { AuthenticationMode = ConnectionProperties.Instance.AuthenticationMode };
-            login.AdditionalInfo = new Dictionary<string, string> { ["APP_VERSION"] = "1.0", ["BRAND"] = "OCX" };
-            Assert.True(GridAPIClient.Instance.Login(login).IsSuccessful);
+            Assert.True(StandInFixture.Login().IsSuccessful);
 
             controller = new OrderBookManagerController();
             var restored = new ManualResetEventSlim();
@@ -79,15 +76,6 @@ namespace Tests.OrderManagement
             AppData.OptionsObj = options;
         }
 
-        static T Wait<T>(Func<T> probe, int ms = 15000) where T : class
-        {
-            var sw = Stopwatch.StartNew();
-            T found;
-            while ((found = probe()) == null && sw.ElapsedMilliseconds < ms) Thread.Sleep(50);
-            Assert.True(found != null, "nothing arrived within " + ms + " ms");
-            return found;
-        }
-
         static OrderRequest NewRequest(OrderSides side, OrderTypes type, decimal price, OrderExpiryTypes tif)
         {
             return new OrderRequest
@@ -102,7 +90,7 @@ namespace Tests.OrderManagement
         Order Place(OrderRequest request)
         {
             controller.SubmitOrder(request);
-            return Wait(() => Book.GetOrderByClientOrderId(request.ClientOrderId));
+            return StandInFixture.Wait(() => Book.GetOrderByClientOrderId(request.ClientOrderId));
         }
 
         // The notifications AlertNotificationController has queued for its display thread.
@@ -112,6 +100,8 @@ namespace Tests.OrderManagement
                 return ((Queue<NotificationData>)Field("displayNotificationQueue").GetValue(alerts)).ToList();
         }
 
+        // A loop runs until the user cancels the org's loops (OrderBookManagerController
+        // .CancelAllOrgOrders): the leg then open completes and no next leg is placed.
         [Fact]
         public void FilledLoopOrderIsResubmittedForTheOtherSideByLoopOrderManager()
         {
@@ -121,11 +111,11 @@ namespace Tests.OrderManagement
             request.MetaData = "COT/LOOP,NLO/" + linkId + "/SELL/9.6/1000000";
             Order first = Place(request);
             Assert.Equal(OrderTypes.Loop, first.ExecutionStrategyType);
-            Wait(() => first.OrderState == OrderStates.Filled ? first : null);
+            StandInFixture.Wait(() => first.OrderState == OrderStates.Filled ? first : null);
 
             // The next leg is a stream order that rests at the loop price and points back to the
             // filled order's side and price.
-            Order next = Wait(() => Book.GetAllOpenOrders().FirstOrDefault(o => o.LoopOrderLinkId == linkId && o.OrderId != first.OrderId));
+            Order next = StandInFixture.Wait(() => Book.GetAllOpenOrders().FirstOrDefault(o => o.LoopOrderLinkId == linkId && o.OrderId != first.OrderId));
             restingOrderIds.Add(next.OrderId);
             Assert.Equal(OrderSides.SELL, next.BuySell);
             Assert.Equal(9.6m, next.Price);
@@ -137,7 +127,15 @@ namespace Tests.OrderManagement
             // LoopOrderManager reads when the leg fills.
             string amended = new LoopOrderDetails(next.MetaData).GetUpdatedMetaData(2000000m, 9.4m);
             GridAPIClient.Instance.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = next.OrderId, OrderMetaData = amended, FXIView = FXIViews.ORDERS_BLOTTER });
-            Wait(() => next.MetaData == amended ? next : null);
+            StandInFixture.Wait(() => next.MetaData == amended ? next : null);
+
+            // The loop is cancelled; the leg, moved far below the market, fills and ends it.
+            controller.CancelAllOrgOrders();
+            GridAPIClient.Instance.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = next.OrderId, UpdatedPrice = 0.5m, FXIView = FXIViews.ORDERS_BLOTTER });
+            StandInFixture.Wait(() => next.OrderState == OrderStates.Filled ? next : null);
+            Thread.Sleep(1000);
+            var legs = Book.GetAllOrderIds().Select(Book.GetOrderByOrderId).Where(o => o != null && o.LoopOrderLinkId == linkId);
+            Assert.Equal(new[] { first.OrderId, next.OrderId }.OrderBy(id => id), legs.Select(o => o.OrderId).OrderBy(id => id));
         }
 
         [Fact]
@@ -153,7 +151,7 @@ namespace Tests.OrderManagement
             Assert.False(order.AllowAmend);
             GridAPIClient.Instance.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = order.OrderId, UpdatedStopPrice = 0.4m, FXIView = FXIViews.ORDERS_BLOTTER });
 
-            Wait(() => order.AllowAmend ? order : null);
+            StandInFixture.Wait(() => order.AllowAmend ? order : null);
             Assert.False(order.AmendmentIsInProgress);
             Assert.Equal(0.5m, order.Price);
         }
@@ -165,7 +163,7 @@ namespace Tests.OrderManagement
             request.ExpiryTime = 500;
             Order order = Place(request);
 
-            var alert = Wait(() => Alerts().FirstOrDefault(a => a.OrderObj != null && a.OrderObj.OrderId == order.OrderId));
+            var alert = StandInFixture.Wait(() => Alerts().FirstOrDefault(a => a.OrderObj != null && a.OrderObj.OrderId == order.OrderId));
             Assert.Equal(OrderStates.Expired, order.OrderState);
             // The event DisplayAlertController and AudioAlertController test for an expiry.
             Assert.Equal(TradeAlertEvents.OrderExpired, alert.AlertEvent);
@@ -176,7 +174,7 @@ namespace Tests.OrderManagement
         public void FillAlertsAsAVerifiedTradeAndItsCancellationAsACancelledOrder()
         {
             Order order = Place(NewRequest(OrderSides.BUY, OrderTypes.Market, 0m, OrderExpiryTypes.IOC));
-            var fill = Wait(() => Alerts().FirstOrDefault(a => a.TradeObj != null && a.TradeObj.OrderId == order.OrderId));
+            var fill = StandInFixture.Wait(() => Alerts().FirstOrDefault(a => a.TradeObj != null && a.TradeObj.OrderId == order.OrderId));
             // The events DisplayAlertController and AudioAlertController show and sound a fill on.
             Assert.Equal(TradeAlertEvents.TradeVerification, fill.AlertEvent);
             Assert.Equal(TradeAlertEvents.Verification, fill.AlertEvent);
@@ -184,7 +182,7 @@ namespace Tests.OrderManagement
             // A cancelled trade, as the blotter store passes it on, closes the order cancelled.
             order.ProcessCancelledTrade(fill.TradeObj, true);
             Book.NotifyTradeCancellation(order.OrderId);
-            var cancellation = Wait(() => Alerts().FirstOrDefault(a => a.OrderObj != null && a.OrderObj.OrderId == order.OrderId));
+            var cancellation = StandInFixture.Wait(() => Alerts().FirstOrDefault(a => a.OrderObj != null && a.OrderObj.OrderId == order.OrderId));
             Assert.Equal(OrderStates.Cancelled, order.OrderState);
             Assert.Equal(TradeAlertEvents.OrderCancelled, cancellation.AlertEvent);
             Assert.Equal(TradeAlertEvents.OrderCancellation, cancellation.AlertEvent);

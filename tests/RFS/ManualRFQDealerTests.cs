@@ -3,8 +3,6 @@
 // sends, withdraws or declines a price as ManualRFQStatusView and ManualPricer do.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RefData;
@@ -27,10 +25,7 @@ namespace Tests.RFS
 
         protected void LogIn()
         {
-            var login = new LoginRequest(Dealer, "secret2", DealerOrg);
-            login.AuthenticationMode = ConnectionProperties.Instance.AuthenticationMode;
-            login.AdditionalInfo = new Dictionary<string, string> { ["APP_VERSION"] = "1.0", ["BRAND"] = "OCX" };
-            var response = GridAPIClient.Instance.Login(login);
+            var response = StandInFixture.Login("secret2", Dealer, DealerOrg);
             Assert.True(response.IsSuccessful, response.ErrorCode);
             UserInfo.UserName = Dealer;
             // The shipped branding, which DealingPageControl.Initialize loads at start.
@@ -40,15 +35,6 @@ namespace Tests.RFS
             string permissions;
             response.ParameterCollection.TryGetValue(FXIConstants.FXI_USER_PERMISSION, out permissions);
             UserPermissionsController.ProcessPermissions(permissions);
-        }
-
-        protected static T Wait<T>(Func<T> probe) where T : class
-        {
-            var sw = Stopwatch.StartNew();
-            T found;
-            while ((found = probe()) == null && sw.ElapsedMilliseconds < 15000) Thread.Sleep(50);
-            Assert.True(found != null, "nothing arrived within 15 s");
-            return found;
         }
 
         public virtual void Dispose()
@@ -99,7 +85,7 @@ namespace Tests.RFS
         ManualRFQRequest NewRequest()
         {
             string id = fx.Server.AddManualRfq(DealerOrg + ":EUR/USD:1000000");
-            var request = Wait(() => ManualRFQRepository.Instance.GetRequestById(id));
+            var request = StandInFixture.Wait(() => ManualRFQRepository.Instance.GetRequestById(id));
             Assert.Equal(MRFQRequestStates.NEW, request.State);
             Assert.True(request.IsRatesAvailable);
             return request;
@@ -108,7 +94,7 @@ namespace Tests.RFS
         // The next push of the request in that state.
         ManualRFQRequest Next(ManualRFQRequest request, MRFQRequestStates state)
         {
-            return Wait(() =>
+            return StandInFixture.Wait(() =>
             {
                 lock (pushed)
                 {

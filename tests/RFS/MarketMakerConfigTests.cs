@@ -56,30 +56,33 @@ namespace Tests.RFS
             Assert.InRange(details.CorePriceSettings.ManualPrice, 1.25m, 1.28m);
             // One customer stream and one channel for each customer org (ORG1, ORG2).
             Assert.Equal(new[] { "ORG1", "ORG2" }, details.CustomerSpreads.StreamSpreadsCollection.Select(s => s.Name).OrderBy(n => n));
-            Assert.Equal(3, details.CustomerSpreads.StreamSpreadsCollection[0].TierSpreadsCollection.Count);
+            Assert.Equal(3, details.CustomerSpreads.StreamSpreadsCollection.Single(s => s.Name == "ORG1").TierSpreadsCollection.Count);
             Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ESPWorkflowState);
             Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ChannelStates["ORG1"]);
         }
 
         // Edits on the liquidity, core prices, customer spreads and channel pages are kept by the
-        // server and come back on the next load.
+        // server and come back on the next load; a lowest-tier bid spread edit shifts the higher
+        // tiers' bid spreads alike and leaves the offer spreads. The pair is one no other test edits.
         [Fact]
         public void PageChangesComeBackOnTheNextLoad()
         {
+            const string pair = "USD/JPY";
             var loaded = Load();
-            decimal mid = loaded.GetCcyPairConfigurationDetails("EUR/USD").CorePriceSettings.ManualPrice;
+            decimal mid = loaded.GetCcyPairConfigurationDetails(pair).CorePriceSettings.ManualPrice;
 
-            loaded.Update("EUR/USD", new MarketMakerProviderData("LP2", MarketMakerProviderStatus.off));
-            loaded.UpdateCorePriceSettings("EUR/USD", MarketMakerPricingModes.MANUAL);
-            loaded.UpdateCustomerSpreadsSettings("EUR/USD", "ORG1", 0.5m, true, 1, true);
-            loaded.UpdateChannelState("EUR/USD", "ORG1", MarketMakerChannelStates.CLOSED);
+            loaded.Update(pair, new MarketMakerProviderData("LP2", MarketMakerProviderStatus.off));
+            loaded.UpdateCorePriceSettings(pair, MarketMakerPricingModes.MANUAL);
+            loaded.UpdateCustomerSpreadsSettings(pair, "ORG1", 0.5m, true, 1, true);
+            loaded.UpdateChannelState(pair, "ORG1", MarketMakerChannelStates.CLOSED);
 
-            Wait(() =>
+            StandInFixture.Wait(() =>
             {
-                var details = Load().GetCcyPairConfigurationDetails("EUR/USD");
+                var details = Load().GetCcyPairConfigurationDetails(pair);
                 return details.Providers.Single(p => p.Name == "LP2").Status == MarketMakerProviderStatus.off
                     && details.CorePriceSettings.PricingMode == MarketMakerPricingModes.MANUAL && details.CorePriceSettings.ManualPrice == mid
-                    && details.CustomerSpreads.StreamSpreadsCollection[0].TierSpreadsCollection.Select(t => t.BidSpread).SequenceEqual(new[] { 0.5m, 0.5m, 0.5m })
+                    && details.CustomerSpreads.StreamSpreadsCollection.Single(s => s.Name == "ORG1").TierSpreadsCollection.Select(t => t.BidSpread).SequenceEqual(new[] { 0.5m, 0.5m, 0.5m })
+                    && details.CustomerSpreads.StreamSpreadsCollection.Single(s => s.Name == "ORG1").TierSpreadsCollection.All(t => t.OfferSpread == 0m)
                     && details.ChannelSettings.ChannelStates["ORG1"] == MarketMakerChannelStates.OFF ? details : null;
             });
         }

@@ -1,12 +1,11 @@
 // Market maker, customer spreads (CustomerSpreadsPage.OnSpreadChanged ->
 // 010/MarketMakerConfiguration.UpdateCustomerSpreadsSettings -> GridAPIClient.UpdateMarketMakerCustomerSpreads),
-// sent to the stand-in trading server, which keeps the spreads it accepted.
+// sent to the stand-in trading server: edits that leave the other tiers alone, and edits ignored.
+// A lowest-tier edit that shifts the higher tiers is in MarketMakerConfigTests.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using BrameVan.Common.GridAPI;
 using BrameVan.Common.RefData;
-using BrameVan.Portable.GridAPI;
 using Tests.TradingServer;
 using Xunit;
 using static BrameVan.Portable.GridAPI.MarketMakerCustomerSpreads;
@@ -16,9 +15,11 @@ namespace Tests.RFS
     [Collection("standin")]
     public class MarketMakerSpreadTests
     {
-        readonly StandInFixture fx;
-
-        public MarketMakerSpreadTests(StandInFixture fixture) { fx = fixture; }
+        // The edits go to the logged-in user's org: the trader's, whoever logged in last.
+        public MarketMakerSpreadTests(StandInFixture fixture)
+        {
+            Assert.True(StandInFixture.Login().IsSuccessful);
+        }
 
         // One pair with stream GOLD, tiers 1..3 whose bid and offer spreads equal their index.
         static MarketMakerConfiguration Configuration()
@@ -39,26 +40,6 @@ namespace Tests.RFS
         {
             return configuration.GetCcyPairConfigurationDetails("EUR/USD").CustomerSpreads.StreamSpreadsCollection[0]
                 .TierSpreadsCollection.OrderBy(t => t.Index).ToList();
-        }
-
-        [Fact]
-        public void LowestTierEditShiftsTheHigherTiersAndTheServerKeepsTheNewSpreads()
-        {
-            Assert.True(StandInFixture.Login().IsSuccessful);
-
-            var configuration = Configuration();
-            var sent = new ManualResetEventSlim();
-            bool failed = false;
-            configuration.CustomerSpreadSettingsUpdateFailed += (s, e) => failed = true;
-            configuration.CustomerSpreadSettingsUpdated += (s, e) => sent.Set();
-
-            configuration.UpdateCustomerSpreadsSettings("EUR/USD", "GOLD", 1.5m, true, 1, true);
-
-            Assert.True(sent.Wait(15000));
-            Assert.False(failed);
-            var tiers = fx.Server.CustomerSpreads(StandInFixture.Org, "EUR/USD")[0]["ts"].OrderBy(t => (int)t["tid"]).ToList();
-            Assert.Equal(new[] { 1.5m, 2.5m, 3.5m }, tiers.Select(t => (decimal)t["bsp"]));
-            Assert.Equal(new[] { 1m, 2m, 3m }, tiers.Select(t => (decimal)t["osp"]));
         }
 
         [Fact]

@@ -3,13 +3,9 @@
 // AppData.IsTradingEnabled when the organization is the logged-in user's (a WPF control, so the
 // tests stop at the client's event).
 using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using BrameVan.Common.GridAPI;
 using BrameVan.Portable.GridAPI;
-using PrineLia.GridAPI;
 using Tests.TradingServer;
 using Xunit;
 
@@ -28,12 +24,8 @@ namespace Tests.Trading
             GridAPIClient.Instance.OrderExecutionChanged += onChange;
             try
             {
-                var request = new LoginRequest(user, password, org);
-                request.AuthenticationMode = ConnectionProperties.Instance.AuthenticationMode;
-                request.AdditionalInfo = new Dictionary<string, string> { ["APP_VERSION"] = "1.0", ["BRAND"] = "OCX" };
-                Assert.True(GridAPIClient.Instance.Login(request).IsSuccessful);
-                var sw = Stopwatch.StartNew();
-                while (received.IsEmpty && sw.ElapsedMilliseconds < 15000) Thread.Sleep(50);
+                Assert.True(StandInFixture.Login(password, user, org).IsSuccessful);
+                StandInFixture.Wait(() => received.FirstOrDefault());
                 return Assert.Single(received);
             }
             finally { GridAPIClient.Instance.OrderExecutionChanged -= onChange; }

@@ -32,6 +32,11 @@ namespace Tests.TradingServer
         public StandInFixture()
         {
             ProgramServices.Install();
+            // The stand-in serves from this process's thread pool, which the client's calls also
+            // hold while they wait for their replies; the pool grows only slowly past its minimum,
+            // so a burst of such calls (the market-maker page sends four at once) could keep the
+            // replies past the client's 3 s time-out. Room for both, as two processes would have.
+            ThreadPool.SetMinThreads(64, 64);
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -44,15 +49,21 @@ namespace Tests.TradingServer
                 + "</Port><HostOption>CUSTOM</HostOption></ConnectionProperties>");
             ConnectionProperties.Load(AppData.ConnectionsFilePath);
             GridAPIClient.Initialize(ConnectionProperties.Instance);
+            // As the program at start (AppHelper) and DealingPageControl.InitializeEx: the shipped
+            // default options in the System folder, loaded; as OnModelObjectsLoaded: the
+            // formatting taken from them.
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "System/def_ICCOpt.xml"), AppData.SystemDirectory + "def_ICCOpt.xml", true);
+            Assert.True(BrameVan.Common.RefData.Options.Load(true));
+            FormatterBase.Instance.UpdateFormattingInfo();
             UserInfo.UserName = User;
             UserInfo.UserOrganizationName = Org;
             MessageLogger.Instance.Initialize(User, Org, ApplicationInfo.ApplicatiionVersion, ApplicationInfo.ApplicationBuildTimeStamp);
         }
 
         // 003/UI/LoginViewController.cs:668-687
-        public static LoginResponse Login(string password = Password)
+        public static LoginResponse Login(string password = Password, string user = User, string org = Org)
         {
-            var request = new LoginRequest(User, password, Org);
+            var request = new LoginRequest(user, password, org);
             request.AuthenticationMode = ConnectionProperties.Instance.AuthenticationMode;
             request.AdditionalInfo = new Dictionary<string, string> { ["APP_VERSION"] = "1.0", ["BRAND"] = "OCX" };
             return GridAPIClient.Instance.Login(request);
