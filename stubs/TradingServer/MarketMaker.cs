@@ -30,15 +30,6 @@ namespace TradingServer
         readonly Dictionary<string, JToken> marketMaker = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
         static readonly string[] ChannelStateNames = { "ON", "OFF", "OPEN", "CLOSED" };
 
-        public JArray CustomerSpreads(string org, string ccyPair)
-        {
-            lock (sync)
-            {
-                JToken streams;
-                return marketMaker.TryGetValue(org + "|" + ccyPair + "|std", out streams) ? (JArray)streams.DeepClone() : null;
-            }
-        }
-
         JToken Stored(string key)
         {
             JToken t;
