@@ -425,7 +425,9 @@ namespace PrineLia
 
             NotificationData notificationData = null;
             // Only the OrderTCS, OrderCanceled and Expired states raise an alert. A cancel event
-            // in any other state is dropped.
+            // in any other state is dropped. OrderTCS and OrderCanceled both name Cancelled, the
+            // state a cancelled order and a trade cancellation that closes it end in, and both
+            // alerts are the cancellation alert.
             if (e.OrderObj.OrderState == OrderStates.OrderTCS)
             {
                 notificationData = new NotificationData

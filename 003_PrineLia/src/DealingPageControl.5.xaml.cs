@@ -350,8 +350,10 @@ namespace PrineLia
                     wind.Visibility = Visibility.Collapsed;
                 }
                 // All windows are collapsed first, so the user does not see the old windows while
-                // the Windows Forms restart shuts down and relaunches the application.
+                // the Windows Forms restart relaunches the application; its Exit does not end WPF,
+                // so this process is shut down here.
                 System.Windows.Forms.Application.Restart();
+                Application.Current.Shutdown();
             };
 
             Action LogoutAction = () =>

@@ -270,7 +270,10 @@ namespace BrameVan.Common.OrderManagement
                     orderObj.TradingEvent = GetTradingEvent(state, orderObj.TradingEvent);
 
                 orderObj.ApplyingFormattingForUpdatedProperties();
-                updatedProperties.AddRange(orderObj.UpdatedProperties);
+                // A property named before and after the processing is raised once.
+                foreach (string property in orderObj.UpdatedProperties)
+                    if (!updatedProperties.Contains(property))
+                        updatedProperties.Add(property);
                 orderObj.UpdatedProperties.Clear();
             }
 
@@ -332,7 +335,10 @@ namespace BrameVan.Common.OrderManagement
                     orderObj.BeginEdit();
                     newTrades = ProcessTrades(orderObj, orderTrades.Value);
                     orderObj.ApplyingFormattingForUpdatedProperties();
-                    updatedProperties.AddRange(orderObj.UpdatedProperties);
+                    // A property named before and after the processing is raised once.
+                    foreach (string property in orderObj.UpdatedProperties)
+                        if (!updatedProperties.Contains(property))
+                            updatedProperties.Add(property);
                     orderObj.UpdatedProperties.Clear();
                 }
                 orderObj.EndEdit(updatedProperties);
@@ -361,10 +367,10 @@ namespace BrameVan.Common.OrderManagement
         }
 
         /// <summary>
-        /// The server refused an amendment: the order is no longer being amended and can be
+        /// The server answered an amendment: the order is no longer being amended and can be
         /// amended again.
         /// </summary>
-        public void ProcessOrderAmendmentFailure(string OrderId)
+        public void ProcessOrderAmendmentAcknowledgement(string OrderId)
         {
             Order orderObj = GetOrderByOrderId(OrderId);
             if (orderObj == null || !orderObj.AmendmentIsInProgress)

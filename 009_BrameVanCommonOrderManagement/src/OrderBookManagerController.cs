@@ -328,14 +328,17 @@ namespace BrameVan.Common.OrderManagement
         /// <param name="e"></param>
         private void OnOrderAmendmentRequestAcknowledged(object sender, OrderAmendmentAckEventArgs e)
         {
-            // A refused amendment leaves the order amendable again, in whichever book holds it.
-            if (e == null || e.RequestData == null || e.Successful)
+            // Once the server has answered, the amendment is no longer in progress: a refused one,
+            // or one that leaves the order in its state (a suspended order stays Suspended), leaves
+            // the order amendable again, in whichever book holds it.
+            if (e == null || e.RequestData == null)
                 return;
 
-            MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "Order amendment failed. OrderId: " + e.RequestData.OrderId);
-            OrderBook.ESPOrderBookInstance.ProcessOrderAmendmentFailure(e.RequestData.OrderId);
+            if (!e.Successful)
+                MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "Order amendment failed. OrderId: " + e.RequestData.OrderId);
+            OrderBook.ESPOrderBookInstance.ProcessOrderAmendmentAcknowledgement(e.RequestData.OrderId);
             if (cdOrderBookManager != null)
-                ChiefDealerOrderBook.ESPOrderBookInstance.ProcessOrderAmendmentFailure(e.RequestData.OrderId);
+                ChiefDealerOrderBook.ESPOrderBookInstance.ProcessOrderAmendmentAcknowledgement(e.RequestData.OrderId);
         }
 
         #region Public Properties

@@ -1,4 +1,4 @@
-// Written for the build: the currency pair reference data that Loader.ProcessCcyPairRefData builds
+// The currency pair reference data that Loader.ProcessCcyPairRefData builds
 // from a supportedCcypairs reply (pairs keyed by name, providers keyed by short name).
 using BrameVan.Portable.Finance;
 using BrameVan.Portable.GlobalData;

@@ -37,7 +37,7 @@ namespace TradingServer
 
         public static bool Dealer(User u)
         {
-            return (u.Permissions ?? "").Split(',').Select(x => x.Trim()).Contains("ManualRFQ");
+            return u.Has("ManualRFQ");
         }
 
         // ORG:PAIR:AMOUNT[:SIDE[:TENOR]], SIDE 2-way (default), Buy or Sell, TENOR SPOT (default)

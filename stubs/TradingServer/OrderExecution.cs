@@ -2,7 +2,6 @@
 // organization, pushed after login as the client's ORDER_EXECUTION_CHANGE notification (an "NM"
 // push: {"event":"ORDER_EXECUTION_CHANGE","value":"true"|"false","param":org}). Order execution
 // is on unless the user's permissions hold VIEWONLY.
-using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace TradingServer
@@ -11,7 +10,7 @@ namespace TradingServer
     {
         static bool OrderExecutionEnabled(User user)
         {
-            return !(user.Permissions ?? "").Split(',').Select(x => x.Trim()).Contains("VIEWONLY");
+            return !user.Has("VIEWONLY");
         }
 
         void PushOrderExecution(Session s)

@@ -503,8 +503,7 @@ namespace TradingServer
         Reply Subscription(Request r, string path)
         {
             string gate;
-            var perms = (r.Session.User.Permissions ?? "").Split(',').Select(x => x.Trim());
-            if (Gates.TryGetValue(path, out gate) && !perms.Contains(gate)) return Reply.Of(Error("NOT_PERMITTED", "permission " + gate + " missing"));
+            if (Gates.TryGetValue(path, out gate) && !r.Session.User.Has(gate)) return Reply.Of(Error("NOT_PERMITTED", "permission " + gate + " missing"));
             string view = path.Substring(0, path.LastIndexOf('/'));
             bool on = !path.EndsWith("/unsubscribe");
             if (on) r.Session.Views.Add(view);

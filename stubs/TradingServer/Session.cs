@@ -12,6 +12,12 @@ namespace TradingServer
         public bool MustChangePassword;   // the next login is refused until /auth/resetPassword
         public bool AgreementPending;     // the legal agreement is not yet accepted
         public string Account { get { return Org + "-LE"; } }
+
+        // Whether the comma-separated permission list holds the token.
+        public bool Has(string permission)
+        {
+            return Array.IndexOf((Permissions ?? "").Replace(" ", "").Split(','), permission) >= 0;
+        }
     }
 
     public class Push

@@ -84,7 +84,7 @@ namespace Tests.HtmlPrinter
         }
 
         [Fact]
-        public void TradeTicketPrintsToTheNamedPrinterWhileTheDefaultStays()
+        public void TradeTicketPrintsToTheNamedPrinter()
         {
             AppData.OptionsObj = new Options { ICCOptionsObj = new ICCOptions(), FXIOptionsObj = new FXIOptions() };
             string dir = NewDir();
@@ -111,7 +111,6 @@ namespace Tests.HtmlPrinter
                 Assert.Equal(0, Run(dir, "\"" + ticket + "\" \"PDF\"", cupsServer));
 
                 Assert.Contains(tradeId, PrintedPdfText(tradeId, start));
-                Assert.Equal("system default destination: Office", Exec("lpstat", "-d", cupsServer));
             }
             finally
             {

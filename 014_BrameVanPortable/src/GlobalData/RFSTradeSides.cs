@@ -12,12 +12,11 @@ namespace BrameVan.Portable.GlobalData
         BUY = Buy,
         SELL = Sell,
         TWO_WAY = TwoWay,
-        // A mid side, which nothing requests.
-        Mid,
         // Other names the upper parts use for the sides above. A swap's side is its far leg's
         // (ManualRFQRequest). A customer trading on the bid sells (the sales-dealer swap ticket's
         // bid is its Buy/Sell button); the manual-RFQ pricer's bid and BuyOnly answer a BUY request.
         TWOWAY = TwoWay,
+        Mid = TwoWay,
         Two_Way = TwoWay,
         Both = TwoWay,
         Buy_Sell = TwoWay,
