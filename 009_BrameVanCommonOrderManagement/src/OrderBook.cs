@@ -255,10 +255,12 @@ namespace BrameVan.Common.OrderManagement
                         OrderMetadataProcessor.Process(orderObj);
                     }
                     receivedStates[orderObj.OrderId] = OrderBaseObj.OrderState;
-                    orderObj.OrderState = GetNextState(orderObj, OrderBaseObj.OrderState);
                 }
 
+                // The trades are applied before the state, so an order seen closed holds its trades.
                 newTrades = ProcessTrades(orderObj, OrderBaseObj.TradeNotificationUpdates);
+                if (!stale)
+                    orderObj.OrderState = GetNextState(orderObj, OrderBaseObj.OrderState);
                 orderObj.UnfilledAmount = orderObj.OrderAmount - orderObj.FilledAmount;
 
                 OrderStates state = orderObj.OrderState;
