@@ -215,6 +215,7 @@ namespace TradingServer
                     case "/trade/confirmTrade": return ConfirmTrade(r);
                     case "/trade/q": return TradesBy(r, t => t.Time.Date == DateTime.UtcNow.Date);
                     case "/trade/getTradesByTradeId": return TradesBy(r, t => Ids(r.Query["tradeIds"]).Contains(t.TradeId));
+                    case "/snapshot/market": return MarketSnapshot(r);
                     case "/refdata/mifid/users": return MifidUsers(r);
                     case "/auth/legalAgreement": return LegalAgreement(r);
                     case "/auth/legalAgreement/accept": r.Session.User.AgreementPending = false; return Reply.Of(Ok());

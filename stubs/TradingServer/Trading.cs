@@ -1,6 +1,7 @@
 // Stand-in trading server (not part of the product): market-data subscriptions, orders, fills,
-// trades, RFS quotes and the long polls that carry their push messages (SM, RM, OM, RFSF, RFST,
-// RFSE). Every book, fill and quote is computed from the moving quotes of Market.
+// trades and their market snapshots, RFS quotes and the long polls that carry their push messages
+// (SM, RM, OM, RFSF, RFST, RFSE). Every book, fill and quote is computed from the moving quotes of
+// Market.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,6 +33,10 @@ namespace TradingServer
         public decimal DealtAmount, Rate, SpotRate, ForwardPoints;
         public DateTime Time = DateTime.UtcNow, ValueDate;
         public bool Confirmed;
+        // The market at the trade, for the market-snapshot query: the book's (or the RFS quotes')
+        // bid and offer levels, at BookTime.
+        public List<Level> Bids, Offers;
+        public DateTime BookTime;
     }
 
     public partial class Server
@@ -381,8 +386,10 @@ namespace TradingServer
             var t = new Trade
             {
                 TradeId = NextId("FXI"), Instrument = p.Name, DealtCcy = dealtCcy, Side = buy ? "Buy" : "Sell", Provider = provider,
-                Org = org, Trader = trader, Account = account, DealtAmount = amount, Rate = rate, SpotRate = rate, ValueDate = valueDate
+                Org = org, Trader = trader, Account = account, DealtAmount = amount, Rate = rate, SpotRate = rate, ValueDate = valueDate,
+                Bids = p.Side(true, null), Offers = p.Side(false, null)
             };
+            t.BookTime = t.Time;
             trades[t.TradeId] = t;
             return t;
         }
@@ -537,6 +544,27 @@ namespace TradingServer
             return Reply.Of(new JObject { ["status"] = "OK", ["tradeId"] = t.TradeId });
         }
 
+        // The market of the pair at a trade of the caller's organisation, as the trade keeps it:
+        // {bidSnapshotPrices, offerSnapshotPrices: [{provider, tier, size, rate, timeStamp}]}.
+        // Outright quotes (type RFSOutright) carry the spot rate as rate and the outright rate as
+        // farRate, their difference being the forward points.
+        Reply MarketSnapshot(Request r)
+        {
+            Trade t;
+            string id = r.Query["tradeId"];
+            if (id == null || !trades.TryGetValue(id, out t) || !string.Equals(t.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase))
+                return Reply.Of(Error("TRADE_NOT_FOUND"));
+            var p = Market.Find(t.Instrument);
+            bool outright = r.Query["type"] == "RFSOutright";
+            Func<Level, JObject> price = l =>
+            {
+                var j = new JObject { ["provider"] = l.Provider, ["tier"] = l.Tier, ["size"] = l.Size, ["rate"] = l.Rate, ["timeStamp"] = t.BookTime.ToString("MM/dd/yyyy HH:mm:ss:fff", Inv) };
+                if (outright) j["farRate"] = p.Round(l.Rate + t.ForwardPoints * p.Pip);
+                return j;
+            };
+            return Reply.Of(new JObject { ["status"] = "OK", ["bidSnapshotPrices"] = new JArray(t.Bids.Select(price)), ["offerSnapshotPrices"] = new JArray(t.Offers.Select(price)) });
+        }
+
         // ---- RFS ----
 
         static readonly string[] RfsSides = { "Buy", "Sell", "TwoWay" };
@@ -645,6 +673,12 @@ namespace TradingServer
             t.ForwardPoints = quote.ForwardPoints;
             t.TradeType = q.TradeType;
             t.Tenor = q.TradeType == "Spot" ? "SPOT" : q.ValueDate.ToString("MM/dd/yyyy", Inv);
+            // The market at the trade: the quotes sent with the accepted one, at their spot rates.
+            Func<bool, List<Level>> quoted = bid => q.Quotes.Values.Where(x => x.Sent == quote.Sent && x.Bid == bid)
+                .Select(x => new Level { Provider = x.Provider, Tier = 1, Size = q.Amount, Rate = x.SpotRate }).ToList();
+            t.Bids = quoted(true);
+            t.Offers = quoted(false);
+            t.BookTime = quote.Sent;
             q.State = "Traded";
             PushTo(r.Session.UserOrg, "RFST", new JObject { ["trades"] = new JArray(TradeJson(t)) }, true);
             var ack = RfsAck(q);

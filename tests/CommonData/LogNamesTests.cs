@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BrameVan.Common.Data;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using BrameVan.Portable.Serialization;
@@ -23,9 +24,7 @@ namespace Tests.CommonData
         static string QuerySnapshot()
         {
             var trade = new Trade { TradeId = "SNAP" + DateTime.UtcNow.Ticks, CcyPair = "EUR/USD", DealtCcy = "EUR" };
-            // The stand-in does not serve the snapshot query: the store's processing of the
-            // failed answer (a collection without price lists) throws, after the request is logged.
-            Record.Exception(() => MarketSnapshotDataStore.GetInstance().GetSnapShot(trade));
+            MarketSnapshotDataStore.GetInstance().GetSnapShot(trade);
             return trade.TradeId;
         }
 
@@ -35,9 +34,13 @@ namespace Tests.CommonData
         public void ShippedLiveLevelDropsDetailLinesAndDebugKeepsThem()
         {
             ApplicationConfig previous = ApplicationInfo.AppConfig;
+            object refData = AppData.FXIRefDataObj;
             try
             {
-                // As DealingPageControl.Initialize loads the shipped AppConfig.xml.
+                // As DealingPageControl.Initialize loads the reference data (from the cache) and
+                // the shipped AppConfig.xml; the trade ticket is opened once logged in.
+                FXIRefData.Load(true);
+                Assert.True(StandInFixture.Login().IsSuccessful);
                 ApplicationInfo.AppConfig = (ApplicationConfig)SerializationUtils.Instance.DeserializeXML(
                     Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config/AppConfig.xml"), typeof(ApplicationConfig));
                 MessageLogger.Instance.ClearInMemoryLogs();
@@ -45,7 +48,7 @@ namespace Tests.CommonData
                 ApplicationInfo.AppConfig.LogLevel = LogLevels.DEBUG;
                 string kept = QuerySnapshot();
 
-                // The request lines (a failed request is logged again, as an error, whatever the level).
+                // The request lines.
                 string sent = string.Join("\n", MessageLogger.Instance.GetInMemoryLogs(MessageLogTypes.GridAPIClient).Split('\n')
                     .Where(line => line.Contains("Sending request to get market snapshot")));
                 Assert.DoesNotContain("tradeId=" + dropped, sent);
@@ -55,6 +58,7 @@ namespace Tests.CommonData
             finally
             {
                 ApplicationInfo.AppConfig = previous;
+                AppData.FXIRefDataObj = refData;
             }
         }
     }
