@@ -3,34 +3,53 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
+using PrineLia;
 using Tests.TradingServer;
 using Xunit;
 
 namespace Tests.OrderManagement
 {
     /// <summary>
-    /// Order jobs through OrderBookManagerController and the order book, with the GridAPI client
-    /// the program creates, against the stand-in trading server. An answer the stand-in never
-    /// gives (a partial fill, a late or repeated update, a refused cancel, a lost acknowledgement)
-    /// is raised by hand through the client's own event, as its response processing raises it;
-    /// the comment at each says which.
+    /// Order jobs through OrderBookManagerController, the order book, LoopOrderManager and
+    /// AlertNotificationController's mapping, with the GridAPI client the program creates, against
+    /// the stand-in trading server. An answer the stand-in never gives (a partial fill, a late or
+    /// repeated update, a refused cancel, a lost acknowledgement) is raised by hand through the
+    /// client's own event, as its response processing raises it; the comment at each says which.
     /// </summary>
     [Collection("standin")]
     public class OrderManagementTests : IDisposable
     {
-        static int sequence;
+        readonly UserPermissions permissions = AppData.UserPermissionsObj;
         readonly OrderBookManagerController controller;
+        readonly List<string> restingOrderIds = new List<string>();
 
         static OrderBook Book { get { return OrderBook.ESPOrderBookInstance; } }
         static GridAPIClient Client { get { return GridAPIClient.Instance; } }
 
+        // AlertNotificationController listening to the order book as after its post-login
+        // initialisation, before the first test places an order. Its display and audio controllers
+        // hold WPF windows and a media element, which Mono can't load, so it is made without its
+        // constructor and given the queues the constructor makes; its worker threads, which would
+        // empty the queues, are not started.
+        static readonly AlertNotificationController alerts;
+
+        static OrderManagementTests()
+        {
+            alerts = ListeningAlerts();
+        }
+
+        // As after the program's login: the user's permissions set and the order book managers
+        // initialised once the persistent orders are restored.
         public OrderManagementTests(StandInFixture fixture)
         {
+            UserInfo.UserName = StandInFixture.User;
+            UserInfo.UserOrganizationName = StandInFixture.Org;
             Assert.True(StandInFixture.Login().IsSuccessful);
             AppData.UserPermissionsObj = new UserPermissions { ShowLoopOrders = true };
             SessionControlParameters.WaitTimeToDisplayPendingAlert = 3000;
@@ -46,7 +65,10 @@ namespace Tests.OrderManagement
 
         public void Dispose()
         {
+            foreach (string orderId in restingOrderIds)
+                Client.CancelOrder(new OrderCancellationRequest { OrderId = orderId });
             controller.Clear();
+            AppData.UserPermissionsObj = permissions;
         }
 
         [Fact]
@@ -56,8 +78,7 @@ namespace Tests.OrderManagement
             var submitted = Collect(h => Book.OrderSubmitted += h);
             var closed = Collect(h => Book.OrderClosed += h);
 
-            Order order = Placed(request);
-            StandInFixture.Wait(() => order.IsClosed ? order : null);
+            Order order = Filled(request);
 
             Assert.False(Book.PendingOrderRequests.ContainsKey(request.ClientOrderId));
             Assert.Equal("V1", submitted.Single(e => e.OrderId == order.OrderId).ViewId);
@@ -69,6 +90,25 @@ namespace Tests.OrderManagement
             Assert.DoesNotContain(order, Book.GetAllOpenOrders());
             // Its time in the shipped options' date and time formats (dd/MM/yyyy HH:mm:ss).
             Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d:\d\d$", order.DisplayTimeSubmitted);
+            // The fill's alert, with the events DisplayAlertController and AudioAlertController
+            // show and sound a fill on.
+            var fill = StandInFixture.Wait(() => Alerts().FirstOrDefault(a => a.TradeObj != null && a.TradeObj.OrderId == order.OrderId));
+            Assert.Equal(TradeAlertEvents.TradeVerification, fill.AlertEvent);
+            Assert.Equal(TradeAlertEvents.Verification, fill.AlertEvent);
+        }
+
+        [Fact]
+        public void CancelledTradeClosesItsFilledOrderCancelledWithTheCancellationAlert()
+        {
+            Order order = Filled(NewRequest(OrderSides.BUY, OrderTypes.Market, 0m, OrderExpiryTypes.IOC));
+
+            // A cancelled trade, as the blotter store passes it on, closes the order cancelled.
+            order.ProcessCancelledTrade(order.VerifiedTrades.Single(), true);
+            Book.NotifyTradeCancellation(order.OrderId);
+            var cancellation = StandInFixture.Wait(() => Alerts().FirstOrDefault(a => a.OrderObj != null && a.OrderObj.OrderId == order.OrderId));
+            Assert.Equal(OrderStates.Cancelled, order.OrderState);
+            Assert.Equal(TradeAlertEvents.OrderCancelled, cancellation.AlertEvent);
+            Assert.Equal(TradeAlertEvents.OrderCancellation, cancellation.AlertEvent);
         }
 
         [Fact]
@@ -80,8 +120,7 @@ namespace Tests.OrderManagement
             try
             {
                 var request = NewRequest(OrderSides.BUY, OrderTypes.Market, 0m, OrderExpiryTypes.IOC);
-                Order order = Placed(request);
-                StandInFixture.Wait(() => order.IsClosed ? order : null);
+                Order order = Filled(request);
                 string tradeId = order.VerifiedTrades.Single().TradeId;
                 Assert.True(StandInFixture.Wait(() => acks.FirstOrDefault(a => a.TradeId == tradeId)).Successful);
 
@@ -158,6 +197,7 @@ namespace Tests.OrderManagement
         {
             var request = Resting();
             Order order = Placed(request);
+            restingOrderIds.Add(order.OrderId);
             var amended = Collect(h => Book.OrderAmended += h);
             var updates = new ConcurrentQueue<OrderBase>();
             OrderUpdateEventHandler onUpdate = (s, e) => { foreach (var o in e.OrderCollection) updates.Enqueue(o); };
@@ -184,7 +224,6 @@ namespace Tests.OrderManagement
             finally
             {
                 Client.OrderUpdateReceived -= onUpdate;
-                Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
             }
         }
 
@@ -193,6 +232,7 @@ namespace Tests.OrderManagement
         {
             var request = Resting();
             Order order = Placed(request);
+            restingOrderIds.Add(order.OrderId);
             string tradeId = "T" + request.ClientOrderId;
             var answered = new ConcurrentQueue<Trade>();
             TradeUpdateEventHandler onAnswer = (s, e) => answered.Enqueue(new Trade());
@@ -213,7 +253,6 @@ namespace Tests.OrderManagement
             finally
             {
                 Client.PendingTradesReceived -= onAnswer;
-                Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
             }
         }
 
@@ -240,15 +279,84 @@ namespace Tests.OrderManagement
 
                 // A request acknowledged in time raises no alert.
                 var onTime = Resting();
-                Order order = Placed(onTime);
+                restingOrderIds.Add(Placed(onTime).OrderId);
                 Thread.Sleep(1500);
                 Assert.DoesNotContain(pending, e => e.ClientOrderId == onTime.ClientOrderId);
-                Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
             }
             finally
             {
                 Book.HandleOrderSubmissionFailure(request);
             }
+        }
+
+        // A loop runs until the user cancels the org's loops (OrderBookManagerController
+        // .CancelAllOrgOrders): the leg then open completes and no next leg is placed.
+        [Fact]
+        public void FilledLoopOrderIsResubmittedForTheOtherSideByLoopOrderManager()
+        {
+            // A buy far above the market fills at once; its metadata asks for a sell at 9.6 next.
+            string linkId = "L" + Guid.NewGuid().ToString("N");
+            var request = NewRequest(OrderSides.BUY, OrderTypes.Limit, 9.5m, OrderExpiryTypes.GTC);
+            request.MetaData = "COT/LOOP,NLO/" + linkId + "/SELL/9.6/1000000";
+            Order first = Placed(request);
+            Assert.Equal(OrderTypes.Loop, first.ExecutionStrategyType);
+            StandInFixture.Wait(() => first.OrderState == OrderStates.Filled ? first : null);
+
+            // The next leg is a stream order that rests at the loop price and points back to the
+            // filled order's side and price.
+            Order next = StandInFixture.Wait(() => Book.GetAllOpenOrders().FirstOrDefault(o => o.LoopOrderLinkId == linkId && o.OrderId != first.OrderId));
+            restingOrderIds.Add(next.OrderId);
+            Assert.Equal(OrderSides.SELL, next.BuySell);
+            Assert.Equal(9.6m, next.Price);
+            Assert.Equal(OrderTypes.Stream, next.OrderType);
+            Assert.Equal(OrderTypes.Loop, next.ExecutionStrategyType);
+            Assert.Equal("COT/LOOP,NLO/" + linkId + "/BUY/9.5/1000000", next.MetaData);
+
+            // Amending the loop leg (as OrderAmendView does) gives the book the metadata that
+            // LoopOrderManager reads when the leg fills.
+            string amended = new LoopOrderDetails(next.MetaData).GetUpdatedMetaData(2000000m, 9.4m);
+            Client.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = next.OrderId, OrderMetaData = amended, FXIView = FXIViews.ORDERS_BLOTTER });
+            StandInFixture.Wait(() => next.MetaData == amended ? next : null);
+
+            // The loop is cancelled; the leg, moved far below the market, fills and ends it.
+            controller.CancelAllOrgOrders();
+            Client.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = next.OrderId, UpdatedPrice = 0.5m, FXIView = FXIViews.ORDERS_BLOTTER });
+            StandInFixture.Wait(() => next.OrderState == OrderStates.Filled ? next : null);
+            Thread.Sleep(1000);
+            var legs = Book.GetAllOrderIds().Select(Book.GetOrderByOrderId).Where(o => o != null && o.LoopOrderLinkId == linkId);
+            Assert.Equal(new[] { first.OrderId, next.OrderId }.OrderBy(id => id), legs.Select(o => o.OrderId).OrderBy(id => id));
+        }
+
+        [Fact]
+        public void RefusedAmendLeavesTheOrderAmendable()
+        {
+            Order order = Placed(NewRequest(OrderSides.BUY, OrderTypes.Limit, 0.5m, OrderExpiryTypes.GTC));
+            restingOrderIds.Add(order.OrderId);
+            Assert.True(order.AllowAmend);
+
+            // As OrderAmendView.AmendOrder: the order is marked, then the amendment goes out. A
+            // trigger rate on a limit order is refused.
+            order.AmendmentIsInProgress = true;
+            Assert.False(order.AllowAmend);
+            Client.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = order.OrderId, UpdatedStopPrice = 0.4m, FXIView = FXIViews.ORDERS_BLOTTER });
+
+            StandInFixture.Wait(() => order.AllowAmend ? order : null);
+            Assert.False(order.AmendmentIsInProgress);
+            Assert.Equal(0.5m, order.Price);
+        }
+
+        [Fact]
+        public void ExpiredGtdOrderRaisesTheExpiryAlert()
+        {
+            var request = NewRequest(OrderSides.BUY, OrderTypes.Limit, 0.5m, OrderExpiryTypes.GTD);
+            request.ExpiryTime = 500;
+            Order order = Placed(request);
+
+            var alert = StandInFixture.Wait(() => Alerts().FirstOrDefault(a => a.OrderObj != null && a.OrderObj.OrderId == order.OrderId));
+            Assert.Equal(OrderStates.Expired, order.OrderState);
+            // The event DisplayAlertController and AudioAlertController test for an expiry.
+            Assert.Equal(TradeAlertEvents.OrderExpired, alert.AlertEvent);
+            Assert.Equal(TradeAlertEvents.OrderExpiry, alert.AlertEvent);
         }
 
         #region helpers
@@ -262,13 +370,16 @@ namespace Tests.OrderManagement
         {
             return new OrderRequest
             {
-                ClientOrderId = "OM" + DateTime.UtcNow.Ticks + "-" + Interlocked.Increment(ref sequence),
+                ClientOrderId = "C" + Guid.NewGuid().ToString("N"),
                 CcyPair = "EUR/USD",
                 DealtCcy = "EUR",
                 BuySell = side,
                 OrderAmount = 1000000m,
+                MinQuantity = 1000000m,
+                MaxShowSize = 1000000m,
                 Price = price,
                 OrderType = type,
+                PureMarketOrder = true,
                 TimeInForce = tif,
                 ExecutionStrategies = new List<OrderExecutionStrategies>(),
                 TradeChannel = "DNET/ESP",
@@ -292,6 +403,36 @@ namespace Tests.OrderManagement
         {
             controller.SubmitOrder(request);
             return StandInFixture.Wait(() => Book.GetOrderByClientOrderId(request.ClientOrderId));
+        }
+
+        // Places the order and waits for its close, as a market order's fill closes it.
+        Order Filled(OrderRequest request)
+        {
+            Order order = Placed(request);
+            return StandInFixture.Wait(() => order.IsClosed ? order : null);
+        }
+
+        static AlertNotificationController ListeningAlerts()
+        {
+            var instance = (AlertNotificationController)FormatterServices.GetUninitializedObject(typeof(AlertNotificationController));
+            foreach (string queue in new[] { "displayNotificationQueue", "audioNotificationQueue" })
+                Field(queue).SetValue(instance, new Queue<NotificationData>());
+            foreach (string lockObj in new[] { "displayLockObj", "audioLockObj" })
+                Field(lockObj).SetValue(instance, new object());
+            typeof(AlertNotificationController).GetMethod("SubscribeToDataEvents", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(instance, null);
+            return instance;
+        }
+
+        static FieldInfo Field(string name)
+        {
+            return typeof(AlertNotificationController).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+        }
+
+        // The notifications AlertNotificationController has queued for its display thread.
+        static List<NotificationData> Alerts()
+        {
+            lock (Field("displayLockObj").GetValue(alerts))
+                return ((Queue<NotificationData>)Field("displayNotificationQueue").GetValue(alerts)).ToList();
         }
 
         static OrderBase OrderData(string orderId, OrderRequest request, OrderStates state, decimal filledReceived, decimal amount, decimal price, int version)
