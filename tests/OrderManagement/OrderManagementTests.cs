@@ -5,13 +5,16 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using BrameVan.Common.Data;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
+using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using PrineLia;
 using Tests.TradingServer;
 using Xunit;
+using UserPermissions = BrameVan.Portable.GlobalData.UserPermissions;
 
 namespace Tests.OrderManagement
 {
@@ -109,6 +112,40 @@ namespace Tests.OrderManagement
             Assert.Equal(OrderStates.Cancelled, order.OrderState);
             Assert.Equal(TradeAlertEvents.OrderCancelled, cancellation.AlertEvent);
             Assert.Equal(TradeAlertEvents.OrderCancellation, cancellation.AlertEvent);
+        }
+
+        // The trade ticket's market snapshot (006 MarketSnapshotView through 007
+        // MarketSnapshotDataStore) of a filled order's trade, and of a trade the server does not know.
+        [Fact]
+        public void TradeSnapshotIsTheBookAtTheTradeWithTheDealtOfferHighlighted()
+        {
+            object refData = AppData.FXIRefDataObj;
+            try
+            {
+                Assert.True(FXIRefData.Load(false));
+                Trade trade = Filled(NewRequest(OrderSides.BUY, OrderTypes.Market, 0m, OrderExpiryTypes.IOC)).VerifiedTrades.Single();
+
+                MarketSnapshotCollection snapshot = MarketSnapshotDataStore.GetInstance().GetSnapShot(trade);
+                Assert.True(snapshot.IsSuccessful);
+                // Every tier of the pair's three providers, bids best (highest) first, offers lowest
+                // first; the offer the buy was dealt on is highlighted, and only it.
+                Assert.Equal(9, snapshot.BidPrices.Count);
+                Assert.Equal(snapshot.BidPrices.Select(p => p.Rate).OrderByDescending(r => r), snapshot.BidPrices.Select(p => p.Rate));
+                Assert.Equal(snapshot.OfferPrices.Select(p => p.Rate).OrderBy(r => r), snapshot.OfferPrices.Select(p => p.Rate));
+                Assert.True(snapshot.BidPrices[0].Rate < snapshot.OfferPrices[0].Rate);
+                MarketSnapshot dealt = snapshot.OfferPrices.Concat(snapshot.BidPrices).Single(p => p.Highlight);
+                Assert.Equal(trade.CounterParty, dealt.ProviderName);
+                Assert.Equal(trade.Rate, dealt.Rate);
+                Assert.Contains(dealt, snapshot.OfferPrices);
+
+                MarketSnapshotCollection unknown = MarketSnapshotDataStore.GetInstance().GetSnapShot(new Trade { TradeId = "NONE" + DateTime.UtcNow.Ticks, CcyPair = "EUR/USD", DealtCcy = "EUR" });
+                Assert.False(unknown.IsSuccessful);
+                Assert.Empty(unknown.BidPrices.Concat(unknown.OfferPrices));
+            }
+            finally
+            {
+                AppData.FXIRefDataObj = refData;
+            }
         }
 
         [Fact]
