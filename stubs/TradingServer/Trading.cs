@@ -362,6 +362,7 @@ namespace TradingServer
             o.FillRate = rate;
             o.Filled = o.Amount;
             Finish(o, "Filled", false);
+            Booked(t);
         }
 
         void Finish(Order o, string state, bool bySystem)
@@ -392,6 +393,12 @@ namespace TradingServer
             t.BookTime = t.Time;
             trades[t.TradeId] = t;
             return t;
+        }
+
+        // A trade just booked, complete: each area pushes what it changes to the sessions that
+        // follow it.
+        void Booked(Trade t)
+        {
         }
 
         JObject TradeJson(Trade t)
@@ -681,6 +688,7 @@ namespace TradingServer
             t.BookTime = quote.Sent;
             q.State = "Traded";
             PushTo(r.Session.UserOrg, "RFST", new JObject { ["trades"] = new JArray(TradeJson(t)) }, true);
+            Booked(t);
             var ack = RfsAck(q);
             ack["tradeId"] = t.TradeId;
             return Reply.Of(ack);
