@@ -93,6 +93,8 @@ namespace BrameVan.Portable.GridAPI
             {
                 case OrderStates.Pending:
                 case OrderStates.Activated:
+                case OrderStates.Accepted:
+                case OrderStates.Resumed:
                 case OrderStates.Amended:
                     displayValue = ACTIVE_NONE;
                     if (IsOMSOrder)

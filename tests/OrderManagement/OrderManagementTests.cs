@@ -396,6 +396,41 @@ namespace Tests.OrderManagement
             Assert.Equal(TradeAlertEvents.OrderExpiry, alert.AlertEvent);
         }
 
+        // Each state the stand-in sends shows a text in the orders blotter's status column
+        // (DisplayOrderState); a resting order's (Accepted, Resumed, Amended) is the text the
+        // blotter's Active filter compares.
+        [Fact]
+        public void EveryStateTheServerSendsHasItsStatusTextAndARestingOrderPassesTheActiveFilter()
+        {
+            string active = OrderStatesDisplayNameMap.GetDisplayValue(OrderStates.WORKING, false);
+            Assert.NotEmpty(active);
+            Order order = Placed(Resting());
+            restingOrderIds.Add(order.OrderId);
+            Action<OrderStates, string> shows = (state, text) =>
+            {
+                StandInFixture.Wait(() => order.OrderState == state ? order : null);
+                Assert.Equal(text, order.DisplayOrderState);
+            };
+            shows(OrderStates.Accepted, active);
+            Client.SuspendOrder(new OrderSuspendResumeRequest { OrderId = order.OrderId });
+            shows(OrderStates.Suspended, OrderStatesDisplayNameMap.SUSPENDED);
+            Client.ResumeOrder(new OrderSuspendResumeRequest { OrderId = order.OrderId });
+            shows(OrderStates.Resumed, active);
+            Client.AmendOrder(new WorkingOrderAmendmentRequest { OrderId = order.OrderId, UpdatedAmount = 2000000m });
+            shows(OrderStates.Amended, active);
+            Client.CancelOrder(new OrderCancellationRequest { OrderId = order.OrderId });
+            shows(OrderStates.Cancelled, OrderStatesDisplayNameMap.CANCELLED_NONE);
+
+            Order filled = Filled(NewRequest(OrderSides.BUY, OrderTypes.Market, 0m, OrderExpiryTypes.IOC));
+            Assert.Equal(OrderStates.Filled, filled.OrderState);
+            Assert.Equal(OrderStatesDisplayNameMap.COMPLETED_FILLED, filled.DisplayOrderState);
+            var gtd = NewRequest(OrderSides.BUY, OrderTypes.Limit, 0.5m, OrderExpiryTypes.GTD);
+            gtd.ExpiryTime = 500;
+            Order expired = Filled(gtd); // closed by its expiry
+            Assert.Equal(OrderStates.Expired, expired.OrderState);
+            Assert.Equal(OrderStatesDisplayNameMap.EXPIRED_NONE, expired.DisplayOrderState);
+        }
+
         #region helpers
 
         static double Now()
