@@ -417,7 +417,7 @@ namespace PrineLia
         {
             // The handler does nothing unless the admin tab holds an AdminViewer; it only switches
             // tabs when that tab is not already selected.
-            if (e == null)
+            if (e == null || adminWorkspaceTab == null)
                 return;
             AdminViewer a = adminWorkspaceTab.Content as AdminViewer;
             if (a == null)

@@ -1,6 +1,6 @@
 namespace BrameVan.Portable.GridAPI
 {
-    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, Drawn, ManualRollover, SPOT = Spot, FXSPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright, Deal = Spot, Live = Spot, FXSwap = Swap, NDS = NDSwap };
+    public enum TradeTypes { Spot, Outright, NDF, Swap, FwdFwd, NDSwap, SPT = Spot, FWD = Outright, Forward = Outright, SWP = Swap, FXS = Swap, Tom = 6, FixedSwaps, FloatSwaps, MM, Drawn, ManualRollover, FXSPOT, SPOT = Spot, SWAP = Swap, FXSWAP = Swap, OUTRIGHT = Outright, Forwards = Outright, Fwd = Outright, Deal = Spot, Live = Spot, FXSwap = Swap, NDS = NDSwap };
 
     public enum PegTypes { Bid, Offer, Mid, PriceMove = Mid };
 
@@ -26,12 +26,10 @@ namespace BrameVan.Portable.GridAPI
         // States of a sales-dealer request queue and others that the views test for but that
         // RFSRequestManager has no counterpart for; nothing publishes them.
         CLEAR,
-        COMPLETION_RECEIVED_FROM_SENDER_QUEUE,
         CREATED,
         DONE_NK_AWAY,
         ERROR,
         ERROR_REPORT_FROM_SERVER,
-        JUST_TRADED_EVENT_RECEIVED,
         NA,
         None,
         OPERATION_ABORTED,
@@ -64,6 +62,7 @@ namespace BrameVan.Portable.GridAPI
         NOTHING_DONE = Withdrawn,
         EXPIRED = Expired,
         AllTradesStale = Expired,
+        COMPLETION_RECEIVED_FROM_SENDER_QUEUE = Expired,
         // The trade request: sent, acknowledged, refused by the server (or the send failed).
         DealInProgress = TradePending,
         AwaitingTradeResult = TradePending,
@@ -89,7 +88,8 @@ namespace BrameVan.Portable.GridAPI
         DealReceived = TradeVerified,
         Finished = TradeVerified,
         AllTradesCompleted = TradeVerified,
-        TRADE_REQUEST_SUBMISSION_SUCCESS = TradeVerified
+        TRADE_REQUEST_SUBMISSION_SUCCESS = TradeVerified,
+        JUST_TRADED_EVENT_RECEIVED = TradeVerified
     };
 
     public enum OrderStartTypes

@@ -364,6 +364,27 @@ namespace Tests.OrderManagement
             Assert.Equal(new[] { first.OrderId, next.OrderId }.OrderBy(id => id), legs.Select(o => o.OrderId).OrderBy(id => id));
         }
 
+        // STOP LMT in the order entry (OrderEntryView's basic request builder): the limit price
+        // from the stop-limit box, the stop from the bid or offer box, no show size, a range and
+        // a side trigger. A buy stopped above the market rests untriggered.
+        [Fact]
+        public void StopLimitOrderFromTheEntryRestsUntriggered()
+        {
+            var request = NewRequest(OrderSides.BUY, OrderTypes.StopLimitOrder, 9.5m, OrderExpiryTypes.GTC);
+            request.StopPrice = 9m;
+            request.MaxShowSize = 0m;
+            request.ExecutionStrategies = new List<OrderExecutionStrategies> { OrderExecutionStrategies.Standard, OrderExecutionStrategies.Range, OrderExecutionStrategies.OfferTrigger, OrderExecutionStrategies.StopTrigger };
+
+            Order order = Placed(request);
+            restingOrderIds.Add(order.OrderId);
+
+            Assert.Equal(OrderTypes.StopLimit, order.OrderType);
+            Assert.Equal(9m, order.StopPrice);
+            Assert.Equal(9.5m, order.Price);
+            Assert.Equal(OrderStates.Accepted, order.OrderState);
+            Assert.Contains(order, Book.GetAllOpenOrders());
+        }
+
         [Fact]
         public void RefusedAmendLeavesTheOrderAmendable()
         {

@@ -67,10 +67,14 @@ namespace Tests.Program
         public void LoginResponseReachesAppDataAndPermissions()
         {
             var response = new LoginResponse(JObject.Parse(
-                "{'status':'OK','additionalInfo':{'userPerm':'CDPOS, DTWAP,','adminUrl':'https://127.0.0.1/admin/','broker':'True'}}"));
+                "{'status':'OK','additionalInfo':{'userPerm':'CDPOS, DTWAP,OCX','adminUrl':'https://127.0.0.1/admin/','broker':'True'}}"));
             Assert.True(response.IsSuccessful);
             var branding = ApplicationInfo.BrandingConfig;
+            var productCode = ApplicationInfo.ProductCode;
             ApplicationInfo.BrandingConfig = (BrandingConfiguration)SerializationUtils.Instance.DeserializeXML(Shipped("Config/BrandingConfig.xml"), typeof(BrandingConfiguration));
+            // DealingPageControl.InitializeEx: the shipped brand's product code "OCX".
+            Assert.Equal("OCX", ApplicationInfo.BrandingConfig.ProductCode);
+            ApplicationInfo.ProductCode = ProductCodes.OCX;
 
             // As LoginViewController.LoginRequestCompleted does on a successful login.
             AppData.Update("http://127.0.0.1:8080", response.ParameterCollection);
@@ -82,12 +86,15 @@ namespace Tests.Program
             Assert.True(AppData.IsBrokerOrganization);
             Assert.True(AppData.UserPermissionsObj.ViewPositionsForOrganization);
             Assert.False(AppData.UserPermissionsObj.AllowTWAPOrders);
+            // The "OCX" permission turns on advanced trading (DealingPageControl shows its toggle).
+            Assert.Equal(OCXTradingModes.StandardNube, AppData.UserPermissionsObj.OCXTradingMode);
 
             // The next login without those tokens starts from the defaults again.
             UserPermissionsController.ProcessPermissions(null);
             Assert.False(AppData.UserPermissionsObj.ViewPositionsForOrganization);
             Assert.True(AppData.UserPermissionsObj.AllowTWAPOrders);
             ApplicationInfo.BrandingConfig = branding;
+            ApplicationInfo.ProductCode = productCode;
         }
 
         [Fact]

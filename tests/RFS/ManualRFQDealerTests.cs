@@ -112,6 +112,10 @@ namespace Tests.RFS
         public void SendOnANewRequestQuotesTheShownPrice()
         {
             var request = NewRequest();
+            // Edit on its status row opens the pricer: ManualRFQStatusView hands only FXSPOT and
+            // FXSWAP requests to the admin viewer.
+            Assert.Equal(TradeTypes.Spot, request.TradeType);
+            Assert.NotEqual(TradeTypes.FXSPOT, request.TradeType);
 
             manager.PublishPrice(request.Id);
 

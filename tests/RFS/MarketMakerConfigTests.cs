@@ -21,8 +21,11 @@ namespace Tests.RFS
         public MarketMakerConfigTests(StandInFixture fixture)
         {
             fx = fixture;
-            // DealingPageControl.InitializeEx sets this for the IMM brand.
+            // DealingPageControl.InitializeEx sets this for the IMM brand. The dealing page then
+            // places no trading-window container, and DealingViewsController.InitializePostLogin
+            // (whose page Mono can't load) stops after the price subscriber for this product.
             ApplicationInfo.ProductCode = ProductCodes.MD;
+            Assert.Equal(ProductCodes.SingleFXPro, ApplicationInfo.ProductCode);
             LogIn();
             Assert.True(AppData.UserPermissionsObj.EnableMarketMakerModule);
         }

@@ -2,6 +2,7 @@
 // to the stand-in trading server, the customer buys the offered quote, the accept is built by
 // SDSpotOutrightTradeRequestBuilder (003) and sent through RFSRequestManager, and the trade comes back.
 // The request is in turbo mode, so RapidHitProtector (003) blocks the pair once the deal is done.
+// An outright request is quoted until it expires.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -67,7 +68,10 @@ namespace Tests.RFS
                 // the names the board, sales-dealer and RFS windows read.
                 reached(RFSRequestStates.DEAL_PENDING);
                 reached(RFSRequestStates.RFS_TRADE_SUCCESS);
-                Assert.Single(reached(RFSRequestStates.DealReceived).Trades);
+                var done = reached(RFSRequestStates.DealReceived);
+                Assert.Single(done.Trades);
+                // The sales-dealer spot/outright ticket's name for it, on which it resets.
+                Assert.Equal(RFSRequestStates.JUST_TRADED_EVENT_RECEIVED, done.RequestState);
 
                 Assert.False(RapidHitProtector.Instance.IsTradingEnabled("EUR/USD"));
                 Assert.Contains("EUR/USD", RapidHitProtector.Instance.GetCcyPairsDisabledForTrading());
@@ -79,6 +83,51 @@ namespace Tests.RFS
                 GridAPIClient.Instance.RFSPriceUpdateReceived -= onBook;
                 RapidHitProtector.Instance.Dispose();
                 AppData.UserPermissionsObj.AllowFullAmountOrders = fullAmount;
+            }
+        }
+
+        // The spot/outright ticket's request for a forward tenor (SDSpotOutrightTradeView): an
+        // outright with no far leg, on the outright channel. The program's validator passes it
+        // (a swap without a far leg it refuses), the quotes come with their forward points, and
+        // its expiry reaches the ticket under the name it resets on.
+        [Fact]
+        public void OutrightRequestIsQuotedWithForwardPointsUntilItExpires()
+        {
+            Assert.True(StandInFixture.Login().IsSuccessful);
+            var manager = RFSRequestManager.Instance;
+            manager.InitializePostLogin();
+            var updates = new ConcurrentQueue<RFSRequest>();
+            var books = new ConcurrentQueue<RFSQuoteBook>();
+            EventHandler<RFSRequestUpdateEventArgs> onUpdate = (s, e) => updates.Enqueue(e.RFSRequestObj);
+            RFSPriceUpdateEventHandler onBook = (s, e) => { foreach (var b in e.QuoteBookCollection) books.Enqueue(b); };
+            manager.RFSRequestUpdated += onUpdate;
+            GridAPIClient.Instance.RFSPriceUpdateReceived += onBook;
+            string view = "SDO" + DateTime.UtcNow.Ticks;
+            try
+            {
+                var request = new RFSPriceRequest
+                {
+                    ViewId = view, CcyPair = "EUR/USD", DealtCcy = "EUR", DealtAmount = 1000000m, Expiry = 5, Tenor = "1M", BookDepth = 1,
+                    TradeSide = RFSTradeSides.None, PriceType = TradeTypes.Swap, Organization = StandInFixture.Org, IsCustomerSpreadsEnabled = true,
+                    Channel = FXIConstants.FXI_DEALING_CHANNEL_SALES_DEALER_RFS_OUTRIGHT
+                };
+                Assert.False(RFSRequestValidator.ValidatePriceRequest(request));
+                request.PriceType = TradeTypes.Outright;
+                Assert.True(RFSRequestValidator.ValidatePriceRequest(request));
+                manager.SendRFSPriceRequest(request);
+
+                var active = StandInFixture.Wait(() => updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.Active));
+                var offer = StandInFixture.Wait(() => books.Where(b => b.RequestId == active.ReferenceId && b.OfferQuotes.Count > 0).Select(b => b.OfferQuotes[0]).FirstOrDefault());
+                Assert.True(offer.ForwardPoints > 0);
+                Assert.True(offer.Rate > offer.SpotRate);
+
+                var expired = StandInFixture.Wait(() => updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.Expired));
+                Assert.Equal(RFSRequestStates.COMPLETION_RECEIVED_FROM_SENDER_QUEUE, expired.RequestState);
+            }
+            finally
+            {
+                manager.RFSRequestUpdated -= onUpdate;
+                GridAPIClient.Instance.RFSPriceUpdateReceived -= onBook;
             }
         }
     }

@@ -629,8 +629,9 @@ namespace PrineLia.UI
                 return;
             }
 
-            // Spot and swap requests never open a pricer window from this view; they are handed to
-            // EditButtonClick subscribers, and nothing is added to manualPricersList for them.
+            // Swap requests (and FXSPOT, which no parsed request carries: a spot request is Spot)
+            // never open a pricer window from this view; they are handed to EditButtonClick
+            // subscribers, and nothing is added to manualPricersList for them.
             if (requestObj.TradeType == TradeTypes.FXSPOT || requestObj.TradeType == TradeTypes.FXSWAP)
             {
                 CreateSwapManualPricerWindow(requestObj);

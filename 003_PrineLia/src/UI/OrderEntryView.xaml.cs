@@ -1130,6 +1130,7 @@ namespace PrineLia.UI
                 case OrderTypes.LimitOrder:
                 case OrderTypes.StopOrder:
                 case OrderTypes.PegOrder:
+                case OrderTypes.StopLimitOrder:
                 case OrderTypes.TWAPOrder:
                 case OrderTypes.TPSLOrder:
                 case OrderTypes.LitSwitchAlgo:
@@ -1148,9 +1149,9 @@ namespace PrineLia.UI
         }
 
         /// <summary>
-        /// Market, limit, stop, peg and TP/SL all share the basic control. TP/SL entry is switched
-        /// on or off on it as a side effect of choosing the control, so this call must come before
-        /// LoadUI.
+        /// Market, limit, stop, stop-limit, peg and TP/SL share the basic control. TP/SL entry is
+        /// switched on or off on it as a side effect of choosing the control, so this call must
+        /// come before LoadUI.
         /// </summary>
         private UIElement GetOrderInputEntryControl(OrderTypes OrderType)
         {
@@ -1161,6 +1162,7 @@ namespace PrineLia.UI
                 case OrderTypes.LimitOrder:
                 case OrderTypes.StopOrder:
                 case OrderTypes.PegOrder:
+                case OrderTypes.StopLimitOrder:
                     orderEntryControl = this.basicOrderInputEntryControl;
                     this.basicOrderInputEntryControl.DisableTpSlOrderEntry();
                     break;
@@ -1254,6 +1256,7 @@ namespace PrineLia.UI
 
                 case OrderTypes.MarketOrder:
                 case OrderTypes.PegOrder:
+                case OrderTypes.StopLimitOrder:
                 case OrderTypes.TWAPOrder:
                 case OrderTypes.TPSLOrder:
                 case OrderTypes.LitSwitchAlgo:
@@ -1283,6 +1286,7 @@ namespace PrineLia.UI
                     case OrderTypes.LimitOrder:
                     case OrderTypes.StopOrder:
                     case OrderTypes.PegOrder:
+                    case OrderTypes.StopLimitOrder:
                         // A basic order becomes an if-done group only when if-done is checked and
                         // at least one of the stop-loss or take-profit legs is checked. Otherwise
                         // it goes out as a single order.
@@ -2207,9 +2211,9 @@ namespace PrineLia.UI
                 List<OrderExecutionStrategies> executionStrategies = base.GetExecutionStrategies();
                 OrderTypes orderType = this.GetOrderType();
 
-                // Stop and peg orders get a range plus a bid or offer trigger. All other basic
-                // types are at-rate.
-                if (orderType == OrderTypes.StopOrder || orderType == OrderTypes.PegOrder)
+                // Stop, stop-limit and peg orders get a range plus a bid or offer trigger. All
+                // other basic types are at-rate.
+                if (orderType == OrderTypes.StopOrder || orderType == OrderTypes.PegOrder || orderType == OrderTypes.StopLimitOrder)
                 {
                     executionStrategies.Add(OrderExecutionStrategies.Range);
                     if (null != this.basicOrderInputEntryControl.comboTriggerTypes)
@@ -2287,12 +2291,12 @@ namespace PrineLia.UI
             protected override decimal GetMaxShowSize()
             {
                 OrderTypes orderType = this.GetOrderType();
-                // Manual (OMS) orders, stop orders and peg orders show nothing.
+                // Manual (OMS) orders, stop, stop-limit and peg orders show nothing.
                 if (this.IsManualOrder)
                 {
                     return 0;
                 }
-                if (orderType == OrderTypes.StopOrder || orderType == OrderTypes.PegOrder)
+                if (orderType == OrderTypes.StopOrder || orderType == OrderTypes.PegOrder || orderType == OrderTypes.StopLimitOrder)
                 {
                     return 0;
                 }
@@ -2349,9 +2353,9 @@ namespace PrineLia.UI
             protected override decimal GetPrice()
             {
                 FXPriceEntryControl priceControl = this.basicOrderInputEntryControl.OrderSideRequested == OrderSides.Buy ? this.basicOrderInputEntryControl.priceControlBid : this.basicOrderInputEntryControl.priceControlOffer;
-                // Peg orders take their price from the stop-limit control, not the bid or offer
-                // control.
-                if (this.selectedOrderType == OrderTypes.PegOrder)
+                // Peg and stop-limit orders take their price from the stop-limit control, not the
+                // bid or offer control (which holds a stop-limit's stop price).
+                if (this.selectedOrderType == OrderTypes.PegOrder || this.selectedOrderType == OrderTypes.StopLimitOrder)
                 {
                     priceControl = this.basicOrderInputEntryControl.priceControlStopLimit;
                 }

@@ -260,6 +260,8 @@ namespace PrineLia.UI
                     RFSViewState = RFSViewStates.None;
                     break;
 
+                // A withdrawn price (CANCELLED), an expired one (COMPLETION_RECEIVED_FROM_SENDER_QUEUE)
+                // and the deal done (JUST_TRADED_EVENT_RECEIVED) free the ticket.
                 case RFSRequestStates.CREATED:
                 case RFSRequestStates.COMPLETION_RECEIVED_FROM_SENDER_QUEUE:
                 case RFSRequestStates.CANCELLED:
@@ -1088,7 +1090,7 @@ namespace PrineLia.UI
                 // final price minus the spot, converted to pips at the fixed quote convention. For
                 // spot, the final price becomes the customer spot rate. currentRFSPriceRequest
                 // must exist by the time the user can type here.
-                if (currentRFSPriceRequest.PriceType == TradeTypes.Swap)
+                if (currentRFSPriceRequest.PriceType == TradeTypes.Outright)
                 {
                     decimal finalPrice = customerRateCtrl.peFinalOfferPrice.GetPrice();
                     decimal spotRate = customerRateCtrl.peOfferSpotRate.GetPrice();
@@ -1129,7 +1131,7 @@ namespace PrineLia.UI
                     FreezeCustomerRateUpdate = true;
                 }
 
-                if (currentRFSPriceRequest.PriceType == TradeTypes.Swap)
+                if (currentRFSPriceRequest.PriceType == TradeTypes.Outright)
                 {
                     decimal finalPrice = customerRateCtrl.peFinalBidPrice.GetPrice();
                     decimal spotRate = customerRateCtrl.peBidSpotRate.GetPrice();
@@ -2147,9 +2149,9 @@ namespace PrineLia.UI
             RFSPriceRequestObj.DealtCcy = btnDealtCcy.Content as string;
             RFSPriceRequestObj.Expiry = userOptions.ICCOptionsObj.RFSExpiryTime;
             RFSPriceRequestObj.FullBookRequired = false;
-            // Every request starts as the Swap price type, which this view treats as outright.
-            // Only the SPOT tenor switches it to Spot, and the channel string follows that type.
-            RFSPriceRequestObj.PriceType = TradeTypes.Swap;
+            // Every request starts as an outright. Only the SPOT tenor switches it to Spot, and the
+            // channel string follows that type.
+            RFSPriceRequestObj.PriceType = TradeTypes.Outright;
             RFSPriceRequestObj.TradeSide = RFSTradeSides.None;
 
             string tenor = datePicker.GetSelectedDateTenor();
@@ -2924,11 +2926,11 @@ namespace PrineLia.UI
             }
 
             // Spot requests compare against the quote's all-in Rate and carry no forward points.
-            // Outright (Swap type) requests split the quote into SpotRate plus ForwardPoints.
-            decimal baseRate = currentRFSPriceRequest.PriceType == TradeTypes.Swap ? currentDataSrcRateObj.FXQuoteObj.SpotRate : currentDataSrcRateObj.FXQuoteObj.Rate;
-            decimal forwardPts = currentRFSPriceRequest.PriceType == TradeTypes.Swap ? currentDataSrcRateObj.FXQuoteObj.ForwardPoints : 0;
+            // Outright requests split the quote into SpotRate plus ForwardPoints.
+            decimal baseRate = currentRFSPriceRequest.PriceType == TradeTypes.Outright ? currentDataSrcRateObj.FXQuoteObj.SpotRate : currentDataSrcRateObj.FXQuoteObj.Rate;
+            decimal forwardPts = currentRFSPriceRequest.PriceType == TradeTypes.Outright ? currentDataSrcRateObj.FXQuoteObj.ForwardPoints : 0;
 
-            decimal sdRate = currentRFSPriceRequest.PriceType == TradeTypes.Swap ? currentDataSrcRateObj.SalesDealerRate : currentDataSrcRateObj.SalesDealerSpotRate;
+            decimal sdRate = currentRFSPriceRequest.PriceType == TradeTypes.Outright ? currentDataSrcRateObj.SalesDealerRate : currentDataSrcRateObj.SalesDealerSpotRate;
 
             // Spreads are signed so that a positive value means the customer is charged over the
             // quote. Selling uses the quote minus the customer spot, and buying uses the customer
@@ -2944,7 +2946,7 @@ namespace PrineLia.UI
 
             // The forward spread uses the customer points converted from pips to absolute price
             // units, then takes the same signed difference against the quote's forward points.
-            if (currentRFSPriceRequest.PriceType == TradeTypes.Swap)
+            if (currentRFSPriceRequest.PriceType == TradeTypes.Outright)
             {
                 forwardSpread = BrameVan.Portable.Finance.Utils.GetAbsolutePips((decimal)pointsControl.Value, currentRFSPriceRequest.CcyPair);
 

@@ -8,22 +8,24 @@ namespace BrameVan.Portable.GlobalData
         OCXTrader,
         MarketMaker,
         FXTrading,
-        BrokerDesktop,
         FX,
         FXIESPPro,
         FXIP,
         FXPRICING,
         IR,
-        OCX,
         PRODUCT_FXIPRO_EXCEL,
         Ralvinor,
         Retail,
-        SingleFXPro,
         Zenvito_Dealer,
         // The market-maker product under the names the dealing page (FMM, MD: set for the IMM
-        // brand), the settings page (MD) and the orders blotter (MM) use.
+        // brand), the settings page (MD), the orders blotter (MM) and DealingViewsController
+        // (SingleFXPro: only the price subscriber after login) use.
         FMM = MarketMaker,
         MD = MarketMaker,
-        MM = MarketMaker
+        MM = MarketMaker,
+        SingleFXPro = MarketMaker,
+        // The product the "OCX" brand sets (OCX) and the "OCX" permission asks for (BrokerDesktop).
+        OCX = OCXTrader,
+        BrokerDesktop = OCXTrader
     }
 }
