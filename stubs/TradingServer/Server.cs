@@ -201,6 +201,7 @@ namespace TradingServer
                     case "/position/subscribe": return PositionSubscribe(r);
                     case "/position/unsubscribe": return PositionUnsubscribe(r);
                     case "/marketdata/subscribeBatch": return SubscribeBatch(r);
+                    case "/marketdata/subscribeSwapPoint": return SubscribeSwapPoints(r);
                     case "/order/place": return PlaceOrder(r);
                     case "/order/placeorders": return PlaceOrders(r);
                     case "/order/cancel": return CancelOrder(r);

@@ -41,9 +41,9 @@ namespace TradingServer
     public class RfsRequest
     {
         public string RequestId, TransactionId, Instrument, DealtCcy, TradeType, Side, Account, Org, Channel;
-        public decimal Amount;
+        public decimal Amount, FarAmount;   // FarAmount, FarValueDate: a swap's far leg
         public int ExpirySeconds, Depth;
-        public DateTime ValueDate, Expires;
+        public DateTime ValueDate, FarValueDate, Expires;
         public List<string> Providers = new List<string>();
         public string State = "Active";  // Active, Withdrawn, NothingDone, Expired, Traded
         public long SentVersion = -1;
@@ -56,6 +56,7 @@ namespace TradingServer
         public string Id, Provider;
         public bool Bid;
         public decimal Rate, SpotRate, ForwardPoints, Mid;
+        public decimal FarRate, FarForwardPoints;   // a swap's far leg, on the same spot rate
         public DateTime Sent;
     }
 

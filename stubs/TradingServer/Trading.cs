@@ -31,7 +31,8 @@ namespace TradingServer
     {
         public string TradeId, OrderId, RequestId, Instrument, DealtCcy, Side, Provider, Org, Trader, Account, TradeType = "Spot", Tenor = "SPOT";
         public decimal DealtAmount, Rate, SpotRate, ForwardPoints;
-        public DateTime Time = DateTime.UtcNow, ValueDate;
+        public decimal FarDealtAmount, FarRate, FarForwardPoints;   // a swap's far leg
+        public DateTime Time = DateTime.UtcNow, ValueDate, FarValueDate;
         public bool Confirmed;
         // The market at the trade, for the market-snapshot query: the book's (or the RFS quotes')
         // bid and offer levels, at BookTime.
@@ -382,11 +383,11 @@ namespace TradingServer
             if (owner != null) PushTo(owner.UserOrg, "OM", OrderJson(o), true);
         }
 
-        Trade NewTrade(Pair p, bool buy, string dealtCcy, decimal amount, decimal rate, string provider, string org, string trader, string account, DateTime valueDate)
+        Trade NewTrade(Pair p, bool buy, string dealtCcy, decimal amount, decimal rate, string provider, string org, string trader, string account, DateTime valueDate, string tradeId = null)
         {
             var t = new Trade
             {
-                TradeId = NextId("FXI"), Instrument = p.Name, DealtCcy = dealtCcy, Side = buy ? "Buy" : "Sell", Provider = provider,
+                TradeId = tradeId ?? NextId("FXI"), Instrument = p.Name, DealtCcy = dealtCcy, Side = buy ? "Buy" : "Sell", Provider = provider,
                 Org = org, Trader = trader, Account = account, DealtAmount = amount, Rate = rate, SpotRate = rate, ValueDate = valueDate,
                 Bids = p.Side(true, null), Offers = p.Side(false, null)
             };
@@ -420,6 +421,21 @@ namespace TradingServer
                 ["counterParty"] = t.Provider, ["cptyTradeId"] = "C" + t.TradeId, ["counterPartyAccount"] = t.Provider + "-LE"
             };
             if (t.RequestId != null) j["requestId"] = t.RequestId;
+            // A swap's far leg, in the fields the client's trade parser (Trade.Update) reads; the
+            // client makes it a trade of its own, on the other side (Trade.GetFarLegTrade).
+            if (t.TradeType == "Swap")
+            {
+                decimal farSettled = Math.Round(dealtBase ? t.FarDealtAmount * t.FarRate : t.FarDealtAmount / t.FarRate, 2);
+                j["farTenor"] = t.FarValueDate.ToString("MM/dd/yyyy", Inv);
+                j["farValueDate"] = t.FarValueDate.ToString("MM/dd/yyyy", Inv);
+                j["farRate"] = t.FarRate;
+                j["farForwardPoints"] = t.FarForwardPoints;
+                j["swapPoints"] = t.FarForwardPoints - t.ForwardPoints;
+                j["farDealtAmount"] = t.FarDealtAmount;
+                j["farSettledAmount"] = farSettled;
+                j["farBaseAmount"] = dealtBase ? t.FarDealtAmount : farSettled;
+                j["farTermAmount"] = dealtBase ? farSettled : t.FarDealtAmount;
+            }
             return j;
         }
 
@@ -554,19 +570,19 @@ namespace TradingServer
         // The market of the pair at a trade of the caller's organisation, as the trade keeps it:
         // {bidSnapshotPrices, offerSnapshotPrices: [{provider, tier, size, rate, timeStamp}]}.
         // Outright quotes (type RFSOutright) carry the spot rate as rate and the outright rate as
-        // farRate, their difference being the forward points.
+        // farRate, their difference being the forward points; swap quotes (RFSSwap) the near rate
+        // as rate and the far rate as farRate, their difference being the swap points.
         Reply MarketSnapshot(Request r)
         {
             Trade t;
             string id = r.Query["tradeId"];
             if (id == null || !trades.TryGetValue(id, out t) || !string.Equals(t.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase))
                 return Reply.Of(Error("TRADE_NOT_FOUND"));
-            var p = Market.Find(t.Instrument);
-            bool outright = r.Query["type"] == "RFSOutright";
+            bool outright = r.Query["type"] == "RFSOutright", swap = r.Query["type"] == "RFSSwap";
             Func<Level, JObject> price = l =>
             {
-                var j = new JObject { ["provider"] = l.Provider, ["tier"] = l.Tier, ["size"] = l.Size, ["rate"] = l.Rate, ["timeStamp"] = t.BookTime.ToString("MM/dd/yyyy HH:mm:ss:fff", Inv) };
-                if (outright) j["farRate"] = p.Round(l.Rate + t.ForwardPoints * p.Pip);
+                var j = new JObject { ["provider"] = l.Provider, ["tier"] = l.Tier, ["size"] = l.Size, ["rate"] = swap ? l.Rate + t.ForwardPoints : l.Rate, ["timeStamp"] = t.BookTime.ToString("MM/dd/yyyy HH:mm:ss:fff", Inv) };
+                if (outright || swap) j["farRate"] = l.Rate + (swap ? t.FarForwardPoints : t.ForwardPoints);
                 return j;
             };
             return Reply.Of(new JObject { ["status"] = "OK", ["bidSnapshotPrices"] = new JArray(t.Bids.Select(price)), ["offerSnapshotPrices"] = new JArray(t.Offers.Select(price)) });
@@ -591,17 +607,24 @@ namespace TradingServer
                 Channel = (string)b["channel"], Providers = ((b["providers"] as JArray) ?? new JArray()).Select(x => (string)x).ToList()
             };
             var vd = Market.ValueDate((string)b["nearValueDate"]);
+            // A swap's far leg: farValueDate (a date or a tenor) and farDealtAmount.
+            bool swap = q.TradeType == "Swap";
+            var fvd = Market.ValueDate((string)b["farValueDate"]);
+            q.FarAmount = Num(b["farDealtAmount"]);
             string error = null;
             if (p == null) error = "CCY_PAIR_NOT_SUPPORTED";
             else if (q.DealtCcy != p.Base && q.DealtCcy != p.Term) error = "INVALID_DEALT_CCY";
             else if (q.Amount <= 0) error = "INVALID_AMOUNT";
             else if (q.Side == null) error = "INVALID_SIDE";
-            else if (q.TradeType != "Spot" && q.TradeType != "Outright") error = "PRICE_TYPE_NOT_SUPPORTED";
+            else if (q.TradeType != "Spot" && q.TradeType != "Outright" && !swap) error = "PRICE_TYPE_NOT_SUPPORTED";
             else if (vd == null || vd.Value < DateTime.UtcNow.Date) error = "INVALID_VALUE_DATE";
+            else if (swap && (fvd == null || fvd.Value <= vd.Value)) error = "INVALID_VALUE_DATE";
+            else if (swap && q.FarAmount <= 0) error = "INVALID_AMOUNT";
             else if (q.Providers.Any(x => !p.Providers.Contains(x))) error = "PROVIDER_NOT_SUPPORTED";
             else if (!string.Equals(q.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase)) error = "INVALID_CUSTOMER_ORG";
             if (error != null) return Reply.Of(Error(error));
             q.ValueDate = vd.Value;
+            if (swap) q.FarValueDate = fvd.Value;
             q.Expires = DateTime.UtcNow.AddSeconds(q.ExpirySeconds);
             r.Session.Rfs[q.RequestId] = q;
             return Reply.Of(RfsAck(q));
@@ -628,17 +651,30 @@ namespace TradingServer
             return Math.Round(p.CarryPipsPerDay * (decimal)(valueDate - Market.SpotDate()).TotalDays, 2);
         }
 
-        // requestId|type|0|ts|pair|0 or 1 (dealt base or term)|valueDate|||||A|secondsLeft, then per quote
-        // [0|quoteId|0 bid/1 offer|0|dealtAmount|settledAmount|provider|rate|spotRate|fwdPoints|mid]
+        // As the client's RFS quote parser (RFSPriceUpdateProcessor) reads it:
+        // requestId|type|0|ts|pair|0 or 1 (dealt base or term)|valueDate||farValueDate|||A|secondsLeft, then per quote
+        // [0 near/1 far leg|quoteId|0 bid/1 offer|0|dealtAmount|settledAmount|provider|rate|spotRate|fwdPoints|mid].
+        // Forward points are the rate's difference from the spot rate (RFSDataSrcRate scales them
+        // to pips), to two decimals of a pip: a forward rate has that many more decimals than spot. A swap quotes both legs on one spot rate: the far leg under the near leg's
+        // quote id, on the other side (RFSQuoteBook.ProcessFarLegQuotes), for the far amount.
         string RfsBook(RfsRequest q, Pair p)
         {
             var now = DateTime.UtcNow;
             foreach (var old in q.Quotes.Values.Where(x => now - x.Sent > TimeSpan.FromSeconds(3)).ToList()) q.Quotes.Remove(old.Id);
-            decimal fwd = q.TradeType == "Outright" ? ForwardPips(p, q.ValueDate) : 0m;
+            bool swap = q.TradeType == "Swap";
+            decimal fwd = q.TradeType == "Spot" ? 0m : ForwardPips(p, q.ValueDate) * p.Pip, farFwd = swap ? ForwardPips(p, q.FarValueDate) * p.Pip : 0m;
             var sb = new StringBuilder();
             sb.Append(q.RequestId).Append('|').Append(q.TradeType).Append("|0|").Append(UnixMs(now)).Append('|').Append(p.Name).Append('|')
-              .Append(q.DealtCcy == p.Term ? "1" : "0").Append('|').Append(q.ValueDate.ToString("MM/dd/yyyy", Inv)).Append("|||||A|")
+              .Append(q.DealtCcy == p.Term ? "1" : "0").Append('|').Append(q.ValueDate.ToString("MM/dd/yyyy", Inv)).Append("||")
+              .Append(swap ? q.FarValueDate.ToString("MM/dd/yyyy", Inv) : "").Append("|||A|")
               .Append(Math.Max(0, (int)Math.Ceiling((q.Expires - now).TotalSeconds)));
+            Action<string, RfsQuote, bool, decimal, decimal, decimal> leg = (near, quote, bid, amount, rate, points) =>
+            {
+                decimal settled = Math.Round(q.DealtCcy == p.Base ? amount * rate : amount / rate, 2);
+                sb.Append('[').Append(near).Append('|').Append(quote.Id).Append('|').Append(bid ? "0" : "1").Append("|0|").Append(amount.ToString(Inv)).Append('|')
+                  .Append(settled.ToString(Inv)).Append('|').Append(quote.Provider).Append('|').Append(rate.ToString(Inv)).Append('|')
+                  .Append(quote.SpotRate.ToString(Inv)).Append('|').Append(points == 0 ? "" : points.ToString(Inv)).Append('|').Append(quote.Mid.ToString(Inv)).Append(']');
+            };
             decimal baseAmount = q.DealtCcy == p.Base ? q.Amount : q.Amount / p.Mid;
             foreach (bool bid in new[] { true, false })
             {
@@ -649,20 +685,24 @@ namespace TradingServer
                     .OrderBy(l => bid ? -l.Rate : l.Rate).Take(q.Depth).ToList();
                 foreach (var l in levels)
                 {
-                    var quote = new RfsQuote { Id = NextId("RQ"), Provider = l.Provider, Bid = bid, SpotRate = l.Rate, ForwardPoints = fwd, Rate = p.Round(l.Rate + fwd * p.Pip), Mid = p.Mid, Sent = now };
+                    var quote = new RfsQuote
+                    {
+                        Id = NextId("RQ"), Provider = l.Provider, Bid = bid, SpotRate = l.Rate, ForwardPoints = fwd, Rate = l.Rate + fwd,
+                        FarForwardPoints = farFwd, FarRate = l.Rate + farFwd, Mid = p.Mid, Sent = now
+                    };
                     q.Quotes[quote.Id] = quote;
-                    decimal settled = Math.Round(q.DealtCcy == p.Base ? q.Amount * quote.Rate : q.Amount / quote.Rate, 2);
-                    sb.Append("[0|").Append(quote.Id).Append('|').Append(bid ? "0" : "1").Append("|0|").Append(q.Amount.ToString(Inv)).Append('|')
-                      .Append(settled.ToString(Inv)).Append('|').Append(l.Provider).Append('|').Append(quote.Rate.ToString(Inv)).Append('|')
-                      .Append(quote.SpotRate.ToString(Inv)).Append('|').Append(fwd == 0 ? "" : fwd.ToString(Inv)).Append('|').Append(p.Mid.ToString(Inv)).Append(']');
+                    leg("0", quote, bid, q.Amount, quote.Rate, fwd);
+                    if (swap) leg("1", quote, !bid, q.FarAmount, quote.FarRate, farFwd);
                 }
             }
             return sb.ToString();
         }
 
         // Accepting a quote sent in the last 3 s of an active request books a trade at that
-        // quote: an offer quote is a customer buy, a bid quote a customer sell. The trade is
-        // pushed as RFST and the request ends.
+        // quote: an offer quote is a customer buy, a bid quote a customer sell (a swap's near leg;
+        // its far leg the other way). The trade is booked under the request's transaction id,
+        // which the sales-dealer ticket matches it by (SDTradingWindow.OnTradesProcessed), pushed
+        // as RFST and the request ends.
         Reply RfsAccept(Request r)
         {
             var b = r.Json();
@@ -674,8 +714,15 @@ namespace TradingServer
             var quote = q.Quotes[quoteId];
             if (DateTime.UtcNow - quote.Sent > TimeSpan.FromSeconds(3)) return Reply.Of(Error("QUOTE_EXPIRED"));
             var p = Market.Find(q.Instrument);
-            var t = NewTrade(p, !quote.Bid, q.DealtCcy, q.Amount, quote.Rate, quote.Provider, q.Org, r.Session.User.Name, q.Account, q.ValueDate);
+            var t = NewTrade(p, !quote.Bid, q.DealtCcy, q.Amount, quote.Rate, quote.Provider, q.Org, r.Session.User.Name, q.Account, q.ValueDate, q.TransactionId);
             t.RequestId = q.RequestId;
+            if (q.TradeType == "Swap")
+            {
+                t.FarDealtAmount = q.FarAmount;
+                t.FarRate = quote.FarRate;
+                t.FarForwardPoints = quote.FarForwardPoints;
+                t.FarValueDate = q.FarValueDate;
+            }
             t.SpotRate = quote.SpotRate;
             t.ForwardPoints = quote.ForwardPoints;
             t.TradeType = q.TradeType;

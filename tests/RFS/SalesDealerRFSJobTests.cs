@@ -1,6 +1,7 @@
 // Sales-dealer RFS job as SDTradingWindow joins it: price request through RFSRequestManager (009)
 // to the stand-in trading server, the customer buys the offered quote, the accept is built by
-// SDSpotOutrightTradeRequestBuilder (003) and sent through RFSRequestManager, and the trade comes back.
+// SDSpotOutrightTradeRequestBuilder (003) and sent through RFSRequestManager, and the trade comes back
+// under the request's transaction id.
 // The request is in turbo mode, so RapidHitProtector (003) blocks the pair once the deal is done.
 using System;
 using System.Collections.Concurrent;
@@ -38,6 +39,9 @@ namespace Tests.RFS
             EventHandler<RFSRequestUpdateEventArgs> onUpdate = (s, e) => updates.Enqueue(Tuple.Create(e.RFSRequestObj, e.RFSRequestObj.RequestState));
             EventHandler<TradesProcessedEventArgs> onTrades = (s, e) => { foreach (var t in e.Trades) trades.Enqueue(t); };
             RFSPriceUpdateEventHandler onBook = (s, e) => { foreach (var b in e.QuoteBookCollection) books.Enqueue(b); };
+            var acks = new ConcurrentQueue<TradeAckResponseEventArgs>();
+            TradeAckEventHandler onAck = (s, e) => acks.Enqueue(e);
+            GridAPIClient.Instance.TradeAckResponseReceived += onAck;
             manager.RFSRequestUpdated += onUpdate;
             manager.TradesProcessed += onTrades;
             GridAPIClient.Instance.RFSPriceUpdateReceived += onBook;
@@ -61,6 +65,10 @@ namespace Tests.RFS
                 manager.SendRFSTradeRequest(request);
 
                 var trade = StandInFixture.Wait(() => trades.FirstOrDefault(t => t.RFSRequestId == active.ReferenceId));
+                // Under the request's transaction id, which the ticket takes its trade by
+                // (SDTradingWindow.OnTradesProcessed), and acknowledged under it.
+                Assert.Equal(active.TransactionId, trade.TradeId);
+                Assert.True(StandInFixture.Wait(() => acks.FirstOrDefault(a => a.TradeId == trade.TradeId)).Successful);
                 Assert.Equal(offer.Rate, trade.Rate);
                 Assert.Equal(OrderSides.BUY, trade.BuySell);
                 // The trade request sent, acknowledged and the deal stored on the request, under
@@ -77,6 +85,7 @@ namespace Tests.RFS
                 manager.RFSRequestUpdated -= onUpdate;
                 manager.TradesProcessed -= onTrades;
                 GridAPIClient.Instance.RFSPriceUpdateReceived -= onBook;
+                GridAPIClient.Instance.TradeAckResponseReceived -= onAck;
                 RapidHitProtector.Instance.Dispose();
                 AppData.UserPermissionsObj.AllowFullAmountOrders = fullAmount;
             }
