@@ -188,13 +188,14 @@ namespace TradingServer
                     case "/config/download": return ConfigDownload(r);
                     case "/config/upload":
                     case "/log/upload": return Upload(r, p == "/log/upload");
-                    case "/fxbenchmark/subscribe":
-                    case "/trade/ticker/subscribe": return EchoSubscriptions(r);
+                    case "/fxbenchmark/subscribe": return BenchmarkSubscribe(r);
+                    case "/trade/ticker/subscribe": return TickerSubscribe(r);
+                    case "/trade/ticker/unsubscribe": return TickerUnsubscribe(r);
+                    case "/credit/accountDetails/subscribe": return AccountDetailsSubscribe(r);
                     case "/aggFillView/subscribe":
                     case "/orderbook/view/subscribe":
                     case "/orderbook/view/unsubscribe":
                     case "/chiefdealer/notifications/subscribe":
-                    case "/credit/accountDetails/subscribe":
                     case "/credit/accountDetails/unsubscribe":
                     case "/manualrfq/subscribe":
                     case "/marketMaker/subscribe": return Subscription(r, p);
@@ -476,26 +477,8 @@ namespace TradingServer
             });
         }
 
-        // Benchmark and trade-tick subscriptions: each {clientReferenceId, currencyPair} of the
-        // request gets a status and an id (no benchmark prices or ticks are streamed).
-        Reply EchoSubscriptions(Request r)
-        {
-            var body = r.Json();
-            if (body == null) return Reply.Of(Error("INVALID_REQUEST"));
-            var list = new JArray();
-            foreach (var item in (body["requestList"] as JArray) ?? new JArray())
-            {
-                bool known = Market.Find((string)item["currencyPair"]) != null;
-                var o = new JObject { ["clientReferenceId"] = item["clientReferenceId"], ["currencyPair"] = item["currencyPair"], ["status"] = known ? "OK" : "ERROR" };
-                if (known) o["subscriptionRequestId"] = NextId("S");
-                else o["errorCode"] = "CCY_PAIR_NOT_SUPPORTED";
-                list.Add(o);
-            }
-            return Reply.Of(new JObject { ["status"] = "OK", ["responseList"] = list });
-        }
-
-        // Views the stand-in has no pushes for; the gated ones need the user's permission token
-        // (AW account details, ManualRFQ, MM market maker). Subscriptions are kept per session.
+        // Views subscribed per session (account details pushed from Positions.cs); the gated ones
+        // need the user's permission token (AW account details, ManualRFQ, MM market maker).
         static readonly Dictionary<string, string> Gates = new Dictionary<string, string>
         {
             ["/credit/accountDetails/subscribe"] = "AW", ["/manualrfq/subscribe"] = "ManualRFQ", ["/marketMaker/subscribe"] = "MM"
@@ -510,22 +493,6 @@ namespace TradingServer
             if (on) r.Session.Views.Add(view);
             else if (!r.Session.Views.Remove(view)) return Reply.Of(Error("NOT_SUBSCRIBED"));
             return Reply.Of(Ok());
-        }
-
-        // Position subscriptions get an id; no position pushes are computed.
-        Reply PositionSubscribe(Request r)
-        {
-            var body = r.Json();
-            if (body == null) return Reply.Of(Error("INVALID_REQUEST"));
-            string id = NextId("P");
-            r.Session.Views.Add("/position/" + id);
-            return Reply.Of(new JObject { ["status"] = "OK", ["positionRequestId"] = id, ["clientReferenceId"] = body["clientReferenceId"] });
-        }
-
-        Reply PositionUnsubscribe(Request r)
-        {
-            string id = (string)r.Json()?["positionRequestId"];
-            return Reply.Of(id != null && r.Session.Views.Remove("/position/" + id) ? Ok() : Error("NOT_SUBSCRIBED"));
         }
 
         // ---- config files ----

@@ -115,7 +115,8 @@ namespace TradingServer
         // Holds the poll up to wMs (at most 5 s) until something is waiting: queued pushes first,
         // then a fresh book (RM) for each subscription whose pair moved since it was last sent and
         // a fresh RFS quote (RFSF) for each active request. Ids listed in ackIdList are dropped;
-        // a message wanting an ack is sent again if no ack came within 10 s.
+        // a message wanting an ack is sent again if no ack came within 10 s. The secondary poll
+        // carries the trade ticks and benchmark rates (Feeds.cs).
         async Task<Reply> Poll(Request r, bool primary)
         {
             int wait;
@@ -134,6 +135,7 @@ namespace TradingServer
                 lock (sync)
                 {
                     if (primary && !r.Session.Closed) Collect(r.Session, batch);
+                    else if (!r.Session.Closed) CollectFeeds(r.Session, batch);
                 }
                 if (batch.Count > 0 || DateTime.UtcNow >= until) return Reply.Of(batch);
                 await Task.Delay(50);
@@ -399,6 +401,9 @@ namespace TradingServer
         // follow it.
         void Booked(Trade t)
         {
+            TickerBooked(t);
+            PositionsBooked(t);
+            AccountDetailsBooked(t);
         }
 
         JObject TradeJson(Trade t)
