@@ -1,13 +1,18 @@
-// Stand-in trading server (not part of the product): the order-execution state of the user's
-// organization, pushed after login as the client's ORDER_EXECUTION_CHANGE notification (an "NM"
-// push: {"event":"ORDER_EXECUTION_CHANGE","value":"true"|"false","param":org}). Order execution
-// is on unless the user's permissions hold VIEWONLY.
+// Stand-in trading server (not part of the product): the notifications ("NM" pushes) a session
+// gets after login. The order-execution state of the user's organization, as the client's
+// ORDER_EXECUTION_CHANGE notification ({"event":"ORDER_EXECUTION_CHANGE","value":"true"|"false",
+// "param":org}): order execution is on unless the user's permissions hold VIEWONLY. Then each
+// broadcast alert given at start (--alert), as the server ALERT notification
+// ({"event":"ALERT","value":text}).
+using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 namespace TradingServer
 {
     public partial class Server
     {
+        public readonly List<string> Alerts = new List<string>();
+
         static bool OrderExecutionEnabled(User user)
         {
             return !user.Has("VIEWONLY");
@@ -22,6 +27,13 @@ namespace TradingServer
                 ["param"] = s.User.Org
             };
             s.Primary.Add(new Push { Type = "NM", Payload = notification.ToString(Newtonsoft.Json.Formatting.None) });
+        }
+
+        // NotificationMessageProcessor.ParseAlertMessage reads the text from "value".
+        void PushAlerts(Session s)
+        {
+            foreach (string text in Alerts)
+                s.Primary.Add(new Push { Type = "NM", Payload = new JObject { ["event"] = "ALERT", ["value"] = text }.ToString(Newtonsoft.Json.Formatting.None) });
         }
     }
 }

@@ -1,11 +1,12 @@
 // Stand-in trading server (not part of the product): a loopback HTTP server for running the
 // GridAPI client's jobs on this machine; memory only, no persistence.
 //   mono TradingServer.exe --port 8080 [--seed 1] [--user name/org/password/PERM1,PERM2[/FLAG1,FLAG2] ...] [--quiet]
-//        [--manual-rfq ORG:PAIR:AMOUNT[:SIDE[:TENOR]] ...]
+//        [--manual-rfq ORG:PAIR:AMOUNT[:SIDE[:TENOR]] ...] [--alert TEXT ...]
 // Without --user it knows one user: trader1 / ORG1 / secret1 with permissions RFS,OMS. User flags:
 // changePassword (the user must change the password before dealing) and agreementPending (the
 // legal agreement is not yet accepted). Each --manual-rfq makes a manual RFQ for the dealers of ORG
-// (see ManualRfq.cs).
+// (see ManualRfq.cs). Each --alert TEXT is pushed to every session after its login as a broadcast
+// alert (see OrderExecution.cs).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -20,6 +21,7 @@ namespace TradingServer
             bool quiet = false;
             var users = new List<User>();
             var manualRfqs = new List<string>();
+            var alerts = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
                 string next = i + 1 < args.Length ? args[i + 1] : null;
@@ -29,6 +31,7 @@ namespace TradingServer
                     case "--seed": int.TryParse(next, out seed); i++; break;
                     case "--quiet": quiet = true; break;
                     case "--manual-rfq": manualRfqs.Add(next); i++; break;
+                    case "--alert": if (next == null) { Console.Error.WriteLine("--alert wants a text"); return 2; } alerts.Add(next); i++; break;
                     case "--user":
                         var u = ParseUser(next);
                         if (u == null) { Console.Error.WriteLine("--user wants name/org/password[/PERMS[/changePassword,agreementPending]]"); return 2; }
@@ -40,7 +43,7 @@ namespace TradingServer
             }
             if (port <= 0 || port > 65535)
             {
-                Console.Error.WriteLine("usage: TradingServer.exe --port N [--seed N] [--user name/org/password/PERMS[/FLAGS] ...] [--quiet] [--manual-rfq ORG:PAIR:AMOUNT[:SIDE[:TENOR]] ...]");
+                Console.Error.WriteLine("usage: TradingServer.exe --port N [--seed N] [--user name/org/password/PERMS[/FLAGS] ...] [--quiet] [--manual-rfq ORG:PAIR:AMOUNT[:SIDE[:TENOR]] ...] [--alert TEXT ...]");
                 return 2;
             }
             if (users.Count == 0) users.Add(new User { Name = "trader1", Org = "ORG1", Password = "secret1", Permissions = "RFS,OMS" });
@@ -48,6 +51,7 @@ namespace TradingServer
             using (var server = new Server(port, seed, users))
             {
                 if (!quiet) server.Log = Console.Out;
+                server.Alerts.AddRange(alerts);
                 try { manualRfqs.ForEach(spec => server.AddManualRfq(spec)); }
                 catch (ArgumentException e) { Console.Error.WriteLine(e.Message); return 2; }
                 server.Start();

@@ -159,6 +159,7 @@ namespace TradingServer
             if (p == "/jmsproxy") return await Poll(r, true);
             if (p == "/ss/jmsproxy") return await Poll(r, false);
             if (p.StartsWith("/fxi/admin/marketmaker/")) lock (sync) return MarketMakerAdmin(r, p.Substring("/fxi/admin/marketmaker".Length));
+            if (p.StartsWith("/admin/")) lock (sync) return AdminPage(r, p.Substring("/admin".Length));
             if (!p.StartsWith("/fxi/fxiapi/")) return NotFound(p);
             p = p.Substring("/fxi/fxiapi".Length);
 
@@ -173,6 +174,7 @@ namespace TradingServer
                     case "/sso/logout":
                     case "/auth/logout": return SsoLogout(r);
                     case "/auth/resetPassword": return ResetPassword(r);
+                    case "/auth/forgotPassword": return ForgotPassword(r);
                 }
                 if (r.Session == null)
                     return Reply.Of(Error("SESSION_NOT_FOUND", "no session for this request; log in first"));
@@ -193,11 +195,11 @@ namespace TradingServer
                     case "/aggFillView/subscribe":
                     case "/orderbook/view/subscribe":
                     case "/orderbook/view/unsubscribe":
-                    case "/chiefdealer/notifications/subscribe":
                     case "/credit/accountDetails/subscribe":
                     case "/credit/accountDetails/unsubscribe":
                     case "/manualrfq/subscribe":
                     case "/marketMaker/subscribe": return Subscription(r, p);
+                    case "/chiefdealer/notifications/subscribe": return ChiefDealerSubscribe(r);
                     case "/position/subscribe": return PositionSubscribe(r);
                     case "/position/unsubscribe": return PositionUnsubscribe(r);
                     case "/marketdata/subscribeBatch": return SubscribeBatch(r);
@@ -327,6 +329,7 @@ namespace TradingServer
                 ["mifidEnabled"] = "false",
                 ["sessionId"] = s.Id
             };
+            if (AdminUser(user)) info["adminURL"] = AdminUrl();
             var reply = Reply.Of(new JObject
             {
                 ["status"] = "OK",
@@ -341,6 +344,7 @@ namespace TradingServer
             reply.Cookies.Add("JSESSIONID=" + s.Id + "; Path=/");
             reply.Cookies.Add("SSO_TOKEN=" + s.SsoToken + "; Path=/");
             PushOrderExecution(s);
+            PushAlerts(s);
             return reply;
         }
 
@@ -358,6 +362,15 @@ namespace TradingServer
             user.Password = (string)body["newPassword"] ?? "";
             user.MustChangePassword = false;
             return Reply.Of(Ok());
+        }
+
+        // {"user", "org", "passwordAnswer"}, before any session: OK for a user the stand-in knows in
+        // that org (ForgotPasswordResponseProcessor reads status and errorCode); no mail is sent.
+        Reply ForgotPassword(Request r)
+        {
+            var body = r.Json();
+            if (body == null) return Reply.Of(Error("INVALID_REQUEST", "body is not JSON"));
+            return Reply.Of(users.ContainsKey((string)body["user"] + "/" + (string)body["org"]) ? Ok() : Error("Invalid user/organization supplied"));
         }
 
         // The agreement the client shows before a user who has not yet accepted it may deal.

@@ -276,12 +276,21 @@ namespace TradingServer
             if (error != null) return null;
             if (order.Tif == "GTD")
             {
-                // expiryTime: milliseconds from now
+                // expiryTime: milliseconds from now; executionEndTime (End At): yyyyMMdd-HH:mm:ss, UTC
                 order.ExpiryTime = Num(o["expiryTime"]);
+                DateTime end;
                 if (order.ExpiryTime > 0) order.ExpiresAt = DateTime.UtcNow.AddMilliseconds((double)order.ExpiryTime);
+                else if (DateTime.TryParseExact((string)o["executionEndTime"], "yyyyMMdd-HH:mm:ss", Inv, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out end)) order.ExpiresAt = end;
             }
             orders[order.OrderId] = order;
+            PushChiefDealerOrder(order);
             return order;
+        }
+
+        // The End At time of an order sent with executionEndTime, in the given format; "" for others.
+        static string EndAt(Order o, string format)
+        {
+            return o.Tif == "GTD" && o.ExpiryTime <= 0 && o.ExpiresAt != DateTime.MaxValue ? o.ExpiresAt.ToString(format, Inv) : "";
         }
 
         Reply PlaceOrder(Request r)
@@ -380,6 +389,7 @@ namespace TradingServer
             o.Seq++;
             var owner = sessions.Values.FirstOrDefault(s => s.Id == o.SessionId);
             if (owner != null) PushTo(owner.UserOrg, "OM", OrderJson(o), true);
+            PushChiefDealerOrder(o);
         }
 
         Trade NewTrade(Pair p, bool buy, string dealtCcy, decimal amount, decimal rate, string provider, string org, string trader, string account, DateTime valueDate)
@@ -399,6 +409,7 @@ namespace TradingServer
         // follow it.
         void Booked(Trade t)
         {
+            PushChiefDealerTrade(t);
         }
 
         JObject TradeJson(Trade t)
@@ -437,7 +448,7 @@ namespace TradingServer
                 ["pendingAmount"] = "0", ["triggerReached"] = o.Triggered, ["orderStatus"] = o.State, ["executionState"] = o.ExecState,
                 ["tradeDate"] = o.Submitted.ToString("yyyy-MM-dd", Inv), ["valueDate"] = Market.SpotDate().ToString("MM/dd/yyyy", Inv),
                 ["fixingDate"] = "", ["orderSubmissionTimeInMillis"] = UnixMs(o.Submitted), ["orderTimeInMillis"] = UnixMs(o.Modified),
-                ["executionStartTime"] = "", ["executionEndTime"] = "", ["tradeClassification"] = "FXSPOT",
+                ["executionStartTime"] = "", ["executionEndTime"] = EndAt(o, "yyyyMMdd-HH:mm:ss.fff"), ["tradeClassification"] = "FXSPOT",
                 ["cancelBySystem"] = o.CancelBySystem, ["cancelledBy"] = o.CancelledBy, ["eventSeqId"] = o.Seq,
                 ["tradeIds"] = new JArray(o.Trades.Select(t => t.TradeId)), ["tradeChannel"] = o.TradeChannel,
                 ["acceptedTrade"] = null, ["trades"] = new JArray(o.Trades.Select(TradeJson))
