@@ -17,6 +17,11 @@
 // other users, with zero spreads. In AUTO mode the core price is the market's mid as it moves.
 // An update is answered {"status":"OK"} when accepted and replaces what the org had; a refused one
 // gets an error code and changes nothing.
+// Streams (MarketMakerUpdatesProcessor reads them), to the org's sessions that called
+// /marketMaker/subscribe: after each accepted change, the setting as its get reply gives it (MMBV
+// {"cps"}, MMPV {"cp","ps"}, MMTPV {"cp","td","minSpEn"}, MMCPV the pricing, MMSPV {"cp","std"}, MMCS
+// [channel settings]); and at each poll, for each of the org's pairs whose quotes or configuration
+// changed since they were last sent, its prices (MMCPD, MMTPD; see MarketMakerPrices).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +33,9 @@ namespace TradingServer
     {
         // by "org|kind" (kind "cps") or "org|pair|kind" (ps, td, cpr, std, ch), as last set
         readonly Dictionary<string, JToken> marketMaker = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
+        // "sessionId|pair" -> the quotes' version and marketMakerChanges its prices were last sent at
+        readonly Dictionary<string, string> marketMakerSent = new Dictionary<string, string>();
+        long marketMakerChanges;
         static readonly string[] ChannelStateNames = { "ON", "OFF", "OPEN", "CLOSED" };
 
         JToken Stored(string key)
@@ -40,6 +48,16 @@ namespace TradingServer
         {
             return users.Values.Select(u => u.Org).Where(o => !string.Equals(o, org, StringComparison.OrdinalIgnoreCase))
                 .Distinct(StringComparer.OrdinalIgnoreCase).OrderBy(o => o).ToList();
+        }
+
+        JToken MarketMakerPairs(string org)
+        {
+            return Stored(org + "|cps") ?? new JArray(Market.Pairs.Keys);
+        }
+
+        JToken ProviderStates(string org, Pair p)
+        {
+            return Stored(org + "|" + p.Name + "|ps") ?? new JObject(p.Providers.Select(lp => new JProperty(lp, "on")));
         }
 
         JArray Tiers(string org, Pair p)
@@ -101,15 +119,13 @@ namespace TradingServer
             if (!string.Equals(named, org, StringComparison.OrdinalIgnoreCase)) return Reply.Of(Error("NOT_PERMITTED", "the session's org is " + org));
 
             if (p == "/coreprice/broker/get")
-            {
-                var cps = Stored(org + "|cps") ?? new JArray(Market.Pairs.Keys);
-                return Reply.Of(new JObject { ["status"] = "OK", ["cps"] = cps });
-            }
+                return Reply.Of(new JObject { ["status"] = "OK", ["cps"] = MarketMakerPairs(org) });
             if (p == "/coreprice/broker/create")
             {
                 var cps = b["cps"] as JArray;
                 if (cps == null || cps.Any(c => Market.Find((string)c) == null)) return Reply.Of(Error("CCY_PAIR_NOT_SUPPORTED"));
                 marketMaker[org + "|cps"] = cps;
+                MarketMakerChanged(org, "MMBV", new JObject { ["cps"] = MarketMakerPairs(org) });
                 return Reply.Of(Ok());
             }
 
@@ -119,8 +135,7 @@ namespace TradingServer
             switch (p)
             {
                 case "/coreprice/provider/get":
-                    var ps = Stored(key + "ps") ?? new JObject(pair.Providers.Select(lp => new JProperty(lp, "on")));
-                    return Reply.Of(new JObject { ["status"] = "OK", ["cp"] = pair.Name, ["ps"] = ps });
+                    return Reply.Of(new JObject { ["status"] = "OK", ["cp"] = pair.Name, ["ps"] = ProviderStates(org, pair) });
                 case "/coreprice/tierprice/get":
                     return Reply.Of(new JObject { ["status"] = "OK", ["cp"] = pair.Name, ["td"] = Tiers(org, pair), ["minSpEn"] = Stored(key + "minSpEn") ?? false });
                 case "/coreprice/pricing/get":
@@ -137,6 +152,7 @@ namespace TradingServer
                     if (states.Properties().Any(x => (string)x.Value != "on" && (string)x.Value != "off"))
                         return Reply.Of(Error("INVALID_REQUEST", "a provider is on or off"));
                     marketMaker[key + "ps"] = states;
+                    MarketMakerChanged(org, "MMPV", new JObject { ["cp"] = pair.Name, ["ps"] = ProviderStates(org, pair) });
                     return Reply.Of(Ok());
                 case "/coreprice/tierprice/create":
                     var td = b["td"] as JArray;
@@ -144,6 +160,7 @@ namespace TradingServer
                         return Reply.Of(Error("INVALID_REQUEST", "each tier needs a positive ta and a bosp of at least 0"));
                     marketMaker[key + "td"] = new JArray(td.Select(t => new JObject { ["ta"] = Num(t["ta"]), ["bosp"] = Num(t["bosp"]), ["bidsp"] = Num(t["bidsp"]), ["offersp"] = Num(t["offersp"]) }));
                     marketMaker[key + "minSpEn"] = b["minSpEn"] != null && (bool)b["minSpEn"];
+                    MarketMakerChanged(org, "MMTPV", new JObject { ["cp"] = pair.Name, ["td"] = Tiers(org, pair), ["minSpEn"] = Stored(key + "minSpEn") });
                     return Reply.Of(Ok());
                 case "/coreprice/pricing/create":
                     string pm = Mode(b["pm"]), sm = Mode(b["sm"]);
@@ -155,6 +172,7 @@ namespace TradingServer
                     {
                         ["pm"] = pm, ["mr"] = Num(b["mr"]), ["sp"] = Num(b["sp"]), ["sm"] = sm, ["sk"] = Num(b["sk"]), ["aggregationStrategy"] = strategy
                     };
+                    MarketMakerChanged(org, "MMCPV", CorePrice(org, pair));
                     return Reply.Of(Ok());
                 case "/coreprice/streamprice/update":
                     var streams = b["std"] as JArray;
@@ -168,6 +186,7 @@ namespace TradingServer
                             return Reply.Of(Error("INVALID_REQUEST", "each tier needs tid, bsp and osp"));
                     }
                     marketMaker[key + "std"] = streams;
+                    MarketMakerChanged(org, "MMSPV", new JObject { ["cp"] = pair.Name, ["std"] = Streams(org, pair) });
                     return Reply.Of(Ok());
             }
             return NotFound("/fxi/admin/marketmaker" + p);
@@ -204,7 +223,93 @@ namespace TradingServer
                 kept[c.Name] = ChannelStateNames[i % 2];
             }
             marketMaker[org + "|" + pair.Name + "|ch"] = kept;
+            MarketMakerChanged(org, "MMCS", new JArray(Channels(org, pair)));
             return Reply.Of(Ok());
+        }
+
+        IEnumerable<Session> MarketMakerSessions(string org)
+        {
+            return sessions.Values.Where(s => !s.Closed && s.Views.Contains("/marketMaker") && string.Equals(s.User.Org, org, StringComparison.OrdinalIgnoreCase));
+        }
+
+        // A change accepted: its setting goes to the org's market-maker sessions, and the prices
+        // computed from it are sent again at their next poll.
+        void MarketMakerChanged(string org, string type, JToken setting)
+        {
+            marketMakerChanges++;
+            foreach (var s in MarketMakerSessions(org)) s.Primary.Add(new Push { Type = type, Payload = setting });
+        }
+
+        // The org's core price from the providers it has on (bid and offer 0 when none is): the
+        // best bid and offer for BestPriceMidRate; otherwise (WeightedAverage, and
+        // AdjustedWeightedAverage, whose adjustment rests on risk data the stand-in does not keep)
+        // each side's rates over every tier of those providers, weighted by size.
+        void CoreRates(string org, Pair p, string strategy, out decimal bid, out decimal offer)
+        {
+            var states = ProviderStates(org, p);
+            var on = p.Providers.Where(lp => (string)states[lp] == "on").ToList();
+            bid = offer = 0m;
+            if (on.Count == 0) return;
+            var bids = p.Side(true, on);
+            var offers = p.Side(false, on);
+            if (strategy == "BestPriceMidRate")
+            {
+                bid = bids[0].Rate;
+                offer = offers[0].Rate;
+                return;
+            }
+            bid = p.Round(bids.Sum(l => l.Size * l.Rate) / bids.Sum(l => l.Size));
+            offer = p.Round(offers.Sum(l => l.Size * l.Rate) / offers.Sum(l => l.Size));
+        }
+
+        // For the session's org, each pair it makes prices in, when its quotes or the org's
+        // configuration changed since last sent:
+        //   MMCPD {"cp","bid","offer","mid","lps":[{"lp","bid","offer"}]} (MarketMakerCorePrices):
+        //         each provider's best bid and offer, and the core price (CoreRates) with its mid;
+        //   MMTPD {"cp","tp":[{"ta","bid","offer"}]} (MarketMakerTierPriceCollection): per tier, a
+        //         centre (the core mid, or the manual rate mr in MANUAL pricing, moved by the skew sk
+        //         in pips in MANUAL skewing) less the tier's bid spread and plus its offer spread,
+        //         in pips (for WeightedAverage half its bid/offer spread bosp each side).
+        void MarketMakerPrices(Session s, JArray batch)
+        {
+            if (!s.Views.Contains("/marketMaker")) return;
+            string org = s.User.Org;
+            foreach (var p in MarketMakerPairs(org).Select(x => Market.Find((string)x)).Where(x => x != null))
+            {
+                string key = s.Id + "|" + p.Name, stamp = p.Version + "/" + marketMakerChanges, sent;
+                if (marketMakerSent.TryGetValue(key, out sent) && sent == stamp) continue;
+                marketMakerSent[key] = stamp;
+                var settings = CorePrice(org, p);
+                string strategy = (string)settings["aggregationStrategy"];
+                decimal bid, offer;
+                CoreRates(org, p, strategy, out bid, out offer);
+                var core = new JObject
+                {
+                    ["cp"] = p.Name,
+                    ["lps"] = new JArray(p.Providers.Select(lp => new JObject { ["lp"] = lp, ["bid"] = p.Side(true, new[] { lp })[0].Rate, ["offer"] = p.Side(false, new[] { lp })[0].Rate }))
+                };
+                if (bid > 0)
+                {
+                    core["bid"] = bid;
+                    core["offer"] = offer;
+                    core["mid"] = (bid + offer) / 2;
+                }
+                batch.Add(new JArray("MMCPD", core, "0", ""));
+
+                decimal centre = (string)settings["pm"] == "MANUAL" ? Num(settings["mr"]) : (bid + offer) / 2;
+                if ((string)settings["sm"] == "MANUAL") centre += Num(settings["sk"]) * p.Pip;
+                bool common = strategy == "WeightedAverage";
+                var tiers = new JArray();
+                if (centre > 0)
+                    foreach (var t in Tiers(org, p))
+                        tiers.Add(new JObject
+                        {
+                            ["ta"] = t["ta"],
+                            ["bid"] = p.Round(centre - (common ? Num(t["bosp"]) / 2 : Num(t["bidsp"])) * p.Pip),
+                            ["offer"] = p.Round(centre + (common ? Num(t["bosp"]) / 2 : Num(t["offersp"])) * p.Pip)
+                        });
+                batch.Add(new JArray("MMTPD", new JObject { ["cp"] = p.Name, ["tp"] = tiers }, "0", ""));
+            }
         }
     }
 }

@@ -324,9 +324,10 @@ namespace TradingServer
                 ["userAssociatedLegalEntities"] = user.Account,
                 ["broker"] = Dealer(user) ? "true" : "false",
                 ["brokerOrg"] = "NULL",
-                ["mifidEnabled"] = "false",
+                ["mifidEnabled"] = user.Has("MIFID") ? "true" : "false",
                 ["sessionId"] = s.Id
             };
+            if (SalesDealer(user)) info["legalEntitiesForTrading"] = LegalEntitiesForTrading(user);
             var reply = Reply.Of(new JObject
             {
                 ["status"] = "OK",
@@ -494,8 +495,8 @@ namespace TradingServer
             return Reply.Of(new JObject { ["status"] = "OK", ["responseList"] = list });
         }
 
-        // Views the stand-in has no pushes for; the gated ones need the user's permission token
-        // (AW account details, ManualRFQ, MM market maker). Subscriptions are kept per session.
+        // Views kept by name (ManualRfq.cs and MarketMaker.cs push for theirs); the gated ones need the
+        // user's permission token (AW account details, ManualRFQ, MM market maker). Kept per session.
         static readonly Dictionary<string, string> Gates = new Dictionary<string, string>
         {
             ["/credit/accountDetails/subscribe"] = "AW", ["/manualrfq/subscribe"] = "ManualRFQ", ["/marketMaker/subscribe"] = "MM"

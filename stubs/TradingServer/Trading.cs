@@ -165,6 +165,7 @@ namespace TradingServer
                 q.SentVersion = p.Version;
                 batch.Add(new JArray("RFSF", RfsBook(q, p), "0", ""));
             }
+            MarketMakerPrices(s, batch);
         }
 
         // ---- market data ----
@@ -599,7 +600,7 @@ namespace TradingServer
             else if (q.TradeType != "Spot" && q.TradeType != "Outright") error = "PRICE_TYPE_NOT_SUPPORTED";
             else if (vd == null || vd.Value < DateTime.UtcNow.Date) error = "INVALID_VALUE_DATE";
             else if (q.Providers.Any(x => !p.Providers.Contains(x))) error = "PROVIDER_NOT_SUPPORTED";
-            else if (!string.Equals(q.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase)) error = "INVALID_CUSTOMER_ORG";
+            else if (!string.Equals(q.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase) && !DealsFor(r.Session.User, q.Org)) error = "INVALID_CUSTOMER_ORG";
             if (error != null) return Reply.Of(Error(error));
             q.ValueDate = vd.Value;
             q.Expires = DateTime.UtcNow.AddSeconds(q.ExpirySeconds);

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests.RFS
 {
-    /// <summary>The dealer (dealer1 of BANK1 in StandInFixture) logged in as LoginViewController does.</summary>
+    /// <summary>The dealer (dealer1 of BANK1 in StandInFixture), or another user of BANK1, logged in as LoginViewController does.</summary>
     public abstract class DealerSession : IDisposable
     {
         public const string Dealer = "dealer1", DealerOrg = "BANK1";
@@ -23,11 +23,11 @@ namespace Tests.RFS
         readonly ProductCodes productCode = ApplicationInfo.ProductCode;
         readonly BrandingConfiguration branding = ApplicationInfo.BrandingConfig;
 
-        protected void LogIn()
+        protected void LogIn(string user = Dealer, string password = "secret2")
         {
-            var response = StandInFixture.Login("secret2", Dealer, DealerOrg);
+            var response = StandInFixture.Login(password, user, DealerOrg);
             Assert.True(response.IsSuccessful, response.ErrorCode);
-            UserInfo.UserName = Dealer;
+            UserInfo.UserName = user;
             // The shipped branding, which DealingPageControl.Initialize loads at start.
             ApplicationInfo.BrandingConfig = (BrandingConfiguration)BrameVan.Portable.Serialization.SerializationUtils.Instance.DeserializeXML(
                 System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config/BrandingConfig.xml"), typeof(BrandingConfiguration));

@@ -3,6 +3,8 @@
 // providers, tiers, core prices, customer spreads and channels from the stand-in trading server
 // through MarketMakerConfigurationHelper into the MarketMakerConfiguration (010) the pages read.
 using System.Linq;
+using BrameVan.Common.Data.MarketMaker;
+using BrameVan.Common.GridAPI;
 using BrameVan.Common.RefData;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
@@ -59,6 +61,57 @@ namespace Tests.RFS
             Assert.Equal(3, details.CustomerSpreads.StreamSpreadsCollection.Single(s => s.Name == "ORG1").TierSpreadsCollection.Count);
             Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ESPWorkflowState);
             Assert.Equal(MarketMakerChannelStates.ON, details.ChannelSettings.ChannelStates["ORG1"]);
+        }
+
+        // The page's data stores, as MarketMakerControl.InitializePostLogin starts them, after its
+        // subscription: the server's core prices reach the liquidity page's provider rates, the skew
+        // page's best price (the best bid and offer of the providers on) and the core-prices page's
+        // tiers; a provider the liquidity page turns off leaves the best price. The pair is one no
+        // other test edits.
+        [Fact]
+        public void CorePricesReachThePagesDataStores()
+        {
+            const string pair = "AUD/USD";
+            Assert.True(Loader.Load(false));
+            var loaded = Load();
+            MarketPricesDataStore.GetInstance().Intialize();
+            SkewedPricesDataStore.GetInstance().Intialize();
+            CorePricesDataStore.GetInstance().Intialize();
+            System.Func<string, SkewPriceDetails> bestOf = off => StandInFixture.Wait(() =>
+            {
+                var rates = MarketPricesDataStore.GetInstance().GetMarketPrice(pair).Where(r => r.ProviderName != off).ToList();
+                var best = SkewedPricesDataStore.GetInstance().GetSkewDetails(pair);
+                return rates.Count > 0 && best != null && best.BidRate == rates.Max(r => r.BidMarketRate.Rate)
+                    && best.OfferRate == rates.Min(r => r.OfferMarketRate.Rate) ? best : null;
+            });
+            try
+            {
+                GridAPIClient.Instance.SubscribeForMarketMakerUpdates();
+                var price = bestOf(null);
+                Assert.Equal((price.BidRate + price.OfferRate) / 2, price.MidRate);
+                Assert.InRange(price.MidRate, 0.64m, 0.68m);
+                var tiers = StandInFixture.Wait(() =>
+                {
+                    var data = CorePricesDataStore.GetInstance().GetTieredData(pair);
+                    return data != null && data.Tiers.All(t => t.BidRate.Rate > 0) ? data.Tiers : null;
+                });
+                // Each tier at its own spread, wider with size.
+                Assert.Equal(new[] { 1000000m, 2000000m, 3000000m }, tiers.Select(t => t.Size));
+                Assert.True(0 < tiers[0].Spread && tiers[0].Spread < tiers[1].Spread && tiers[1].Spread < tiers[2].Spread);
+
+                loaded.Update(pair, new MarketMakerProviderData("LP1", MarketMakerProviderStatus.off));
+                bestOf("LP1");
+            }
+            finally
+            {
+                loaded.Update(pair, new MarketMakerProviderData("LP1", MarketMakerProviderStatus.on));
+                StandInFixture.Wait(() => Load().GetCcyPairConfigurationDetails(pair).Providers.All(p => p.Status == MarketMakerProviderStatus.on) ? pair : null);
+                MarketPricesDataStore.GetInstance().ReleaseResources();
+                SkewedPricesDataStore.GetInstance().ReleaseResources();
+                CorePricesDataStore.GetInstance().ReleaseResources();
+                MarketPricesDataStore.GetInstance().Clear();
+                CorePricesDataStore.GetInstance().Clear();
+            }
         }
 
         // Edits on the liquidity, core prices, customer spreads and channel pages are kept by the

@@ -1,31 +1,60 @@
-// Sales-dealer RFS job as SDTradingWindow joins it: price request through RFSRequestManager (009)
+// Sales-dealer RFS job as SDTradingWindow joins it: the sales dealer (sales1 of BANK1 in
+// StandInFixture) logs in and gets its customers from the login reply; a price request for a
+// customer org and account, as the ticket's lists offer them, goes through RFSRequestManager (009)
 // to the stand-in trading server, the customer buys the offered quote, the accept is built by
-// SDSpotOutrightTradeRequestBuilder (003) and sent through RFSRequestManager, and the trade comes back.
-// The request is in turbo mode, so RapidHitProtector (003) blocks the pair once the deal is done.
+// SDSpotOutrightTradeRequestBuilder (003) and sent through RFSRequestManager, and the customer's
+// trade comes back. The request is in turbo mode, so RapidHitProtector (003) blocks the pair once
+// the deal is done.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
+using BrameVan.Common.RefData;
 using BrameVan.Common.RFS;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using PrineLia.UI;
+using Tests.CommonLibs;
 using Tests.TradingServer;
 using Xunit;
 
 namespace Tests.RFS
 {
     [Collection("standin")]
-    public class SalesDealerRFSJobTests
+    public class SalesDealerRFSJobTests : DealerSession
     {
+        public const string SalesDealer = "sales1";
+        readonly object options = AppData.OptionsObj;
+
         public SalesDealerRFSJobTests(StandInFixture fixture) { }
+
+        public override void Dispose()
+        {
+            AppData.OptionsObj = options;
+            base.Dispose();
+        }
 
         [Fact]
         public void CustomerBuyOfTheOfferBooksATradeOnTheRequest()
         {
-            Assert.True(StandInFixture.Login().IsSuccessful);
-            bool fullAmount = AppData.UserPermissionsObj.AllowFullAmountOrders;
+            // The sales dealer's permissions from the login reply (DealerSession); as
+            // MainWindowHelper.LoadModelObjects: the reference data, then the user options updated
+            // from it and from the login reply (UpdateUserOptions), the customers included.
+            LogIn(SalesDealer, "secret3");
+            Assert.True(AppData.UserPermissionsObj.AllowSalesDealerTrading);
+            // MIFID in the permissions and the login reply's mifidEnabled show the tickets' MiFID fields.
+            Assert.True(AppData.UserPermissionsObj.ShowMifid);
+            Assert.True(Options.Load(true));
+            Assert.True(Loader.Load(false));
+            TestEnv.CallStatic(Type.GetType("PrineLia.UI.MainWindowHelper, PrineLia", true), "UpdateUserOptions");
+            // The ticket's customer and account lists, as SDSpotOutrightTradeView.LoadSDOrgDropdown fills them.
+            var customers = ((Options)AppData.OptionsObj).ICCOptionsObj.CustomerOrganizationsObj;
+            var orgs = customers.GetOrganizationsList(ClientTradingMode.SalesDealer).Keys;
+            Assert.Contains(StandInFixture.Org, orgs);
+            Assert.DoesNotContain(DealerOrg, orgs);
+            string account = customers.GetLeList(StandInFixture.Org, ClientTradingMode.SalesDealer).Single();
+
             AppData.UserPermissionsObj.AllowFullAmountOrders = true;
             RapidHitProtector.Instance.InitializePostLogin();
 
@@ -49,7 +78,7 @@ namespace Tests.RFS
                 manager.SendRFSPriceRequest(new RFSPriceRequest
                 {
                     ViewId = view, CcyPair = "EUR/USD", DealtCcy = "EUR", DealtAmount = 1000000m, Expiry = 30, Tenor = "SPOT",
-                    TradeSide = RFSTradeSides.TwoWay, PriceType = TradeTypes.Spot, Organization = StandInFixture.Org, TurboMode = true,
+                    TradeSide = RFSTradeSides.TwoWay, PriceType = TradeTypes.Spot, Organization = StandInFixture.Org, Account = account, TurboMode = true,
                     Channel = FXIConstants.FXI_DEALING_CHANNEL_SALES_DEALER_RFS_SPOT
                 });
                 var active = reached(RFSRequestStates.Active);
@@ -63,6 +92,8 @@ namespace Tests.RFS
                 var trade = StandInFixture.Wait(() => trades.FirstOrDefault(t => t.RFSRequestId == active.ReferenceId));
                 Assert.Equal(offer.Rate, trade.Rate);
                 Assert.Equal(OrderSides.BUY, trade.BuySell);
+                Assert.Equal(StandInFixture.Org, trade.CustomerOrg);
+                Assert.Equal(account, trade.CustomerAccount);
                 // The trade request sent, acknowledged and the deal stored on the request, under
                 // the names the board, sales-dealer and RFS windows read.
                 reached(RFSRequestStates.DEAL_PENDING);
@@ -78,7 +109,6 @@ namespace Tests.RFS
                 manager.TradesProcessed -= onTrades;
                 GridAPIClient.Instance.RFSPriceUpdateReceived -= onBook;
                 RapidHitProtector.Instance.Dispose();
-                AppData.UserPermissionsObj.AllowFullAmountOrders = fullAmount;
             }
         }
     }

@@ -87,6 +87,7 @@ namespace Tests.TradingServer
                 new Stand.User { Name = "agreeing", Org = Org, Password = "secret2", Permissions = "RFS,OMS", AgreementPending = true },
                 new Stand.User { Name = "viewer1", Org = "ORG2", Password = "secret2", Permissions = "RFS,VIEWONLY" },
                 new Stand.User { Name = "dealer1", Org = "BANK1", Password = "secret2", Permissions = "MP,ManualRFQ,MM" },
+                new Stand.User { Name = "sales1", Org = "BANK1", Password = "secret3", Permissions = "RFS,SDT,MIFID" },
             });
             Server.Start();
         }
