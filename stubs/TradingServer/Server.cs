@@ -328,10 +328,11 @@ namespace TradingServer
                 ["userAssociatedLegalEntities"] = user.Account,
                 ["broker"] = Dealer(user) ? "true" : "false",
                 ["brokerOrg"] = "NULL",
-                ["mifidEnabled"] = "false",
+                ["mifidEnabled"] = user.Has("MIFID") ? "true" : "false",
                 ["sessionId"] = s.Id
             };
             if (AdminUser(user)) info["adminURL"] = AdminUrl();
+            if (SalesDealer(user)) info["legalEntitiesForTrading"] = LegalEntitiesForTrading(user);
             var reply = Reply.Of(new JObject
             {
                 ["status"] = "OK",
@@ -491,8 +492,9 @@ namespace TradingServer
             });
         }
 
-        // Views subscribed per session (account details pushed from Positions.cs); the gated ones
-        // need the user's permission token (AW account details, ManualRFQ, MM market maker).
+        // Views subscribed per session (account details pushed from Positions.cs, ManualRfq.cs and
+        // MarketMaker.cs push for theirs); the gated ones need the user's permission token (AW account
+        // details, ManualRFQ, MM market maker).
         static readonly Dictionary<string, string> Gates = new Dictionary<string, string>
         {
             ["/credit/accountDetails/subscribe"] = "AW", ["/manualrfq/subscribe"] = "ManualRFQ", ["/marketMaker/subscribe"] = "MM"

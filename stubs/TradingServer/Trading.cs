@@ -168,6 +168,7 @@ namespace TradingServer
                 q.SentVersion = p.Version;
                 batch.Add(new JArray("RFSF", RfsBook(q, p), "0", ""));
             }
+            MarketMakerPrices(s, batch);
         }
 
         // ---- market data ----
@@ -637,7 +638,7 @@ namespace TradingServer
             else if (swap && (fvd == null || fvd.Value <= vd.Value)) error = "INVALID_VALUE_DATE";
             else if (swap && q.FarAmount <= 0) error = "INVALID_AMOUNT";
             else if (q.Providers.Any(x => !p.Providers.Contains(x))) error = "PROVIDER_NOT_SUPPORTED";
-            else if (!string.Equals(q.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase)) error = "INVALID_CUSTOMER_ORG";
+            else if (!string.Equals(q.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase) && !DealsFor(r.Session.User, q.Org)) error = "INVALID_CUSTOMER_ORG";
             if (error != null) return Reply.Of(Error(error));
             q.ValueDate = vd.Value;
             if (swap) q.FarValueDate = fvd.Value;

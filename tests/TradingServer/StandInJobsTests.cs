@@ -90,6 +90,7 @@ namespace Tests.TradingServer
                 new Stand.User { Name = "margin1", Org = Org, Password = "secret3", Permissions = "RFS,OMS,AW" },
                 new Stand.User { Name = "chief1", Org = Org, Password = "secret3", Permissions = "RFS,OMS,mpView" },
                 new Stand.User { Name = "admin1", Org = Org, Password = "secret3", Permissions = "RFS,adminTAB" },
+                new Stand.User { Name = "sales1", Org = "BANK1", Password = "secret3", Permissions = "RFS,SDT,MIFID" },
             });
             Server.Start();
         }
