@@ -30,6 +30,7 @@ namespace BrameVan.Portable.GridAPI
         DONE_NK_AWAY,
         ERROR,
         ERROR_REPORT_FROM_SERVER,
+        JUST_TRADED_EVENT_RECEIVED,
         NA,
         None,
         OPERATION_ABORTED,
@@ -88,8 +89,7 @@ namespace BrameVan.Portable.GridAPI
         DealReceived = TradeVerified,
         Finished = TradeVerified,
         AllTradesCompleted = TradeVerified,
-        TRADE_REQUEST_SUBMISSION_SUCCESS = TradeVerified,
-        JUST_TRADED_EVENT_RECEIVED = TradeVerified
+        TRADE_REQUEST_SUBMISSION_SUCCESS = TradeVerified
     };
 
     public enum OrderStartTypes

@@ -125,9 +125,21 @@ namespace TradingServer
                 PushPositions(sub);
         }
 
+        // A trade's legs: a swap's far leg is a trade of its own on the other side, at its far date.
+        static IEnumerable<Trade> Legs(Trade t)
+        {
+            yield return t;
+            if (t.TradeType == "Swap")
+                yield return new Trade
+                {
+                    TradeId = t.TradeId, Instrument = t.Instrument, DealtCcy = t.DealtCcy, Side = t.Side == "Buy" ? "Sell" : "Buy", Provider = t.Provider,
+                    Org = t.Org, Trader = t.Trader, Account = t.Account, DealtAmount = t.FarDealtAmount, Rate = t.FarRate, Time = t.Time, ValueDate = t.FarValueDate
+                };
+        }
+
         void PushPositions(PositionSubscription sub)
         {
-            foreach (var pair in trades.Values.Where(t => InScope(sub, t)).GroupBy(t => t.Instrument))
+            foreach (var pair in trades.Values.Where(t => InScope(sub, t)).SelectMany(Legs).GroupBy(t => t.Instrument))
             {
                 var p = Market.Find(pair.Key);
                 var root = PositionNode(sub, 1, p, pair, null, null);
@@ -189,7 +201,7 @@ namespace TradingServer
         Push AccountDetails(User user)
         {
             decimal realised = 0m, unrealised = 0m, margin = 0m;
-            foreach (var pair in trades.Values.Where(t => Owns(user, t)).GroupBy(t => t.Instrument))
+            foreach (var pair in trades.Values.Where(t => Owns(user, t)).SelectMany(Legs).GroupBy(t => t.Instrument))
             {
                 var p = Market.Find(pair.Key);
                 var net = new NetPosition(pair, p);

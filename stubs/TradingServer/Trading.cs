@@ -570,14 +570,20 @@ namespace TradingServer
 
         Reply TradesBy(Request r, Func<Trade, bool> match)
         {
-            return Reply.Of(new JArray(trades.Values.Where(t => string.Equals(t.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase) && match(t)).Select(TradeJson)));
+            return Reply.Of(new JArray(trades.Values.Where(t => Sees(r.Session, t) && match(t)).Select(TradeJson)));
+        }
+
+        // A trade of the session's org, or one its user dealt for a customer org (a sales dealer's).
+        static bool Sees(Session s, Trade t)
+        {
+            return string.Equals(t.Org, s.User.Org, StringComparison.OrdinalIgnoreCase) || string.Equals(t.Trader, s.User.Name, StringComparison.OrdinalIgnoreCase);
         }
 
         Reply ConfirmTrade(Request r)
         {
             Trade t;
             string id = r.Query["transactionId"];
-            if (id == null || !trades.TryGetValue(id, out t) || !string.Equals(t.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase))
+            if (id == null || !trades.TryGetValue(id, out t) || !Sees(r.Session, t))
                 return Reply.Of(Error("TRADE_NOT_FOUND"));
             if (t.Confirmed) return Reply.Of(Error("TRADE_ALREADY_CONFIRMED"));
             t.Confirmed = true;
@@ -593,7 +599,7 @@ namespace TradingServer
         {
             Trade t;
             string id = r.Query["tradeId"];
-            if (id == null || !trades.TryGetValue(id, out t) || !string.Equals(t.Org, r.Session.User.Org, StringComparison.OrdinalIgnoreCase))
+            if (id == null || !trades.TryGetValue(id, out t) || !Sees(r.Session, t))
                 return Reply.Of(Error("TRADE_NOT_FOUND"));
             bool outright = r.Query["type"] == "RFSOutright", swap = r.Query["type"] == "RFSSwap";
             Func<Level, JObject> price = l =>

@@ -106,10 +106,7 @@ namespace Tests.RFS
                 // the names the board, sales-dealer and RFS windows read.
                 reached(RFSRequestStates.DEAL_PENDING);
                 reached(RFSRequestStates.RFS_TRADE_SUCCESS);
-                var done = reached(RFSRequestStates.DealReceived);
-                Assert.Single(done.Trades);
-                // The sales-dealer spot/outright ticket's name for it, on which it resets.
-                Assert.Equal(RFSRequestStates.JUST_TRADED_EVENT_RECEIVED, done.RequestState);
+                Assert.Single(reached(RFSRequestStates.DealReceived).Trades);
 
                 Assert.False(RapidHitProtector.Instance.IsTradingEnabled("EUR/USD"));
                 Assert.Contains("EUR/USD", RapidHitProtector.Instance.GetCcyPairsDisabledForTrading());

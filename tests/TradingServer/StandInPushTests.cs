@@ -151,17 +151,15 @@ namespace Tests.TradingServer
 
                 Assert.True(Client.SubmitOrder(MarketOrder("AUD/USD", OrderSides.BUY, 1000000m)));
                 Assert.True(Client.SubmitOrder(MarketOrder("AUD/USD", OrderSides.SELL, 400000m)));
-                var net = StandInFixture.Wait(() => positions.FirstOrDefault(m => m.GroupBySummaryLevel == 1 && m.NetSellAmount == 400000m));
+                var net = StandInFixture.Wait(() => positions.FirstOrDefault(m => m.GroupBySummaryLevel == 1 && m.NetBuyAmount == 1000000m && m.NetSellAmount == 400000m));
                 Assert.Equal(request.RequestId, net.RequestId);
                 Assert.Equal("Long", net.LongShort);
                 Assert.Equal(600000m, net.NetAmount);
-                Assert.Equal(1000000m, net.NetBuyAmount);
                 Assert.Equal(Math.Round(400000m * (net.AvgSellRate - net.AvgBuyRate), 2), net.RealizedPNL);
                 Assert.True(net.UnRealizedPNL.HasValue);
                 Assert.Equal("USD", net.PNLCcy);
-                var byDate = positions.Last(m => m.GroupBySummaryLevel == 2);
+                var byDate = StandInFixture.Wait(() => positions.FirstOrDefault(m => m.GroupBySummaryLevel == 2 && m.NetAmount == 600000m));
                 Assert.Equal(Stand.Market.SpotDate(), byDate.ValueDate);
-                Assert.Equal(600000m, byDate.NetAmount);
 
                 var org = new PositionSubscriptionRequest { RequestId = "P" + Guid.NewGuid().ToString("N"), UpdatesRquiredForOrg = true, GroupBy = PositionGroupBy.USER };
                 Client.SubscribeForPositionUpdates(org);

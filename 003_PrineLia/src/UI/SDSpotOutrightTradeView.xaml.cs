@@ -260,8 +260,8 @@ namespace PrineLia.UI
                     RFSViewState = RFSViewStates.None;
                     break;
 
-                // A withdrawn price (CANCELLED), an expired one (COMPLETION_RECEIVED_FROM_SENDER_QUEUE)
-                // and the deal done (JUST_TRADED_EVENT_RECEIVED) free the ticket.
+                // A withdrawn price (CANCELLED) and an expired one (COMPLETION_RECEIVED_FROM_SENDER_QUEUE)
+                // free the ticket; the deal done frees it once its trade ticket is closed.
                 case RFSRequestStates.CREATED:
                 case RFSRequestStates.COMPLETION_RECEIVED_FROM_SENDER_QUEUE:
                 case RFSRequestStates.CANCELLED:
