@@ -678,8 +678,9 @@ namespace TradingServer
         // requestId|type|0|ts|pair|0 or 1 (dealt base or term)|valueDate||farValueDate|||A|secondsLeft, then per quote
         // [0 near/1 far leg|quoteId|0 bid/1 offer|0|dealtAmount|settledAmount|provider|rate|spotRate|fwdPoints|mid].
         // Forward points are the rate's difference from the spot rate (RFSDataSrcRate scales them
-        // to pips), to two decimals of a pip: a forward rate has that many more decimals than spot. A swap quotes both legs on one spot rate: the far leg under the near leg's
-        // quote id, on the other side (RFSQuoteBook.ProcessFarLegQuotes), for the far amount.
+        // to pips), to two decimals of a pip: a forward rate has that many more decimals than spot.
+        // A swap quotes both legs on one spot rate: the far leg under the near leg's quote id, on
+        // the other side (RFSQuoteBook.ProcessFarLegQuotes), for the far amount.
         string RfsBook(RfsRequest q, Pair p)
         {
             var now = DateTime.UtcNow;
