@@ -139,6 +139,7 @@ namespace BrameVan.Common.OrderManagement
                 if (requestObj != null && !string.IsNullOrEmpty(requestObj.ViewId))
                     orderObj.ViewId = requestObj.ViewId;
                 orderObj.TradingEvent = TradingEvents.OrderSubmitted;
+                orderObj.UnfilledAmount = orderObj.OrderAmount - orderObj.FilledAmount;
                 orderObj.ApplyFormatting();
                 orderObj.UpdatedProperties.Clear();
             }

@@ -12,8 +12,8 @@ namespace BrameVan.Portable.GridAPI
         LogUpload,
         OrderExecutionChanged,
         Alert,
-        // Other names the upper parts use for the members above.
-        SERVER = Alert
+        // Another name the upper parts use: SERVER is the general trade date the server sends.
+        SERVER = TradeDate
     }
 
     /// <summary>

@@ -1,9 +1,11 @@
 // Stand-in trading server (not part of the product): the notifications ("NM" pushes) a session
 // gets after login. The order-execution state of the user's organization, as the client's
 // ORDER_EXECUTION_CHANGE notification ({"event":"ORDER_EXECUTION_CHANGE","value":"true"|"false",
-// "param":org}): order execution is on unless the user's permissions hold VIEWONLY. Then each
-// broadcast alert given at start (--alert), as the server ALERT notification
-// ({"event":"ALERT","value":text}).
+// "param":org}): order execution is on unless the user's permissions hold VIEWONLY. Then the trade
+// date, the UTC date the stand-in books its trades under ({"event":"TRADE_DATE_CHANGE",
+// "value":"yyyy-MM-dd"}), and each broadcast alert given at start (--alert), as the server ALERT
+// notification ({"event":"ALERT","value":text}).
+using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
@@ -26,6 +28,12 @@ namespace TradingServer
                 ["value"] = OrderExecutionEnabled(s.User) ? "true" : "false",
                 ["param"] = s.User.Org
             };
+            s.Primary.Add(new Push { Type = "NM", Payload = notification.ToString(Newtonsoft.Json.Formatting.None) });
+        }
+
+        void PushTradeDate(Session s)
+        {
+            var notification = new JObject { ["event"] = "TRADE_DATE_CHANGE", ["value"] = DateTime.UtcNow.ToString("yyyy-MM-dd", Inv) };
             s.Primary.Add(new Push { Type = "NM", Payload = notification.ToString(Newtonsoft.Json.Formatting.None) });
         }
 

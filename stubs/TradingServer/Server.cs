@@ -347,6 +347,7 @@ namespace TradingServer
             reply.Cookies.Add("JSESSIONID=" + s.Id + "; Path=/");
             reply.Cookies.Add("SSO_TOKEN=" + s.SsoToken + "; Path=/");
             PushOrderExecution(s);
+            PushTradeDate(s);
             PushAlerts(s);
             return reply;
         }

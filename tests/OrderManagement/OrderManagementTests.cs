@@ -427,6 +427,8 @@ namespace Tests.OrderManagement
             Assert.NotEmpty(active);
             Order order = Placed(Resting());
             restingOrderIds.Add(order.OrderId);
+            // The stand-in sends no update for a resting order: its submission sets the unfilled amount.
+            Assert.Equal("1,000,000.00", order.DisplayUnfilledAmount);
             Action<OrderStates, string> shows = (state, text) =>
             {
                 StandInFixture.Wait(() => order.OrderState == state ? order : null);

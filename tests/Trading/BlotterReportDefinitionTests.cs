@@ -40,5 +40,23 @@ namespace Tests.Trading
             Assert.Subset(new HashSet<string>(gridColumns), new HashSet<string>(columns.Select(c => c.Name)));
             Assert.Equal(columns.Count, columns.Select(c => c.Name).Distinct().Count());
         }
+
+        // Each bound column's path (template columns have none) is a public property of the row type the blotter's ItemsSource
+        // holds: a path the row lacks leaves the cells blank and GetColumnsFormat's property null,
+        // which the print's AddDataRows dereferences.
+        [Theory]
+        [InlineData("OrdersView.xaml", typeof(BrameVan.Common.GridAPI.Order))]
+        [InlineData("DoneTradesView.xaml", typeof(BrameVan.Portable.GridAPI.Trade))]
+        [InlineData("PositionsView.xaml", typeof(PrineLia.UI.FXPosition))]
+        [InlineData("MessagesView.xaml", typeof(AuditMessage))]
+        public void EveryColumnBindsAPropertyOfItsBlottersRowType(string view, Type rowType)
+        {
+            string xaml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../003_PrineLia/src/UI", view);
+            var paths = XDocument.Load(xaml).Descendants().Where(e => e.Name.LocalName == "GridViewDataColumn" && e.Attribute("DataMemberBinding") != null)
+                .Select(e => ((string)e.Attribute("DataMemberBinding")).Replace("{Binding", "").Trim(' ', '}')).ToList();
+
+            Assert.NotEmpty(paths);
+            Assert.Empty(paths.Where(path => rowType.GetProperty(path) == null));
+        }
     }
 }

@@ -1,5 +1,5 @@
 // Session jobs against the stand-in trading server: forgot password, the chief dealer's view of
-// another user's orders, End At orders, broadcast alerts and the admin viewer's URL.
+// another user's orders, End At orders, the trade date, broadcast alerts and the admin viewer's URL.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -175,6 +175,27 @@ namespace Tests.TradingServer
             {
                 Client.BroadcastAlertMessageReceived -= onAlert;
                 fx.Server.Alerts.Remove(text);
+            }
+        }
+
+        // The stand-in's trade date reaches the event DealingPageControl.OnTradeDateChanged handles,
+        // with the type it acts on and a date it parses.
+        [Fact]
+        public void TradeDateArrivesAfterLoginAsTheGeneralTradeDate()
+        {
+            var dates = new ConcurrentQueue<TradeDateUpdateEventArgs>();
+            TradeDateUpdateEventHandler onDate = (s, e) => dates.Enqueue(e);
+            Client.TradeDateChanged += onDate;
+            try
+            {
+                Assert.True(StandInFixture.Login().IsSuccessful);
+                TradeDateUpdateEventArgs date = StandInFixture.Wait(() => dates.FirstOrDefault());
+                Assert.Equal(NotificationMessageTypes.SERVER, date.Notification);
+                Assert.Equal(DateTime.UtcNow.Date, Converter.ConvertToDateTime(date.TradeDate, "yyyy-MM-dd"));
+            }
+            finally
+            {
+                Client.TradeDateChanged -= onDate;
             }
         }
 

@@ -56,6 +56,7 @@ namespace PrineLia.UI
             rowHeaderTOBSection.Height = rowHeaderSection.Height;
             rowTOBSection.Height = new GridLength(0);
             rowPaddingMidMargin.Height = new GridLength(0);
+            rowBookDepthSection.Height = new GridLength(1, GridUnitType.Star);
 
             ladderItemsControl = Resources["ladderItemsControl"] as ItemsControl;
             ladderItemsControl.ItemsSource = ladderRows;
