@@ -41,9 +41,9 @@ namespace Tests.Trading
             Assert.Equal(columns.Count, columns.Select(c => c.Name).Distinct().Count());
         }
 
-        // Each bound column's path (template columns have none) is a public property of the row type the blotter's ItemsSource
-        // holds: a path the row lacks leaves the cells blank and GetColumnsFormat's property null,
-        // which the print's AddDataRows dereferences.
+        // Each bound column's path (template columns have none) is a public property of the row
+        // type the blotter's ItemsSource holds: a path the row lacks leaves the cells blank and
+        // GetColumnsFormat's property null, which the print's AddDataRows dereferences.
         [Theory]
         [InlineData("OrdersView.xaml", typeof(BrameVan.Common.GridAPI.Order))]
         [InlineData("DoneTradesView.xaml", typeof(BrameVan.Portable.GridAPI.Trade))]
