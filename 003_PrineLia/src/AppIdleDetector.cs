@@ -42,8 +42,8 @@ namespace PrineLia
         private static Point mousePosition = new Point(0, 0);
         private static object lockObj = new object();
         /// <summary>
-        /// Only the time of day is kept, so a stamp taken before midnight plus the idle span is
-        /// compared against a small value after midnight and no lock fires across that boundary.
+        /// Only the time of day is kept, so the idle check wraps the elapsed time across
+        /// midnight.
         /// </summary>
         private static TimeSpan dtLastActivity = DateTime.Now.TimeOfDay;
         public IntPtr ProcessMessage(IntPtr Hwnd, int Msg, IntPtr WParam, IntPtr LParam, ref bool Handled)
@@ -154,7 +154,7 @@ namespace PrineLia
                 // takes effect within one tick without calling ApplySettings.
                 timeSpan = new TimeSpan(0,((Options)AppData.OptionsObj).ICCOptionsObj.DefaultLockingTime,0);
                 //Is more than (Configuwred minutes) since last activity
-                if (dtLastActivity.Add(timeSpan) < DateTime.Now.TimeOfDay)
+                if ((DateTime.Now.TimeOfDay - dtLastActivity + TimeSpan.FromDays(1)).Ticks % TimeSpan.TicksPerDay > timeSpan.Ticks)
                 {
                     MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "Locked panels at following time () = " + dtLastActivity);
                     // Resetting here means a lock is raised at most once per idle period instead
