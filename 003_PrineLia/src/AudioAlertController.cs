@@ -83,10 +83,11 @@ namespace PrineLia
             string keyval = NotificationDataObj.GetKey();
 
             // The key list grows for the whole session and is emptied only in ReleaseResources, so
-            // a key plays at most once per login. A duplicate returns without setting the signal.
+            // a key plays at most once per login. A duplicate sets the signal and returns.
             if (notificationKeys.Contains(keyval))
             {
                 MessageLogger.Instance.LogMessage("Audio Alert: Duplicate Message: " + keyval);
+                autoReset.Set();
                 return;
             }
             else
@@ -95,10 +96,13 @@ namespace PrineLia
             try
             {
                 Uri audioFile = GetAlertFile(NotificationDataObj.AlertEvent);
-                // An unusable file path returns without setting the signal, and audioPlaying stays
+                // An unusable file path sets the signal and returns, and audioPlaying stays
                 // false.
                 if (audioFile == null)
+                {
+                    autoReset.Set();
                     return;
+                }
 
                 MessageLogger.Instance.LogMessage("Audio Alert: Playing for: " + keyval);
 
