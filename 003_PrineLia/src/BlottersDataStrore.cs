@@ -457,9 +457,12 @@ namespace PrineLia
                                 // instead of processing them.
                                 if (suspendMessageProcessing)
                                 {
-                                    // This runs outside messagesQueueLock, so the re-queued item
-                                    // is added without the lock that Add and the drain loop hold.
-                                    messagesQueue.Enqueue(item);
+                                    // The re-queued item is added under the same lock that Add
+                                    // and the drain loop hold.
+                                    lock (messagesQueueLock)
+                                    {
+                                        messagesQueue.Enqueue(item);
+                                    }
                                 }
                                 else
                                 {
@@ -667,6 +670,7 @@ namespace PrineLia
                 }
 
                 pendingCancelledTradesRepository.Enqueue(TradeObj);
+                cancelledTradesRepository.Add(TradeObj);
             }
 
             if (TradeObj.IsLoggedInUserTrade)
@@ -742,10 +746,14 @@ namespace PrineLia
             //Check if this messages has been added to the messages repository and already in view.
             //If yes, then ignore the current message (Example: RFS Request that has been approved gets
             //executed and an Execution Event message is received too. It has to be skipped)
-            var msgObj = AuditMessagesRepository.FirstOrDefault(auditMessage => auditMessage.TradeId == NewMessageObj.TradeId &&
+            AuditMessage msgObj;
+            lock (pendingAuditMessagesSyncObject)
+            {
+            msgObj = AuditMessagesRepository.FirstOrDefault(auditMessage => auditMessage.TradeId == NewMessageObj.TradeId &&
                                                                                                 auditMessage.OrderId == NewMessageObj.OrderId &&
                                                                                                 auditMessage.TradingEvent == NewMessageObj.TradingEvent &&
                                                                                                 auditMessage.Version == NewMessageObj.Version);
+            }
             if (msgObj != null)
             {
                 return;
@@ -1040,7 +1048,10 @@ namespace PrineLia
                 return;
             }
 
-            AuditMessagesRepository.AddRange(pendingAuditMessageItems);
+            lock (pendingAuditMessagesSyncObject)
+            {
+                AuditMessagesRepository.AddRange(pendingAuditMessageItems);
+            }
             monitoringViews.auditMessagesView.messagesGridView.ScrollIntoView(pendingAuditMessageItems[pendingAuditMessageItems.Count - 1]);
         }
 
