@@ -60,12 +60,15 @@ namespace PrineLia
         }
         protected override void ApplyFilter()
         {
-            // For any period other than SESSION the expression is left as it is, so an earlier
-            // session filter stays in place.
+            // For any period other than SESSION the expression passes every message.
             if (this.filterParam.Period == "SESSION")
             {
                 periodFilterDescriptor.FilteringExpression = tradeObj => tradeObj.TimeStamp >= AppData.LoggedInTime;
                 MessageLogger.Instance.LogMessage("Computed Message blotter filter: TimeStamp >= " + AppData.LoggedInTime.ToString("yyyy-MM-dd HH:mm:ss:fff G\\MT"));
+            }
+            else
+            {
+                periodFilterDescriptor.FilteringExpression = tradeObj => true;
             }
 
             // The same descriptor instance is reused on every call, so it is added only once.
