@@ -627,7 +627,7 @@ namespace PrineLia.UI
 
 				case RFSRequestStates.Expired:
 				{
-					this.RFSViewState = RFSViewStates.Accepted;
+					this.RFSViewState = RFSViewStates.NotRequested;
 					break;
 				}
 				
