@@ -119,6 +119,16 @@ namespace PrineLia
                     }
                 }
 
+                if (currentlyUpdating)
+                {
+                    MessageLogger.Instance.LogMessage("ClickOnce Updater: Version check attempted while previous update was in progress...");
+                    if (ClickOnceUpdater.VersionCheckCompleted != null)
+                    {
+                        ClickOnceUpdater.VersionCheckCompleted(typeof(ClickOnceUpdater), new EventArgs());
+                    }
+                    return;
+                }
+
                 // This must be set before UpdateEx runs, because the manifest callback can fire as
                 // soon as GetManifestAsync is called.
                 checkForNewVersionOnly = true;
