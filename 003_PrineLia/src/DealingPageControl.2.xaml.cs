@@ -186,9 +186,10 @@ namespace PrineLia
         private void OnModelObjectsLoaded(object sender, bool IsSuccessful)
         {
             // if model load fails, check if there's anything to do and return
-            if (this.di != null && !IsSuccessful)
+            if (!IsSuccessful)
             {
-                this.di.Invoke(this, IsSuccessful);
+                if (this.di != null)
+                    this.di.Invoke(this, IsSuccessful);
                 return;
             }
 
@@ -403,6 +404,8 @@ namespace PrineLia
         {
             // Remove-then-add keeps exactly one edit-button handler however many times
             // initialisation completes, and finally re-attaches it even if the removal throws.
+            if (statusView.ManualRFQStatusViewObj == null)
+                return;
             try
             {
                 statusView.ManualRFQStatusViewObj.EditButtonClick -= OnManualRFQStatusViewEditButtonClick;
