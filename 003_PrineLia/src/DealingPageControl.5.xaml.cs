@@ -273,8 +273,14 @@ namespace PrineLia
                 worker.RunWorkerCompleted += this.LogoutCompleted;
                 worker.RunWorkerAsync();
             }
-            catch  
-            { 
+            catch (Exception ex)
+            {
+                MessageLogger.Instance.LogException(MessageLogTypes.ERROR, "Exception at DealingPageControl.Logout", ex);
+
+                BackgroundWorker worker = new BackgroundWorker();
+                worker.DoWork += this.LogoutAsync;
+                worker.RunWorkerCompleted += this.LogoutCompleted;
+                worker.RunWorkerAsync();
             }
         }
 
