@@ -580,10 +580,18 @@ namespace PrineLia
 
         /// <summary>
         /// Validation is all or nothing. One invalid request drops the whole batch, and nothing is
-        /// submitted. Unlike single orders, batches skip the user trading-enabled check here.
+        /// submitted. As with single orders, batches are ignored when the user has switched trading off.
         /// </summary>
         private void OnOrderBatchSubmissionRequested(object sender, OrderBatchSubmitRequestEventArgs e)
         {
+            Options OptionsObj = BrameVan.Portable.GlobalData.AppData.OptionsObj as Options;
+
+            if (OptionsObj.FXIOptionsObj.IsTradingEnabledByUser == false)
+            {
+                MessageLogger.Instance.LogMessage("Ignoring Order Batch Submission, User Disabled Trading.");
+                return;
+            }
+
             foreach (OrderRequest OrderRequestObj in e.OrderRequests)
             {
                 Boolean IsValid = ValidateOrderRequest(OrderRequestObj);
