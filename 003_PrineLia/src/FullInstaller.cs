@@ -147,6 +147,7 @@ namespace PrineLia
             catch (Exception Ex)
             {
                 MessageLogger.Instance.LogException(MessageLogTypes.Error, "ClickOnce:Application could not be updated using full installer. ", Ex);
+                e.Result = null;
                 NotifyUpdateFailure();
             }
         }
