@@ -120,6 +120,8 @@ namespace PrineLia.MarketMaker.UI
         {
             CorePricesDataStore.GetInstance().PricesUpdated -= OnPricesUpdated;
             mmConfiguration.TieredConfigUpdated -= OnTieredConfigUpdated;
+            mmConfiguration.CorePriceSettingsUpdated -= OnTieredConfigUpdated;
+            mmConfiguration.TieredPricesConfigUpdateFailed -= OnTieredPricesConfigUpdateFailed;
             SkewedPricesDataStore.GetInstance().PricesUpdated -= OnSkewedPricesUpdated;
             foreach (var item in corePricesControls)
             {
