@@ -137,6 +137,7 @@ namespace PrineLia.MarketMaker.UI
         {
             CustomerPricesDataStore.GetInstance().PricesUpdated -= this.OnPricesUpdated;
             this.mmConfiguration.CustomerSpreadSettingsUpdated -= this.OnCustomerSpreadSettingsUpdated;
+            this.mmConfiguration.CustomerSpreadSettingsUpdateFailed -= this.OnCustomerSpreadSettingsUpdateFailed;
             SkewedPricesDataStore.GetInstance().PricesUpdated -= this.OnSkewedPricesUpdated;
 
             foreach (var control in this.customerSpreadControls)
@@ -654,6 +655,12 @@ namespace PrineLia.MarketMaker.UI
         /// </summary>
         private void UpdateUI()
         {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.BeginInvoke(new Action(this.UpdateUI));
+                return;
+            }
+
             CustomerPricesData customerPriceObj = CustomerPricesDataStore.GetInstance().GetCustomerSpreads(this.selectedCcypair);
 
             // With no price data for the pair, old prices are cleared so stale spreads are not
