@@ -257,6 +257,7 @@ namespace PrineLia.MarketMaker.UI
                     // An unknown or empty requested stream falls back to the first stream in the
                     // list.
                     comboStreams.SelectedIndex = 0;
+                    selectedCustomerStream = displayNames[0];
                 }
             }
             finally
@@ -300,6 +301,10 @@ namespace PrineLia.MarketMaker.UI
                 RemoveAllRows();
                 mainGrid.Height = 0;
                 return;
+            }
+            if (mainGrid.Height == 0)
+            {
+                mainGrid.ClearValue(FrameworkElement.HeightProperty);
             }
             // Rows are only added or removed at the end, so the existing controls and their
             // subscriptions survive a change of tier count. Rows that remain are refilled by
