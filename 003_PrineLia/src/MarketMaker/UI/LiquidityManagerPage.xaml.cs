@@ -110,6 +110,11 @@ namespace PrineLia.MarketMaker.UI
         public void ReleaseResources()
         {
             MarketPricesDataStore.GetInstance().PriceUpdateReceived -= new EventHandler<DataUpdateEventArgs>(OnPriceUpdateReceived);
+            if (mmConfiguration != null)
+            {
+                mmConfiguration.ProvidersUpdated -= OnMarketMakerConfigurationProvidersUpdated;
+                mmConfiguration.ProvidersUpdateFailed -= OnProvidersUpdateFailed;
+            }
         }
 
         public void ApplySettings()
