@@ -153,6 +153,7 @@ namespace PrineLia.MarketMaker.UI
             SkewedPricesDataStore.GetInstance().PricesUpdated -= new EventHandler<BrameVan.Common.Data.DataUpdateEventArgs>(this.OnPricesUpdated);
             this.mmConfiguration.TieredConfigUpdated -= new EventHandler<MarketMakerConfigUpdateEventArgs>(this.OnTieredConfigUpdated);
             this.mmConfiguration.CorePriceSettingsUpdated -= new EventHandler<MarketMakerConfigUpdateEventArgs>(this.OnCorePriceSettingsUpdated);     
+            this.mmConfiguration.CorePriceSettingsUpdateFailed -= new EventHandler(this.OnCorePriceSettingsUpdateFailed);
         }
 
         /// <summary>
@@ -417,6 +418,10 @@ namespace PrineLia.MarketMaker.UI
 
                 this.radioButtonAutoSkew.IsEnabled = true;
                 this.radioButtonManualSkew.IsEnabled = true;
+                if (this.selectedCcypair != null)
+                {
+                    this.UpdateSkewModeControlOnRiskModeChange();
+                }
                 this.skewControl.IsEnabled = true;
                 this.skewIndicatorControl.IsEnabled = true;                
 
@@ -474,8 +479,8 @@ namespace PrineLia.MarketMaker.UI
             this.ccypairConfigDetails = this.mmConfiguration.GetCcyPairConfigurationDetails(this.selectedCcypair);         
 
             SkewPriceDetails skewPriceDetailsObj = SkewedPricesDataStore.GetInstance().GetSkewDetails(this.selectedCcypair);
-            // With no skew details or no pair configuration, the panel only shows placeholders.
-            if (skewPriceDetailsObj == null || this.ccypairConfigDetails == null)
+            // With no pair configuration, the panel only shows placeholders.
+            if (this.ccypairConfigDetails == null)
             {
                 this.Clear();
                 return;
@@ -497,7 +502,10 @@ namespace PrineLia.MarketMaker.UI
                 this.radioButtonManualSkew.IsChecked = true;
                 // In manual mode the control shows the stored manual skew. UpdateUI only writes
                 // the skew control in auto mode.
-                this.skewControl.Skew = skewPriceDetailsObj.SkewManual;
+                if (skewPriceDetailsObj != null)
+                {
+                    this.skewControl.Skew = skewPriceDetailsObj.SkewManual;
+                }
             }
 
             this.UpdateSkewControlState();
@@ -798,8 +806,8 @@ namespace PrineLia.MarketMaker.UI
                 }
             }
 
-            this.radioButtonAutoSkew.IsEnabled = !disctretionaryMode;
-            this.radioButtonManualSkew.IsEnabled = !disctretionaryMode;
+            this.radioButtonAutoSkew.IsEnabled = !disctretionaryMode && this.buttonOverrideCoreMid.Tag.ToString() != "0";
+            this.radioButtonManualSkew.IsEnabled = !disctretionaryMode && this.buttonOverrideCoreMid.Tag.ToString() != "0";
         }
 
         #endregion
