@@ -208,13 +208,14 @@ namespace PrineLia
         
         public void ApplySettings()
         {
-            // Throws if no pair is selected, so this expects a selection to exist already.
-            string prevCcyPair = this.comboCcyPair.SelectedItem.ToString();
+            // With no pair selected, nothing is reselected after the reload.
+            string prevCcyPair = this.comboCcyPair.SelectedItem == null ? null : this.comboCcyPair.SelectedItem.ToString();
             suspendNotifications = true;
             
-            // LoadCcyPairs clears suspendNotifications in its finally block, so the flag set above
-            // does not cover the reselection below.
+            // LoadCcyPairs clears suspendNotifications in its finally block, so the flag is set
+            // again before the reselection below.
             this.LoadCcyPairs();
+            suspendNotifications = true;
 
             //reset the original selection
             this.comboCcyPair.SelectedItem = comboCcyPair.Items.OfType<string>().Where(i => i.Equals(prevCcyPair)).FirstOrDefault();
