@@ -228,7 +228,7 @@ namespace PrineLia
             // OnNearOrderSidesSelectionChanged.
             string orderSide = OrderSidesDisplayNameMap.BUY;
 
-            if (LayoutObj != null && LayoutObj.RFSTradeSide == RFSTradeSides.FarSell)
+            if (LayoutObj != null && LayoutObj.RFSTradeSide == RFSTradeSides.FarBuy)
                 orderSide = OrderSidesDisplayNameMap.SELL;
 
             comboNearOrderSides.SelectedItem = orderSide;
