@@ -210,10 +210,11 @@ namespace PrineLia
         {
             // The current selection is remembered by text because LoadCcyPairs clears the items;
             // if it is no longer listed, FirstOrDefault leaves nothing selected.
-            string org_selected_item = this.comboCcyPair.SelectedItem.ToString();
-            // Stays true across the reselect below, as LoadCcyPairs clears the flag on exit.
+            string org_selected_item = this.comboCcyPair.SelectedItem == null ? null : this.comboCcyPair.SelectedItem.ToString();
+            // Set again after LoadCcyPairs, as it clears the flag on exit.
             this.suspendNotifications = true;
             this.LoadCcyPairs();
+            this.suspendNotifications = true;
             this.comboCcyPair.SelectedItem = this.comboCcyPair.Items.OfType<string>().Where(i => i.Equals(org_selected_item)).FirstOrDefault();
             this.suspendNotifications = false;
         }
