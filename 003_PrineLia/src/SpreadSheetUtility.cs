@@ -57,7 +57,7 @@ namespace PrineLia
                     visitingIndex--;
 
                     // We havent hit a situation where we will need to have the - ve indices
-                    if (visitingIndex == -1) { visitingIndex = 0; break; }
+                    if (visitingIndex == -1) { break; }
                 }
                 else
                 {
@@ -74,14 +74,14 @@ namespace PrineLia
             if (IsRightIndent)
             {
                 // We need to swap the indices
-                cellSelection = WorkSheet.Cells[RowIndex, visitingIndex, RowIndex, ToColumnIndex];
+                cellSelection = WorkSheet.Cells[RowIndex, visitingIndex + 1, RowIndex, ToColumnIndex];
             }
             else
             {
-                // visitingIndex is one past the last column counted, so the range includes one
-                // extra column. E.g. start 2, widths 50 and 60, required 100: columns 2 and 3 give
-                // 110 and the range is columns 2 to 4.
-                cellSelection = WorkSheet.Cells[RowIndex, ToColumnIndex, RowIndex, visitingIndex];
+                // visitingIndex is one past the last column counted, so the range ends one column
+                // before it. E.g. start 2, widths 50 and 60, required 100: columns 2 and 3 give
+                // 110 and the range is columns 2 to 3.
+                cellSelection = WorkSheet.Cells[RowIndex, ToColumnIndex, RowIndex, visitingIndex - 1];
             }
             return cellSelection;
         }
@@ -124,14 +124,14 @@ namespace PrineLia
         /// <param name="PrintOptions">Print options that contain the relevant column information</param>
         public static void AddHeaderRow(Worksheet Worksheet, int HeaderRowStartIndex, int HeaderColumnStartIndex, BlotterPrintOptions PrintOptions)
         {
-            // The loop index is used both as the worksheet column and as the Columns index, so a
-            // nonzero HeaderColumnStartIndex skips those formats and does not shift the headers.
-            for (int headeIndex = HeaderColumnStartIndex; headeIndex < PrintOptions.Columns.Count; headeIndex++)
+            // The loop index is the Columns index; headers are written starting at
+            // HeaderColumnStartIndex.
+            for (int headeIndex = 0; headeIndex < PrintOptions.Columns.Count; headeIndex++)
             {
                 BlotterPrintOptions.ColumnFormat colFormat = PrintOptions.Columns[headeIndex];
 
                 // Set header values
-                CellSelection cellSel = Worksheet.Cells[HeaderRowStartIndex, headeIndex];
+                CellSelection cellSel = Worksheet.Cells[HeaderRowStartIndex, HeaderColumnStartIndex + headeIndex];
                 cellSel.SetValue(colFormat.Header);
 
                 // Set the style
@@ -215,9 +215,9 @@ namespace PrineLia
                 // Apply row data format
                 if (PrintOptions.ApplyRowDataFormat != null)
                 {
-                    // The row range always starts at column 0, ignoring StartColumnIndex; if
-                    // Columns is empty the end index is -1.
-                    CellSelection cellSelection = Worksheet.Cells[dataRowIndex, 0, dataRowIndex, Columns.Count - 1];
+                    // The row range starts at StartColumnIndex; if Columns is empty the end
+                    // index is one before the start.
+                    CellSelection cellSelection = Worksheet.Cells[dataRowIndex, StartColumnIndex, dataRowIndex, StartColumnIndex + Columns.Count - 1];
                     PrintOptions.ApplyRowDataFormat(rowDataItem, cellSelection);
                 }
             }
