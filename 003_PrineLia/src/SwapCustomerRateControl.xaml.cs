@@ -174,8 +174,8 @@ namespace PrineLia
 
             // Each side is skipped while the rates are frozen or the points are overridden, so the
             // dealer's values survive rate updates.
-            this.UpdateCustomerRateUI(bidDataSrcRate, false);
-            this.UpdateCustomerRateUI(offerDataSrcRate, true);
+            this.UpdateCustomerRateUI(bidDataSrcRate, true);
+            this.UpdateCustomerRateUI(offerDataSrcRate, false);
 
             // Mid must be recalculated from the new book before the spread is read, because an
             // overridden skew or spread rebuilds both sides around this mid.
@@ -726,8 +726,7 @@ namespace PrineLia
                 this.btnAmountOverride.Visibility = System.Windows.Visibility.Visible;
                 this.toolTipButtonAmountOverride.Content = ToolTip;
                 // While the limit is exceeded both trade buttons stay disabled. Hiding the button
-                // re-enables them even if a side has no price, and UpdateUI then reapplies the
-                // rate-based state.
+                // re-enables each one only when its side's spot rate control is enabled.
                 this.btnBuySell.IsEnabled = false;
                 this.btnSellBuy.IsEnabled = false;
             }
@@ -735,8 +734,8 @@ namespace PrineLia
             {
                 this.btnAmountOverride.Visibility = System.Windows.Visibility.Collapsed;
                 this.toolTipButtonAmountOverride.Content = string.Empty;
-                this.btnBuySell.IsEnabled = true;
-                this.btnSellBuy.IsEnabled = true;
+                this.btnBuySell.IsEnabled = this.peBidSpotRate.IsEnabled;
+                this.btnSellBuy.IsEnabled = this.peOfferSpotRate.IsEnabled;
             }
 
 
@@ -772,7 +771,7 @@ namespace PrineLia
                 // full bar. A configured expiry of zero gives a non-finite quotient, which the
                 // clamp then pins to the bar's bounds.
                 double newProgressValue = ((double)remainingTime / (double)this.userOptions.ICCOptionsObj.RFSExpiryTime) * 100.0f;
-                if (newProgressValue < this.expiryStatusProgressBar.Minimum)
+                if (double.IsNaN(newProgressValue) || newProgressValue < this.expiryStatusProgressBar.Minimum)
                 {
                     newProgressValue = this.expiryStatusProgressBar.Minimum;
                 }
