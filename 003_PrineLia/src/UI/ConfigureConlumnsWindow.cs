@@ -386,9 +386,8 @@ namespace PrineLia.UI
                 if (destIndex >= 0)
                 {
                     this.SelectedColumns.Move(sourceIndex, destIndex);
+                    this.SelectedColumnsSelectedItem = this.SelectedColumns[destIndex];
                 }
-
-                this.SelectedColumnsSelectedItem = this.SelectedColumns[destIndex];
             }
         }
 
@@ -407,9 +406,8 @@ namespace PrineLia.UI
                 if (destIndex < this.SelectedColumns.Count)
                 {
                     this.SelectedColumns.Move(sourceIndex, destIndex);
+                    this.SelectedColumnsSelectedItem = this.SelectedColumns[destIndex];
                 }
-
-                this.SelectedColumnsSelectedItem = this.SelectedColumns[destIndex];
             }
         }
 
@@ -435,6 +433,7 @@ namespace PrineLia.UI
         {
             // The list is pushed before the base handler runs, so handlers of the base event
             // already see the view model's list updated.
+            this.SelectedItemList = null;
             this.SelectedItemList = this.SelectedItems;
             base.OnSelectionChanged(e);
         }
