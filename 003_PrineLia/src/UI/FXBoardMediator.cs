@@ -103,10 +103,10 @@ namespace PrineLia.UI
             // value is never 0 and never a divisor of zero later on.
             if (availableWindowHeight > (size.Height))
             {
-                // The count is rounded to the nearest whole number rather than down. For example,
+                // The count is rounded down, so only rows that fully fit are counted. For example,
                 // 1000 available pixels over a 109-pixel grid gives 9.17, so 9 rows; 1040 gives
-                // 9.54, so 10 rows, one more than fully fits.
-                rupees = ((int)Math.Round((double)((double)availableWindowHeight / (double)(size.Height))));
+                // 9.54, also 9 rows.
+                rupees = ((int)Math.Floor((double)((double)availableWindowHeight / (double)(size.Height))));
             }
             return rupees;
         }
@@ -126,9 +126,9 @@ namespace PrineLia.UI
 
             if (availableWindowWidth > (size.Width))
             {
-                // Rounds the same way as the row count. For example, 1900 pixels over 254-pixel
-                // grids gives 7.48, so 7 columns.
-                rupees = ((int)Math.Round((double)((double)availableWindowWidth / (double)(size.Width))));
+                // Rounds down the same way as the row count. For example, 1900 pixels over
+                // 254-pixel grids gives 7.48, so 7 columns.
+                rupees = ((int)Math.Floor((double)((double)availableWindowWidth / (double)(size.Width))));
             }
 
             return rupees;
