@@ -86,8 +86,8 @@ namespace PrineLia.UI
 
         public virtual void ApplySettings()
         {
-            // Throws if nothing is selected. Call this only after LoadData has selected a pair.
-            string currentlySelectedItem = comboCcyPair.SelectedItem.ToString();
+            // With nothing selected, nothing is reselected after the reload.
+            string currentlySelectedItem = comboCcyPair.SelectedItem == null ? null : comboCcyPair.SelectedItem.ToString();
             // The handler is detached while the list is rebuilt and the pair reselected, so the
             // reload does not announce a pair change. If the old pair is no longer in the list,
             // SelectedItem becomes null and no change is handled.
@@ -132,6 +132,7 @@ namespace PrineLia.UI
         public void ReleaseResources()
         {
             GridAPIClient.Instance.TradeTickUpdateReceived -= OnTradeTickUpdateReceived;
+            ESPMarketDataBookCollection.MarketBookUpdateAvailable -= OnMarketBookUpdateAvailable;
         }
 
         public void ChangeCcyPair(string CcyPair)
@@ -551,9 +552,17 @@ namespace PrineLia.UI
         /// </summary>
         private void QureyHistoricData()
         {
-            HistoricalDataRequest historicalDataReq = new HistoricalDataRequest(currentCcyPair, selectedPeriod, DATA_POINTS_COUNT);
-            HistoricalDataCollection historicalDataCollection = GridAPIClient.Instance.QueryHistoricalData(historicalDataReq);
-            this.AddHistoricalData(historicalDataCollection);
+            try
+            {
+                HistoricalDataRequest historicalDataReq = new HistoricalDataRequest(currentCcyPair, selectedPeriod, DATA_POINTS_COUNT);
+                HistoricalDataCollection historicalDataCollection = GridAPIClient.Instance.QueryHistoricalData(historicalDataReq);
+                this.AddHistoricalData(historicalDataCollection);
+            }
+            catch (Exception ex)
+            {
+                MessageLogger.Instance.LogException(MessageLogTypes.ERROR, "Exception at FXChartView:QureyHistoricData", ex);
+                this.Dispatcher.BeginInvoke(new Action(EnableToolBar));
+            }
         }
 
         private void EnableToolBar()
