@@ -202,12 +202,12 @@ namespace PrineLia.UI
         }
 
         /// <summary>
-        /// Expiry is converted to milliseconds (×1000), only for TTLFromAcceptance. Enum.Parse
-        /// throws on an empty or unknown setting, unlike GetTimeInForce, which defaults to GTC.
+        /// Expiry is converted to milliseconds (×1000), only for TTLFromAcceptance. The expiry
+        /// type comes from GetTimeInForce, so an empty setting counts as GTC.
         /// </summary>
         protected override decimal GetExpiryTime()
         {
-            OrderExpiryTypes orderExpiryType = (OrderExpiryTypes)Enum.Parse(typeof(OrderExpiryTypes), userOptions.ICCOptionsObj.PriceTakingOptionsObj.MarketOrderTimeInForce, true);
+            OrderExpiryTypes orderExpiryType = GetTimeInForce();
             if (orderExpiryType == OrderExpiryTypes.TTLFromAcceptance)
             {
                 // Here the range is looked up with the raw order amount, with no term-currency
