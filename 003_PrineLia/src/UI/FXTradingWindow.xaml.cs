@@ -262,9 +262,8 @@ namespace PrineLia.UI
         {
             espTradingWindow.UpdateOCXLayout(AnimationRequired);
 
-            // RFS layout is updated according to the permission, while Sales Dealer is updated
-            // only when its window exists.
-            if (AppData.UserPermissionsObj.EnableRFS)
+            // RFS and Sales Dealer layouts are updated only when their windows exist.
+            if (rfsTradingWindow != null)
             {
                 rfsTradingWindow.UpdateOCXLayout(AnimationRequired);
             }
