@@ -261,6 +261,7 @@ namespace PrineLia.UI
 
         public void ReleaseResources()
         {
+            ESPMarketDataBookCollection.MarketBookUpdateAvailable -= new BrameVan.Common.Data.ESPMarketDataBookCollection.MarketBookUpdateEventHandler(OnMarketBookUpdateAvailable);
             if (tradeTickerView != null)
             {
                 tradeTickerView.ReleaseResources();
