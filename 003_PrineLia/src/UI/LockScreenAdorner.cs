@@ -47,6 +47,7 @@ namespace PrineLia.UI
             // not cut down to the adorned element's bounds.
             return new GeometryGroup()
             {
+                FillRule = FillRule.Nonzero,
                 // main window
                 Children =
                 {
