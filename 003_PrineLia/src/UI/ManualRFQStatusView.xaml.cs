@@ -504,10 +504,9 @@ namespace PrineLia.UI
         {
             if (!this.Dispatcher.CheckAccess())
             {
-                // When called off the UI thread this goes straight to CreateNewNotificationWindow
-                // and skips the state check below, so a request that is no longer New still gets a
-                // popup instead of a status row.
-                this.Dispatcher.BeginInvoke(new Action<string>(this.CreateNewNotificationWindow), Id);
+                // When called off the UI thread this re-queues itself on the UI thread, where the
+                // state check below decides between a popup and a status row.
+                this.Dispatcher.BeginInvoke(new Action<string>(this.HandleNewRequest), Id);
                 return;
             }
 
