@@ -1711,6 +1711,8 @@ namespace PrineLia.UI
                         ((OrderBook)ChiefDealerOrderBook.ESPOrderBookInstance).OrderClosed += OnOrderClosed;
                         ((OrderBook)ChiefDealerOrderBook.ESPOrderBookInstance).OrderCancelled += OnOrderCancelled;
                         ((OrderBook)ChiefDealerOrderBook.ESPOrderBookInstance).OrderRestated += OnOrderRestated;
+                        ((OrderBook)ChiefDealerOrderBook.ESPOrderBookInstance).TradesProcessed += OnTradesProcessed;
+                        ((OrderBook)ChiefDealerOrderBook.ESPOrderBookInstance).OrderAmended += OnOrderAmended;
                     }
                     ChiefDealerMessageController.Instance.TradesProcessed += OnTradesProcessed;
                     ChiefDealerMessageController.Instance.CDNotificationSubscriptionCompleted += OnCDNotificationSubscriptionCompleted;
@@ -2289,7 +2291,7 @@ namespace PrineLia.UI
             {
                 // The saved view tag is matched against the items actually present. Customers or
                 // Organization may be absent for this user, and the fallback is index 0.
-                string viewString = (MonitoringViewsLayoutObj.DoneTradesView as BlotterDetails).View;
+                string viewString = MonitoringViewsLayoutObj.DoneTradesView == null ? null : (MonitoringViewsLayoutObj.DoneTradesView as BlotterDetails).View;
                 int indexViewToSet = 0;
 
                 for (int index = 0; index < comboBoxView.Items.Count; index++)
@@ -2343,7 +2345,7 @@ namespace PrineLia.UI
                 }
             }
             comboBoxPeriod.SelectedIndex = indexToSet;
-            menuItemNetPosition.IsChecked = DoneTradesViewLayoutObj.DisplayNetPosition;
+            menuItemNetPosition.IsChecked = DoneTradesViewLayoutObj == null || DoneTradesViewLayoutObj.DisplayNetPosition;
             HandleDisplayNetPositionValueChange(menuItemNetPosition.IsChecked);
         }
 
