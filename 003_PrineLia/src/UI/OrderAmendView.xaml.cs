@@ -280,11 +280,11 @@ namespace PrineLia.UI
             var win = new FXIAlertWindow(MessageDisplayUtils.Instance.GetDisplayText("ID_VALIDATION_WARNING_CAPTION"), messageInfo.ToString(), AlertImages.WARNING);
             win.Owner = System.Windows.Application.Current.MainWindow;
             win.IsTopmost = true;
-            // The amendment goes ahead only when the dialog closes with a result other than false.
+            // The amendment goes ahead only when the dialog closes with a true result.
             // The main window is activated first because the alert is owned by it and topmost.
             win.Closed += (obj, args) =>
                 {
-                    if (args.DialogResult == false)
+                    if (args.DialogResult != true)
                     {
                         return;
                     }
@@ -428,6 +428,11 @@ namespace PrineLia.UI
                 {
                     this.ValidateSLTriggerPrice();
                 }
+
+                if (this.IsLoopOrder())
+                {
+                    this.OnLoopOrderPriceChanged(this.pecLoop, EventArgs.Empty);
+                }
             }
 
             this.HandleValueChange();
@@ -436,7 +441,7 @@ namespace PrineLia.UI
         private void OnLoopOrderPriceChanged(object sender, EventArgs e)
         {
             // The loop leg's price is validated against the linked leg's current price from pec,
-            // not against live rates. Changing pec alone does not re-run this check.
+            // not against live rates. A valid change to pec also re-runs this check.
             var linkedOrderPrice = this.pec.GetPrice();
             var newLoopOrderPrice = this.pecLoop.GetPrice();
 
