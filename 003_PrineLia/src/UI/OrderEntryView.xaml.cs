@@ -279,9 +279,8 @@ namespace PrineLia.UI
         /// </summary>
         public void ApplySettings()
         {
-            // Throws if nothing is selected. Callers rely on RestoreLayout having selected a pair
-            // first.
-            string ccyPair = this.comboCcyPair.SelectedItem.ToString();
+            // With nothing selected, nothing is reselected after the reload.
+            string ccyPair = this.comboCcyPair.SelectedItem == null ? null : this.comboCcyPair.SelectedItem.ToString();
             // Unhook the handler while the list is rebuilt and reselected, so that clearing the
             // items and reselecting the same pair do not look like a user pair change.
             this.comboCcyPair.SelectedIndexChanged -= this.OnCcyPairSelectedIndexChanged;
@@ -479,6 +478,7 @@ namespace PrineLia.UI
             }
 
             PanelLinkHelper.CcyPairLinkUpdated -= OnPanelLinkHelperCcyPairLinkUpdated;
+            ESPMarketDataBookCollection.MarketBookUpdateAvailable -= OnMarketBookUpdateAvailable;
             if (false == this.Attached)
             {
                 FXIDetachableWindow window = UIHelpers.FindParent<FXIDetachableWindow>(this);
@@ -1979,11 +1979,11 @@ namespace PrineLia.UI
                 // Only market orders show live prices in the confirmation text, so the open dialog
                 // is refreshed with each book update.
                 if (null != this.orderConfirmationPopup
-                    && this.orderConfirmationPopup.IsVisible
                     && this.selectedOrderType == OrderTypes.MarketOrder)
                 {
                     Action action = () => 
                     {
+                        if (false == this.orderConfirmationPopup.IsVisible) { return; }
                         string orderConfirmationMessage = this.activeOrderInputEntryControl.GetOrderConfirmationMessage();
                         this.orderConfirmationPopup.UpdateMessage(orderConfirmationMessage);
                     };
