@@ -49,12 +49,13 @@ namespace PrineLia.UI
         public void LoadTIFValues(List<string> TimeInForces)
         {
             // A fixed TIF shown earlier by ShowFixedTIF hides the combo; switching back to a list
-            // restores the combo and both pickers to Visible and clears the fixed text. Each
-            // picker is left Visible here until a selection change runs
-            // UpdateUIForOrderExpiryType.
+            // restores the combo, shows only the picker the current selection uses and clears the
+            // fixed text. A later selection change runs UpdateUIForOrderExpiryType as usual.
             if (textBlockTIFValue.Visibility == Visibility.Visible)
             {
-                comboTimeInForce.Visibility = timePickerTIF.Visibility = dateTimePickerEndTime.Visibility = Visibility.Visible;
+                comboTimeInForce.Visibility = Visibility.Visible;
+                timePickerTIF.Visibility = GetSelectedTIFType() == OrderExpiryTypes.GoodTillTime ? Visibility.Visible : Visibility.Collapsed;
+                dateTimePickerEndTime.Visibility = GetSelectedTIFType() == OrderExpiryTypes.ValidUntilTime ? Visibility.Visible : Visibility.Collapsed;
                 textBlockTIFValue.Text = string.Empty;
                 textBlockTIFValue.Visibility = Visibility.Hidden;
             }
@@ -104,12 +105,12 @@ namespace PrineLia.UI
             if (string.IsNullOrEmpty(TIFText))
                 return;
 
-            // Hides the combo and both pickers, then reruns the selection handling so
-            // ExpiryTimeParams matches whatever is still selected in the hidden combo.
+            // Reruns the selection handling so ExpiryTimeParams matches whatever is selected in
+            // the combo, then hides the combo and both pickers.
+            HandleTimeInForceSelectionChanged();
             comboTimeInForce.Visibility = timePickerTIF.Visibility = dateTimePickerEndTime.Visibility = Visibility.Collapsed;
             textBlockTIFValue.Text = TIFText;
             textBlockTIFValue.Visibility = Visibility.Visible;
-            HandleTimeInForceSelectionChanged();
         }
 
         public OrderExpiryTypes GetSelectedTIFType()
