@@ -130,7 +130,14 @@ namespace PrineLia.UI
             currentpositionMessage.PositionRate = this.PositionRate;
             currentpositionMessage.AvgRate = this.AvgRate;
             currentpositionMessage.RealizedPNL = this.ClosedPnL; 
-            currentpositionMessage.PNLCcy = this.ccyPairObj.BaseCurrency;
+            if (this.ccyPairObj == null && this.CcyPair != null)
+            {
+                this.ccyPairObj = new CurrencyPair(this.CcyPair);
+            }
+            if (this.ccyPairObj != null)
+            {
+                currentpositionMessage.PNLCcy = this.ccyPairObj.BaseCurrency;
+            }
             currentpositionMessage.AccountOwnerName = this.AccountOwnerName; 
             if (!this.marketPriceAvailable)
             {
