@@ -266,6 +266,9 @@ namespace PrineLia.UI
                 if (positionDataCollection.NotificationsSuspended && updateReset != null)
                     updateReset.WaitOne(3000);
 
+                if (updateReset != null)
+                    updateReset.Reset();
+
                 positionDataCollection.SuspendNotifications();
 
                 for (int i = 0; i < e.PositionMessageCollection.Count; i++)
@@ -279,7 +282,8 @@ namespace PrineLia.UI
                         continue;
                     }
 
-                    UpdatePosition(e.PositionMessageCollection[i]);
+                    // Applied on the dispatcher, in order after the clears and reformats posted there.
+                    dispatcher.Invoke(DispatcherPriority.Normal, new Func<PositionMessage, FXPosition>(UpdatePosition), e.PositionMessageCollection[i]);
                 }
             }
             catch (Exception ex)
@@ -830,10 +834,14 @@ namespace PrineLia.UI
                 }
             }
 
-            // The retry always goes through GridAPIClient, even when MakeSubscription would have
-            // sent the first request to PositionService.
+            // The retry goes to the same source that MakeSubscription would have used.
             if (bRetry)
-                GridAPIClient.Instance.SubscribeForPositionUpdates(currentSubscription);
+            {
+                if (BrameVan.Portable.GlobalData.AppData.UserPermissionsObj.UseClientSidePositionManagement)
+                    PositionService.GetInstance().Subscribe(currentSubscription);
+                else
+                    GridAPIClient.Instance.SubscribeForPositionUpdates(currentSubscription);
+            }
         }
 
         private void MonitorSubscriptions(object state)
