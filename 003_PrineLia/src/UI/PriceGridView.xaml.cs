@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.ComponentModel;
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Animation;
 using BrameVan.Portable.GlobalData;
@@ -221,8 +222,8 @@ namespace PrineLia.UI
                 currentBidControl.Pips = pips;
                 currentBidControl.FractionalPips = fractionalPipsBid.ToString();
                 // The price is built by text concatenation, for example "1.43" + "78" + "5" gives
-                // 1.43785. double.Parse reads it with the current culture.
-                var bidNumber = double.Parse(bigFigure + pips + fractionalPipsBid);
+                // 1.43785. double.Parse reads it with the invariant culture.
+                var bidNumber = double.Parse(bigFigure + pips + fractionalPipsBid, CultureInfo.InvariantCulture);
 
                 var currentOfferControl = new OfferPriceControl();
                 currentOfferControl.TradingDisabled = true;
@@ -232,7 +233,7 @@ namespace PrineLia.UI
                 currentOfferControl.BigFigure = bigFigure;
                 currentOfferControl.Pips = pips;
                 currentOfferControl.FractionalPips = fractionalPipsOffer.ToString();
-                var offerNumber = double.Parse(bigFigure + pips + fractionalPipsOffer);
+                var offerNumber = double.Parse(bigFigure + pips + fractionalPipsOffer, CultureInfo.InvariantCulture);
 
                 // UpdatePrice must run before sorting, because the sort groups rows by Spread.
                 priceGridRowItem.UpdatePrice(bidNumber, offerNumber);
@@ -295,7 +296,7 @@ namespace PrineLia.UI
                 currentBidControl.BigFigure = bigFigure;
                 currentBidControl.Pips = pips;
                 currentBidControl.FractionalPips = fractionalPipsBid.ToString();
-                var bidNumber = double.Parse(bigFigure + pips + fractionalPipsBid);
+                var bidNumber = double.Parse(bigFigure + pips + fractionalPipsBid, CultureInfo.InvariantCulture);
 
                 var currentOfferControl = new OfferPriceControl();
                 currentOfferControl.TradingDisabled = true;
@@ -305,7 +306,7 @@ namespace PrineLia.UI
                 currentOfferControl.BigFigure = bigFigure;
                 currentOfferControl.Pips = pips;
                 currentOfferControl.FractionalPips = fractionalPipsOffer.ToString();
-                var offerNumber = double.Parse(bigFigure + pips + fractionalPipsOffer);
+                var offerNumber = double.Parse(bigFigure + pips + fractionalPipsOffer, CultureInfo.InvariantCulture);
 
                 priceGridRowItem.UpdatePrice(bidNumber, offerNumber);
 
