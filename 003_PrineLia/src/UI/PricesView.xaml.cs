@@ -145,7 +145,7 @@ namespace PrineLia.UI
                     // When the option list is shorter than sixteen, it is appended whole,
                     // repeatedly. For example, five pairs added to an empty layout give 5, 10, 15
                     // and then 20 entries, and the last four are never shown.
-                    while (LayoutObj.CcyPairs.Count < ccyPairCount)
+                    while (ccyPairs.Count > 0 && LayoutObj.CcyPairs.Count < ccyPairCount)
                     {
                         LayoutObj.CcyPairs.AddRange(ccyPairs);
                     }
@@ -164,9 +164,9 @@ namespace PrineLia.UI
             foreach (PricesViewControl pricesViewControlObj in pricesViewControls)
             {
                 // Each control takes the next eight entries: the first control gets entries 0 to 7
-                // and the second gets 8 to 15. This needs at least sixteen entries, which the
-                // padding above is meant to guarantee.
-                List<string> ccyPairs = LayoutObj.CcyPairs.GetRange(counter, 8);
+                // and the second gets 8 to 15. With no option pairs to pad from, a control takes
+                // only the entries that are left.
+                List<string> ccyPairs = LayoutObj.CcyPairs.GetRange(counter, System.Math.Min(8, LayoutObj.CcyPairs.Count - counter));
                 pricesViewControlObj.RestoreLayout(ccyPairs);
                 counter = counter + ccyPairs.Count;
             }
