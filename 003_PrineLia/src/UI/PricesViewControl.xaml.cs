@@ -151,6 +151,7 @@ namespace PrineLia.UI
         }
         internal void ReleaseResources()
         {
+            BrameVan.Common.Data.ESPMarketDataBookCollection.MarketBookUpdateAvailable -= OnMarketBookUpdateAvailable;
         }
 
         /// <summary>
