@@ -175,6 +175,8 @@ namespace PrineLia.UI
             {
                 if (AppData.CurrentLayout.GetType() == typeof(CompactOCXLayout))
                 {
+                    // A held zoom animation is removed first, so the zero height takes effect.
+                    priceGridContainer.RowDefinitions[1].BeginAnimation(RowDefinition.HeightProperty, null);
                     priceGridContainer.RowDefinitions[1].Height = new GridLength(0);
                 }
                 else
@@ -314,8 +316,8 @@ namespace PrineLia.UI
         }
 
         /// <summary>
-        /// Only the request and cancel handlers are removed here; the accept and zoom handlers and
-        /// the RFSRequestManager subscription stay attached.
+        /// The request, cancel, accept and zoom handlers and the RFSRequestManager subscription
+        /// are removed here.
         /// </summary>
         public void ReleaseResources()
         {
@@ -323,9 +325,13 @@ namespace PrineLia.UI
             {
                 rfsView.RFSPriceRequested -= OnRFSPriceRequested;
                 rfsView.CancelRFSPriceClick -= OnCancelRFSPriceClick;
+                rfsView.RFSPriceAccepted -= OnRFSPriceAccepted;
+                rfsView.ZoomButtonTogged -= OnZoomButtonTogged;
 
                 rfsView.ReleaseResources();
             }
+
+            RFSRequestManager.Instance.RFSRequestUpdated -= OnRFSRequestUpdated;
         }
 
         public FXIViews FXIView
