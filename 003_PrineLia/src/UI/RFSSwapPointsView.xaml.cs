@@ -190,6 +190,7 @@ namespace PrineLia.UI
             string SelectCcyText = this.comboCcyPair.SelectedItem.ToString();
 
             this.LoadData(SelectCcyText);
+            this.SetCcyPair(this.comboCcyPair.Text);
         }
 
         /// <summary>
@@ -285,8 +286,9 @@ namespace PrineLia.UI
 
         private void LoadData(string SelectedCcyPairText)
         {
-            // This clear runs before suspendNotifications is set, so a selection change it raises
-            // reaches OnCcyPairSelectionChanged.
+            // This clear runs with suspendNotifications set, so a selection change it raises
+            // is ignored by OnCcyPairSelectionChanged.
+            this.suspendNotifications = true;
             comboCcyPair.Items.Clear();
             Options optionsObj = AppData.OptionsObj as Options;
 
