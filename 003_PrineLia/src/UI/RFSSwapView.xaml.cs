@@ -179,15 +179,18 @@ namespace PrineLia.UI
         }
 
         /// <summary>
-        /// Only the price request and cancel handlers are detached here. RFSPriceAccepted and the
-        /// request manager subscription stay attached.
+        /// The price request, cancel and accept handlers are detached here, together with the
+        /// request manager subscription.
         /// </summary>
         public void ReleaseResources()
         {
+            RFSRequestManager.Instance.RFSRequestUpdated -= OnRFSRequestUpdated;
+
             foreach (RFSSwapTradeView RFSSwapViewObj in swapTradeViews)
             {
                 RFSSwapViewObj.RFSPriceRequested -= OnRFSPriceRequested;
                 RFSSwapViewObj.CancelRFSPriceClick -= OnCancelRFSPriceClick;
+                RFSSwapViewObj.RFSPriceAccepted -= OnRFSPriceAccepted;
 
                 RFSSwapViewObj.ReleaseResources();
             }
