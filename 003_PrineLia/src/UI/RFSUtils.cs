@@ -450,8 +450,8 @@ namespace PrineLia.UI
             {
                 return false;
             }
-            // Checks only that the trimmed text starts with a digit, so "12ab" passes.
-            if (Regex.IsMatch(ValidateText.Trim(), @"^[0-9]"))
+            // Checks that the trimmed text consists of digits only, so "12ab" fails.
+            if (Regex.IsMatch(ValidateText.Trim(), @"^[0-9]+$"))
                 return true;
             else
                 return false;
