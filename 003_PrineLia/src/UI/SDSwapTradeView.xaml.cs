@@ -463,7 +463,7 @@ namespace PrineLia.UI
         /// </summary>
         public void ApplySettings()
         {
-            string ccyPairText = comboCcyPair.SelectedItem.ToString();
+            string ccyPairText = comboCcyPair.SelectedItem == null ? null : comboCcyPair.SelectedItem.ToString();
 
             // The handler is detached while the list is rebuilt, so repopulating does not reset
             // amounts and dealt currency as if the user had changed the pair. Reselecting the pair
@@ -2221,8 +2221,8 @@ namespace PrineLia.UI
             string nearLegExtractedTenor;
             DateTime nearLegValueDate = DateTime.MinValue;
 
-            // This parses with a fixed MMMddyyyy format rather than the picker's DateFormat.
-            RFSUtils.ExtractValueDate(nearLegTenorText, DateTimeFormatType.MMMddyyyy, out nearLegExtractedTenor, out nearLegValueDate);
+            // This parses with the picker's DateFormat, the same format used to build the request.
+            RFSUtils.ExtractValueDate(nearLegTenorText, nearDatePicker.DateFormat, out nearLegExtractedTenor, out nearLegValueDate);
 
             DateTime farLegValueDate;
             bool nearTenorIsValid = (nearLegExtractedTenor == string.Empty && nearLegValueDate == DateTime.MinValue) ? false : true;
@@ -2234,7 +2234,7 @@ namespace PrineLia.UI
 
             string farLegTenorText = farDatePicker.GetSelectedDateTenor(); ;
             string farLegExtractedTenor;
-            RFSUtils.ExtractValueDate(farLegTenorText, DateTimeFormatType.MMMddyyyy, out farLegExtractedTenor, out farLegValueDate);
+            RFSUtils.ExtractValueDate(farLegTenorText, farDatePicker.DateFormat, out farLegExtractedTenor, out farLegValueDate);
 
             bool farTenorIsValid = (farLegExtractedTenor == string.Empty && farLegValueDate == DateTime.MinValue) ? false : true;
 
