@@ -60,8 +60,7 @@ namespace PrineLia.UI
                 this.sdSwapView.CancelRFSPriceClick -= OnCancelRFSPriceClick;
                 this.sdSwapView.RFSPriceAccepted -= OnRFSPriceAccepted;
                 // RFSRequestManager is a singleton that outlives this control. Its subscriptions
-                // are not removed in ReleaseResources, so this is the only place that keeps them
-                // from piling up.
+                // are also removed in ReleaseResources; detaching here keeps them from piling up.
                 RFSRequestManager.Instance.TradesProcessed -= OnTradesProcessed;
                 RFSRequestManager.Instance.RFSRequestUpdated -= OnRFSRequestUpdated;
             }
@@ -132,6 +131,9 @@ namespace PrineLia.UI
                 this.Dispatcher.BeginInvoke(new ClearUIEventHandler(ReleaseResources), null);
                 return;
             }
+
+            RFSRequestManager.Instance.TradesProcessed -= OnTradesProcessed;
+            RFSRequestManager.Instance.RFSRequestUpdated -= OnRFSRequestUpdated;
 
             if (this.sdSwapView != null)
             {
@@ -645,7 +647,7 @@ namespace PrineLia.UI
             if (e.TearOffState)
             {
                 //Tear off trading view
-                eventArgs.FXIView = FXIViews.RFSTradingWindow;
+                eventArgs.FXIView = FXIViews.SalesDealerTradingWindow;
 
                 windowSize = new Size(this.ActualWidth, this.ActualHeight);
                 if (windowSize.Width < TRADING_WINDOW_MIN_WIDTH)
