@@ -609,7 +609,7 @@ namespace PrineLia.UI
         }
 
         /// <summary>
-        /// FXIPanel must not be null here. The volatile heading is removed before it is added, so
+        /// With no FXIPanel only the title is changed. The volatile heading is removed before it is added, so
         /// repeated calls leave exactly one copy.
         /// </summary>
         private static void ApplyVolatileMarket(IDetachableWindow DetachedWindow)
@@ -625,7 +625,10 @@ namespace PrineLia.UI
                     fxiView == FXIViews.RFQTraderView || fxiView == FXIViews.RFQCrossTraderView || fxiView == FXIViews.Level2 ||
                     fxiView == FXIViews.MonitoringMainWindow)
                 {
-                    fxipanel.TitleBarBackground = Application.Current.Resources["volatileMarketBackground"] as SolidColorBrush;
+                    if (fxipanel != null)
+                    {
+                        fxipanel.TitleBarBackground = Application.Current.Resources["volatileMarketBackground"] as SolidColorBrush;
+                    }
 
                     DetachedWindow.HeaderText = DetachedWindow.HeaderText.Replace(VOLATILE_MARKET_HEADING, string.Empty);
                     DetachedWindow.HeaderText += VOLATILE_MARKET_HEADING;
@@ -633,7 +636,10 @@ namespace PrineLia.UI
             }
             else
             {
-                fxipanel.TitleBarBackground = Application.Current.Resources["fxipTitleBarBackground"] as SolidColorBrush;
+                if (fxipanel != null)
+                {
+                    fxipanel.TitleBarBackground = Application.Current.Resources["fxipTitleBarBackground"] as SolidColorBrush;
+                }
                 DetachedWindow.HeaderText = DetachedWindow.HeaderText.Replace(VOLATILE_MARKET_HEADING, string.Empty);
             }
             #endregion Apply Volatile Market
