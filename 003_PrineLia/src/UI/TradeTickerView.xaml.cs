@@ -360,7 +360,7 @@ namespace PrineLia.UI
                         // Walking the sorted batch from its end and inserting each item at index 0
                         // places the whole batch at the top in sorted order, ahead of the older
                         // rows. At most MAX_ROW_COUNT items are inserted per pass.
-                        for (int iter = computedTickerDataCollection.Count - 1; iter >= 0; iter--)
+                        for (int iter = Math.Min(computedTickerDataCollection.Count, MAX_ROW_COUNT) - 1; iter >= 0; iter--)
                         {
                             tickerDataCollection.Insert(0, computedTickerDataCollection[iter]);
 
@@ -495,6 +495,7 @@ namespace PrineLia.UI
 
             // Equal timestamps reach this point; only the None side is checked, so two trade ticks
             // with the same time compare as equal.
+            if ((x.TradeTick == TradeTickTypes.None) == (y.TradeTick == TradeTickTypes.None)) return 0;
             if (x.TradeTick == TradeTickTypes.None) return 1;
             if (y.TradeTick == TradeTickTypes.None) return -1;
 
