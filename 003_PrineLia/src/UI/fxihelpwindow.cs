@@ -80,9 +80,11 @@ namespace PrineLia.UI
 
 						foreach (Cookie fc in cl)
 						{
-							// Every cookie from every domain is written against the help URL, not
-							// its own domain, so the embedded browser sends the signed-in session
+							// Cookies whose domain matches the help URL host are written against the
+							// help URL, so the embedded browser sends the signed-in session
 							// with the help page request.
+							if (!CookieMatchesHost(fc, url))
+								continue;
 							InternetSetCookie(url, fc.Name, fc.Value);
 						}
 					}
@@ -103,15 +105,15 @@ namespace PrineLia.UI
 		{
 			try
 			{
-				foreach (PopupBrowserWindow window in popupWindows)
+				foreach (PopupBrowserWindow window in popupWindows.ToArray())
 				{
 					window.Close();
 				}
 			}
 			catch (Exception) { }
 	
-			// Closing raises Closed, whose handler removes the window from this list during the
-			// loop; the exception is swallowed and the list cleared here.
+			// Closing raises Closed, whose handler removes the window from this list, so the
+			// loop runs over a copy; the list is cleared here.
 			popupWindows.Clear();
 		}
 
@@ -200,6 +202,14 @@ namespace PrineLia.UI
 
 			window.PopupRequested += new PopupBrowserWindow.PopupEventHandler(OnPopupRequested);
 			window.Closed += new EventHandler(OnPopupWinowClosed);
+		}
+
+		internal static bool CookieMatchesHost(Cookie cookie, string url)
+		{
+			string host = new Uri(url).Host;
+			string domain = cookie.Domain.TrimStart('.');
+			return host.Equals(domain, StringComparison.OrdinalIgnoreCase)
+				|| host.EndsWith("." + domain, StringComparison.OrdinalIgnoreCase);
 		}
 
 		[DllImport("wininet.dll", SetLastError = true, CharSet = CharSet.Auto)]
