@@ -151,7 +151,7 @@ namespace PrineLia
             string DisplayedCustomerSpotRateBidDisplayString = "--";
             string DisplayedCustomerSpotRateOfferDisplayString = "--";
 
-            if (DataSrcRateObj != null)
+            if (DataSrcRateObj != null && DataSrcRateObj.FXQuoteObj != null)
             {
                 // For SPOT, one combined string fills both the spot and the final field. For SWAP,
                 // the spot field takes the plain spot rate, while the final field takes the rate
