@@ -35,7 +35,7 @@ namespace PrineLia.UI
             }
 
             // Get the input value
-            string value = values[0].ToString();
+            string value = System.Convert.ToString(values[0], culture);
 
             // Get the value of the precision to be displayed..
             int precision = 2;
