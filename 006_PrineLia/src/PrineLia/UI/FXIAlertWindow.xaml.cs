@@ -92,13 +92,13 @@ namespace PrineLia.UI
 
                 // The free space to the right of the control on the virtual screen decides the
                 // side. With the control at X=1500, width 200 and a virtual width of 2000, the 300
-                // left over is under 400, so the dialog goes to X=1100, left of the control. A
-                // control with no explicit Width gives NaN here, the comparison is false, and the
-                // dialog opens on the left.
-                double available = virtualScreenWidth - (left + ControlValidated.Width);
+                // left over is under 400, so the dialog goes to X=1100, left of the control. The
+                // rendered width is used, so a control with no explicit Width is placed the same
+                // way.
+                double available = virtualScreenWidth - (left + ControlValidated.ActualWidth);
                 if (available >= VALIDATION_WINDOW_WIDTH)
                 {
-                    left = left + ControlValidated.Width;
+                    left = left + ControlValidated.ActualWidth;
                 }
                 else
                 {
