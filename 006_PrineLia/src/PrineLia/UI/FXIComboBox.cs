@@ -136,7 +136,7 @@ namespace PrineLia.UI
                         if (_data.ResetValue)
                         {
                             // Reset text to last selected value
-                            this.Text = GetLastSelectedText();
+                            base.Text = GetLastSelectedText();
                             string _errorMessage=string.Empty;
                             // Only the amount follows the restored text here, and only if it
                             // parses; previousValidText is left as it was.
@@ -273,7 +273,10 @@ namespace PrineLia.UI
                     }
                     // select all existing text 
                     TextBox _editableTextBox = this.EditableTextBox;
-                    _editableTextBox.Select(0, _editableTextBox.Text.Length);
+                    if (_editableTextBox != null)
+                    {
+                        _editableTextBox.Select(0, _editableTextBox.Text.Length);
+                    }
                 }
                 base.OnKeyUp(e);
                 return;
@@ -432,7 +435,7 @@ namespace PrineLia.UI
                             e.Handled = true;
                             this.Focus();
                         }
-                        else
+                        else if (!_data.ResetValue)
                         {
                             //FXIPro 1.2.10.3 - DV AllocatorPane: user enter any invalid symbol in combobox; click outside; click Cancel button.
                             //combobox may show previous selected valid symbol but selectedItem is empty.
