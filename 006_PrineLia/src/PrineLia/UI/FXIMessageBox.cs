@@ -3,6 +3,7 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using BrameVan.Portable.GlobalData;
 using System.Windows.Controls;
+using System.Windows.Threading;
 
 namespace PrineLia.UI
 {
@@ -53,9 +54,10 @@ namespace PrineLia.UI
             {
                 throw new NotImplementedException();
             }
-            // The result is read right after Confirm returns. It is only correct if the Closed
-            // callback has already run by then, so the default of Yes is returned otherwise.
+            // The result is read once the Closed callback has run; a nested dispatcher frame
+            // keeps the caller waiting until the dialog is closed.
             MessageBoxResult checkResult = MessageBoxResult.Yes;
+            DispatcherFrame frame = new DispatcherFrame();
             RadWindow.Confirm(new DialogParameters
             {
                 Header = new TextBlock {Text = Title, Style = Application.Current.Resources["TextBlockDefStyle"] as Style},
@@ -67,8 +69,10 @@ namespace PrineLia.UI
                 Closed = (object obj, WindowClosedEventArgs args) =>
                 {
                     checkResult = (args.DialogResult == true) ? MessageBoxResult.Yes : MessageBoxResult.No;
+                    frame.Continue = false;
                 }
             });
+            Dispatcher.PushFrame(frame);
             return checkResult;
         }
     }
