@@ -183,12 +183,13 @@ namespace PrineLia.UI
                     muteTextChangedEvent = true;
                     if (SetDefaultSize)
                     {
-                        Text = EditableTextBox.Text = UserOptions.FXIOptionsObj.GetDefaultOrderSize(CurrencyPair);
+                        AmountText = UserOptions.FXIOptionsObj.GetDefaultOrderSize(CurrencyPair);
                     }
-                    else
+                    if (EditableTextBox != null)
                     {
-                        Text = EditableTextBox.Text = AmountText;
+                        EditableTextBox.Text = AmountText;
                     }
+                    Text = AmountText;
                     muteTextChangedEvent = false;
                 }
             }
