@@ -59,6 +59,23 @@ namespace PrineLia.UI
         }
 
         /// <summary>
+        /// Overriden text input preview
+        /// </summary>
+        /// <param name="e">TextCompositionEventArgs</param>
+        protected override void OnPreviewTextInput(TextCompositionEventArgs e)
+        {
+            foreach (char c in e.Text)
+            {
+                if (c < '1' || c > '9')
+                {
+                    e.Handled = true;
+                }
+            }
+
+            base.OnPreviewTextInput(e);
+        }
+
+        /// <summary>
         /// Overriden Lost keyboard focus
         /// </summary>
         /// <param name="e">KeyboardFocusChangedEventArgs</param>
