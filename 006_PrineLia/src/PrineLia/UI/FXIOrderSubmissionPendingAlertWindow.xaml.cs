@@ -145,13 +145,12 @@ namespace PrineLia.UI
 
         protected virtual void LogMessageOnOKButtonClick()
         {
-            // This reads orderObj.ClientOrderId, so it needs the order-taking constructor.
-            MessageLogger.Instance.LogMessage(MessageLogTypes.INFORMATION, "User clicked ok button in order submission pending alert window. Client Order Id: " + orderObj.ClientOrderId);
+            MessageLogger.Instance.LogMessage(MessageLogTypes.INFORMATION, "User clicked ok button in order submission pending alert window. Client Order Id: " + (orderObj != null ? Convert.ToString(orderObj.ClientOrderId) : string.Empty));
         }
 
         protected virtual void LogMessageOnWindowClosing()
         {
-            MessageLogger.Instance.LogMessage(MessageLogTypes.INFORMATION, "Closing order submission pending alert window. Client Order Id: " + orderObj.ClientOrderId);
+            MessageLogger.Instance.LogMessage(MessageLogTypes.INFORMATION, "Closing order submission pending alert window. Client Order Id: " + (orderObj != null ? Convert.ToString(orderObj.ClientOrderId) : string.Empty));
         }
 
         public string AlertMessage
