@@ -133,11 +133,19 @@ namespace PrineLia.UI
                 closeButton.PreviewMouseDown += OnCloseBtnPreviewMouseDown;
                 closeButton.Visibility = (Visibility)GetValue(CloseButtonVisibilityProperty);
             }
+            if (DependencyPropertyHelper.GetValueSource(this, DockButtonVisibilityProperty).BaseValueSource != BaseValueSource.Default)
+            {
+                dockButtonVisibility = (Visibility)GetValue(DockButtonVisibilityProperty);
+            }
             dockButton = GetTemplateChild("PART_DockBtn") as Button;
             if (dockButton != null)
             {
                 dockButton.PreviewMouseDown += OnDockButtonClicked;
                 dockButton.Visibility = dockButtonVisibility;
+            }
+            if (DependencyPropertyHelper.GetValueSource(this, TearOffButtonVisibilityProperty).BaseValueSource != BaseValueSource.Default)
+            {
+                tearOffButtonVisibility = (Visibility)GetValue(TearOffButtonVisibilityProperty);
             }
             tearOffButtonBorder = GetTemplateChild("TearOffButtonContainer") as Border;
             if (tearOffButtonBorder != null)
@@ -577,6 +585,7 @@ namespace PrineLia.UI
             DependencyPropertyChangedEventArgs DependencyPropertyChangedEventArgsObj)
         {
             FXIPanel currentFXIPanel = (FXIPanel)DependencyPropertyObj;
+            currentFXIPanel.dockButtonVisibility = (Visibility)DependencyPropertyChangedEventArgsObj.NewValue;
             if (currentFXIPanel.dockButton != null)
             {
                 currentFXIPanel.dockButton.Visibility = (Visibility)DependencyPropertyChangedEventArgsObj.NewValue;
@@ -587,6 +596,7 @@ namespace PrineLia.UI
             DependencyPropertyChangedEventArgs DependencyPropertyChangedEventArgsObj)
         {
             FXIPanel currentFXIPanel = (FXIPanel)DependencyPropertyObj;
+            currentFXIPanel.tearOffButtonVisibility = (Visibility)DependencyPropertyChangedEventArgsObj.NewValue;
             if (currentFXIPanel.tearOffButton != null)
             {
                 currentFXIPanel.tearOffButton.Visibility = (Visibility)DependencyPropertyChangedEventArgsObj.NewValue;
