@@ -21,7 +21,7 @@ namespace PrineLia.UI
     #region Constructors
     /// <summary>
     /// This constructor leaves the trade null, so closing the window through either close path
-    /// dereferences a null trade when it logs the trade id; it also wires no details or print
+    /// logs no trade id; it also wires no details or print
     /// handlers.
     /// </summary>
     public FXITradeVerifiedNotificationWindow()
@@ -108,7 +108,7 @@ namespace PrineLia.UI
 
     private void OnCloseButtonClick(object sender, RoutedEventArgs e)
     {
-      MessageLogger.Instance.LogMessage(MessageLogTypes.Debug,"User clicked on close button in trade verification alert window. Trade Id: " + this.tradeObj.TradeId);
+      MessageLogger.Instance.LogMessage(MessageLogTypes.Debug,"User clicked on close button in trade verification alert window. Trade Id: " + (this.tradeObj != null ? (object)this.tradeObj.TradeId : null));
       this.Close();
     }
 
@@ -117,7 +117,7 @@ namespace PrineLia.UI
     /// </summary>
     private void OnWindowPreviewClosed(object sender, WindowPreviewClosedEventArgs e)
     {
-      MessageLogger.Instance.LogMessage(MessageLogTypes.Debug, "Closing trade verification alert window. Trade Id: " + this.tradeObj.TradeId);
+      MessageLogger.Instance.LogMessage(MessageLogTypes.Debug, "Closing trade verification alert window. Trade Id: " + (this.tradeObj != null ? (object)this.tradeObj.TradeId : null));
     }
         
     #endregion
