@@ -255,7 +255,7 @@ namespace PrineLia.UI
         /// <summary>
         /// ClickCount is 1 on the first press and 2 on the second. With single-click dealing only
         /// the first press sends an order; without it only the second does. A third rapid press
-        /// reaches the else branch.
+        /// sends nothing.
         /// </summary>
         void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -265,7 +265,7 @@ namespace PrineLia.UI
                     NotifyOrderRequest();
             }
 
-            else
+            else if (e.ClickCount == 1)
             {
                 if (UserOptions.FXIOptionsObj.SingleClickDealing)
                     NotifyOrderRequest();
