@@ -325,7 +325,7 @@ namespace PrineLia.UI
             // The selection handler is detached while the list is rebuilt, so reloading does not
             // look like a user change. The same pair is selected again if it is still listed,
             // otherwise the selection is left empty.
-            string selectedCcyPairText = comboCcyPair.SelectedItem.ToString();
+            string selectedCcyPairText = (comboCcyPair.SelectedItem != null) ? comboCcyPair.SelectedItem.ToString() : null;
             comboCcyPair.SelectedIndexChanged -= this.OnCcyPairSelectionChanged;
             LoadCcyPairs();
             comboCcyPair.SelectedItem = comboCcyPair.Items.OfType<string>().Where(i => i.Equals(selectedCcyPairText)).FirstOrDefault();
@@ -2146,9 +2146,8 @@ namespace PrineLia.UI
             {
                 FXICcyPairOptions fxiCcyPairOptionsObj = userOptions.FXIOptionsObj.GetFXICcyPairOptions(selectedCcyPair);
 
-                // This branch reads fxiCcyPairOptionsObj before the null check a few lines below,
-                // so that check does not guard this read.
-                if (!string.IsNullOrEmpty(fxiCcyPairOptionsObj.OrderPanelOptionsObj.MaximumOrderSize))
+                // Without per-pair options or a configured maximum, no limit applies.
+                if ((fxiCcyPairOptionsObj != null) && !string.IsNullOrEmpty(fxiCcyPairOptionsObj.OrderPanelOptionsObj.MaximumOrderSize))
                 {
                     this.MaxNotionalAmountInBaseCcy = new Amount(fxiCcyPairOptionsObj.OrderPanelOptionsObj.MaximumOrderSize).AbsoluteDecimalAmount;
                 }
@@ -2900,11 +2899,11 @@ namespace PrineLia.UI
             {
                 if (orderSide == BidOffer.Bid)
                 {
-                    // OfferRates[0] is not checked for null or empty here; only the list for the
-                    // clicked side was checked above.
-                    decimal offerRate = marketDataBook.OfferRates[0].MarketRateWithSlippage;
+                    // The off-market comparison is made only when an offer rate is available.
+                    bool offerAvailable = (marketDataBook.OfferRates != null) && (marketDataBook.OfferRates.Count > 0) && (marketDataBook.OfferRates[0] != null);
+                    decimal offerRate = offerAvailable ? marketDataBook.OfferRates[0].MarketRateWithSlippage : 0;
 
-                    if (userAcceptedPrice > offerRate && !userOptions.ICCOptionsObj.OrderEntryOptionsObj.DisableOffMarketPriceOrderAlert)
+                    if (offerAvailable && userAcceptedPrice > offerRate && !userOptions.ICCOptionsObj.OrderEntryOptionsObj.DisableOffMarketPriceOrderAlert)
                     {
                         FXIAlertWindow alertWindow = new FXIAlertWindow(ApplicationInfo.ApplicatiionTitle, MessageDisplayUtils.Instance.GetDisplayText("ID_ORDER_BID_GREATER_THAN_OFFER_CONTINUE"), AlertImages.Information);
                         alertWindow.Closed += OnQuickOrderOverrideConfirmWindowClosed;
@@ -2915,9 +2914,10 @@ namespace PrineLia.UI
                 }
                 else if (orderSide == BidOffer.Offer)
                 {
-                    decimal bidRate = marketDataBook.BidRates[0].MarketRateWithSlippage;
+                    bool bidAvailable = (marketDataBook.BidRates != null) && (marketDataBook.BidRates.Count > 0) && (marketDataBook.BidRates[0] != null);
+                    decimal bidRate = bidAvailable ? marketDataBook.BidRates[0].MarketRateWithSlippage : 0;
 
-                    if (userAcceptedPrice < bidRate && !userOptions.ICCOptionsObj.OrderEntryOptionsObj.DisableOffMarketPriceOrderAlert)
+                    if (bidAvailable && userAcceptedPrice < bidRate && !userOptions.ICCOptionsObj.OrderEntryOptionsObj.DisableOffMarketPriceOrderAlert)
                     {
                         FXIAlertWindow alertWindow = new FXIAlertWindow(ApplicationInfo.ApplicatiionTitle, MessageDisplayUtils.Instance.GetDisplayText("ID_ORDER_OFFER_LESSER_THAN_BID_CONTINUE"), AlertImages.Information);
                         alertWindow.Closed += OnQuickOrderOverrideConfirmWindowClosed;
@@ -2936,8 +2936,8 @@ namespace PrineLia.UI
 
         private void OnQuickOrderOverrideConfirmWindowClosed(object sender, WindowClosedEventArgs e)
         {
-            // Declining an off-market alert drops the pending quick order.
-            if (e.DialogResult == false)
+            // Declining or dismissing an off-market alert drops the pending quick order.
+            if (e.DialogResult != true)
             {
                 quickOrderRequestEventArgs = null;
                 return;
