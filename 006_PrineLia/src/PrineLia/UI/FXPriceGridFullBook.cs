@@ -125,9 +125,9 @@ namespace PrineLia.UI
                         }
                     }
 
-                    // GetUID is called with the grid row e rather than the book index e + 1 used
-                    // when the row was added, so the id reported here is the one stored under e.
-                    oldViewIds.Add(GetUID(e));
+                    // GetUID is called with the book index e + 1 used when the row was added,
+                    // so the id reported here is the one stored for this row.
+                    oldViewIds.Add(GetUID(e + 1));
 
                     // remove the row
                     this.bookDepthPriceControlContainer.RowDefinitions.RemoveAt(e);
