@@ -321,7 +321,7 @@ namespace PrineLia.UI
             foreach (LadderRowDetails lrd in ladderRows)
             {
                 lrd.BidControl.ClearPrice();
-                lrd.OfferControl.ClearAdditionalPrice();
+                lrd.OfferControl.ClearPrice();
 
                 if (ordersubmitConfirmWindow != null && (ordersubmitConfirmWindow.FXPriceControlBaseObj == lrd.BidControl || ordersubmitConfirmWindow.FXPriceControlBaseObj == lrd.OfferControl))
                 {
