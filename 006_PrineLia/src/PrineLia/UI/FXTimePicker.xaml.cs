@@ -321,7 +321,7 @@ namespace PrineLia.UI
         private void OnGotFocus(object sender, RoutedEventArgs e)
         {
             //As the MouseDown event on the textbox propagates to the parent - this event can occur on clicking as well - ensure this used by the textbox does not get executed
-            if (!this.currentlyFocussed)
+            if (!this.currentlyFocussed && Mouse.LeftButton != MouseButtonState.Pressed)
             {
                 switch (this.DefaultFocus)
                 {
