@@ -136,9 +136,8 @@ namespace PrineLia.UI {
             }
             // Taken after the selection above, so it records what the combo actually shows rather
             // than the stored option. If the stored indicator is not in the list the selection is
-            // cleared and SelectedItem is null, so this line throws; the list must already hold
-            // the stored value.
-            initialDecimalIndicator = comboBoxThousandSeparator.SelectedItem.ToString();
+            // cleared and SelectedItem is null, so null is recorded.
+            initialDecimalIndicator = comboBoxThousandSeparator.SelectedItem != null ? comboBoxThousandSeparator.SelectedItem.ToString() : null;
 
             if (comboBoxNegIndicator.Items.Contains(userOptions.ICCOptionsObj.AmountFormat))
             {
@@ -161,8 +160,9 @@ namespace PrineLia.UI {
             SetSelectedTheme();
             this.suspendNotifications = false;
             // The stored value is recorded, not the combo's selection, so Cancel compares against
-            // what was saved even when that theme is no longer in the list.
-            initialTheme = userOptions.ICCOptionsObj.SelectedTheme;
+            // what was saved even when that theme is no longer in the list. An empty value is
+            // recorded as the default theme, as SetSelectedTheme shows it.
+            initialTheme = String.IsNullOrEmpty(userOptions.ICCOptionsObj.SelectedTheme) ? DEFAULT_THEME : userOptions.ICCOptionsObj.SelectedTheme;
 
             cbTOBOnBoard.IsChecked = userOptions.FXIOptionsObj.ShowTopOfBookPriceOnBoard;
 
