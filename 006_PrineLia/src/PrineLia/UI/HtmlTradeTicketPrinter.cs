@@ -753,8 +753,8 @@ namespace PrineLia.UI
 
                 printTemplateStr = printTemplateStr.Replace("$FAR_ACCOUNT_SELLS$", accountSells);
                 printTemplateStr = printTemplateStr.Replace("$FAR_ACCOUNT_BUYS$", accountBuys);
-                printTemplateStr = printTemplateStr.Replace("$FAR_SELLS$", sells + " " + farBuys);
-                printTemplateStr = printTemplateStr.Replace("$FAR_BUYS$", buys + " " + farSells);
+                printTemplateStr = printTemplateStr.Replace("$FAR_SELLS$", sells + " " + farSells);
+                printTemplateStr = printTemplateStr.Replace("$FAR_BUYS$", buys + " " + farBuys);
 
                 printTemplateStr = printTemplateStr.Replace("$FAR_FORWARD_POINTS$", Trade.DisplayFarForwardPoints);
                 printTemplateStr = printTemplateStr.Replace("$FAR_RATE$", Trade.DisplayFarRate);
