@@ -390,7 +390,7 @@ namespace PrineLia.UI
                     this.tickChartDataCollection = value;
                     this.UpdateMidRateDataObject();
 
-                    this.OnPropertyChanged("TickChartDataCollection");
+                    this.RaisePropertyChanged("TickChartDataCollection");
                 }
             }
         }
@@ -425,7 +425,7 @@ namespace PrineLia.UI
                 {
                     this.midRate = value;
 
-                    this.OnPropertyChanged("MidRate");
+                    this.RaisePropertyChanged("MidRate");
                 }
             }
         }
@@ -440,7 +440,7 @@ namespace PrineLia.UI
                 {
                     this.displayMidRate = value;
 
-                    this.OnPropertyChanged("DisplayMidRate");
+                    this.RaisePropertyChanged("DisplayMidRate");
                 }
             }
         }
