@@ -175,6 +175,11 @@ namespace PrineLia.UI
 
         {
 
+            if (this.currentLoginUIMode == LoginUIModes.ChangePassword)
+            {
+                this.HidePasswordChangeUI();
+            }
+
             this.currentLoginUIMode = LoginUIModes.StaticPasswordLogin;
 
             this.textBoxUserName.IsEnabled = true;
@@ -699,6 +704,8 @@ namespace PrineLia.UI
             textBlockForgotPassword.Visibility = Visibility.Visible;
 
             this.pwdGuideContainer.Visibility = Visibility.Collapsed;
+
+            this.Height = LOGIN_CONTROL_HEIGHT + this.rowOneTimePassword.Height.Value;
 
             this.textBoxUserName.IsEnabled = true;
 
