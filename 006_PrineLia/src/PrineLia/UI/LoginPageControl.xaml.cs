@@ -204,13 +204,15 @@ namespace PrineLia.UI
 		/// </summary>
 		private void SetLoginControlHeight(string MessageText)
         {
-            // Text over 50 characters gets the taller message row. Calling this repeatedly with
-            // long text grows the height by 16 each time, because nothing checks whether the row
-            // is already expanded.
+            // Text over 50 characters gets the taller message row. The height grows only when
+            // the row is not already expanded.
             if (MessageText.Length > 50)
             {
-				loginControl.rowMessage.Height = new GridLength(LoginPageControl.LOGIN_ERROR_MSG_EXPANDED_ROW_HEIGHT);
-				loginControl.Height = loginControl.Height - LoginPageControl.LOGIN_ERROR_MSG_ROW_HEIGHT + LoginPageControl.LOGIN_ERROR_MSG_EXPANDED_ROW_HEIGHT;
+				if (loginControl.rowMessage.Height.Value != LoginPageControl.LOGIN_ERROR_MSG_EXPANDED_ROW_HEIGHT)
+				{
+					loginControl.rowMessage.Height = new GridLength(LoginPageControl.LOGIN_ERROR_MSG_EXPANDED_ROW_HEIGHT);
+					loginControl.Height = loginControl.Height - LoginPageControl.LOGIN_ERROR_MSG_ROW_HEIGHT + LoginPageControl.LOGIN_ERROR_MSG_EXPANDED_ROW_HEIGHT;
+				}
 			}
             else
             {
