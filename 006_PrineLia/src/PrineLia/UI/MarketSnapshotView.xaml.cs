@@ -258,7 +258,8 @@ namespace PrineLia.UI
             {
                 ListBoxItem lbItem = listBoxMktSnapshot.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                 // Only items whose container has already been generated can be sized here.
-                lbItem.Height = row1.ActualHeight;
+                if (lbItem != null)
+                    lbItem.Height = row1.ActualHeight;
             }
             // Width is forced only in the interactive layout. Below 900 pixels the list keeps 900
             // and scrolls horizontally; otherwise it fills the viewer.
