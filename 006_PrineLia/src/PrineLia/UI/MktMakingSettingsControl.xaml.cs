@@ -795,6 +795,8 @@ namespace PrineLia.UI
         {
             // The provider buttons act on the providers of the currency pair currently selected.
             var selectedItem = this.listBoxCcySelected.SelectedItem as MktMakerViewCcyDetails;
+            if (selectedItem == null)
+                return;
             MoveAllProvider(selectedItem.SelectedProviders, selectedItem.SupportedProviders);
         }
 
@@ -836,6 +838,8 @@ namespace PrineLia.UI
         private void OnAddAllLPClick(object sender, RoutedEventArgs e)
         {
             var selectedItem = this.listBoxCcySelected.SelectedItem as MktMakerViewCcyDetails;
+            if (selectedItem == null)
+                return;
             MoveAllProvider(selectedItem.SupportedProviders, selectedItem.SelectedProviders);
 
             if (listBoxLPSelectedIsInErrorMode)
