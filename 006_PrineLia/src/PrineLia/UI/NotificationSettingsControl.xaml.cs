@@ -251,9 +251,9 @@ namespace PrineLia.UI
             if (selectedNotificationAlert != null)
             {
                 selectedNotificationAlert.PlayVoiceAlert = false;
-                // Clearing the voice option also clears the audio option on the alert. The Play
-                // sound checkbox itself is not unchecked here.
-                selectedNotificationAlert.PlayAudioAlert = false;
+                // The audio option on the alert is kept in step with the Play sound checkbox,
+                // which is not changed here.
+                selectedNotificationAlert.PlayAudioAlert = checkBoxPlaySound.IsChecked == true;
             }
         }
 
