@@ -912,7 +912,7 @@ namespace PrineLia.UI
                     currentPricePanelOptions.FXIExecutionRangeList.Add(new FXIExecutionRangeOptions()
                     {
                         UseMarketRange = executionRangeObj.UseRange,
-                        DealtSize = new Amount(executionRangeObj.DealtSize, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.userOptions, this.comboBoxCcyPairs.Text)),
+                        DealtSize = new Amount(executionRangeObj.DealtSize, ESPDealingUtils.ShouldAppendAutomaticUOMShortcut(this.userOptions, this.activeCcyPair ?? this.comboBoxCcyPairs.Text)),
                         MarketRange = executionRangeObj.Range,
                         FillAtMarketRange = executionRangeObj.FillAtMktRange,
                         Expiry = executionRangeObj.Expiry
