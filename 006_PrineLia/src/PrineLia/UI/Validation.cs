@@ -63,6 +63,8 @@ namespace PrineLia.UI
                     string innerMessage = MessageDisplayUtils.Instance.GetDisplayText(ErrorCode);
                     string appTitle = BrameVan.Portable.GlobalData.ApplicationInfo.ApplicatiionTitle;
                     FXIAlertWindow fxAlertWindow = new FXIAlertWindow(appTitle, innerMessage, AlertImages.Error);
+                    if (Callback != null)
+                        fxAlertWindow.Closed += Callback;
                     fxAlertWindow.ShowValidationError(null, ValidationErrorWindowButtons.OK, ValidationErrorWindowButtons.OK);
                 }
             }
@@ -84,9 +86,9 @@ namespace PrineLia.UI
             bool IsValidAmount = ValidateAmount(ref AmountText, false, CcyPair, out errCd, null);
             if (IsValidAmount)
             {
-                // Built from the original text, not the expanded AmountText returned by
-                // validation.
-                Amount amt = new Amount(OrderAmount, false);
+                // Built from the expanded AmountText returned by validation, not the original
+                // text.
+                Amount amt = new Amount(AmountText, false);
                 decimal OrdrAmt = amt.AbsoluteDecimalAmount;
                 Options options = (BrameVan.Portable.GlobalData.AppData.OptionsObj as Options);
                 if (options != null)
