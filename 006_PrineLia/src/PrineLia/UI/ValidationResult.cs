@@ -99,8 +99,8 @@ namespace PrineLia.UI
                 FXIAlertWindow fxAlertWindow = new FXIAlertWindow(MessageDisplayUtils.Instance.GetDisplayText("ID_VALIDATION_WARNING_CAPTION"), sb.ToString(), AlertImages.Information);
                 fxAlertWindow.Closed += new EventHandler<WindowClosedEventArgs>((obj, args) =>
                 {
-                    // A null dialog result counts as accepting.
-                    if (args.DialogResult != false)
+                    // Only an explicit Yes counts as accepting.
+                    if (args.DialogResult == true)
                     {
                         Action();
                     }
