@@ -675,8 +675,8 @@ namespace BrameVan.Common.Data
             this.ProviderName = DataSrcRateSourceObj.ProviderName;
             this.BigFigure = DataSrcRateSourceObj.BigFigure;
             this.Pips = DataSrcRateSourceObj.Pips;
-            // Cast before the null check further down, so a source with no quote fails here.
-            this.ProviderShortName = (DataSrcRateSourceObj.FXQuoteObj as FXQuote).Provider;
+            // A source with no quote keeps its own short name.
+            this.ProviderShortName = DataSrcRateSourceObj.FXQuoteObj != null ? DataSrcRateSourceObj.FXQuoteObj.Provider : DataSrcRateSourceObj.ProviderShortName;
             this.PriceGroup = DataSrcRateSourceObj.PriceGroup;
             this.PriceMovementIndicator = DataSrcRateSourceObj.PriceMovementIndicator;
             this.ShowBigFigure = DataSrcRateSourceObj.ShowBigFigure;
