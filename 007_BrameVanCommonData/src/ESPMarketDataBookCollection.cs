@@ -43,8 +43,11 @@ namespace BrameVan.Common.Data
         /// </summary>
         public static void ClearAll()
         {
-            marketDataBooks.Clear();
-            orderBookQuotes.Clear();
+            lock (bookLock)
+            {
+                marketDataBooks.Clear();
+                orderBookQuotes.Clear();
+            }
             RestAggregatorInstance();
         }
 
