@@ -72,10 +72,12 @@ namespace BrameVan.Common.Data
                         prevRate = sortedQuote.FXQuoteObj.Rate;
             }
 
-            // This pass skips the null and zero-rate checks of the first pass.
+            // This pass skips the zero-rate check of the first pass.
             for (int i = 1; i < SortedQuotes.Count; i++)
             {
                 DataSrcRate sortedQuote = SortedQuotes[i];
+                if (sortedQuote == null)
+                    continue;
 
                 if (sortedQuote.FXQuoteObj.Rate == prevRate)
                     sortedQuote.PriceGroup = grpBlue;
