@@ -228,22 +228,25 @@ namespace BrameVan.Common.Data.MarketMaker
                 return null;
 
             CorePricesData tieredData = null;
-            // The ContainsKey test runs without the lock, so two threads can still both reach
-            // AddTieredData for the same pair; the check inside it keeps only one object.
-            if (this.ContainsKey(CcyPair))
+            // The lookup holds the same lock as AddTieredData, so a read never overlaps a
+            // creation; the check inside AddTieredData keeps only one object.
+            lock (this)
             {
-                tieredData = this[CcyPair];
-            }
-            else
-            {
-                tieredData = this.AddTieredData(CcyPair);
+                if (this.ContainsKey(CcyPair))
+                {
+                    tieredData = this[CcyPair];
+                }
+                else
+                {
+                    tieredData = this.AddTieredData(CcyPair);
+                }
             }
             return tieredData;
         }
 
         /// <summary>
         /// Synchronized locks on the repository instance, so every creation runs one at a time;
-        /// plain reads are not covered by this lock.
+        /// plain reads outside GetTieredData are not covered by this lock.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private CorePricesData AddTieredData(string CcyPair)
