@@ -290,9 +290,12 @@ namespace BrameVan.Common.Data.MarketMaker
       if (string.IsNullOrEmpty(CcyPair))
         return null;
 
-      if (ContainsKey(CcyPair))
+      lock (this)
       {
-        return this[CcyPair];
+        if (ContainsKey(CcyPair))
+        {
+          return this[CcyPair];
+        }
       }
 
       // Creation is synchronized and checks the key again, so two racing callers end up sharing
