@@ -20,9 +20,12 @@ namespace BrameVan.Common.Data.MarketMaker
             if (string.IsNullOrEmpty(CcyPair))
                 return null;
 
-            // The ContainsKey check runs without the lock; the synchronized add checks again.
-            if (ContainsKey(CcyPair))
-                return this[CcyPair];
+            // The ContainsKey check runs under the same lock as the synchronized add, which checks again.
+            lock (this)
+            {
+                if (ContainsKey(CcyPair))
+                    return this[CcyPair];
+            }
 
             try
             {
