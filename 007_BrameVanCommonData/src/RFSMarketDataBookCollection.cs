@@ -36,12 +36,15 @@ namespace BrameVan.Common.Data
         }
 
         /// <summary>
-        /// Clears books without taking bookLock, so a concurrent Update can race with it.
+        /// Clears books under bookLock, so a concurrent Update cannot race with it.
         /// </summary>
         public static void ClearAll()
         {
-            marketDataBooks.Clear();
-            RestAggregatorInstance();
+            lock (bookLock)
+            {
+                marketDataBooks.Clear();
+                RestAggregatorInstance();
+            }
         }
 
         /// <summary>
