@@ -136,7 +136,7 @@ namespace BrameVan.Common.Data
             // For swaps, a near dealt amount smaller than the far one marks both legs as flipped
             // before the spread is applied.
             bool IsBidOfferRateFlipped = false;
-            if(rfsPriceRequest.PriceType == TradeTypes.SWP || rfsPriceRequest.PriceType == TradeTypes.SWP)
+            if(rfsPriceRequest.PriceType == TradeTypes.SWP || rfsPriceRequest.PriceType == TradeTypes.FXS)
             {
                 if (rfsPriceRequest.DealtAmount < rfsPriceRequest.FarDealtAmount)
                     IsBidOfferRateFlipped = true;
@@ -150,8 +150,8 @@ namespace BrameVan.Common.Data
                 if (rfsQuote.FarLegQuote != null)
                 {
                     RFSQuote FarLegQuote = rfsQuote.FarLegQuote as RFSQuote;
-                    SubscriptionRequest.CustomerSpreadConfigObj.UpdateSpread(FarLegQuote, QuoteBook.FarValueDate);
                     FarLegQuote.IsBidOfferRateFlipped = IsBidOfferRateFlipped;
+                    SubscriptionRequest.CustomerSpreadConfigObj.UpdateSpread(FarLegQuote, QuoteBook.FarValueDate);
                 }
             }
 
@@ -164,8 +164,8 @@ namespace BrameVan.Common.Data
                 if (rfsQuote.FarLegQuote != null)
                 {
                     RFSQuote FarLegQuote = rfsQuote.FarLegQuote as RFSQuote;
-                    SubscriptionRequest.CustomerSpreadConfigObj.UpdateSpread(FarLegQuote, QuoteBook.FarValueDate);
                     FarLegQuote.IsBidOfferRateFlipped = IsBidOfferRateFlipped;
+                    SubscriptionRequest.CustomerSpreadConfigObj.UpdateSpread(FarLegQuote, QuoteBook.FarValueDate);
                 }
             }
         }
