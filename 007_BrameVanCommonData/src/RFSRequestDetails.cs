@@ -41,25 +41,28 @@ namespace BrameVan.Common.Data
         /// </summary>
         public static void Remove(string ViewId)
         {
-            if (viewIdToRequestIdMap.ContainsKey(ViewId))
+            lock (collectionLock)
             {
-                RFSRequest rfsRequestObj = viewIdToRequestIdMap[ViewId];
-                if (rfsRequestObj != null)
+                if (viewIdToRequestIdMap.ContainsKey(ViewId))
                 {
-                    lock (collectionLock)
+                    RFSRequest rfsRequestObj = viewIdToRequestIdMap[ViewId];
+                    if (rfsRequestObj != null)
                     {
-                        viewIdToRequestIdMap.Remove(ViewId);
+                        lock (collectionLock)
+                        {
+                            viewIdToRequestIdMap.Remove(ViewId);
+                        }
                     }
-                }
-                // Dereferences rfsRequestObj even when the null check above failed, so a null
-                // entry in the view map throws here.
-                if (requestCollection.ContainsKey(rfsRequestObj.ReferenceId))
-                {
-                    lock (collectionLock)
+                    // Dereferences rfsRequestObj even when the null check above failed, so a null
+                    // entry in the view map throws here.
+                    if (requestCollection.ContainsKey(rfsRequestObj.ReferenceId))
                     {
-                        requestCollection.Remove(rfsRequestObj.ReferenceId);
+                        lock (collectionLock)
+                        {
+                            requestCollection.Remove(rfsRequestObj.ReferenceId);
+                        }
+                        DataSrcHolder.GetRFSInstance().GetMarkeDataBookByReferenceId(rfsRequestObj.ReferenceId);
                     }
-                    DataSrcHolder.GetRFSInstance().GetMarkeDataBookByReferenceId(rfsRequestObj.ReferenceId);
                 }
             }
         }
@@ -67,9 +70,12 @@ namespace BrameVan.Common.Data
         public static RFSRequest GetRFSRequestByViewId(string ViewId)
         {
             RFSRequest rfsRequestObj = null;
-            if (viewIdToRequestIdMap.ContainsKey(ViewId))
+            lock (collectionLock)
             {
-                rfsRequestObj = viewIdToRequestIdMap[ViewId];
+                if (viewIdToRequestIdMap.ContainsKey(ViewId))
+                {
+                    rfsRequestObj = viewIdToRequestIdMap[ViewId];
+                }
             }
             return rfsRequestObj;
         }
@@ -81,9 +87,12 @@ namespace BrameVan.Common.Data
         {
             string refId = string.Empty;
             RFSRequest rfsRequestObj = null;
-            if (viewIdToRequestIdMap.ContainsKey(ViewId))
+            lock (collectionLock)
             {
-                rfsRequestObj = viewIdToRequestIdMap[ViewId];
+                if (viewIdToRequestIdMap.ContainsKey(ViewId))
+                {
+                    rfsRequestObj = viewIdToRequestIdMap[ViewId];
+                }
             }
             if (rfsRequestObj == null)
             {
@@ -96,9 +105,12 @@ namespace BrameVan.Common.Data
         internal static RFSRequest GetRFSRequest(string ReferenceId)
         {
             RFSRequest rfsRequestObj = null;
-            if (requestCollection.ContainsKey(ReferenceId))
+            lock (collectionLock)
             {
-                rfsRequestObj = requestCollection[ReferenceId];
+                if (requestCollection.ContainsKey(ReferenceId))
+                {
+                    rfsRequestObj = requestCollection[ReferenceId];
+                }
             }
             return rfsRequestObj;
         }
