@@ -194,6 +194,8 @@ namespace BrameVan.Common.Data
                 return;
             }
 
+            pollingFailureCount = 0;
+
             // This condition parses as (known version and a different one) or Disconnected. An
             // empty version after Clear never triggers a reload, so the first successful poll just
             // stores its data. While Disconnected, any successful response starts a full reload of
@@ -320,8 +322,7 @@ namespace BrameVan.Common.Data
 
         private void HandleSettingsChanged()
         {
-            // The failure count is reset here and nowhere else, so failures keep counting across
-            // successful polls until a reload.
+            // The failure count is reset here and on every successful poll.
             pollingFailureCount = 0;
             lock (lockObj)
             {
