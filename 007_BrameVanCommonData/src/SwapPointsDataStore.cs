@@ -194,8 +194,8 @@ namespace BrameVan.Common.Data
         }
 
         /// <summary>
-        /// Only the response handler is detached; updates still arrive and, with the request map
-        /// empty, the indexer in the update handler throws and is logged.
+        /// The response handler is detached and attached again once; updates still arrive and,
+        /// with the request map empty, the update handler skips them.
         /// </summary>
         public void Reset()
         {
@@ -203,6 +203,7 @@ namespace BrameVan.Common.Data
             swapPointsRepository.Clear();
 
             GridAPIClient.Instance.SwapPointsSubscriptionResponseReceived -= OnSwapPointsSubscriptionResponseReceived;
+            GridAPIClient.Instance.SwapPointsSubscriptionResponseReceived += OnSwapPointsSubscriptionResponseReceived;
         }
 
         public Dictionary<string, DisplaySwapPointsData> GetSwapPoints(string CcyPair)
@@ -316,9 +317,9 @@ namespace BrameVan.Common.Data
             {
                 foreach (SwapPointsUpdateData SwapPointsUpDateDataObj in e.SwapPointsCollection)
                 {
-                    // Throws KeyNotFoundException for an unrequested pair, so the rest of the
-                    // batch is skipped; pairs already stored are still notified.
-                    SwapPointsRequest SwapPointsRequestObj = swapPointsRequestRepository[SwapPointsUpDateDataObj.CcyPairName];
+                    // An unrequested pair is skipped; the rest of the batch is still processed.
+                    SwapPointsRequest SwapPointsRequestObj = null;
+                    swapPointsRequestRepository.TryGetValue(SwapPointsUpDateDataObj.CcyPairName, out SwapPointsRequestObj);
 
                     if (SwapPointsRequestObj != null)
                     {
