@@ -181,7 +181,10 @@ namespace BrameVan.Common.GridAPI
 
                 MessageLogger.Instance.LogException(MessageLogTypes.Both, "Exception at HttpAccess.OnPostStreamCallback.", WebEx);
                 RequestStateObj.ErrorCode = errorMsg;
-                NotifyWebResponse(RequestStateObj);
+                if (RequestStateObj.ErrorMsg != "Request Timed out")
+                {
+                    NotifyWebResponse(RequestStateObj);
+                }
 
             }
             catch (Exception ex)       
