@@ -384,6 +384,8 @@ namespace BrameVan.Common.GridAPI
             info.AddValue("TradeChannel", this.TradeChannel ?? string.Empty);
             info.AddValue("AggregatedFills", this.AggregatedFills);
             info.AddValue("TimeStamp", this.TimeStamp);
+            info.AddValue("ExecutionStrategyType", this.ExecutionStrategyType);
+            info.AddValue("VerifiedTradeIds", this.VerifiedTradeIds);
             info.AddValue("MarketRate", this.MarketRate);
             info.AddValue("DisplayContingencyType", this.DisplayContingencyType ?? string.Empty);
             info.AddValue("DisplayOrderExecutionStrategy", this.DisplayOrderExecutionStrategy ?? string.Empty);
@@ -393,10 +395,11 @@ namespace BrameVan.Common.GridAPI
 
         public Order Clone()
         {
-            // MemberwiseClone shares every reference field with the source. The lists below are
-            // copied so that adding or removing items on the clone does not change the original.
-            // The Trade and ContingencyParams objects inside those lists are still shared.
-            var cloneInstance = this.MemberwiseClone() as Order;
+            // OrderBase.Clone gives the clone its own change list, lock and cancelled trades and
+            // no event subscribers. The lists below are copied so that adding or removing items
+            // on the clone does not change the original. The Trade and ContingencyParams objects
+            // inside those lists are still shared.
+            var cloneInstance = base.Clone() as Order;
 
             // Clone reference type member variables.
             if (this.VerifiedTradeIds != null)
@@ -470,13 +473,16 @@ namespace BrameVan.Common.GridAPI
                 // dealt currency is the base, settled divided by dealt gives it, for example
                 // 126,500 / 100,000 = 1.265. When the dealt currency is the term currency, the
                 // ratio is inverted.
-                if (ccyPair.BaseCurrency == this.DealtCcy)
+                if (amounts.Item1 != 0 && amounts.Item2 != 0)
                 {
-                    this.FillPrice = amounts.Item2 / amounts.Item1;
-                }
-                else
-                {
-                    this.FillPrice = amounts.Item1 / amounts.Item2;
+                    if (ccyPair.BaseCurrency == this.DealtCcy)
+                    {
+                        this.FillPrice = amounts.Item2 / amounts.Item1;
+                    }
+                    else
+                    {
+                        this.FillPrice = amounts.Item1 / amounts.Item2;
+                    }
                 }
             }
 
@@ -545,10 +551,13 @@ namespace BrameVan.Common.GridAPI
                 // attempted.
                 if (this.FilledAmount != 0)
                 {
-                    // This price uses TermAmount, while UpdateFilledAmountUsingTrades uses
-                    // SettledAmount through GetVerifiedDealtAndSettledAmount.
-                    var settledAmount = this.VerifiedTrades.Sum(t => t.TermAmount);
-                    calcFillPrice = settledAmount / this.FilledAmount;
+                    // Like UpdateFilledAmountUsingTrades, the price comes from verified trades only
+                    // and is expressed as term amount per base amount.
+                    var amounts = this.GetVerifiedDealtAndSettledAmount();
+                    if (amounts.Item1 != 0 && amounts.Item2 != 0)
+                    {
+                        calcFillPrice = new CurrencyPair(this.CcyPair).BaseCurrency == this.DealtCcy ? amounts.Item2 / amounts.Item1 : amounts.Item1 / amounts.Item2;
+                    }
                 }
                 this.FillPrice = calcFillPrice;
 
