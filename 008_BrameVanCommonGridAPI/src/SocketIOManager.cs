@@ -29,7 +29,7 @@ namespace BrameVan.Common.GridAPI
         Action<object> tickerUnSubscribeResponseAction;
         Action<object> reconnectAction;
         Action<object> reconnectFailedAction;
-        DateTime timeLastHeartbeatRequestSent = DateTime.Now;
+        DateTime timeLastHeartbeatRequestSent = DateTime.UtcNow;
         Socket socket;
         Thread heardBeatThread;
         AutoResetEvent autoResetEvent;
@@ -154,6 +154,7 @@ namespace BrameVan.Common.GridAPI
                     socket.Off("tickerSubscribeResponse");
                     socket.Off("fxBenchmarkSubscribeResponse");
                     socket.Off("tickerUnSubscribeResponse");
+                    socket.Close();
                     try
                     {
                         if (heardBeatThread != null && heardBeatThread.IsAlive)
@@ -300,7 +301,7 @@ namespace BrameVan.Common.GridAPI
             int ArrayStartPos = MessageStr.IndexOf('[');
             if (ArrayStartPos != -1)
             {
-                string AckId = MessageStr.Substring(0, ArrayStartPos - 1);
+                string AckId = ArrayStartPos > 0 ? MessageStr.Substring(0, ArrayStartPos - 1) : string.Empty;
                 MessageStr = MessageStr.Substring(ArrayStartPos);
                 // The ack goes out on a separate task, so processing the deal does not wait on the
                 // emit.
@@ -508,7 +509,7 @@ namespace BrameVan.Common.GridAPI
             while (true)
             {
                 var currenttime = GetCurrentUTCTime();
-                TimeSpan ts = DateTime.Now.Subtract(timeLastHeartbeatRequestSent);
+                TimeSpan ts = DateTime.UtcNow.Subtract(timeLastHeartbeatRequestSent);
                 double diff = ts.TotalMilliseconds;
 
                 if (diff < GetHeartbeatInterval())
@@ -523,7 +524,7 @@ namespace BrameVan.Common.GridAPI
                     JObject json = new JObject();
                     json["time"] = GetCurrentUTCTime();
                     MessageLogger.Instance.LogMessage(MessageLogTypes.WEBSOCKET, "Websocket: Sending testrequest: " + json.ToString(Newtonsoft.Json.Formatting.None));
-                    timeLastHeartbeatRequestSent = DateTime.Now;
+                    timeLastHeartbeatRequestSent = DateTime.UtcNow;
                     socket.Emit("testrequest", json);
                 }
                 autoResetEvent.WaitOne();
