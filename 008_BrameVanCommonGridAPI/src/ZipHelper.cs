@@ -33,9 +33,13 @@ namespace BrameVan.Common.GridAPI
                 ICSharpCode.SharpZipLib.Zip.Compression.Deflater compressor = new ICSharpCode.SharpZipLib.Zip.Compression.Deflater();
                 compressor.SetInput(inputData);
                 compressor.Finish();
-                // Output beyond the size of outputData is dropped without notice, and the caller
+                // Output that does not fit in outputData is reported as false, and the caller
                 // is never told how many bytes were written.
                 compressor.Deflate(outputData);
+                if (!compressor.IsFinished)
+                {
+                    return false;
+                }
             }
             catch (Exception exc)
             {
@@ -65,6 +69,11 @@ namespace BrameVan.Common.GridAPI
                 // Zero inflated bytes is reported as failure, so an empty payload can't be told
                 // apart from input too short to inflate.
                 if (decompressedSize == 0)
+                {
+                    return false;
+                }
+                // Output that does not fit in outputData is reported as failure.
+                if (decompressor.Inflate(new byte[1]) > 0)
                 {
                     return false;
                 }
