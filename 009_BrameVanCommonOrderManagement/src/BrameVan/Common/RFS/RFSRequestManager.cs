@@ -17,8 +17,8 @@ namespace BrameVan.Common.RFS
         private static object SyncRoot = new object();
         private static RFSRequestManager rfsRequestManager;
         /// <summary>
-        /// The list itself is not locked. Each request's LockObj guards changes to that request's
-        /// state.
+        /// Access to the list is locked on the list itself. Each request's LockObj guards changes
+        /// to that request's state.
         /// </summary>
         private List<RFSRequest> rfsRequests = new List<RFSRequest>();
         private long sequenceId;
@@ -96,7 +96,10 @@ namespace BrameVan.Common.RFS
                 GridAPIClient.Instance.RFSRequestStateUpdated -= OnRFSRequestStateUpdated;
                 GridAPIClient.Instance.RFSPriceCancellationAcknowledged -= OnRFSPriceCancellationAcknowledged;
             }
-            rfsRequests.Clear();
+            lock (rfsRequests)
+            {
+                rfsRequests.Clear();
+            }
             if (tradeAcknowledgementManager != null)
             {
                 tradeAcknowledgementManager.Clear();
@@ -109,7 +112,11 @@ namespace BrameVan.Common.RFS
 
             // Only one active request is allowed per ViewId. A second request for the same view is
             // logged and dropped.
-            var request = rfsRequests.FirstOrDefault(t => (t.ViewId == RFSPriceRequestObj.ViewId && t.IsActive));
+            RFSRequest request;
+            lock (rfsRequests)
+            {
+                request = rfsRequests.FirstOrDefault(t => (t.ViewId == RFSPriceRequestObj.ViewId && t.IsActive));
+            }
             if (request != null)
             {
                 MessageLogger.Instance.LogMessage("RFS: Ignoring Request. Active Request exists for ViewId:" + request.ViewId + "|" + request.ClientReferenceId);
@@ -125,7 +132,10 @@ namespace BrameVan.Common.RFS
             var rfsRequestId = CreateRFSClientReferenceId();
             RFSPriceRequestObj.ClientReferenceId = rfsRequestId;
             request = new RFSRequest(RFSPriceRequestObj);
-            rfsRequests.Add(request);
+            lock (rfsRequests)
+            {
+                rfsRequests.Add(request);
+            }
             #endregion
 
             #region Start async request
@@ -148,7 +158,11 @@ namespace BrameVan.Common.RFS
             // Only active requests can be cancelled. The state is marked as cancellation in
             // progress before the gateway call, so a later cancellation ack finds an active
             // request to close.
-            var rfsRequestObj = rfsRequests.FirstOrDefault(t => t.ReferenceId == NothingDoneRequest.ReferenceId && t.IsActive);
+            RFSRequest rfsRequestObj;
+            lock (rfsRequests)
+            {
+                rfsRequestObj = rfsRequests.FirstOrDefault(t => t.ReferenceId == NothingDoneRequest.ReferenceId && t.IsActive);
+            }
             if (rfsRequestObj == null)
             {
                 MessageLogger.Instance.LogMessage("RFS: No active request found for Reference Id:" + NothingDoneRequest.ReferenceId);
@@ -166,7 +180,11 @@ namespace BrameVan.Common.RFS
 
         public void CancelRFSPrice(string ViewId)
         {
-            var rfsRequestObj = rfsRequests.FirstOrDefault(t => t.ViewId == ViewId && t.IsActive);
+            RFSRequest rfsRequestObj;
+            lock (rfsRequests)
+            {
+                rfsRequestObj = rfsRequests.FirstOrDefault(t => t.ViewId == ViewId && t.IsActive);
+            }
             if (rfsRequestObj == null)
             {
                 MessageLogger.Instance.LogMessage("RFS: No active request found for ViewId:" + ViewId);
@@ -197,16 +215,16 @@ namespace BrameVan.Common.RFS
                 return;
             }
             // TradeRequest is set before the send, so a repeated call for the same request is
-            // treated as a duplicate. The state becomes DealInProgress only after the send
-            // returns.
+            // treated as a duplicate. The state becomes DealInProgress before the send, so an ack
+            // or trade that arrives before the send returns is applied.
             rfsReqObj.TradeRequest = RFSTradeRequestObj;
             MessageLogger.Instance.LogMessage("RFS: Dispatching Trade Request to Grid API:" + rfsReqObj.ReferenceId + "|" + RFSTradeRequestObj.TradeSide + "|" + Converter.ConvertToString(RFSTradeRequestObj.AcceptedPrice) + "|" + RFSTradeRequestObj.RFSQuoteId);
-            GridAPIClient.Instance.SendRFSTradeRequest(RFSTradeRequestObj);
             lock (rfsReqObj.LockObj)
             {
                 rfsReqObj.RequestState = RFSRequestStates.DealInProgress;
             }
             NotifyRFSRequestUpdate(rfsReqObj);
+            GridAPIClient.Instance.SendRFSTradeRequest(RFSTradeRequestObj);
         }
 
         /// <summary>
@@ -215,11 +233,14 @@ namespace BrameVan.Common.RFS
         /// </summary>
         public void ClearAll()
         {
-            foreach (var req in rfsRequests)
+            lock (rfsRequests)
             {
-                RFSRequestDetails.Remove(req.ViewId);
+                foreach (var req in rfsRequests)
+                {
+                    RFSRequestDetails.Remove(req.ViewId);
+                }
+                rfsRequests.Clear();
             }
-            rfsRequests.Clear();
         }
         #endregion
 
@@ -581,7 +602,10 @@ namespace BrameVan.Common.RFS
         private RFSRequest GetRFSRequestByClientReferenceId(string ClientReferenceId)
         {
             RFSRequest request = null;
-            request = rfsRequests.FirstOrDefault(t => t.ClientReferenceId == ClientReferenceId);
+            lock (rfsRequests)
+            {
+                request = rfsRequests.FirstOrDefault(t => t.ClientReferenceId == ClientReferenceId);
+            }
             return request;
         }
 
@@ -592,7 +616,10 @@ namespace BrameVan.Common.RFS
         private RFSRequest GetRFSRequestByReferenceId(string ReferenceId)
         {
             RFSRequest request = null;
-            request = rfsRequests.FirstOrDefault(t => t.ReferenceId == ReferenceId);
+            lock (rfsRequests)
+            {
+                request = rfsRequests.FirstOrDefault(t => t.ReferenceId == ReferenceId);
+            }
             return request;
         }
 
