@@ -99,6 +99,7 @@ namespace BrameVan.Common.OrderManagement
         public void InitializePostLogin()
         {
             isSubsciptionSuccessful = null;
+            retryCount = 0;
             try
             {
                 // Removing first keeps a repeated login from attaching the handler twice. Removing
@@ -332,13 +333,13 @@ namespace BrameVan.Common.OrderManagement
 
         void LogNotificationMessages(ChiefDealerNotificationEventArgs e)
         {
-            foreach (Trade tradeObj in e.TradeCollection)
+            foreach (Trade tradeObj in e.TradeCollection ?? Enumerable.Empty<Trade>())
             {
                 if (tradeObj == null) return;
                 MessageLogger.Instance.LogMessage(MessageLogTypes.DEBUG, " Trade received at CDMessageController: " + tradeObj.TradeId + "|" + tradeObj.OrderId + "|" + tradeObj.TradeType.ToString() + "|" + tradeObj.TradingEvent.ToString());
             }
 
-            foreach (OrderBase ordObj in e.OrderCollection)
+            foreach (OrderBase ordObj in e.OrderCollection ?? Enumerable.Empty<OrderBase>())
             {
                 if (ordObj == null) return;
                 MessageLogger.Instance.LogMessage(MessageLogTypes.DEBUG, " Order received at CDMessageController: " + ordObj.OrderId + "|" + ordObj.OrderState.ToString() + "|" + ordObj.IsLoggedInUserOrder.ToString());
