@@ -33,7 +33,10 @@ namespace BrameVan.Common.OrderManagement
                         // createObjectLock comes from the base OrderBook, so creation of this book
                         // uses the same lock as the base book.
                         System.Threading.Monitor.Enter(createObjectLock);
-                        chiefDealerOrderBook = new ChiefDealerOrderBook();
+                        if (chiefDealerOrderBook == null)
+                        {
+                            chiefDealerOrderBook = new ChiefDealerOrderBook();
+                        }
                     }
                     finally
                     {
