@@ -123,6 +123,7 @@ namespace BrameVan.Common.OrderManagement
         /// Builds a new book on each call, with one quote per leg price, bids before offers. Always
         /// returns a book, which is empty when the pair is unknown or has no prices.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public ESPQuoteBook GetOrderBook(string CcyPairName)
         {
             ESPQuoteBook quoteBookObj = new ESPQuoteBook("FXI");
