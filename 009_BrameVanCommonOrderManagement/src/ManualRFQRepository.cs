@@ -78,8 +78,8 @@ namespace BrameVan.Common.OrderManagement
                     return;
                 }
 
-                // This lookup is not under SyncRoot, so HandleNewRequest repeats it inside the
-                // lock before adding.
+                // This lookup releases SyncRoot before the add, so HandleNewRequest repeats it
+                // inside the lock before adding.
                 ManualRFQRequest Request = GetRequestById(ManualRFQRequestObj.Id);
 
                 if (Request == null)
@@ -195,12 +195,15 @@ namespace BrameVan.Common.OrderManagement
                 return null;
             }
 
-            if (!this.ContainsKey(Id))
+            lock (SyncRoot)
             {
-                return null;
-            }
+                if (!this.ContainsKey(Id))
+                {
+                    return null;
+                }
 
-            return this[Id];
+                return this[Id];
+            }
         }
 
         #endregion
@@ -232,9 +235,12 @@ namespace BrameVan.Common.OrderManagement
 
         public List<string> GetAllRequestIds()
         {
-            // Copies the keys so callers can iterate while the dictionary changes.
-            List<String> OrderIds = Keys.ToList();
-            return OrderIds;
+            // Copies the keys under SyncRoot so callers can iterate while the dictionary changes.
+            lock (SyncRoot)
+            {
+                List<String> OrderIds = Keys.ToList();
+                return OrderIds;
+            }
         }
 
         /// <summary>
@@ -255,7 +261,7 @@ namespace BrameVan.Common.OrderManagement
                     continue;
                 }
 
-                ManualRFQRequest RequestObj = this[Id];
+                ManualRFQRequest RequestObj = GetRequestById(Id);
 
                 if ((RequestObj != null) && (!RequestObj.IsClosed))
                 {
