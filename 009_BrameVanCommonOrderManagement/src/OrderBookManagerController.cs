@@ -206,8 +206,8 @@ namespace BrameVan.Common.OrderManagement
         public void HandleOrdersSuspendResumeRequest(SupendResumeRequestEventArgs EventArgs)
         {
             traderOrderBookManager.HandleOrdersSuspendResumeRequest(EventArgs);
-            if (cdOrderBookManager != null && EventArgs.IsLoggedInUserOrder == true)
-                traderOrderBookManager.HandleOrdersSuspendResumeRequest(EventArgs);
+            if (cdOrderBookManager != null && EventArgs.IsLoggedInUserOrder == false)
+                cdOrderBookManager.HandleOrdersSuspendResumeRequest(EventArgs);
         }
 
 
