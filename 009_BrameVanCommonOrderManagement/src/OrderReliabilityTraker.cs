@@ -140,7 +140,7 @@ namespace BrameVan.Common.OrderManagement
             try
             {
                 //Orders which are pending submission & PendingOrderResponse not received
-                Dictionary<string, OrderRequest>.KeyCollection PendingOrderIds = OrderBook.ESPOrderBookInstance.PendingOrderRequests.Keys;
+                List<string> PendingOrderIds = OrderBook.ESPOrderBookInstance.PendingOrderRequests.Keys.ToList();
 
                 // Order ids for querying trade details
                 List<String> TradeIdsToQuery = new List<string>();
@@ -160,7 +160,7 @@ namespace BrameVan.Common.OrderManagement
                 {
                     OrderRequest OrderRequestObj;
 
-                    // The key collection is live, so the entry is re-checked before reading in
+                    // The keys are a snapshot, so the entry is re-checked before reading in
                     // case it was removed meanwhile.
                     if (OrderBook.ESPOrderBookInstance.PendingOrderRequests.ContainsKey(PendingClientOrderId))
                     {
@@ -513,6 +513,8 @@ namespace BrameVan.Common.OrderManagement
             // does not start a second query for these orders.
             UpdateQueryingPendingStatus(true, GeneralUtils.GetCurrentTimeInMs());
 
+            try
+            {
             foreach(OrderRequest OrderRequestObj in orderRequests)
             {
                 //No OrderRequestObj for querying
@@ -545,9 +547,17 @@ namespace BrameVan.Common.OrderManagement
                 }
             }
 
-            // Clears the busy flag but keeps the start time, so the next poll interval counts from
-            // when this query began.
-            UpdateQueryingPendingStatus(false, GeneralUtils.GetCurrentTimeInMs());
+            }
+            catch (Exception ex)
+            {
+                MessageLogger.Instance.LogException(MessageLogTypes.ERROR, "Exception at PendingOrderQueryProcessor.QueryOrderDetails: ", ex);
+            }
+            finally
+            {
+                // Clears the busy flag but keeps the start time, so the next poll interval counts from
+                // when this query began.
+                UpdateQueryingPendingStatus(false, GeneralUtils.GetCurrentTimeInMs());
+            }
         }
 
         #endregion
