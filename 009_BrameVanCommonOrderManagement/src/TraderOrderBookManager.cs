@@ -118,9 +118,10 @@ namespace BrameVan.Common.OrderManagement
 
             if (AppData.UserPermissionsObj.ShowLoopOrders)
             {
-                // The loop manager's submit event is added here without a prior removal. Repeated
-                // post-login calls therefore attach the handler once per call.
+                // The loop manager's submit event is removed before it is added. Repeated
+                // post-login calls therefore leave exactly one handler attached.
                 loopOrderManager.IntializePostLogin();
+                loopOrderManager.OrderSubmitRequested-=OnLoopOrderManagerOrderSubmitRequested;
                 loopOrderManager.OrderSubmitRequested+=OnLoopOrderManagerOrderSubmitRequested;
             }
 
@@ -226,6 +227,7 @@ namespace BrameVan.Common.OrderManagement
                     GridAPIClient.Instance.OrderBatchCancellationAcknowledged -= OnOrderBatchCancellationAcknowledged;
                     GridAPIClient.Instance.PendingTradesReceived -= OnPendingTradesReceived;
                     GridAPIClient.Instance.ActiveOrdersReceived -= OnActiveOrdersReceived;
+                    GridAPIClient.Instance.OrderBatchSubmissionAcknowledged -= OnOrderBatchSubmissionAcknowledged;
 
                     BenchmarkDataStore.GetInstance().BenchmarkPriceUpdateAvailable -= OnBenchmarkPriceUpdateAvailable;
                 }
@@ -495,7 +497,8 @@ namespace BrameVan.Common.OrderManagement
                 // Orders and their trades are flagged first. OnESPTradesProcessed can then skip
                 // acknowledging them when the book processes them during the restore below.
                 order.ReceivedInPersistenceOrderQuery = true;
-                // TradeNotificationUpdates is read here without a null check.
+                // An order without trade notifications has no trades to flag.
+                if (order.TradeNotificationUpdates == null) continue;
                 foreach (Trade trade in order.TradeNotificationUpdates)
                 {
                     if (trade == null) continue;
@@ -649,6 +652,7 @@ namespace BrameVan.Common.OrderManagement
 
             OrderBaseObj.ApplyFormatting();
             AutomationLogger.Instance.Log(OrderBaseObj.GetAutomationEvent(), OrderBaseObj.GetAutomationLog());
+            if (OrderBaseObj.TradeNotificationUpdates == null) return;
             foreach (Trade TradeObj in OrderBaseObj.TradeNotificationUpdates)
             {
                 WriteToAutomationLog(TradeObj);
