@@ -1247,11 +1247,12 @@ namespace BrameVan.Common.RefData
 
                         pricePanelOptions.LastDealtBidSize = metalDefaults.DealtAmount;
                         pricePanelOptions.LastDealtOfferSize = metalDefaults.DealtAmount;
-                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.Bid, metalDefaults.DealtAmount);
-                        this.SetLastTakeSize(ccyPair, AppData.DefaultTenor, TradeSide.Offer, metalDefaults.DealtAmount);
+                        FXITenorOptions fxiTenorOptions = fxiCcyPairOptions.GetFXITenorOptions(AppData.DefaultTenor);
+                        fxiTenorOptions.LastDealtBidSize = metalDefaults.DealtAmount;
+                        fxiTenorOptions.LastDealtOfferSize = metalDefaults.DealtAmount;
 
-                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.Bid, metalDefaults.DealtAmount);
-                        this.SetLastOrderSize(ccyPair, AppData.DefaultTenor, TradeSide.Offer, metalDefaults.DealtAmount);
+                        fxiTenorOptions.LastBidOrderSize = metalDefaults.DealtAmount;
+                        fxiTenorOptions.LastOfferOrderSize = metalDefaults.DealtAmount;
 
                         fxiCcyPairOptions.OrderPanelOptionsObj.DefaultSize = metalDefaults.DealtAmount;
                     }
