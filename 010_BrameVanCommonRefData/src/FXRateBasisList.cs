@@ -69,7 +69,7 @@ namespace BrameVan.Common.RefData
 
             try
             {
-                // With no match the loop ends holding the last entry, not null. Base and variable
+                // With no match the loop ends holding null. Base and variable
                 // currencies are matched in either order.
                 for (int i = 0; i < fxRateBasises.GetLength(0); i++)
                 {
@@ -79,6 +79,7 @@ namespace BrameVan.Common.RefData
                     {
                         break;
                     }
+                    fxRateBasis = null;
                 }
             }
             catch (Exception exception1)
