@@ -1028,7 +1028,7 @@ namespace BrameVan.Common.RefData
         public bool HideMidRate
         {
             get { return hideMidRate; }
-            set { hideMidRate = false; }
+            set { hideMidRate = value; }
         }
 
         public MarketMakerOptions MarketMakerOptionsObj
