@@ -25,8 +25,8 @@ namespace BrameVan.Common.RefData
 
         public MarketMakerCcyPairConfigDetails Clone()
         {
-            // MemberwiseClone copies every field by reference, including lockObj, customerSpreads
-            // and channelSettings, so the clone shares those with the original. Only the fields
+            // MemberwiseClone copies every field by reference, including lockObj and
+            // channelSettings, so the clone shares those with the original. Only the fields
             // replaced below are separate.
             MarketMakerCcyPairConfigDetails newMarketMakerCcyPairConfigDetailsObj = this.MemberwiseClone() as MarketMakerCcyPairConfigDetails;
             newMarketMakerCcyPairConfigDetailsObj.providers = new List<MarketMakerProviderData>();
@@ -41,6 +41,8 @@ namespace BrameVan.Common.RefData
             }
             newMarketMakerCcyPairConfigDetailsObj.coreTieredPricesSettings = this.coreTieredPricesSettings.Clone();
             newMarketMakerCcyPairConfigDetailsObj.corePriceSettings = this.corePriceSettings.Clone();
+            newMarketMakerCcyPairConfigDetailsObj.customerSpreads = new MarketMakerCustomerSpreads() { CcyPairName = this.customerSpreads.CcyPairName };
+            newMarketMakerCcyPairConfigDetailsObj.customerSpreads.StreamSpreadsCollection.AddRange(this.customerSpreads.StreamSpreadsCollection);
             return newMarketMakerCcyPairConfigDetailsObj;
         }
 
@@ -138,8 +140,11 @@ namespace BrameVan.Common.RefData
             coreTieredPricesSettings.MinimumSpreadEnabled = CoreTieredPricesSettingsObj.MinimumSpreadEnabled;
             // Clear then AddRange replaces the tiers in place. The new list holds the same tier
             // objects as the input, not copies.
-            coreTieredPricesSettings.TieredPricesConfigList.Clear();
-            coreTieredPricesSettings.TieredPricesConfigList.AddRange(CoreTieredPricesSettingsObj.TieredPricesConfigList);
+            if (!ReferenceEquals(coreTieredPricesSettings.TieredPricesConfigList, CoreTieredPricesSettingsObj.TieredPricesConfigList))
+            {
+                coreTieredPricesSettings.TieredPricesConfigList.Clear();
+                coreTieredPricesSettings.TieredPricesConfigList.AddRange(CoreTieredPricesSettingsObj.TieredPricesConfigList);
+            }
         }
 
         public void UpdateCustomerSpreads(MarketMakerCustomerSpreads MarketMakerCustomerSpreadsObj)
