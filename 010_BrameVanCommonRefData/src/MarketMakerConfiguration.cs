@@ -1236,9 +1236,9 @@ namespace BrameVan.Common.RefData
                     isCorePriceSettingsUpdated = true;
                 }
 
-                // This assumes GetCustomerSpreadDetails never returns null here. An empty stream
+                // A null result from GetCustomerSpreadDetails or an empty stream
                 // collection counts as nothing to apply.
-                if (queryCustomerSpread.StreamSpreadsCollection.Count != 0)
+                if (queryCustomerSpread != null && queryCustomerSpread.StreamSpreadsCollection.Count != 0)
                 {
                     configDetails.UpdateCustomerSpreads(queryCustomerSpread);
                     isCustomerSpreadsUpdated = true;
@@ -2079,9 +2079,9 @@ namespace BrameVan.Common.RefData
             }
 
             // The counter is raised whether or not the query succeeded. With MAX_RETRY_ATTEMPT =
-            // 1, a failed query stops retrying when RetryAttempt is already at 1 or more after
+            // 1, a failed query stops retrying when RetryAttempt is above 1 after
             // this increment. A request starting at 0 reaches 1 on its first failed query and
-            // disconnects without a timed retry.
+            // gets one timed retry.
             MarketMakerRetryRequestObj.RetryAttempt++;
 
             if (!isQuerySuccess)
@@ -2090,7 +2090,7 @@ namespace BrameVan.Common.RefData
 
                 // Giving up clears every pending failure, not only this one. Their scheduled
                 // callbacks then find nothing and return, so only one disconnect is triggered.
-                if (MarketMakerRetryRequestObj.RetryAttempt >= MAX_RETRY_ATTEMPT)
+                if (MarketMakerRetryRequestObj.RetryAttempt > MAX_RETRY_ATTEMPT)
                 {
                     lock (queryFailedLock)
                     {
