@@ -342,11 +342,14 @@ namespace BrameVan.Common.RefData
             //check if COMMON exectution ranges are null or Count is zero i.e not configured, 
             if (pricePanelOptions.FXIExecutionRangeList == null || pricePanelOptions.FXIExecutionRangeList.Count == 0)
             {
+                if (pricePanelOptions.FXIExecutionRangeList == null)
+                    pricePanelOptions.FXIExecutionRangeList = new List<FXIExecutionRangeOptions>();
+
                 //add default execution ranges to COMMON pair
                 foreach (FXIExecutionRangeOptions executionRange in defaultOptions.FXIOptionsObj.CommonFXICcyPairOptions.PricePanelOptionsObj.FXIExecutionRangeList)
                 {
-                    // When FXIExecutionRangeList is null, the check above passes but this Add has
-                    // no list to add to.
+                    // When FXIExecutionRangeList was null, an empty list was created above for
+                    // this Add.
                     pricePanelOptions.FXIExecutionRangeList.Add(executionRange.Clone());
                 }
                 MessageLogger.Instance.LogMessage("Execution Range is missing COMMON ccypair, default options COMMON execution range is used.");
