@@ -212,6 +212,8 @@ namespace BrameVan.Common.Subscriptions
 
             List<MarketBookSubscriptionRequest> subscriptionsToBeCancelled = new List<MarketBookSubscriptionRequest>();
 
+            lock (updateLock)
+            {
             for (int i = 0; i < CcyPairCollection.Count; i++)
             {
                 string ccyPairName = CcyPairCollection[i];
@@ -240,6 +242,23 @@ namespace BrameVan.Common.Subscriptions
                 {
                     MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "ESPMarketBookSubscriptionManager: Moved subscription to pending cancellation list. Subscription Id: " + subRequest.RequestId + "|" + subRequest.CcyPair + "|" + subRequest.Size.ToString() + "|" + subRequest.DealtCcy);
                 }
+            }
+
+            // Views on the removed pairs drop their stored request, so a later identical request
+            // subscribes again.
+            List<string> viewsToBeRemoved = new List<string>();
+            foreach (string viewId in subscritpionRequestList.Keys)
+            {
+                if (CcyPairCollection.Contains(subscritpionRequestList[viewId].CcyPair))
+                {
+                    viewsToBeRemoved.Add(viewId);
+                }
+            }
+
+            for (int i = 0; i < viewsToBeRemoved.Count; i++)
+            {
+                subscritpionRequestList.Remove(viewsToBeRemoved[i]);
+            }
             }
         }
 
@@ -467,6 +486,12 @@ namespace BrameVan.Common.Subscriptions
 
         private void RemoveSubscription(SubscriptionRequestData SubscriptionRequestObj)
         {
+            // A default entry carries no view id and has no stored request.
+            if (SubscriptionRequestObj.ViewId != null)
+            {
+                subscritpionRequestList.Remove(SubscriptionRequestObj.ViewId);
+            }
+
             MarketDataBookIdentifier bookIdentifier = new MarketDataBookIdentifier(SubscriptionRequestObj.CcyPair, SubscriptionRequestObj.Tenor, SubscriptionRequestObj.ViewId);
 
             MarketBookSubscriptionRequest[] existingSubscriptions = GetSubscription(bookIdentifier);
@@ -1095,6 +1120,8 @@ namespace BrameVan.Common.Subscriptions
                                     requestData.MarketDataViewType = subReq.ViewType;
                                     requestData.Tenor = subReq.TenorName;
                                     requestData.ViewId = bookId.UID;
+                                    requestData.RequestedView = subReq.RequestedView;
+                                    requestData.UseAllProviders = (subReq.ProviderList != null && subReq.ProviderList.Count == 0);
                                     retVal.Add(requestData);
 
                                     bookIdList.Add(bookId.UID);
@@ -1186,6 +1213,7 @@ namespace BrameVan.Common.Subscriptions
 
                 List<MarketBookSubscriptionRequest> completedSubscriptions = new List<MarketBookSubscriptionRequest>();
 
+                lock (updateLock)
                 for (int k = 0; k < subscriptionResponseObj.SubscriptionResponses.Length; k++)
                 {
                     foreach (MarketBookSubscriptionRequest subReq in subscriptionCollection.Keys)
@@ -1494,13 +1522,14 @@ namespace BrameVan.Common.Subscriptions
 
         /// <summary>
         /// Retries queued failures once they are more than 5 s past their response time and still
-        /// active. Younger ones go back on the queue. This runs without updateLock.
+        /// active. Younger ones go back on the queue. This runs under updateLock.
         /// </summary>
         private void MonitorSubscriptionFailures(object state)
         {
             List<MarketBookSubscriptionRequest> failedSubsToBeRetried = new List<MarketBookSubscriptionRequest>();
             List<MarketBookSubscriptionRequest> partialList = new List<MarketBookSubscriptionRequest>();
 
+            lock (updateLock)
             try
             {
                 while (failedSubscriptions.Count > 0)
