@@ -232,10 +232,10 @@ namespace BrameVan.Common.TradeTickSubscriptions
                     {
                         lock (this.objLock)
                         {
-                            // Only successful feeds wait for delayed cancellation. Any other
-                            // request is just dropped from currentSubscriptions and no cancel is
-                            // sent for it.
-                            if (subscription.IsSucessful)
+                            // Successful feeds and requests still awaiting a response wait for
+                            // delayed cancellation. Any other request is just dropped from
+                            // currentSubscriptions and no cancel is sent for it.
+                            if (subscription.IsSucessful || subscription.Processing)
                             {
                                 pendingCancellation[subscription] = DateTime.Now;
                                 MessageLogger.Instance.LogMessage(MessageLogTypes.DEBUG, "Moved trade tick subscription request for " + subscription.CcyPair + " to pending cancellation list.");
@@ -448,9 +448,12 @@ namespace BrameVan.Common.TradeTickSubscriptions
         /// </summary>
         private void Reset()
         {
-            requestCollection.Clear();
-            currentSubscriptions.Clear();
-            pendingCancellation.Clear();
+            lock (this.objLock)
+            {
+                requestCollection.Clear();
+                currentSubscriptions.Clear();
+                pendingCancellation.Clear();
+            }
             MessageLogger.Instance.LogMessage(MessageLogTypes.DEBUG, "Trade tick repository cleared.");
         }
         #endregion
@@ -465,6 +468,8 @@ namespace BrameVan.Common.TradeTickSubscriptions
             lock (this.objLock)
             {
                 e.RequestData.Processing = false;
+                if (!e.RequestSuccessful)
+                    this.pendingCancellation.Remove(e.RequestData);
             }
 
             if (!e.RequestSuccessful)
