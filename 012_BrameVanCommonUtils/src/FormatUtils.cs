@@ -159,7 +159,7 @@ namespace BrameVan.Common.Utils
             // which assumes a Kind of Utc or Unspecified.
             if (applicationTimeZone != GF.ApplicationTimeZones.UTC)
             {
-                dt = TimeZoneInfo.ConvertTime(DateTimeInput, TimeZoneInfo.Local);
+                dt = TimeZoneInfo.ConvertTime(DateTimeInput.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(DateTimeInput, DateTimeKind.Utc) : DateTimeInput, TimeZoneInfo.Local);
             }
             return base.GetFormattedDateTime(dt);
         }
