@@ -384,7 +384,7 @@ namespace BrameVan.Portable.Finance
                 return false;
             }
 
-            AmountValue = AmountValue+symbol;
+            AmountValue = amount + symbol;
 
             return true;
         }
