@@ -96,9 +96,9 @@ namespace BrameVan.Portable.Finance
 
         public int GetDisplayPointsPrecision()
         {
-            // The base-10 logarithm of the pips factor is truncated to an int. With the defaults,
+            // The base-10 logarithm of the pips factor's magnitude is truncated to an int. With the defaults,
             // 7 - 4 gives 3. The result is never less than forwardPointsPrecision.
-            int precisionDiff = this.GetForwardRatePrecision() - (int)Math.Log10(this.PipsFactor);
+            int precisionDiff = this.GetForwardRatePrecision() - (int)Math.Log10(Math.Abs(this.PipsFactor));
             if (precisionDiff < this.forwardPointsPrecision)
             {
                 precisionDiff = this.forwardPointsPrecision;
