@@ -167,7 +167,7 @@ namespace BrameVan.Portable.GlobalData
         {
             // These paths depend on InitializeStorageLocation having run first. Each one appends a
             // Windows-style subfolder to the storage location.
-            get { return GetFXIStorageLocation() + @"System\"; }
+            get { return GetFXIDefaultBrandStorageLocation() + @"System\"; }
         }
 
         public static string SystemDirectory
