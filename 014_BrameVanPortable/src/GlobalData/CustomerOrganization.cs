@@ -31,7 +31,10 @@ namespace BrameVan.Portable.GlobalData
             // The backup must be taken before the list is cleared, because SynchronizeDisplayOrder
             // later copies the user's saved DisplayIndex values from it onto the freshly parsed
             // organizations.
-            this.BackUpExistingCustomerOrgs();
+            if (this.customerOrganizationsList.Count != 0)
+            {
+                this.BackUpExistingCustomerOrgs();
+            }
             this.customerOrganizationsList.Clear();
             // On null or empty input the list stays empty and the backup is kept, so the next
             // non-empty Update can still restore the saved order.
@@ -1120,7 +1123,7 @@ namespace BrameVan.Portable.GlobalData
         {
             try
             {
-                if (x.DisplayIndex >= y.DisplayIndex)
+                if (x.DisplayIndex > y.DisplayIndex)
                 {
                     return 1;
                 }
@@ -1146,7 +1149,7 @@ namespace BrameVan.Portable.GlobalData
         {
             try
             {
-                if (x.DisplayIndex >= y.DisplayIndex)
+                if (x.DisplayIndex > y.DisplayIndex)
                 {
                     return 1;
                 }
