@@ -40,8 +40,7 @@ namespace BrameVan.Portable.GlobalData
         private static List<string> indexCurrencies = new List<string>();
 
         /// <summary>
-        /// indexCurrencies is not cleared here, so calling Update again adds the Indices again and
-        /// the list can hold duplicates.
+        /// indexCurrencies is cleared here too, so each Update call keeps only its own Indices.
         /// </summary>
         private static void Clear()
         {
@@ -52,6 +51,7 @@ namespace BrameVan.Portable.GlobalData
             palladiumCurrencyPairs.Clear();
             indexCurrencyPairs.Clear();
             metalDefaults.Clear();
+            indexCurrencies.Clear();
         }
 
         /// <summary>
@@ -100,9 +100,8 @@ namespace BrameVan.Portable.GlobalData
                     var ccyOne = splittedCcyPairArr[0];
                     var ccyTwo = splittedCcyPairArr[1];
 
-                    // IsMetalCurrency checks indexCurrencies, which still holds entries from
-                    // earlier calls at this point, since this call's Indices are appended only
-                    // after the loop.
+                    // IsMetalCurrency checks indexCurrencies, which is empty at this point, since
+                    // this call's Indices are appended only after the loop.
                     if (Metals.Contains(ccyOne) || Metals.Contains(ccyTwo) ||
                         IsMetalCurrency(ccyOne) || IsMetalCurrency(ccyTwo) ||
                         Indices.Contains(ccyOne) || Indices.Contains(ccyTwo))
