@@ -295,8 +295,8 @@ namespace BrameVan.Portable.MathUtils
         /// <returns></returns>
         public static int IncrementDecrementNumber(string num, int minValue, int maxVal, bool increment, bool AutoRotate)
         {
-            // Unparsable text becomes 0 before clamping, and 0 is not raised to minValue.
-            int val = ValidateNumber(num, minValue, maxVal);
+            // Unparsable text becomes 0, which is then clamped into minValue and maxVal.
+            int val = ValidateNumber(ValidateNumber(num, minValue, maxVal), minValue, maxVal);
             bool done = true;
 
             // With AutoRotate, stepping past either end wraps to the other end instead of
