@@ -216,10 +216,10 @@ namespace BrameVan.Portable.Utils
             {
                 String returnValue = string.Empty;
         
-                // Values below 0.0001, including every negative, use "N" with 10 digits to avoid
+                // Values of magnitude below 0.0001 use "N" with 10 digits to avoid
                 // exponent notation. For example 0.00005 gives "0.0000500000", which is trimmed to
                 // "0.00005".
-                if (InputValue >= 0.0001m || InputValue == 0)
+                if (Math.Abs(InputValue) >= 0.0001m || InputValue == 0)
                 {
                     returnValue = InputValue.ToString(cultureInfo);
                 }
