@@ -180,9 +180,13 @@ namespace BrameVan.Portable.Utils
             {
                 return false;
             }
-            // The value is parsed as Int32 although the bounds are long, so long bounds above the
-            // Int32 range cannot be reached by valid input.
-            long IntNumber = Converter.ConvertToInt32(StrNumber);
+            // The value is parsed as Int64 to match the long bounds; a value beyond the Int64
+            // range lies outside any bounds.
+            long IntNumber;
+            if (!Int64.TryParse(StrNumber, out IntNumber))
+            {
+                return false;
+            }
 
             if (IsMinInclusive)
             {
