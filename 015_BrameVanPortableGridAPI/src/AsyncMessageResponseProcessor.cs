@@ -44,7 +44,7 @@ namespace BrameVan.Portable.GridAPI
             }
 
             // Ack ids gathered in this call only; they are merged into ackIdList in the finally
-            // block so ids read before a failure are still acknowledged.
+            // block, and are cleared on failure so a failed batch is not acknowledged.
             string ackIds = string.Empty;
             int totalPriceUpdates = 0;
             int totalTradeUpdates = 0;
@@ -134,6 +134,8 @@ namespace BrameVan.Portable.GridAPI
                             TradeTickMessage[] tradeTickCollection = TradeTickResponseProcessor.Parse(tradeTickUpdateText);
                             // AddRange throws on null, and TradeTickResponseProcessor.Parse
                             // returns null if its own parsing fails.
+                            if (tradeTickCollection == null)
+                                break;
                             tradeTicks.AddRange(tradeTickCollection);
                             break;
 
@@ -466,6 +468,7 @@ namespace BrameVan.Portable.GridAPI
                 // Any parse failure is logged and swallowed; the responses added before the
                 // failure are still returned.
                 MessageLogger.Instance.LogException(MessageLogTypes.INBOUND_MESSAGE, "Exception at AsyncMessageResponseProcessor.Process.", ex);
+                ackIds = string.Empty;
             }
             finally
             {
