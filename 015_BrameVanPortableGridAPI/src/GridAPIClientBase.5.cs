@@ -425,8 +425,14 @@ namespace BrameVan.Portable.GridAPI
                     FileDownloadData response = DownloadTradeHistoryFile(TradeHistoryDownloadAsyncResponseObj.TradeHistoryFile);
                     // The in-progress flag and the timeout timer are reset only after the download
                     // call returns. If that call throws inside the task, neither is reset and the
-                    // exception stays inside the task.
-                    this.tradeHistoryQueryInProgress = false;
+                    // exception stays inside the task. If the timeout already reported a result,
+                    // this one is dropped.
+                    lock (this.tradeHistoryQueryLock)
+                    {
+                        if (!this.tradeHistoryQueryInProgress)
+                            return;
+                        this.tradeHistoryQueryInProgress = false;
+                    }
                     this.tradeHistoryQueryTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
                     if (response.RequestSuccessful)
@@ -951,6 +957,8 @@ namespace BrameVan.Portable.GridAPI
         }
         #endregion
 
+        private readonly object tradeHistoryQueryLock = new object();
+
         private void OnTradeHistoryQueryTimeout(Object State)
         {
             // The timer is disarmed first so the callback does not fire again while the flag is
@@ -958,11 +966,19 @@ namespace BrameVan.Portable.GridAPI
             this.tradeHistoryQueryTimer.Change(Timeout.Infinite, Timeout.Infinite);
             // The flag is rechecked because the download task may already have finished and
             // published a result.
-            if (this.tradeHistoryQueryInProgress)
+            bool timedOut = false;
+            lock (this.tradeHistoryQueryLock)
+            {
+                if (this.tradeHistoryQueryInProgress)
+                {
+                    this.tradeHistoryQueryInProgress = false;
+                    timedOut = true;
+                }
+            }
+            if (timedOut)
             {
                 MessageLogger.Instance.LogMessage(MessageLogTypes.CONNECTION, LogLevels.INFO, "FX Grid Client API: Trade History Query client timeout occured");
 
-                this.tradeHistoryQueryInProgress = false;
                 // Subscribers can tell a client-side timeout from a failed download by this error
                 // code. The download failure path passes an empty code.
                 PublishTradeHistory(null, false, "FX_CLIENT_TIME_OUT");
