@@ -546,9 +546,17 @@ namespace BrameVan.Portable.GridAPI
         {
             string postData = "{\"oldPassword\": \"$OLD_PWD$\", \"newPassword\": \"$NEW_PWD$\"}";
 
-            postData = postData.Replace("$OLD_PWD$", OldPassword);
-            postData = postData.Replace("$NEW_PWD$", NewPassword);
+            postData = postData.Replace("$OLD_PWD$", EscapeJsonValue(OldPassword));
+            postData = postData.Replace("$NEW_PWD$", EscapeJsonValue(NewPassword));
             return (postData);
+        }
+
+        private static string EscapeJsonValue(string Value)
+        {
+            if (Value == null)
+                return (Value);
+            string quoted = Newtonsoft.Json.JsonConvert.ToString(Value);
+            return (quoted.Substring(1, quoted.Length - 2));
         }
 
         private PasswordChangeResponse ProcessChangePasswordResponse(RequestState RequestStateObj)
