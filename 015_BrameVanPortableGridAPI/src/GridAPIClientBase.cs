@@ -904,10 +904,10 @@ namespace BrameVan.Portable.GridAPI
 
             IManager manager = GetManager();
             manager.SendRequest(reqSubscribeForFXBenchmarkPriceUpdates);
-            // The wait is capped at 2000 ms, so the response is processed even if the request has
-            // not completed; the response processor then sees whatever state the request holds at
-            // that moment.
-            resetEvent.WaitOne(2000);
+            // The wait outlasts the request's own timeout, so the response processor sees the
+            // final state of the request; it stays bounded because a request the manager refuses
+            // is never signalled.
+            resetEvent.WaitOne(reqSubscribeForFXBenchmarkPriceUpdates.Timeout + 2000);
             // AdditionalData is swapped from the reset event to the subscription collection only
             // after the wait, so the HTTP layer signals the event first and the response processor
             // then reads the requests.
