@@ -149,6 +149,10 @@ namespace BrameVan.Portable.GridAPI
                     {
                         this.pendingAction = value;
                     }
+                    else
+                    {
+                        this.pendingAction = SubscriptionActions.None;
+                    }
                 }
                 else
                 {
