@@ -17,7 +17,7 @@ namespace BrameVan.Portable.GridAPI
         /// part is trimmed in Parse.
         /// </summary>
         private static string[] delimiter = new string[] { ",[" };
-        private const int QUOTE_BOOK_ELEMENTS = 4;
+        private const int QUOTE_BOOK_ELEMENTS = 6;
         private const int MIN_PRICE_ELEMENTS = 6;
         private const string BASE_CCY_INDICATOR = "0";
         private const string BOOK_ACTIVE_INDICATOR = "A";
@@ -82,8 +82,7 @@ namespace BrameVan.Portable.GridAPI
         private static ESPQuoteBook CreateQuoteBook(string QuoteBookDataText)
         {
             string[] qbArr = QuoteBookDataText.Split(',');
-            // Only 4 fields are checked, but 6 are read, so a header with 4 or 5 fields throws an
-            // index error.
+            // All 6 fields are read below, so a header with fewer fields gives an empty book.
             if (qbArr.Length < QUOTE_BOOK_ELEMENTS)
             {
                 MessageLogger.Instance.LogMessage(MessageLogTypes.INBOUND_MESSAGE, LogLevels.TRACE, "Exception while constructing the market data book. Received book text: " + QuoteBookDataText);
@@ -146,10 +145,12 @@ namespace BrameVan.Portable.GridAPI
 
             string quoteId = string.Empty;
             string tryQuoteId = qbpArr[elementIndex];
-            // The last field may end with the group's closing "]"; in that case no quote id is set
-            // and it stays empty.
+            // The last field may end with the group's closing "]"; in that case the bracket is
+            // trimmed from the quote id.
             if (!StringUtils.EndsWith(tryQuoteId, MarketDataBookProcessor.QUOTE_END_TAG, true))
                 quoteId = tryQuoteId;
+            else
+                quoteId = tryQuoteId.TrimEnd(MarketDataBookProcessor.QUOTE_END_TAG.ToCharArray());
 
             return new ESPQuote()
             {
