@@ -6,7 +6,7 @@ namespace BrameVan.Portable.GridAPI
     public class MifidEntity
     {
         /// <summary>
-        /// Absent flag keys leave the matching Boolean false. A present flag whose text is not
+        /// Absent or null flag keys leave the matching Boolean false. A present flag whose text is not
         /// "true" or "false" makes Boolean.Parse throw out of the constructor.
         /// </summary>
         public MifidEntity(JObject MifidEntityDetails)
@@ -16,7 +16,7 @@ namespace BrameVan.Portable.GridAPI
             this.ShortCode = (string)MifidEntityDetails["shortCode"];
 
             object executingUserObj = MifidEntityDetails["executingUser"];
-            if (executingUserObj != null)
+            if (executingUserObj != null && ((JToken)executingUserObj).Type != JTokenType.Null)
             {
                 // The token is parsed through its text, so a JSON string "True" is accepted as
                 // well as a JSON boolean.
@@ -25,13 +25,13 @@ namespace BrameVan.Portable.GridAPI
 
             object executingFirmObj = MifidEntityDetails["executingFirm"];
 
-            if (executingFirmObj != null)
+            if (executingFirmObj != null && ((JToken)executingFirmObj).Type != JTokenType.Null)
             {
                 this.ExecutingFirm = Boolean.Parse(executingFirmObj.ToString());
             }
 
             object investmentDecisionMakerObj = MifidEntityDetails["investmentDecisionMaker"];
-            if (investmentDecisionMakerObj != null)
+            if (investmentDecisionMakerObj != null && ((JToken)investmentDecisionMakerObj).Type != JTokenType.Null)
             {
                 this.InvestmentDecisionMaker = Boolean.Parse(investmentDecisionMakerObj.ToString());
             }
