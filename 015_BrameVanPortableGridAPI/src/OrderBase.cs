@@ -79,7 +79,7 @@ namespace BrameVan.Portable.GridAPI
             CcyPair = OrderBaseObj.CcyPair;
             DealtCcy = OrderBaseObj.DealtCcy;
             Price = OrderBaseObj.Price;
-            MarketRate = OrderBaseObj.Price;
+            MarketRate = OrderBaseObj.MarketRate;
             StopPrice = OrderBaseObj.StopPrice;
             MarketRange = OrderBaseObj.MarketRange;
             MarketRangeReceived = OrderBaseObj.MarketRangeReceived;
@@ -196,6 +196,14 @@ namespace BrameVan.Portable.GridAPI
             {
                 OrderObj.PreRateVerifiedTrades = new List<Trade>(PreRateVerifiedTrades);
             }
+
+            if (cancelledTrades != null)
+            {
+                OrderObj.cancelledTrades = new List<Trade>(cancelledTrades);
+            }
+            OrderObj.updatedProperties = new List<string>(updatedProperties);
+            OrderObj.syncObject = new object();
+            OrderObj.PropertyChanged = null;
             return OrderObj;
         }
 
@@ -2487,8 +2495,8 @@ namespace BrameVan.Portable.GridAPI
             try // Blob sends either acceptedTrade (single, object) or trades (multiple, array).
             {
                 // One accepted trade and a trades array are alternatives. The array is read only
-                // when acceptedTrade is a JSON null.
-                if (JSONResponse.GetValue("acceptedTrade").Type != JTokenType.Null)
+                // when acceptedTrade is missing or a JSON null.
+                if (JSONResponse.GetValue("acceptedTrade") != null && JSONResponse.GetValue("acceptedTrade").Type != JTokenType.Null)
                 {
                     JObject acceptedTradeJson = JSONResponse["acceptedTrade"] as JObject;
                     Trade acceptedTradeObj = new Trade(acceptedTradeJson);
