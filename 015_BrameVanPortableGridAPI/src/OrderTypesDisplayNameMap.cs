@@ -116,7 +116,7 @@ namespace BrameVan.Portable.GridAPI
         }
 
         /// <summary>
-        /// TP/SL has no case here, so "TP/SL" and unknown names both give Limit.
+        /// Unknown names give Limit.
         /// </summary>
         public static OrderTypes GetValueFromDisplayName(string DisplayName)
         {
@@ -157,6 +157,10 @@ namespace BrameVan.Portable.GridAPI
 
                 case ORDER_TYPE_PEG_DISPLAY_NAME:
                     OrderType = OrderTypes.PEG;
+                    break;
+
+                case ORDER_TYPE_TPSL_DISPLAY_NAME:
+                    OrderType = OrderTypes.TPSL;
                     break;
 
                 case ORDER_TYPE_LIT_SWITCH_ALGO_DISPLAY_NAME:
