@@ -185,7 +185,7 @@ namespace BrameVan.Portable.GridAPI
 
             string provider = quotePriceData[index++];
             // Rate and spot rate are required, and a bad value throws out of the whole message
-            // parse. Empty forward points or an empty mid rate default to 0.
+            // parse. Empty forward points or an empty or missing mid rate default to 0.
             var rate = decimal.Parse(quotePriceData[index++], System.Globalization.NumberStyles.Any, Converter.GetDefaultCultureInfo());
             var spotRate = decimal.Parse(quotePriceData[index++], System.Globalization.NumberStyles.Any, Converter.GetDefaultCultureInfo());
             decimal forwardPoints = new decimal(0);
@@ -195,7 +195,7 @@ namespace BrameVan.Portable.GridAPI
                 forwardPoints = decimal.Parse(forwardPointsText, System.Globalization.NumberStyles.Any, Converter.GetDefaultCultureInfo());
             }
             decimal midRate = new decimal(0);
-            var midRateText = quotePriceData[index++];
+            var midRateText = index < quotePriceData.Length ? quotePriceData[index++] : null;
             if (!string.IsNullOrEmpty(midRateText))
             {
                 midRate = decimal.Parse(midRateText, System.Globalization.NumberStyles.Any, Converter.GetDefaultCultureInfo());
