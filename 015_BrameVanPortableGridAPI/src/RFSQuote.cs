@@ -28,9 +28,8 @@ namespace BrameVan.Portable.GridAPI
         }
 
         /// <summary>
-        /// Copy constructor copies trade type, dates and expiry but does not set FarLegQuotes, so
-        /// it stays null on the copy and ProcessFarLegQuotes on a swap or forward-forward copy
-        /// would fail when it reads it.
+        /// Copy constructor copies trade type, dates and expiry, and gives the copy its own list
+        /// of the source's far-leg quotes.
         /// </summary>
         public RFSQuoteBook(RFSQuoteBook RFSQuoteBookObj) : base(RFSQuoteBookObj)
         {
@@ -38,6 +37,7 @@ namespace BrameVan.Portable.GridAPI
             ValueDate = RFSQuoteBookObj.ValueDate;
             FarValueDate = RFSQuoteBookObj.FarValueDate;
             Expiry = RFSQuoteBookObj.Expiry;
+            FarLegQuotes = RFSQuoteBookObj.FarLegQuotes != null ? new List<RFSQuote>(RFSQuoteBookObj.FarLegQuotes) : new List<RFSQuote>();
         }
 
         /// <summary>
