@@ -34,7 +34,7 @@ namespace BrameVan.Portable.GridAPI
         protected int failedHeartbeats;
         protected DateTime timeFirstDisconnectionOccured;
 
-        DateTime timeLastHeartbeatRequestSent = DateTime.Now;
+        DateTime timeLastHeartbeatRequestSent = DateTime.UtcNow;
 
         protected LatencyInfo latencyInfo;
         protected bool isWebSocketActive;
@@ -83,7 +83,7 @@ namespace BrameVan.Portable.GridAPI
             {
                 // Measured from the last send, not the last response, so a slow reply does not
                 // push the next send later.
-                double msSinceHbSent = DateTime.Now.Subtract(timeLastHeartbeatRequestSent).TotalMilliseconds;
+                double msSinceHbSent = DateTime.UtcNow.Subtract(timeLastHeartbeatRequestSent).TotalMilliseconds;
 
                 if (msSinceHbSent < GetHeartbeatInterval())
                 {
@@ -130,7 +130,7 @@ namespace BrameVan.Portable.GridAPI
 
         public void SendHeartbeatRequest()
         {
-            timeLastHeartbeatRequestSent = DateTime.Now;
+            timeLastHeartbeatRequestSent = DateTime.UtcNow;
 
             RequestState RequestStateObj = new RequestState();
 
