@@ -1904,6 +1904,7 @@ namespace BrameVan.Portable.GridAPI
                 FarTermAmount = Converter.ConvertToDecimal(TradeMessage["FarTermAmount"]);
          
                 FarUTI = TradeMessage["FarUTI"];
+                CalculateScaledSwapPoints();
             }
 
             TradeExecutedOnINFXSEF = Boolean.Parse(TradeMessage["TradeExecutedOnINFXSEF"]);
