@@ -485,7 +485,6 @@ namespace BrameVan.Portable.GridAPI
         /// <summary>
         /// Interval between checking execution strategy
         /// </summary>
-        [System.Xml.Serialization.XmlIgnore]
         public long FixedSliceIntervalInTicks {
             // This mirrors FixedSliceInterval as ticks. It is the path Initialize uses to set the
             // default interval.
