@@ -96,10 +96,12 @@ namespace PrineLia.UI
                         CookieCollection cookieCollection = (CookieCollection)((DictionaryEntry)cookieEntry).Value;
                         foreach (Cookie cookieObj in cookieCollection)
                         {
-                            // Copies each cookie into the WinINet store used by the WebBrowser
-                            // control, so the portal page receives the client's session cookies.
-                            // The cookies must be copied before Navigate, or the first request
-                            // goes out without them.
+                            // Copies each cookie whose domain matches the portal host into the
+                            // WinINet store used by the WebBrowser control, so the portal page
+                            // receives the client's session cookies. The cookies must be copied
+                            // before Navigate, or the first request goes out without them.
+                            if (!FXIHelpWindow.CookieMatchesHost(cookieObj, adminURL))
+                                continue;
                             InternetSetCookie(adminURL, cookieObj.Name, cookieObj.Value);
                         }
                     }
