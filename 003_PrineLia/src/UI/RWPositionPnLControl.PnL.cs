@@ -207,9 +207,13 @@ namespace PrineLia.UI
         private Storyboard UpdatePnLRangeBarIndicatorWithAnimation(string RangeName, object RangeProperty, double RangeValue, int AnimationInterval)
         {
             Storyboard storyboard = new Storyboard();
+            DependencyObject target = (DependencyObject)this.FindName(RangeName);
+            DependencyProperty property = (DependencyProperty)RangeProperty;
 
             DoubleAnimation animation = new DoubleAnimation();
+            animation.From = (double)target.GetValue(property);
             animation.To = RangeValue;
+            animation.FillBehavior = FillBehavior.Stop;
             animation.Duration = new Duration(new TimeSpan(0, 0, 0, 0, AnimationInterval));
 
             storyboard.CurrentTimeInvalidated += new EventHandler(OnPnLRangeBarTimeLineUpdated);
@@ -220,6 +224,8 @@ namespace PrineLia.UI
 
             storyboard.Children.Add(animation);
             storyboard.Begin(this);
+            // The end value is kept as the base value, so it stays once the animation stops.
+            target.SetValue(property, RangeValue);
 
             return storyboard;
         }
