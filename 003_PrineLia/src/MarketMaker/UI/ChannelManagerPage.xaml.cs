@@ -96,6 +96,7 @@ namespace PrineLia.MarketMaker.UI
             espToggleButton.Click -= OnESPToggleButtonClick;
             rfsToggleButton.Click -= OnRFSToggleButtonClick;
             mmConfiguration.ChannelStateUpdated -= OnChannelStateUpdated;
+            mmConfiguration.ChannelStateUpdateFailed -= OnChannelStateUpdateFailed;
         }
 
         internal void ApplySettings()
