@@ -351,7 +351,7 @@ namespace PrineLia.UI
         public void ApplySettings()
         {
             // Load ccypairs again.
-            string currentSelectedPair = this.comboCcyPair.SelectedItem.ToString();
+            string currentSelectedPair = this.comboCcyPair.SelectedItem == null ? null : this.comboCcyPair.SelectedItem.ToString();
             // The handler is detached while the pairs reload so that the previous selection can be
             // restored without resetting the amount and dealt currency.
             this.comboCcyPair.SelectedIndexChanged -= OnCcyPairSelectionChanged;
