@@ -99,9 +99,13 @@ namespace BrameVan.Common.Data.MarketMaker
     {
       List<LiquidityProviderMarketPrice> providerMarketRates = new List<LiquidityProviderMarketPrice>();
 
-      if (marketPriceRepository.ContainsKey(CcyPair))
+      // The test holds the repository's lock, the one its synchronized add takes.
+      lock (marketPriceRepository)
       {
-        providerMarketRates = marketPriceRepository.GetLiquidityProvidersDataSrc(CcyPair).MarketRates;
+        if (marketPriceRepository.ContainsKey(CcyPair))
+        {
+          providerMarketRates = marketPriceRepository.GetLiquidityProvidersDataSrc(CcyPair).MarketRates;
+        }
       }
 
       return providerMarketRates;
