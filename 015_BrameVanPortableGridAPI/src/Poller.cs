@@ -20,7 +20,7 @@ namespace BrameVan.Portable.GridAPI
 
         #region ValueObjects
 
-        private DateTime timeLastPollingRequestSent = DateTime.Now;
+        private DateTime timeLastPollingRequestSent = DateTime.UtcNow;
         protected ConnectionProperties conProps;
         protected HttpManager httpManager;
         protected string loggedInUserOrgName;
@@ -83,7 +83,7 @@ namespace BrameVan.Portable.GridAPI
             {
                 // Milliseconds since the last send; with a 200 ms interval and 50 ms elapsed, the
                 // loop waits another 150 ms.
-                waitTime = (int)(DateTime.Now - timeLastPollingRequestSent).TotalMilliseconds;
+                waitTime = (int)(DateTime.UtcNow - timeLastPollingRequestSent).TotalMilliseconds;
                 if (waitTime < this.GetPollingInterval())
                 {
                     // Wakes early when a polling response arrives, since OnPollingResponseReceived
@@ -126,7 +126,7 @@ namespace BrameVan.Portable.GridAPI
         {
             // Stamped before sending so StartPolling measures the interval and the pending window
             // from the send itself.
-            timeLastPollingRequestSent = DateTime.Now;
+            timeLastPollingRequestSent = DateTime.UtcNow;
             RequestState RequestStateObj = new RequestState();
             string PollingUrl = this.GetPollingURL();
             // Acknowledges messages already received so the server does not deliver them again.
