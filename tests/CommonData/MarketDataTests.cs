@@ -77,6 +77,32 @@ namespace Tests.CommonData
             }
         }
 
+        [Fact]
+        public void AViewClosedAndOpenedAgainOnTheSamePairIsAnsweredAgain()
+        {
+            Assert.True(StandInFixture.Login().IsSuccessful);
+            var manager = new ESPMarketBookSubscriptionManager(AppData.OptionsObj as Options);
+            var answered = new ConcurrentQueue<MarketBookSubscriptionResponse>();
+            manager.MarketBookSubscriptionResponseReceived += (s, e) => { foreach (var r in e.SubscriptionResponses) answered.Enqueue(r); };
+            try
+            {
+                var data = new SubscriptionRequestData { CcyPair = "EUR/USD", Tenor = "SPOT", DealtAmount = 1000000, MinFillSize = 1000, DealtCcy = "EUR", ProviderList = new List<string> { "LP1" }, ViewId = "rv1", RequestedView = "x", MarketDataViewType = MarketDataViewTypes.FullBook };
+                manager.Update(new[] { data });
+                Assert.True(StandInFixture.Wait(() => answered.FirstOrDefault()).IsSucessful);
+
+                // The view is removed and requested again as it was: it takes the subscription back.
+                manager.Remove(new[] { data });
+                manager.Update(new[] { data });
+                var again = StandInFixture.Wait(() => answered.Skip(1).FirstOrDefault(), 3000);
+                Assert.Equal("rv1", again.RequestId);
+                Assert.True(again.IsSucessful);
+            }
+            finally
+            {
+                manager.ReleaseResources();
+            }
+        }
+
         // Hand-made provider books: fixed rates with two offers at one level and a zero-rate row,
         // which the stand-in's moving quotes do not give on demand.
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -65,6 +66,37 @@ namespace Tests.CommonLibs
             ranges[0].MarketRange = 9; // copies: the table is unchanged
             Assert.Equal(0.5, DefaultFXIExecutionRangeHelper.GetExecutionRangeOptionsList("EUR/USD")[0].MarketRange);
             Assert.Empty(DefaultFXIExecutionRangeHelper.GetExecutionRangeOptionsList("XAU/XAG"));
+        }
+
+        // A metal pair new in the reference data at a later login (the dealing page has set the
+        // default tenor), as MainWindowHelper.UpdateUserOptions: it gets its own options with the
+        // metal's sizes, and the pairs that follow the common options keep theirs.
+        [Fact]
+        public void NewMetalPairTakesTheMetalSizesAndTheOtherPairsKeepTheirs()
+        {
+            WriteDefaults();
+            Assert.True(Options.Load(true));
+            FXIOptions fxi = ((Options)AppData.OptionsObj).FXIOptionsObj;
+            string tenor = AppData.DefaultTenor;
+            AppData.DefaultTenor = "SPOT";
+            MetalsRepository.Update(new List<string> { "EUR/USD", "XAU/USD" }, new HashSet<string>(), new HashSet<string>());
+            try
+            {
+                fxi.SetCcyPairList(new List<string> { "EUR/USD", "XAU/USD" });
+                fxi.CreateFXICcyPairOptionsForMetals();
+
+                FXITenorOptions gold = fxi.GetFXICcyPairOptions("XAU/USD").GetFXITenorOptions("SPOT");
+                Assert.Equal("500", gold.LastDealtBidSize);
+                Assert.Equal("500", gold.LastOfferOrderSize);
+                FXITenorOptions common = fxi.GetFXICcyPairOptions("EUR/USD").GetFXITenorOptions("SPOT");
+                Assert.NotEqual("500", common.LastDealtBidSize);
+                Assert.NotEqual("500", common.LastOfferOrderSize);
+            }
+            finally
+            {
+                AppData.DefaultTenor = tenor;
+                MetalsRepository.Update(null, null, null);
+            }
         }
 
         // Builds /Options/... elements from "path=value" lines; a step ending in '+' adds a new element.

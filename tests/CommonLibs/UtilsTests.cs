@@ -67,6 +67,14 @@ namespace Tests.CommonLibs
         }
 
         [Fact]
+        public void NumberRangeRejectsADigitStringBeyondInt32()
+        {
+            // As the idle-lock minutes field checks its text (GeneralSettingsControl): a long digit string is out of range.
+            Assert.False(BrameVan.Portable.Utils.Validator.IsNumberInRange("99999999999", 1, 480));
+            Assert.True(BrameVan.Portable.Utils.Validator.IsNumberInRange("480", 1, 480));
+        }
+
+        [Fact]
         public void DisplayTextsComeFromTheShippedResource()
         {
             var texts = new AppMessageDisplayUtils();

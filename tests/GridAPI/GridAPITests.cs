@@ -21,11 +21,11 @@ namespace Tests.GridAPI
         }
 
         [Fact]
-        public void MarketDataBookTakesAQuoteWithoutItsIdAndRejectsAShortHeader()
+        public void MarketDataBookTakesAQuoteIdBeforeTheClosingBracketAndRejectsAShortHeader()
         {
             ESPQuoteBook book = MarketDataBookProcessor.Parse("[R1,5,EUR/USD,0,A,5,[1,2,2000000,LP2,1.08515,Q2]]");
             Assert.Equal(2000000m, book.OfferQuotes[0].Size);
-            Assert.Equal("", book.OfferQuotes[0].QuoteReferenceId);
+            Assert.Equal("Q2", book.OfferQuotes[0].QuoteReferenceId);
 
             Assert.Empty(MarketDataBookProcessor.Parse("[R1,5,EUR/USD").BidQuotes);
         }
@@ -55,6 +55,40 @@ namespace Tests.GridAPI
             var bad = new OrderBase(JObject.Parse("{\"orderId\":\"O3\",\"customerOrg\":\"o1\",\"customerAccount\":\"a1\",\"customerId\":\"u1\",\"orderType\":\"Nonsense\"}"));
             Assert.Contains(bad.Exceptions, e => e.Contains("orderType"));
         }
+
+        [Fact]
+        public void OrderUpdateWithATradesArrayAndNoAcceptedTradeKeepsItsFills()
+        {
+            OrderBase order = OrderUpdateResponseProcessor.Parse("{" + Order1 + "," +
+                "\"trades\":[{\"orderId\":\"O1\",\"tradeId\":\"T1\",\"orderSide\":\"Buy\",\"maker\":false,\"tradeType\":\"Spot\",\"tenor\":\"SPOT\",\"tradeDate\":\"01/15/2025\",\"valueDate\":\"01/17/2025\"," +
+                "\"executionTime\":\"01/15/2025 10:00:00:000 GMT\",\"status\":\"Verified\",\"instrument\":\"EUR/USD\",\"dealtIns\":\"EUR\",\"dealtAmount\":1000000,\"settledAmount\":1100000," +
+                "\"baseAmount\":1000000,\"termAmount\":1100000,\"spotRate\":1.1,\"rate\":1.1,\"forwardPoints\":0,\"customerOrg\":\"o1\",\"customerAccount\":\"a1\",\"trader\":\"u1\"," +
+                "\"counterParty\":\"LP1\",\"cptyTradeId\":\"CT1\",\"counterPartyAccount\":\"LP1-LE\"}]}");
+
+            Assert.Equal("T1", Assert.Single(order.TradeNotificationUpdates).TradeId);
+        }
+
+        [Fact]
+        public void AsyncBatchKeepsItsOtherUpdatesBesideAnUnreadableTradeTick()
+        {
+            var processor = new AsyncMessageResponseProcessor();
+            var responses = processor.Process("[[\"OM\",{" + Order1 + "},\"1\",\"a1\"],[\"TT\",\"x\",\"0\",\"\"]]");
+
+            Assert.Single((List<OrderBase>)responses[AsyncMessageTypes.OrderUpdates]);
+            Assert.Equal("a1", processor.GetAckIdList());
+        }
+
+        [Fact]
+        public void AsyncBatchThatFailsIsNotAcknowledged()
+        {
+            // The book's timestamp is not a number, so the batch fails after the order update.
+            var processor = new AsyncMessageResponseProcessor();
+            processor.Process("[[\"OM\",{" + Order1 + "},\"1\",\"a1\"],[\"RM\",\"[R1,x,EUR/USD,0,A,5]\",\"1\",\"a2\"]]");
+
+            Assert.Equal("", processor.GetAckIdList());
+        }
+
+        const string Order1 = "\"orderId\":\"O1\",\"customerOrg\":\"o1\",\"customerAccount\":\"a1\",\"customerId\":\"u1\",\"orderType\":\"Limit\"";
 
         [Fact]
         public void OrderRequestJsonFollowsTheOrderTypeAndExpiryRules()

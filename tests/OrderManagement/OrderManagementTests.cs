@@ -114,6 +114,27 @@ namespace Tests.OrderManagement
             Assert.Equal(TradeAlertEvents.OrderCancellation, cancellation.AlertEvent);
         }
 
+        // An order dealt in the term currency (USD of EUR/USD) keeps, after one of its trades is
+        // cancelled, the fill price of the other, term amount per base amount.
+        [Fact]
+        public void CancelledTradeOfATermDealtOrderLeavesTheOtherTradesFillPrice()
+        {
+            var request = NewRequest(OrderSides.BUY, OrderTypes.Limit, 9.5m, OrderExpiryTypes.GTC);
+            request.DealtCcy = "USD";
+            Order order = Placed(request);
+            restingOrderIds.Add(order.OrderId);
+            // The stand-in fills whole orders: two partial fills of 110,000 USD at 1.1 are raised
+            // by hand, as their details arrive.
+            Func<string, Trade> fill = id => new Trade { TradeId = id + request.ClientOrderId, OrderId = order.OrderId, DealtAmount = 110000m, SettledAmount = 100000m, BaseAmount = 100000m, TermAmount = 110000m, TradingEvent = TradingEvents.TradeVerified, ExecutionTime = DateTime.UtcNow };
+            var trades = new List<Trade> { fill("T1"), fill("T2") };
+            RaiseClientEvent("PendingTradesReceived", new TradeUpdateEventArgs(trades));
+            Assert.Equal(2, order.VerifiedTrades.Count);
+
+            order.ProcessCancelledTrade(trades[0], true);
+            Assert.Equal(110000m, order.FilledAmount);
+            Assert.Equal(1.1m, order.FillPrice);
+        }
+
         // The trade ticket's market snapshot (006 MarketSnapshotView through 007
         // MarketSnapshotDataStore) of a filled order's trade, and of a trade the server does not know.
         [Fact]

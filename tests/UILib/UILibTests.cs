@@ -107,5 +107,21 @@ namespace Tests.UILib
             Assert.DoesNotContain("$FAR_", html);
             Assert.DoesNotContain("$NEAR_", html);
         }
+
+        [Fact]
+        public void SwapTicketPrintsEachFarAmountInItsCurrency()
+        {
+            Trade trade = new Trade
+            {
+                TradeId = "S-2", CcyPair = "EUR/USD", TradeType = TradeTypes.Swap, BuySell = OrderSides.Buy,
+                DisplayFarBaseAmount = "1,000,000.00", DisplayFarTermAmount = "1,201,500.00"
+            };
+            HtmlTradeTicketPrinter printer = HtmlTradeTicketPrinter.Instance();
+
+            string html = printer.GetPrintDocument(trade, printer.GetTradeTicketPrintTemplate(TradeTypes.Swap));
+
+            Assert.Contains("EUR 1,000,000.00", html);
+            Assert.Contains("USD 1,201,500.00", html);
+        }
     }
 }
