@@ -134,7 +134,7 @@ namespace PrineLia.UI
 
         /// <summary>
         /// Raises OrderRequested only when the click count matches the dealing mode: a count of 2
-        /// fires only with single-click dealing off, and any other count fires only with it on.
+        /// fires only with single-click dealing off, and a count of 1 fires only with it on.
         /// UserOptions must be set by Initialize first, or this throws.
         /// </summary>
         protected void NotifyOrderRequest(int ClickCount)
@@ -145,7 +145,7 @@ namespace PrineLia.UI
                     if (OrderRequested != null)
                         OrderRequested(this, new EventArgs());
             }
-            else
+            else if (ClickCount == 1)
             {
                 if (UserOptions.FXIOptionsObj.SingleClickDealing)
                     if (OrderRequested != null)
