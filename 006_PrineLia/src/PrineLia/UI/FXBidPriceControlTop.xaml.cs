@@ -402,7 +402,7 @@ namespace PrineLia.UI
 				if (!UserOptions.FXIOptionsObj.SingleClickDealing)
 					NotifyOrderRequest();
 			}
-			else if (UserOptions.FXIOptionsObj.SingleClickDealing)
+			else if (e.ClickCount == 1 && UserOptions.FXIOptionsObj.SingleClickDealing)
 				NotifyOrderRequest();
 		}
 		#endregion
