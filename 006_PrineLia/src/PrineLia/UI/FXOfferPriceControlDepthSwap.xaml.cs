@@ -174,7 +174,7 @@ namespace PrineLia.UI
                     NotifyOrderRequest();
                 }
             }
-            else if (UserOptions.FXIOptionsObj.SingleClickDealing)
+            else if (e.ClickCount == 1 && UserOptions.FXIOptionsObj.SingleClickDealing)
             {
                 NotifyOrderRequest();
             }
