@@ -454,7 +454,7 @@ namespace PrineLia.UI
                     NotifyOrderRequest();
                 }
             }
-            else
+            else if (e.ClickCount == 1)
             {
                 if (UserOptions.FXIOptionsObj.SingleClickDealing == true)
                 {
