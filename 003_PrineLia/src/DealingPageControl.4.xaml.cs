@@ -419,9 +419,9 @@ namespace PrineLia
 
         private void OnFillAtMktUserConfirmWindowClosed(object sender, WindowClosedEventArgs e)
         {
-            // Only an explicit false result drops the request; a null dialog result still lets the
-            // request go through.
-            if (e.DialogResult == false)
+            // Only an explicit true result lets the request go through; a null dialog result drops
+            // it.
+            if (e.DialogResult != true)
                 return;
 
             FXIAlertWindow fxAlertWindow = sender as FXIAlertWindow;
