@@ -378,7 +378,7 @@ namespace PrineLia
             window.Closed += (sender, e) => {
                 // Any result other than true ends the handler without printing, including a null
                 // result.
-                if (e.DialogResult == false)
+                if (e.DialogResult != true)
                 {
                     return;
                 }
