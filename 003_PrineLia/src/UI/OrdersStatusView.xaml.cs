@@ -900,9 +900,9 @@ namespace PrineLia.UI
 
         private void OnSuspendAllConfirmWindowClosed(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
         {
-            // Only an explicit No cancels; a null DialogResult, for example when the window is
-            // closed another way, still sends Suspend All.
-            if ((e.DialogResult == false)) return;
+            // Only an explicit confirmation sends Suspend All; a null DialogResult, for example when
+            // the window is closed another way, cancels it.
+            if ((e.DialogResult != true)) return;
             MessageLogger.Instance.LogMessage(MessageLogTypes.INFO, "User clicked on Suspend All button in Order Status view.");
 
             if (ordersSuspendResumeRequested != null)
@@ -925,8 +925,8 @@ namespace PrineLia.UI
         
         private void OnResumeAllConfirmWindowClosed(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
         {
-            // As with Suspend All, only an explicit No cancels the Resume All request.
-            if ((e.DialogResult == false)) return;
+            // As with Suspend All, only an explicit confirmation sends the Resume All request.
+            if ((e.DialogResult != true)) return;
             MessageLogger.Instance.LogMessage(MessageLogTypes.INFO, "User clicked on Resume All button in Order Status view.");
 
             if (ordersSuspendResumeRequested != null)
