@@ -246,7 +246,7 @@ namespace PrineLia
                 onDisconnect(this, new EventArgs());
         }
 
-        private void Clear() // To ensure the old database rows for ordersstatus etc. are cleared. BugId: FXIPro-4563(FXIPro-4651.
+        private void Clear() // To ensure the old database rows for ordersstatus etc. are cleared.
         {
             try
             {
@@ -411,7 +411,7 @@ namespace PrineLia
             }
         }
 
-        private void SubscribeToKeyPadEvents() // (S1 changes)
+        private void SubscribeToKeyPadEvents()
         {
             var inputBindings = Application.Current.MainWindow.InputBindings;
             KeyPadCommand command = new KeyPadCommand(ExecuteKeyPadCommand, CanExecuteKeypadCommand);
@@ -757,7 +757,7 @@ namespace PrineLia
                 tradingWindowContainer.Header = newTab.Header as string;
                 // A new tab starts with the currency pairs currently disabled for trading, so it
                 // does not show them as tradable.
-                tradingWindowContainer.UpdateTradingState(RapidHitProtector.Instance.GetCcyPairsDisabledForTrading()); // Added. To fix Bug FXIPRO-5812
+                tradingWindowContainer.UpdateTradingState(RapidHitProtector.Instance.GetCcyPairsDisabledForTrading());
                 SolidColorBrush color = Application.Current.Resources["FXIRFSPanelLinkColor1"] as SolidColorBrush;
                 // Link colours are taken from the queue while any are left; after that every new
                 // tab shares the FXIRFSPanelLinkColor1 resource.

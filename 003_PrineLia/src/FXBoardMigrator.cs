@@ -121,7 +121,7 @@ namespace PrineLia
                     }
                 }
 
-                // FX-20994: New v.1.0.0.300 - Extra copies of CCYPair are added up to 4 CCY Pair Cells
+                // New v.1.0.0.300 - Extra copies of CCYPair are added up to 4 CCY Pair Cells
                 if (oldEntryCount < defaultNewEntryCount)
                 {
                     // Number of default pairs needed to reach the target. For example, 8 - 3 = 5.

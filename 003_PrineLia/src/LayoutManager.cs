@@ -105,7 +105,7 @@ namespace PrineLia
                         string oldLayoutFileXmlContent = AppData.ConfigFilesDownloaded[oldLayoutFileName];
 
                         // In case 'encoding="utf-8"' is available in the Xml - Migrator throw exception
-                        //-Bug 55102 # Exception occurs while try to migrate old (Version 2) layout file
+                        // Otherwise an exception occurs while migrating an old (Version 2) layout file
                         oldLayoutFileXmlContent = oldLayoutFileXmlContent.Replace("encoding=\"utf-16\"", string.Empty);
                         oldLayoutFileXmlContent = oldLayoutFileXmlContent.Replace("encoding=\"utf-8\"", string.Empty);
                         // A copy of the old layout is written to disk in the background, so later

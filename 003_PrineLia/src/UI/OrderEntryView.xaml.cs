@@ -1789,7 +1789,6 @@ namespace PrineLia.UI
         /// <summary>
         /// We need to resize the OEtab size to accommodate the Order Summary that comes below whenever the Basic OE controls grows.
         /// This happens when the SLTrigger CB is checked and it has to accommodate the SLTrigger price NCC.
-        /// MS-7810
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>

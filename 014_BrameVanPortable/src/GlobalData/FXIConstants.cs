@@ -395,7 +395,7 @@ namespace BrameVan.Portable.GlobalData
         /// </summary>
         public const string ORDER_TYPE_VWAP_LABEL_DELIMITER = "/";
 
-        // Bug 64935 - Not able to move FX Board Detached window to next available screen.
+        // Not able to move FX Board Detached window to next available screen.
         // The sizeToContent property is not set to WidthAndHeight because of some DX layout issues.
         // With this property being used the value is not set correctly for tearON/OFF window operation.
         // To fix this we had added additional the 16 pixel to the height of the restored window.
@@ -439,7 +439,7 @@ namespace BrameVan.Portable.GlobalData
         /// </summary>
         public const bool DISPLAY_SELL_BUY_ON_RIGHT_FOR_SWAP = true;
 
-        // To fix bug 69415, allowed to show the order panel & console panel in Expanded state always
+        // Allowed to show the order panel & console panel in Expanded state always
         // and also restrict the transverse in/out of its size depending on display content.
         public const bool ALLOW_DISPLAY_ORDER_AMENDMENT = true;
 
@@ -455,7 +455,7 @@ namespace BrameVan.Portable.GlobalData
         public const string PRICES_DISPLAY_STRATEGY_PRICEATDEPTH = "PriceAtDepth";
         public const string PRICES_DISPLAY_STRATEGY_VWAP = "VWAP";
 
-        // Bug 75194 - UX-Performance Issue - directly query data from server in async mode and don't
+        // For UX performance, directly query data from server in async mode and don't
         // call any MUI APIs from the callback
         public const bool QUERY_TRADE_HISTORY_IN_ASYNC_MODE = true;
         public const string DEFAULT_LMT_ORDER_TIF = "GTD";
@@ -680,7 +680,7 @@ namespace BrameVan.Portable.GlobalData
         // Masked LP at a trade level
         public const string MASKED_LP_PARAM_NAME = "maskedLP";
 
-        //STP-1077. Stragy and Stragy Metadata.
+        //Stragy and Stragy Metadata.
         public const string STGY_METADATA_PARAM_NAME = "StgyMetadata";
 
         //Order MetaData

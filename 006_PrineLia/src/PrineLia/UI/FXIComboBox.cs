@@ -372,7 +372,7 @@ namespace PrineLia.UI
                     {
                         _editableTextBox.Select(_startIdx, _editableTextBox.Text.Length);
                     }
-                    //HIG-1186 Date Field of the ticket will not shown correctly after the code is pasted to EUR ticket's CCY pair intelli-sense textboc control. 
+                    //Date Field of the ticket will not shown correctly after the code is pasted to EUR ticket's CCY pair intelli-sense textboc control. 
                     //Filed gets distorted if any other field is selected hereafter
                     if (_selecedText.Length == 0 && lastSelectedText != Text && inputText.Length == base.Text.Length)
                     {

@@ -119,7 +119,7 @@ namespace PrineLia.UI
                 comboBoxTimeInForce.Text = OrderExpiryTypesDisplayNameMap.GetDisplayValue((OrderExpiryTypes)Enum.Parse(typeof(OrderExpiryTypes), userOptions.ICCOptionsObj.QuickOrderEntryOptions.LimitOrderTimeInForce, true));
                 upDownTIFDuration.Value = (double)userOptions.ICCOptionsObj.QuickOrderEntryOptions.GTTForLimitOrder;
                 ///First set the decimal seperator. Then populate the grid. Otherwise
-                ///we will get the exception for unknown decimal seperator. Bug Id - 9560.
+                ///we will get the exception for unknown decimal seperator.
                 upDownPipIncrement.NumberDecimalSeparator = Formatter.GetNumberFormatInfoObj().NumberDecimalSeparator;
                 radioBtnQODisplayIncrement.IsChecked = userOptions.ICCOptionsObj.QuickOrderEntryOptions.DisplayValueAsIncremental;
                 radioBtnQODisplayPips.IsChecked = !userOptions.ICCOptionsObj.QuickOrderEntryOptions.DisplayValueAsIncremental;
@@ -206,7 +206,6 @@ namespace PrineLia.UI
 
                 if (comboBoxTimeInForce.Text == OrderExpiryTypesDisplayNameMap.GTD_DISPLAY_NAME)
                 {
-                    //GTC to GTT Changes.Bug 20903
                     if (this.upDownTIFDuration.Value != null)
                         userOptions.ICCOptionsObj.QuickOrderEntryOptions.GTTForLimitOrder = (int)this.upDownTIFDuration.Value.Value;
                 }
@@ -405,7 +404,7 @@ namespace PrineLia.UI
 
         void OnApplyToAllCcyPairsClick(object sender, RoutedEventArgs e)
         {
-            //CSOMAC-573 (set to all quick orders are not associated with correct ccy)
+            //(set to all quick orders are not associated with correct ccy)
             if (!this.upDownPipIncrement.Value.HasValue)
             {//check valid value
                 return;
@@ -480,7 +479,7 @@ namespace PrineLia.UI
         }
 
         void OnUpDownTIFDurationPreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
-        {//Bug 13598
+        {
             if (this.IsUserCancelling)
             {
                 return;
@@ -627,7 +626,7 @@ namespace PrineLia.UI
                 this.gridMidOrders.IsEnabled = true;
 
             /* 
-             * Fix for Bug #100557 - If OCX RiskNet is disabled for OCX user,  
+             * If OCX RiskNet is disabled for OCX user,  
              * then disable that option for normal orders.
              * 
              *  Limit/Peg check should be done based on the CLOB. 
