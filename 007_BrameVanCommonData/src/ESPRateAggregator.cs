@@ -71,8 +71,7 @@ namespace BrameVan.Common.Data
 
         protected override DataSrcRate GetNewDataSrcRate()
         {
-            ESPDataSrcRate rate = new ESPDataSrcRate();
-            return rate;
+            return new ESPDataSrcRate();
         }
 
         protected void Update(ESPQuoteBook QuoteBook, ESPOrderBook OrderBook, MarketBookSubscriptionRequest SubscriptionRequest)

@@ -23,8 +23,7 @@ namespace BrameVan.Common.Data
         }
         protected override DataSrcRate GetNewDataSrcRate()
         {
-            RFSDataSrcRate mdRate= new RFSDataSrcRate() as RFSDataSrcRate;
-            return mdRate;
+            return new RFSDataSrcRate();
         }
 
         internal virtual void Aggregate(Dictionary<string, RFSQuoteBook> RFSQuoteBookCollection)

@@ -34,14 +34,12 @@ namespace PrineLia.UI
 
         public bool HasError(Control Control)
         {
-            bool result = Errors.Count() > 0 && Errors.Keys.Contains(Control);
-            return result;
+            return Errors.Count() > 0 && Errors.Keys.Contains(Control);
         }
 
         public bool HasError()
         {
-            bool result = Errors.Count() > 0;
-            return result;
+            return Errors.Count() > 0;
         }
 
         /// <summary>
