@@ -243,22 +243,6 @@ namespace BrameVan.Common.Subscriptions
                     MessageLogger.Instance.LogMessage(MessageLogTypes.ERROR, "ESPMarketBookSubscriptionManager: Moved subscription to pending cancellation list. Subscription Id: " + subRequest.RequestId + "|" + subRequest.CcyPair + "|" + subRequest.Size.ToString() + "|" + subRequest.DealtCcy);
                 }
             }
-
-            // Views on the removed pairs drop their stored request, so a later identical request
-            // subscribes again.
-            List<string> viewsToBeRemoved = new List<string>();
-            foreach (string viewId in subscritpionRequestList.Keys)
-            {
-                if (CcyPairCollection.Contains(subscritpionRequestList[viewId].CcyPair))
-                {
-                    viewsToBeRemoved.Add(viewId);
-                }
-            }
-
-            for (int i = 0; i < viewsToBeRemoved.Count; i++)
-            {
-                subscritpionRequestList.Remove(viewsToBeRemoved[i]);
-            }
             }
         }
 
