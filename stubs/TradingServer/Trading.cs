@@ -22,7 +22,9 @@ namespace TradingServer
         public decimal? OrigRate, OrigAmount;
         public bool Triggered, CancelBySystem;
         public DateTime Submitted = DateTime.UtcNow, Modified = DateTime.UtcNow, ExpiresAt = DateTime.MaxValue;
-        public int Seq;
+        // The accepted order is event 1, so its placement reply is older than every update that
+        // follows it, also when it reaches the client after them (0 is an update with no number).
+        public int Seq = 1;
         public List<Trade> Trades = new List<Trade>();
         public bool IsLive { get { return State != "Filled" && State != "Cancelled" && State != "Expired" && State != "Rejected"; } }
     }

@@ -81,7 +81,14 @@ namespace Tests.OrderManagement
             var submitted = Collect(h => Book.OrderSubmitted += h);
             var closed = Collect(h => Book.OrderClosed += h);
 
+            var acks = new ConcurrentQueue<OrderSubmissionAckEventArgs>();
+            OrderSubmissionAckEventHandler onAck = (s, e) => acks.Enqueue(e);
+            Client.OrderSubmissionAcknowledged += onAck;
             Order order = Filled(request);
+            Client.OrderSubmissionAcknowledged -= onAck;
+            // The placement's answer can reach the client after the fill's update: it is raised
+            // again by hand, late, and leaves the fill as it is.
+            RaiseClientEvent("OrderSubmissionAcknowledged", StandInFixture.Wait(() => acks.FirstOrDefault()));
 
             Assert.False(Book.PendingOrderRequests.ContainsKey(request.ClientOrderId));
             Assert.Equal("V1", submitted.Single(e => e.OrderId == order.OrderId).ViewId);
