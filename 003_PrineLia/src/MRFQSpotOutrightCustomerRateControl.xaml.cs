@@ -557,9 +557,9 @@ namespace PrineLia
             FXSDPriceEntryControl customerPriceControl = IsBid ? peFinalBidPrice : peFinalOfferPrice;
 
             MRFQRateEx mRFQRateObj = IsBid ? requestObj.BuyRate : requestObj.SellRate;
-            // Without a base spot rate there is nothing to measure the spread against, so the rate
-            // object is left unchanged.
-            if (mRFQRateObj.SpotRate == null )
+            // Without a rate or its base spot rate there is nothing to measure the spread against, so
+            // the rate object is left unchanged.
+            if (mRFQRateObj?.SpotRate == null )
             {
                 return;
             }
@@ -590,9 +590,8 @@ namespace PrineLia
                 //Update spot & Outright
                 //Update Spot price
                 FXNumbericUpDownControl pointsControl = IsBid ? upDownCustRateBidPoints : upDownCustRateOfferPoints;
-                // Value is a nullable double and is read through .Value here, so this path assumes
-                // the points box holds a number whenever the trade is an outright.
-                decimal finalPoints = (decimal)pointsControl.Value.Value;
+                // Value is a nullable double; an empty points box counts as zero points.
+                decimal finalPoints = (decimal)(pointsControl.Value ?? 0);
 
                 decimal pointsSpread = 0;
                 if (IsBid)
