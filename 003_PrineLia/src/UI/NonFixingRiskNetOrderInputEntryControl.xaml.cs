@@ -66,9 +66,7 @@ namespace PrineLia.UI
             {
                 orderEntryView.expanderOrderSummary.Expanded += new RadRoutedEventHandler(OnOrderSummaryExpanded);
             }
-            // Runs even when the view is null, so a null view throws here although the handler
-            // wiring above is guarded.
-            orderEntryView.ReferenceMidRateControlObj.ClearPrice();
+            orderEntryView?.ReferenceMidRateControlObj.ClearPrice();
         }
 
         #endregion Constructors
