@@ -1189,9 +1189,8 @@ namespace PrineLia.UI
                 return;
             }
 
-            // The early return only happens when the button is currently visible. Otherwise
-            // execution falls through to the limit check even with no request, no limit or an
-            // override in place.
+            // No request, no limit or an override in place skip the check; a visible override
+            // button is hidden first.
             if (null == currentRFSPriceRequest ||
                 maxNotionalAmount.AbsoluteDecimalAmount == 0 ||
                 MidRate == 0 ||
@@ -1200,8 +1199,8 @@ namespace PrineLia.UI
                 if (btnAmountOverride.Visibility == Visibility.Visible)
                 {
                     UpdateMaxAmountButtonState(false, string.Empty);
-                    return;
                 }
+                return;
             }
 
             CurrencyPair CcyPair = new CurrencyPair(currentRFSPriceRequest.CcyPair);
