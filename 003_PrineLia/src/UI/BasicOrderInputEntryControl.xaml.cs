@@ -120,9 +120,7 @@ namespace PrineLia.UI
             this.IFDONE_CONFIG_ROW_HEIGHT = this.rowIfDoneOrderInputEntryControl.Height.Value;
 
             this.orderEntryView = OrderEntryViewObj;
-            this.referenceMarketRateControl = orderEntryView.ReferenceMarketRateControlObj;
-            // The reference rate control is read before this null check, so a null view fails on
-            // the line above.
+            this.referenceMarketRateControl = orderEntryView?.ReferenceMarketRateControlObj;
             if (this.orderEntryView != null)
             {
                 this.orderEntryView.expanderOrderSummary.Expanded += OnOrderSummaryExpanded;
@@ -1286,10 +1284,12 @@ namespace PrineLia.UI
             this.tpSlOrderConfigurationControl.priceControlTPTriggerBid.MaxCharsEntered += OnBidPriceControlMaxCharsEntered;
             this.tpSlOrderConfigurationControl.priceControlTPTriggerOffer.MaxCharsEntered += OnOfferPriceControlMaxCharsEntered;
 
-            // The reference rate control must already be set here, so the parameterless
-            // constructor fails at this line.
-            this.referenceMarketRateControl.rbOMSAuto.Click += OnOMSAutoClicked;
-            this.referenceMarketRateControl.rbOMSManual.Click += OnOMSManualClicked;
+            // The parameterless constructor has no reference rate control to wire.
+            if (this.referenceMarketRateControl != null)
+            {
+                this.referenceMarketRateControl.rbOMSAuto.Click += OnOMSAutoClicked;
+                this.referenceMarketRateControl.rbOMSManual.Click += OnOMSManualClicked;
+            }
 
             // Return in a price control submits directly, while the amount boxes rely on
             // PreviewKeyDown so the key is seen before the box handles it.
