@@ -141,9 +141,6 @@ namespace PrineLia.UI
         {
             //default recommended skews and increments
             increment = 0.1m;
-            // Goes through UpdateSkew before TextChanged is attached, so construction never raises
-            // SkewUpdated.
-            Skew = 0.1m;
 
             //attach events
             textBoxSkew.PreviewTextInput += new TextCompositionEventHandler(OnSkewTextBoxPreviewTextInput);
@@ -153,6 +150,10 @@ namespace PrineLia.UI
             buttonIncrement.Click += new RoutedEventHandler(OnIncrementButtonClick);
             buttonDecrement.Click += new RoutedEventHandler(OnDecrementButtonClick);
             this.IsEnabledChanged += new DependencyPropertyChangedEventHandler(OnIsEnabledChanged);
+
+            // Set after TextChanged is attached: UpdateSkew detaches it for the write and attaches
+            // it again, so it stays attached once and construction never raises SkewUpdated.
+            Skew = 0.1m;
         }
 
         /// <summary>
