@@ -78,17 +78,17 @@ namespace PrineLia.UI
 
             this.tradeType = Source.TradeType;
             this.tradeObj = Source.tradeObj;
-            // tradeType and tradeObj must be set before this call, because the layout uses them to
-            // choose the MiFID button and the row height.
+            this.tradeTicketDetails = new TradeTicketDetails(this.tradeType);
+            // tradeType, tradeObj and the details view must be set before this call, because the
+            // layout uses them to choose the MiFID button, the row height and the details rows.
             UpdateTradeTicketLayout();
 
             this.textBlockTimeGenerated.Text = Source.textBlockTimeGenerated.Text;
             this.textBlockAppversion.Text = Source.textBlockAppversion.Text;
             this.textBlockCopyright.Text = Source.textBlockCopyright.Text;
                             
-            // A new details view is built for the source's trade type and then filled from the
+            // The new details view built above for the source's trade type is filled from the
             // source's details, so the two controls do not share a view.
-            this.tradeTicketDetails = new TradeTicketDetails(this.tradeType);
             this.tradeTicketDetails.UpdateTradeTicketDetails(Source.tradeTicketDetails);
             this.tradeTicketDetails.UpdateTradeTicketLayout();
             this.radTransitionCtrl.Content = this.tradeTicketDetails;
