@@ -79,15 +79,13 @@ namespace BrameVan.Common.Data
         }
 
         /// <summary>
-        /// Returns the list's first quote as it arrived, followed by the whole list sorted by
-        /// priority index. That first quote therefore appears twice.
+        /// Returns the whole list sorted by priority index.
         /// </summary>
         private List<RFSQuote> SortedQuotesByProviderPriority(List<RFSQuote> RFSQuotes, RFSRequest SubscriptionRequest)
         {
             List<RFSQuote> sortedQuotes = new List<RFSQuote>();
             if (RFSQuotes != null && RFSQuotes.Count > 0)
             {
-                sortedQuotes.Add(RFSQuotes[0]);
                 Dictionary<string, int> TradableProvidersDic = new Dictionary<string, int>();
                 foreach (RFSQuote Quote in RFSQuotes)
                 {

@@ -126,5 +126,19 @@ namespace Tests.CommonData
             Assert.Equal((1.08512m + 1.08515m) / 2, mdb.MidRate);
             Assert.Null(DataSrcHolder.GetInstance().GetMarketDataBookByViewId("nosuchview"));
         }
+
+        // An RFS book sorted by provider priority shows each quote once, in priority order.
+        [Fact]
+        public void PrioritySortedRFSBookShowsEachQuoteOnceInOrder()
+        {
+            var request = new RFSRequest(new RFSPriceRequest { ViewId = "rfsview1", CcyPair = "EUR/USD", PriceType = TradeTypes.Swap, SortType = RFSPriceSortType.CUSTOMBOOK, Providers = new List<string> { "LP1", "LP2" } }) { ReferenceId = "RFSR1" };
+            RFSRequestDetails.Add(request, false);
+            var book = new RFSQuoteBook("RFSR1") { CcyPair = "EUR/USD" };
+            book.BidQuotes.AddRange(new[] { new RFSQuote { CcyPair = "EUR/USD", Provider = "LP2", IsBid = true, Rate = 1.08512m }, new RFSQuote { CcyPair = "EUR/USD", Provider = "LP1", IsBid = true, Rate = 1.08510m } });
+            RFSMarketDataBookCollection.Update(new List<RFSQuoteBook> { book });
+
+            MarketDataBook mdb = DataSrcHolder.GetRFSInstance().GetMarketDataBookByViewId("rfsview1");
+            Assert.Equal(new[] { "LP1", "LP2" }, mdb.BidRates.Select(r => r.FXQuoteObj.Provider));
+        }
     }
 }
