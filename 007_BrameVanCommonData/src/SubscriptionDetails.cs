@@ -43,16 +43,13 @@ namespace BrameVan.Common.Data
         /// <param name="ViewId"></param>
         public static void MoveToPendingList(string ViewId)
         {
-            // The check and the pendingList write are not under collectionLock. Only the removal
-            // from the view map is locked.
-            if (viewIdToSubscriptionIdMap.ContainsKey(ViewId))
+            lock (collectionLock)
             {
-                // Keeps the request reachable through GetSubscriptionIdPendingRemoval while the
-                // view is torn down. Views moved here stop receiving update notifications.
-                pendingList[ViewId] = viewIdToSubscriptionIdMap[ViewId];
-
-                lock (collectionLock)
-                {                    
+                if (viewIdToSubscriptionIdMap.ContainsKey(ViewId))
+                {
+                    // Keeps the request reachable through GetSubscriptionIdPendingRemoval while the
+                    // view is torn down. Views moved here stop receiving update notifications.
+                    pendingList[ViewId] = viewIdToSubscriptionIdMap[ViewId];
                     viewIdToSubscriptionIdMap.Remove(ViewId);
                 }
             }
@@ -64,23 +61,26 @@ namespace BrameVan.Common.Data
         /// <param name="ViewId"></param>
         public static void RemoveFromPendingList(string ViewId)
         {
-            if (pendingList.ContainsKey(ViewId))
+            lock (collectionLock)
             {
-                pendingList.Remove(ViewId);
+                if (pendingList.ContainsKey(ViewId))
+                {
+                    pendingList.Remove(ViewId);
+                }
             }
         }
 
 
         public static void Remove(string ViewId, string SubscriptionId)
         {
-            if (viewIdToSubscriptionIdMap.ContainsKey(ViewId))
+            lock (collectionLock)
             {
-                MarketBookSubscriptionRequest recentRequest = viewIdToSubscriptionIdMap[ViewId];
-                // The mapping is removed only if the view still points at this subscription, so a
-                // stale unsubscribe cannot detach a view that has already resubscribed.
-                if (recentRequest != null && recentRequest.RequestId == SubscriptionId)
+                if (viewIdToSubscriptionIdMap.ContainsKey(ViewId))
                 {
-                    lock (collectionLock)
+                    MarketBookSubscriptionRequest recentRequest = viewIdToSubscriptionIdMap[ViewId];
+                    // The mapping is removed only if the view still points at this subscription, so a
+                    // stale unsubscribe cannot detach a view that has already resubscribed.
+                    if (recentRequest != null && recentRequest.RequestId == SubscriptionId)
                     {
                         viewIdToSubscriptionIdMap.Remove(ViewId);
                     }
@@ -114,15 +114,18 @@ namespace BrameVan.Common.Data
             // not null.
             string SubscriptionId = string.Empty;
 
-            if (!viewIdToSubscriptionIdMap.ContainsKey(ViewId))
-                return SubscriptionId;
+            lock (collectionLock)
+            {
+                if (!viewIdToSubscriptionIdMap.ContainsKey(ViewId))
+                    return SubscriptionId;
 
-            MarketBookSubscriptionRequest Request = viewIdToSubscriptionIdMap[ViewId];
-            if (Request == null)
-                return SubscriptionId;
+                MarketBookSubscriptionRequest Request = viewIdToSubscriptionIdMap[ViewId];
+                if (Request == null)
+                    return SubscriptionId;
 
-            SubscriptionId = Request.RequestId;
-            return SubscriptionId;
+                SubscriptionId = Request.RequestId;
+                return SubscriptionId;
+            }
         }
 
         /// <summary>
@@ -133,8 +136,11 @@ namespace BrameVan.Common.Data
             string SubscriptionId = string.Empty;
             MarketBookSubscriptionRequest Request = null;
 
-            if (pendingList.ContainsKey(ViewId))
-                Request = pendingList[ViewId];
+            lock (collectionLock)
+            {
+                if (pendingList.ContainsKey(ViewId))
+                    Request = pendingList[ViewId];
+            }
 
             if (Request == null)
                 return SubscriptionId;
@@ -146,9 +152,12 @@ namespace BrameVan.Common.Data
         internal static MarketBookSubscriptionRequest GetSubscriptionRequest(string SubscriptionId)
         {
             MarketBookSubscriptionRequest MarketBookSubRequest = null;
-            if (subscriptionCollection.ContainsKey(SubscriptionId))
+            lock (collectionLock)
             {
-                MarketBookSubRequest = subscriptionCollection[SubscriptionId];
+                if (subscriptionCollection.ContainsKey(SubscriptionId))
+                {
+                    MarketBookSubRequest = subscriptionCollection[SubscriptionId];
+                }
             }
             return MarketBookSubRequest;
         }
