@@ -9,6 +9,7 @@ using BrameVan.Common.Data;
 using BrameVan.Common.GridAPI;
 using BrameVan.Common.OrderManagement;
 using BrameVan.Common.RefData;
+using BrameVan.Common.RFS;
 using BrameVan.Portable.GlobalData;
 using BrameVan.Portable.GridAPI;
 using PrineLia;
@@ -448,6 +449,34 @@ namespace Tests.OrderManagement
         // Each state the stand-in sends shows a text in the orders blotter's status column
         // (DisplayOrderState); a resting order's (Accepted, Resumed, Amended) is the text the
         // blotter's Active filter compares.
+        // An RFS trade the server rejects (the stand-in books every accepted quote, so the
+        // rejected trade is raised by hand): kept on its request, which fails.
+        [Fact]
+        public void RejectedRFSTradeIsKeptOnItsRequestWhichFails()
+        {
+            var manager = RFSRequestManager.Instance;
+            manager.InitializePostLogin();
+            var updates = new ConcurrentQueue<RFSRequest>();
+            EventHandler<RFSRequestUpdateEventArgs> onUpdate = (s, e) => updates.Enqueue(e.RFSRequestObj);
+            manager.RFSRequestUpdated += onUpdate;
+            try
+            {
+                string view = "RJ" + DateTime.UtcNow.Ticks;
+                manager.SendRFSPriceRequest(new RFSPriceRequest { ViewId = view, CcyPair = "EUR/USD", DealtCcy = "EUR", DealtAmount = 1000000m, Expiry = 30,
+                    Tenor = "SPOT", TradeSide = RFSTradeSides.TwoWay, PriceType = TradeTypes.Spot, Organization = StandInFixture.Org });
+                RFSRequest active = StandInFixture.Wait(() => updates.FirstOrDefault(r => r.ViewId == view && r.RequestState == RFSRequestStates.Active));
+                RaiseClientEvent("RFSTradeNotificationReceived", new RFSTradeNotificationEventArgs(new List<Trade>
+                    { new Trade { TradeId = view, RFSRequestId = active.ReferenceId, CcyPair = "EUR/USD", Rejected = true } }));
+                RFSRequest failed = updates.Last(r => r.ViewId == view);
+                Assert.Equal(RFSRequestStates.TradeExecutionFailed, failed.RequestState);
+                Assert.Single(failed.Trades);
+            }
+            finally
+            {
+                manager.RFSRequestUpdated -= onUpdate;
+            }
+        }
+
         [Fact]
         public void EveryStateTheServerSendsHasItsStatusTextAndARestingOrderPassesTheActiveFilter()
         {

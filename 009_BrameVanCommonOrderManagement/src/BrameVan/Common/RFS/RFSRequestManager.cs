@@ -330,7 +330,7 @@ namespace BrameVan.Common.RFS
 
         private void AddTradeToRFSRequest(Trade TradeObj)
         {
-            if (TradeObj == null || string.IsNullOrEmpty(TradeObj.RFSRequestId) || TradeObj.Rejected)
+            if (TradeObj == null || string.IsNullOrEmpty(TradeObj.RFSRequestId))
                 return;
 
             // This must run before the trade is stored, because the synthesized ack only acts
@@ -363,7 +363,8 @@ namespace BrameVan.Common.RFS
             }
             else
             {
-                // Listeners (the trade windows, RapidHitProtector) learn of the deal as Done.
+                // Listeners (the trade windows, RapidHitProtector) learn of the deal as Done, or of a
+                // rejected trade as TradeExecutionFailed.
                 NotifyRFSRequestUpdate(rfsReqObj);
             }
         }
