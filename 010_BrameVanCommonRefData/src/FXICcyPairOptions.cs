@@ -125,9 +125,9 @@ namespace BrameVan.Common.RefData
                 for (int index = 0; index < ccyPairOptionsObj.fxiTenorOptionsList.Count; index++)
                 {
                     FXITenorOptions fxiTenorObj = ccyPairOptionsObj.fxiTenorOptionsList[index];
-                    // Only the list is new; the tenor entries are the same objects as in the
-                    // source. Changing a tenor size on the copy also changes the source.
-                    ccyPairOption.fxiTenorOptionsList.Add(fxiTenorObj);
+                    // Each tenor entry is copied, so changing a tenor size on the copy leaves the
+                    // source as it was.
+                    ccyPairOption.fxiTenorOptionsList.Add(fxiTenorObj.Clone());
                 }
 
                 pricePanelOption.DefaultSize = ccyPairOptionsObj.PricePanelOptionsObj.DefaultSize;
@@ -153,8 +153,7 @@ namespace BrameVan.Common.RefData
                 for (int index = 0; index < ccyPairOptionsObj.pricePanelOptions.FXIExecutionRangeList.Count; index++)
                 {
                     FXIExecutionRangeOptions executionRangeOptions = ccyPairOptionsObj.pricePanelOptions.FXIExecutionRangeList[index];
-                    // Execution range entries are shared with the source in the same way as the
-                    // tenor entries.
+                    // Execution range entries are shared with the source, not copied.
                     pricePanelOption.FXIExecutionRangeList.Add(executionRangeOptions);
                 }
                 // The copied panel options are attached only after every field is set. If an

@@ -79,6 +79,15 @@ namespace BrameVan.Common.RefData
         }
 
         /// <summary>
+        /// Gives a copy whose sizes can change without touching this instance; every field is a
+        /// string, so a memberwise copy holds nothing shared that can change.
+        /// </summary>
+        public FXITenorOptions Clone()
+        {
+            return (FXITenorOptions)this.MemberwiseClone();
+        }
+
+        /// <summary>
         /// Replaces the decimal indicator in the stored size values
         /// </summary>
         public void ConvertDecimalSeparator()

@@ -99,6 +99,17 @@ namespace Tests.CommonLibs
             }
         }
 
+        // A copy of a pair's options, as the settings dialog edits them, has tenor entries of its
+        // own: a change to the copy that is never saved leaves the stored options as they were.
+        [Fact]
+        public void DeepCopyOfPairOptionsHasItsOwnTenorEntries()
+        {
+            var stored = new FXICcyPairOptions { CcyPairName = "EUR/USD" };
+            stored.GetFXITenorOptions("SPOT").LastDealtBidSize = "1M";
+            FXICcyPairOptions.CreateDeepCopy(stored).GetFXITenorOptions("SPOT").LastDealtBidSize = "5M";
+            Assert.Equal("1M", stored.GetFXITenorOptions("SPOT").LastDealtBidSize);
+        }
+
         // Builds /Options/... elements from "path=value" lines; a step ending in '+' adds a new element.
         static XDocument Doc(params string[] lines)
         {
