@@ -166,14 +166,16 @@ namespace HtmlPrinter
                 // the telltale method, because it is the simplest method to implement
                 //
                 System.Threading.Thread.Sleep(500);
-                // Has no timeout. A page that never reaches READYSTATE_COMPLETE keeps the process
-                // here forever.
+                // A page that has not reached READYSTATE_COMPLETE once TEARDOWN_MAX_WAIT_TIME has
+                // passed since the request fails the print through the catch below.
                 while (printWebBrowser.ReadyState != SHDocVw.tagREADYSTATE.READYSTATE_COMPLETE)
                 {                
                     // Without pumping messages the browser never makes progress, and ReadyState
                     // would never change.
                     System.Windows.Forms.Application.DoEvents();                    
                     System.Threading.Thread.Sleep(20);
+                    CheckPrintTimeOut();
+                    if (printTemplateTeardownWaitTimeElapsed) throw new TimeoutException("Page did not load");
                 }
                 //Give the event a bit more time to fire
                 System.Threading.Thread.Sleep(500);
