@@ -446,9 +446,6 @@ namespace Tests.OrderManagement
             Assert.Equal(TradeAlertEvents.OrderExpiry, alert.AlertEvent);
         }
 
-        // Each state the stand-in sends shows a text in the orders blotter's status column
-        // (DisplayOrderState); a resting order's (Accepted, Resumed, Amended) is the text the
-        // blotter's Active filter compares.
         // An RFS trade the server rejects (the stand-in books every accepted quote, so the
         // rejected trade is raised by hand): kept on its request, which fails.
         [Fact]
@@ -477,6 +474,9 @@ namespace Tests.OrderManagement
             }
         }
 
+        // Each state the stand-in sends shows a text in the orders blotter's status column
+        // (DisplayOrderState); a resting order's (Accepted, Resumed, Amended) is the text the
+        // blotter's Active filter compares.
         [Fact]
         public void EveryStateTheServerSendsHasItsStatusTextAndARestingOrderPassesTheActiveFilter()
         {
