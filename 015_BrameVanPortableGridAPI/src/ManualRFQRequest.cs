@@ -189,6 +189,7 @@ namespace BrameVan.Portable.GridAPI
 
             lock (lockObj)
             {
+                updatedProperties.Clear();
                 if(AppData.UserPermissionsObj.ShowMifid)
                 {
                     this.MifidExecutingUser = RequestObj.MifidExecutingUser;
@@ -198,7 +199,6 @@ namespace BrameVan.Portable.GridAPI
                     this.MifidTradingCapcity = RequestObj.MifidTradingCapcity;
                 }
 
-                updatedProperties.Clear();
                 this.State = RequestObj.State;
 
                 if (RequestedSide == RFSTradeSides.TWO_WAY || RequestedSide == RFSTradeSides.BUY)

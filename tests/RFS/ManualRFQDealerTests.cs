@@ -153,5 +153,18 @@ namespace Tests.RFS
 
             Assert.True(Next(request, MRFQRequestStates.OFF).IsClosed);
         }
+
+        // With MiFID shown, an update whose MiFID details differ reports them to the pricer.
+        [Fact]
+        public void UpdateWithOtherMifidDetailsReportsThem()
+        {
+            var request = NewRequest();
+            manager.StartQuoteEdit(request.Id);
+            var incoming = Next(request, MRFQRequestStates.Submitted);
+            incoming.MifidExecutingUser = "dealer2";
+            AppData.UserPermissionsObj.ShowMifid = true;
+
+            Assert.Contains(ManualRFQRequest.PROPERTY_MIFID_EXEC_USER, request.Update(incoming));
+        }
     }
 }
