@@ -144,9 +144,9 @@ namespace BrameVan.Portable.GridAPI
         }
 
         /// <summary>
-        /// The id is the sequence followed by the "hmmssfff" time. At 9:05:07.123 with sequence 12
-        /// it gives "1290507123". Because "h" is a 12-hour, unpadded hour, both the length and the
-        /// digit boundary vary.
+        /// The id is the sequence followed by the "HHmmssfff" time. At 9:05:07.123 with sequence 12
+        /// it gives "12090507123". The time part is always nine digits, so no two sequence numbers
+        /// give the same id.
         /// </summary>
         protected string GetNewClientOrderId()
         {
@@ -161,7 +161,7 @@ namespace BrameVan.Portable.GridAPI
                     sequenceId++;
                     dateTime = CommonUtils.GetCurrentDateTime();
 
-                    uniqueId = sequenceId.ToString() + dateTime.ToString("hmmssfff");
+                    uniqueId = sequenceId.ToString() + dateTime.ToString("HHmmssfff");
                 }
                 catch (Exception ex)
                 {
